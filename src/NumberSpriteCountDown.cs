@@ -1,0 +1,41 @@
+using UnityEngine;
+
+public class NumberSpriteCountDown : MonoBehaviour
+{
+	[SerializeField]
+	private bool IsAdjustCenter;
+
+	private NumberSprite NumberSprite;
+
+	private static string[] TRIGGERS = new string[3] { "normal", "red1", "red2" };
+
+	private int RedLevel;
+
+	private Animator Animator;
+
+	public void Awake()
+	{
+		GameObject gameObject = base.transform.FindChild("NumberSprite").gameObject;
+		NumberSprite = gameObject.GetComponent<NumberSprite>();
+		int iAdjustType = ((!IsAdjustCenter) ? 2 : 1);
+		NumberSprite.Initialize(SpriteResourceManager.Instance.NumbersSpriteGP0BWMini, false, iAdjustType);
+		RedLevel = -1;
+		Animator = GetComponent<Animator>();
+	}
+
+	public void SetNumber(int iValue)
+	{
+		NumberSprite.SetNumber(iValue);
+		int num = 0;
+		// Values 1 and below map to "red2", 2 to 3 map to "red1", and 4 and above map to "normal".
+		// The trigger is set on every call, even when the level is unchanged.
+		num = ((iValue > 1) ? ((iValue <= 3) ? 1 : 0) : 2);
+		RedLevel = num;
+		Animator.SetTrigger(TRIGGERS[RedLevel]);
+	}
+
+	public int GetNumber()
+	{
+		return NumberSprite.GetNumber();
+	}
+}
