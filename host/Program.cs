@@ -1,0 +1,60 @@
+// The start: does the engine's part. It starts the game server stand-in (unless GAME_SERVER_URL names one),
+// registers the scene table, loads the first scene and runs frames. The touch screen is a device: its plain
+// stand-in reads lines from standard input (see Touch.cs).
+using System;
+using System.IO;
+using UnityEngine;
+
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		GameServer.Server server = null;
+		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER_URL")))
+		{
+			server = new GameServer.Server();
+			server.Start(0);
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.BaseUrl);
+		}
+		Console.WriteLine("host: game server at " + Environment.GetEnvironmentVariable("GAME_SERVER_URL"));
+		Console.WriteLine("host: persistent data at " + Application.persistentDataPath);
+
+		int maxFrames = 30000;
+		int.TryParse(Environment.GetEnvironmentVariable("HOST_MAX_FRAMES"), out maxFrames);
+		if (maxFrames <= 0)
+		{
+			maxFrames = 30000;
+		}
+
+		Engine.SceneLoaded += name => Console.WriteLine("scene: " + name);
+		Engine.RequestFinished += (request, status, error) => Console.WriteLine("request: " + ShortUrl(request) + " -> " + status + (string.IsNullOrEmpty(error) ? "" : " (" + error + ")"));
+
+		var touch = new Touch(Console.In);
+		Scenes.Register();
+		Engine.LoadFirstScene(Loader.SCENE_LOADER);
+		int frame = 0;
+		for (; frame < maxFrames; frame++)
+		{
+			Engine.Frame();
+			touch.Step();
+			if (touch.Ended && touch.IdleFrames > 300)
+			{
+				break;
+			}
+		}
+		Console.WriteLine("host: stopped after " + frame + " frames" + (touch.Ended ? "" : " (frame limit)") + "; scene " + Application.loadedLevelName);
+		Engine.Quit();
+		if (server != null)
+		{
+			server.Stop();
+		}
+		return 0;
+	}
+
+	/// <summary>Drops the server's base from a printed url: "POST /v1/user/status".</summary>
+	static string ShortUrl(string request)
+	{
+		string baseUrl = Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "";
+		return request.Replace(baseUrl.TrimEnd('/'), "");
+	}
+}

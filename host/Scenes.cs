@@ -1,0 +1,51 @@
+// The scene table that the missing scene files held: each scene's root objects and the components on them.
+// The engine stand-in fills their serialized fields with blank placeholders; no scene file, prefab or art
+// is written.
+using System;
+using UnityEngine;
+
+public static class Scenes
+{
+	/// <summary>The singletons that live under the Loader root, so they survive every LoadLevel.</summary>
+	static readonly Type[] LoaderSingletons =
+	{
+		typeof(SoundManager), typeof(FadeManager), typeof(HeaderAndFooter), typeof(DialogManager), typeof(Scenario),
+		typeof(APIDisabler), typeof(Disabler), typeof(InputCanvas), typeof(UFOTransition), typeof(PurchaseIAB),
+		typeof(BGMManager), typeof(EnergyManager), typeof(MissionManager), typeof(SpriteResourceManager),
+		typeof(GachaEffect), typeof(VoiceManager),
+	};
+
+	/// <summary>GameManager and the managers of the battle, under the Loader root too.</summary>
+	static readonly Type[] GameManagers =
+	{
+		typeof(GameManager), typeof(ArrowManager), typeof(AttackManager), typeof(ColorBlockManager), typeof(FeverManager),
+		typeof(GotChestManager), typeof(GotFeverManager), typeof(GotHealManager), typeof(LaserManager),
+		typeof(LayerObjectManager), typeof(MagicManager), typeof(NumberSpriteComboManager),
+		typeof(NumberSpriteDamageAndHealManager), typeof(ParticleManager), typeof(ShimobeManager),
+		typeof(SubLayerObjectManager), typeof(WaveManager),
+	};
+
+	public static void Register()
+	{
+		Engine.SetArrayLength(typeof(Footer), "FooterButtons", 6);
+		Engine.RegisterScene(Loader.SCENE_LOADER, BuildLoader);
+		Engine.RegisterScene(Loader.SCENE_SPLASH, () => Engine.CreatePlaceholder("Splash", typeof(Splash)));
+		Engine.RegisterScene(Loader.SCENE_TITLE, () => Engine.CreatePlaceholder("Title", typeof(Title)));
+		Engine.RegisterScene(Loader.SCENE_SCENEMANAGER, () => Engine.CreatePlaceholder("SceneManager", typeof(SceneManager)));
+	}
+
+	static void BuildLoader()
+	{
+		GameObject root = Engine.CreatePlaceholder("Loader");
+		GameObject jsonLoader = Engine.CreatePlaceholder("jsonLoader", typeof(ServerConnector), typeof(JsonLoader));
+		jsonLoader.transform.SetParent(root.transform);
+		foreach (Type type in LoaderSingletons)
+		{
+			Engine.CreatePlaceholder(type.Name, type).transform.SetParent(root.transform);
+		}
+		GameObject gameScreen = Engine.CreatePlaceholder("GameManager", GameManagers);
+		gameScreen.transform.SetParent(root.transform);
+		Loader loader = root.AddComponent<Loader>();
+		loader.jsonLoader = jsonLoader;
+	}
+}
