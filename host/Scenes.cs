@@ -36,16 +36,13 @@ public static class Scenes
 
 	static void BuildLoader()
 	{
-		GameObject root = Engine.CreatePlaceholder("Loader");
 		GameObject jsonLoader = Engine.CreatePlaceholder("jsonLoader", typeof(ServerConnector), typeof(JsonLoader));
+		GameObject root = Engine.CreatePlaceholder("Loader", loader => loader.GetComponent<Loader>().jsonLoader = jsonLoader, typeof(Loader));
 		jsonLoader.transform.SetParent(root.transform);
 		foreach (Type type in LoaderSingletons)
 		{
 			Engine.CreatePlaceholder(type.Name, type).transform.SetParent(root.transform);
 		}
-		GameObject gameScreen = Engine.CreatePlaceholder("GameManager", GameManagers);
-		gameScreen.transform.SetParent(root.transform);
-		Loader loader = root.AddComponent<Loader>();
-		loader.jsonLoader = jsonLoader;
+		Engine.CreatePlaceholder("GameManager", GameManagers).transform.SetParent(root.transform);
 	}
 }
