@@ -281,7 +281,7 @@ public class APIBase
 			if (JsonMapper.HasKey(jsonData, "response"))
 			{
 				// バージョンチェック
-				int versionCode = jsonData["response"]["common"]["versionCode"].GetInt();
+				int versionCode = ((LitJson.IJsonWrapper)jsonData["response"]["common"]["versionCode"]).GetInt();
 				VERSION_CODE = versionCode;
 				string message = string.Empty;
 				if (versionCode == ARBITARY_APP_UPDATE)
@@ -550,7 +550,7 @@ public class APIBase
 						else
 						{
 							data = JsonMapper.ToObject(res);
-							ErrorCode = data["response"]["common"]["errorCode"].GetInt();
+							ErrorCode = ((LitJson.IJsonWrapper)data["response"]["common"]["errorCode"]).GetInt();
 							if (ErrorCode == 10052)
 							{
 								// リトライ不可能なエラーの場合はここでフラグを立てておく
@@ -625,7 +625,7 @@ public class APIBase
 	{
 		NetLog.Log.d(new object[] { "APIBase.ErrorResponce:", iResponse, iErrorCode });
 		JsonData data = JsonMapper.ToObject(iResponse);
-		int behaviorCode = data["response"]["common"]["behaviorCode"].GetInt();
+		int behaviorCode = ((LitJson.IJsonWrapper)data["response"]["common"]["behaviorCode"]).GetInt();
 		string messageBody = string.Empty;
 		if (behaviorCode == RETURN_TITLE_BEHAVIOR_CODE)
 		{

@@ -163,7 +163,7 @@ public class APIEventReward : APIBase
 		return URLs.GetAPIURL("event/reward");
     }
 
-    public static APIEventReward Exec(APIBase.IAPIBaseEventHandler iHandler, int iEventId, int iDay)
+    public static APIEventReward Exec(APIBase.IAPIBaseEventHandler iHandler, int iEventId, int iDay = 0)
     {
         // Sent as a string although passed as an int.
         eventId = iEventId.ToString();

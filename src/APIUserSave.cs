@@ -100,7 +100,7 @@ public class APIUserSave : APIBase
 		return base.Exec();
 	}
 
-	public static APIUserSave Exec( string iCaller, IAPIBaseEventHandler iHandler, OnDelegate iDelegate = null, bool iForceSaveEnergy = false )
+	public static APIUserSave Exec( string iCaller, IAPIBaseEventHandler iHandler = null, OnDelegate iDelegate = null, bool iForceSaveEnergy = false )
 	{
 		NetLog.Log.d( new System.Object[]{"APIUserSave.Exec Caller:",iCaller} );
 		forceSaveEnergy = iForceSaveEnergy;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using UnityExtension;
 
 /// アクセサリーの詳細
 public class AccessoryDetailScene : BaseScene

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using UnityExtension;
 
 /// @brief アクセサリーの装備選択画面
 public class AccessoryEquipScene : BaseScene

@@ -86,13 +86,13 @@ public class AccessoryGachaDetailUnit : MonoBehaviour
         //「3.スプライト」
         this.IncWaitInitializeCount();
         // The large image goes through the reward URL path, with the amount fixed at 1.
-        Reward reward = new Reward(Reward.SHIMOBE_TYPE.ACCESSORY, accessoryId, 1);
+        Reward reward = new Reward(Types.ITEMTYPE_ACCESSORY, accessoryId, 1);
         string url = URLs.GetLargeResourceURLByReward(reward);
         this.AttachAccessory.LoadImage(url, OnLoaded);
 
         //「④アイコン」
         this.IncWaitInitializeCount();
-        SGUtils.LoadIcon(AttachAccessoryIcon, (int)Reward.SHIMOBE_TYPE.ACCESSORY, accessoryId, OnLoaded);
+        SGUtils.LoadIcon(AttachAccessoryIcon, Types.ITEMTYPE_ACCESSORY, accessoryId, OnLoaded);
 
         // タイプ別効果
         if (MyAccessoryData.matchType == 0) {
@@ -101,20 +101,20 @@ public class AccessoryGachaDetailUnit : MonoBehaviour
             TypeBonusUnit.SetActive(true);
 
             switch (MyAccessoryData.matchType) {
-                case (int)AccessoryMaster.MATCH_TYPE.CHARACTER:
-                    // キャラアイコン
+                case (int)AccessoryMaster.MATCHTYPE.shimobe:
+                    // シモベアイコン
                     this.IncWaitInitializeCount();
-                    SGUtils.LoadIcon(AttachMatchTypeIcon, (int)Reward.SHIMOBE_TYPE.CHARACTER, MyAccessoryData.matchId, OnLoaded);
+                    SGUtils.LoadIcon(AttachMatchTypeIcon, Types.ITEMTYPE_SHIMOBE, MyAccessoryData.matchId, OnLoaded);
                     break;
                 // matchId is used straight as an index into the sprite arrays, so it must stay
                 // within their length.
-                case (int)AccessoryMaster.MATCH_TYPE.SHIMOBE_TYPE:
+                case (int)AccessoryMaster.MATCHTYPE.shimobetype:
                     // 属性アイコン
                     AttachMatchTypeIcon.GetComponent<UnityEngine.UI.Image>().sprite = this.MatchShimobeTypeSprites[MyAccessoryData.matchId];
                     break;
 
-                case (int)AccessoryMaster.MATCH_TYPE.FEATURE:
-                    // 特徴アイコンまだ無い
+                case (int)AccessoryMaster.MATCHTYPE.charactor:
+                    // キャラアイコン
                     AttachMatchTypeIcon.GetComponent<UnityEngine.UI.Image>().sprite = this.MatchCharacterSprites[MyAccessoryData.matchId];
                     break;
             }

@@ -199,7 +199,7 @@ public class AccessoryMaster
         {
             // The result is dereferenced without a check, so iId must exist in ShimobeMaster when
             // matchType is shimobetype.
-            ShimobeMaster.ShimobeData shimobeData = ShimobeMaster.GetShimobeDataById(iId);
+            ShimobeMaster.ShimobeMasterData shimobeData = ShimobeMaster.GetShimobeDataById(iId);
             if(shimobeData.shimobeType == iData.masterData.matchId)
             {
                 return MatchType.matchGroup;

@@ -104,7 +104,7 @@ public class AccessoryReinforceScene : BaseScene
 		// the base icon, one per material slot, one for the price icon and one for the list. The
 		// early return above happens before any increment, so nothing is left waiting.
 		IncWaitInitializeCount();
-		BaseAccessoryName.text = SGUtils.GetName( (int)MasterDataTable.SERIAL.ACCESSORY, MyAccessoryData.id );
+		BaseAccessoryName.text = SGUtils.GetName( Types.ITEMTYPE_ACCESSORY, MyAccessoryData.id );
 		BaseAccessory.InitializeForListIcon( -1, MyAccessoryData, null, null, OnInitializedAccessoryUnit );
 		IncWaitInitializeCount( MaterialAccessories.Length );
 		for( int i = 0; i < MaterialAccessories.Length; i++ ) {
@@ -502,7 +502,7 @@ public class AccessoryReinforceScene : BaseScene
 	// アクセサリー情報表示
 	private void ShowAccessoryInfo( AccessoryUnit iAccessoryUnit ) {
 		if( iAccessoryUnit.GetAccessoryData() != null ) {
-			ItemInfoUnit.ShowItemInfo( (int)MasterDataTable.SERIAL.ACCESSORY, iAccessoryUnit.GetAccessoryData().id );
+			ItemInfoUnit.ShowItemInfo( Types.ITEMTYPE_ACCESSORY, iAccessoryUnit.GetAccessoryData().id );
 		}
 	}
 
@@ -696,7 +696,7 @@ public class AccessoryReinforceScene : BaseScene
 	private string GetParamStr( int iParamType, int iParam, int iNextParam=-1 ) {
 		string paramStr = string.Empty;
 		switch ( iParamType ){
-		case (int)FuncParameter.TYPE.VALUE:
+		case (int)AccessoryMaster.PARAMETERTYPE.value:
 			paramStr = "+" + iParam;
 			// A next value of -1 means no comparison is shown, which is also why
 			// RedrawCommonMessage defaults it to -1.
@@ -705,7 +705,7 @@ public class AccessoryReinforceScene : BaseScene
 			}
 			break;
 			
-		case (int)FuncParameter.TYPE.PERCENT:
+		case (int)AccessoryMaster.PARAMETERTYPE.per:
 			paramStr = iParam + "%";
 			if( iNextParam != -1 ) {
 				paramStr += GetOffsetString( iParam, iNextParam, "%" );
@@ -802,7 +802,7 @@ public class AccessoryReinforceScene : BaseScene
 			// The price must be read while the materials are still in their slots, because it
 			// scales with the number of filled slots.
 			int price = GetReinforcePrice();
-			MyStatus.status.ConsumeItem( (int)Def.ITEM_CATEGORY.COIN, price, true, OnConsumeCoin );
+			MyStatus.status.ConsumeItem( Types.ITEMTYPE_COIN, price, true, OnConsumeCoin );
 			break;
 		case 1:	// 素材削除
 			{
@@ -819,7 +819,7 @@ public class AccessoryReinforceScene : BaseScene
 				}
 
 				// 削除
-				UserAccessoryData.Instance.DeleteAccessories( insIds );
+				UserAccessoryData.Instance.DeleteAccessories( insIds, false, null );
 				UserAccessoryData.IsReinforced = true;
 				OnCompleteReinforce( true );
 
@@ -846,7 +846,7 @@ public class AccessoryReinforceScene : BaseScene
 	// 強化完了
 	private void OnCompleteReinforce( bool iSuccess ) {
 		// NOTE:ここで初めて演出前の本体アクササリーに,素体アクセを吸収させている。
-		UserMissionData.Instance.ReinforcedAccessory( BaseAccessory.GetAccessoryData() );
+		UserMissionData.Instance.ReinforcedAccessory( BaseAccessory.GetAccessoryData(), true );
 		Result result = BaseAccessory.GetAccessoryData().AddExp( SumExp, SumPlus );
 		RefreshResult( result, true, true );
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SGF;
 using UnityEngine;
 using UnityEngine.UI;
 using NetLog;

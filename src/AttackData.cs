@@ -515,20 +515,20 @@ public class AttackData
 			int skillLevel = 1;
 			switch (iSkillID)
 			{
-			case CommonEnum.AttackSkillId.DARKBOMB:
+			case TYPE_DARK_EXPLOSION:
 				// For a count threshold of 5 and a step of 3, 5 to 7 blocks give level 1 and 8
 				// gives level 2.
 				skillLevel = 1 + (iChainBlocksCount - GameSettings.SkillData.COUNT_SKILL_0_LENGTH) / GameSettings.SkillData.COUNT_SKILL_0_LEVELUPLENGTH;  //暗闇爆弾のスキルレベルは一定周期で上がる
 				break;
-			case CommonEnum.AttackSkillId.METEO:
-			case CommonEnum.AttackSkillId.HEAL:
+			case TYPE_METEO:
+			case TYPE_HEAL:
 				break;
-			case CommonEnum.AttackSkillId.BIGBOMB:
+			case TYPE_BIG_EXPLOSION:
 				// For a big bomb, 4 blocks give level 1, 6 give level 2, and 7 still give level 2.
 				skillLevel = 1 + (int)((iChainBlocksCount - 4) * 0.5f);
 				break;
-			case CommonEnum.AttackSkillId.LASER_VER:
-			case CommonEnum.AttackSkillId.LASER_TIL:
+			case TYPE_LASOR_VER:
+			case TYPE_LASOR_TIL:
 				skillLevel = 1 + (int)((iChainBlocksCount - 4) * 1.0f);   //レーザーのスキルレベルは4なら1 5なら2 6なら3 7なら4
 				break;
 			}

@@ -477,7 +477,7 @@ public class AttackManager : MonoBehaviour
 		{
 			switch (iSickType)
 			{
-				case (int)Enemy.SICK_TYPE.Poison:// poison
+				case Health.SICKTYPE_POISON:// poison
 					// receive attack
 					lo.Attacked(-1, "poison", iDamage, -1, false, true, true, null, 1.0f, 0, null, true, false);
 					lo.AttackedReal(-1, OnPoisoned);
@@ -608,7 +608,7 @@ public class AttackManager : MonoBehaviour
 				// attack all by attack
 				case "attackallbyattack":
 					int idx = ShimobeManager.Instance.GetCurrentUseSpShimobeIndex();
-					damage = (int)(ShimobeManager.Instance.GetSumAttack(idx) * (float)SpEffect.value * 0.01f);
+					damage = (int)(ShimobeManager.Instance.GetSumAttack(idx, 1, false) * (float)SpEffect.value * 0.01f);
 					break;
 
 				// attack all by value
@@ -681,7 +681,7 @@ public class AttackManager : MonoBehaviour
 			// attack random one by attack
 			case "attackrandomonebyattack":
 				int idx = ShimobeManager.Instance.GetCurrentUseSpShimobeIndex();
-				damage = (int)(ShimobeManager.Instance.GetSumAttack(idx) * (float)SpEffect.value * 0.01f);
+				damage = (int)(ShimobeManager.Instance.GetSumAttack(idx, 1, false) * (float)SpEffect.value * 0.01f);
 				break;
 
 			// attack random one by value
@@ -1004,7 +1004,7 @@ public class AttackManager : MonoBehaviour
 				}
 				else
 				{
-					layerObject.StartFall(0.0f);
+					layerObject.StartFall(0.0f, null);
 				}
 			}
 			else
@@ -1020,7 +1020,7 @@ public class AttackManager : MonoBehaviour
 	private void OnCompleteFallNewEnemyAnimation()
 	{
 		OnHitAttack();
-		WaveManager.Instance.CheckAndShowEnemyInfo();
+		WaveManager.Instance.CheckAndShowEnemyInfo(false);
 	}
 
 	private void OnShownScreamWave(TimerController.TIMER iTimer)

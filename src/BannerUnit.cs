@@ -1,5 +1,4 @@
 using System;
-using SGF;
 using UnityEngine;
 using NetLog;
 

@@ -236,7 +236,7 @@ public class BaseDialog : MonoBehaviour {
         Initialize();
     }
 
-    public virtual void Hide(Component iSender, Hashtable aData)
+    public virtual void Hide(Component iSender, Hashtable aData = null)
     {
         Destroy(gameObject);
     }

@@ -45,7 +45,7 @@ public class ButtonAnimator : MonoBehaviour, IPointerDownHandler {
 		// animation.
 		if( button != null ){
 			Color mask = Color.white;
-			ColorBlock colors = button.colors;
+			UnityEngine.UI.ColorBlock colors = button.colors;
 			colors.normalColor = mask;
 			colors.highlightedColor = mask;
 			colors.pressedColor = mask;

@@ -130,7 +130,7 @@ public class ChallengeUnit : InfiniteScrollBaseItem
 		{
 			Floor = DungeonIndex + 1;
 			MyDungeonData = MyDungeonDatas[DungeonIndex];
-			Enemies = MyDungeonData.GetBossEnemies();
+			Enemies = MyDungeonData.GetBossEnemies(7);
 
 			BandImage.gameObject.SetActive(true);
 

@@ -1,5 +1,4 @@
 using System;
-using SGF;
 using UnityEngine;
 using UnityEngine.UI;
 using NetLog;
@@ -38,7 +37,7 @@ public class CharacterDetailScene : BaseScene
     {
     }
 
-    public static new void Show(CharacterData iCharacterData, OnHiddenShimboeDetailScene iOnHiddenCharacterDetailScene, bool iIsDeleteAllScene = false)
+    public static new void Show(CharacterData iCharacterData, OnHiddenShimboeDetailScene iOnHiddenCharacterDetailScene = null, bool iIsDeleteAllScene = false)
     {
         string scene_name = "CharacterDetailScene";
         Log.d("CharacterDetailScene.Show...", iCharacterData);

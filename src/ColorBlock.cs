@@ -339,7 +339,7 @@ public class ColorBlock : Block {
 			
 			// A chained tile loses its chain and is neither attacked nor removed. It stays on the
 			// board as a plain tile.
-			if ( ColorBlockHealth.GetState( ColorBlockHealth.COLORBLOCKSICK_CHAIN ) == true ) {
+			if ( ColorBlockHealth.GetState( ColorBlockHealth.COLORBLOCKSICKTYPE_CHAIN ) == true ) {
 				ColorBlockHealth.RecoverSick( -1, true, false );
 				
 				EndDelete();
@@ -370,7 +370,7 @@ public class ColorBlock : Block {
 			}
 			
 			if ( iIsAttack == true ) {
-				if ( ColorBlockHealth.GetState( ColorBlockHealth.COLORBLOCKSICK_CHAIN ) == false ) {
+				if ( ColorBlockHealth.GetState( ColorBlockHealth.COLORBLOCKSICKTYPE_CHAIN ) == false ) {
 					ColorBlockManager.Instance.AttackFromColorBlock( this, GetRsvDamage(), true );
 				}
 			}
@@ -405,7 +405,7 @@ public class ColorBlock : Block {
 			EndDelete();
 			
 			// Checked again because RecoverSick above may have changed the state.
-			if ( ColorBlockHealth.GetState( ColorBlockHealth.COLORBLOCKSICK_CHAIN ) == false ) {
+			if ( ColorBlockHealth.GetState( ColorBlockHealth.COLORBLOCKSICKTYPE_CHAIN ) == false ) {
 				RemoveBlock( true );
 			}
 		}
@@ -456,7 +456,7 @@ public class ColorBlock : Block {
 				ParticleManager.Instance.Play( "NormalDelete", GetPos(), null, ColorType );
 			}
 			
-			DungeonPlayDataManager.CrushBlock( ColorType );
+			DungeonPlayDataManager.CrushBlock( ColorType, 1 );
 			
 			gameObject.SetActive( false );
 			
@@ -504,7 +504,7 @@ public class ColorBlock : Block {
 	
 	public void ChangeLayerObjectToSkill( AttackData.SKILL_DATA iSkillData, bool iIsPlayVoice ) {
 		LayerObjectManager.Instance.ChangeLayerObjectToSkill( IdX, IdY, iSkillData, iIsPlayVoice );
-		DungeonPlayDataManager.AddSkillBlockCount();
+		DungeonPlayDataManager.AddSkillBlockCount(1);
 	}
 	
 	/* SELECTED...
@@ -623,7 +623,7 @@ public class ColorBlock : Block {
 	 */
 	public void OnSick( ColorBlockHealth.ColorBlockSick iSick, bool iIsSpawnBlock ) {
 		switch( iSick.Type ) {
-		case ColorBlockHealth.COLORBLOCKSICK_FROZEN:
+		case ColorBlockHealth.COLORBLOCKSICKTYPE_FROZEN:
 			// Sprite arrays are indexed by level - 1, so levels start at 1.
 			ColorBlockSickSkin.GetComponent<SpriteRenderer>().sprite = SpriteResourceManager.Instance.ColorBlockSickFrozenSprites[ iSick.Level - 1 ];
  			ColorBlockSickSkin.SetActive( true );
@@ -631,7 +631,7 @@ public class ColorBlock : Block {
 			BrokenSkill( iIsSpawnBlock );
 			break;
 			
-		case ColorBlockHealth.COLORBLOCKSICK_SPLIT:
+		case ColorBlockHealth.COLORBLOCKSICKTYPE_SPLIT:
 			HealToNormal();
 			
 			ColorBlockImage.SetActive( true );
@@ -643,7 +643,7 @@ public class ColorBlock : Block {
 			BrokenSkill( iIsSpawnBlock );
 			break;
 			
-		case ColorBlockHealth.COLORBLOCKSICK_TREE:
+		case ColorBlockHealth.COLORBLOCKSICKTYPE_TREE:
 			HealToNormal();
 			
 			ColorBlockImage.SetActive( true );
@@ -656,7 +656,7 @@ public class ColorBlock : Block {
 			BrokenSkill( iIsSpawnBlock );
 			break;
 			
-		case ColorBlockHealth.COLORBLOCKSICK_CHAIN:
+		case ColorBlockHealth.COLORBLOCKSICKTYPE_CHAIN:
 			ColorBlockSickSkin.GetComponent<SpriteRenderer>().sprite = SpriteResourceManager.Instance.ColorBlockSickChainSprites[ iSick.Level - 1 ];
  			ColorBlockSickSkin.SetActive( true );
 			
@@ -693,23 +693,23 @@ public class ColorBlock : Block {
 	
 	public void OnSickLevelChanged( ColorBlockHealth.ColorBlockSick iSick, bool iIsAdded ) {
 		switch( iSick.Type ) {
-			case ColorBlockHealth.COLORBLOCKSICK_FROZEN:
+			case ColorBlockHealth.COLORBLOCKSICKTYPE_FROZEN:
 				ColorBlockSickSkin.GetComponent<SpriteRenderer>().sprite = SpriteResourceManager.Instance.ColorBlockSickFrozenSprites[ iSick.Level - 1 ];
 				break;
 				
-			case ColorBlockHealth.COLORBLOCKSICK_TREE:
+			case ColorBlockHealth.COLORBLOCKSICKTYPE_TREE:
 				ColorBlockImage.GetComponent<SpriteRenderer>().sprite = SpriteResourceManager.Instance.ColorBlockSickTreeSprites[ iSick.Level - 1 ];
 				break;
 		}
 		
 		if( iIsAdded == false ) {
 			switch( iSick.Type ) {
-				case ColorBlockHealth.COLORBLOCKSICK_FROZEN:
+				case ColorBlockHealth.COLORBLOCKSICKTYPE_FROZEN:
 					ParticleManager.Instance.Play( "ColorBlockSickBrokenFrozen", GetPos() );
 					SoundManager.Instance.PlaySe("SE18");
 				break;
 				
-				case ColorBlockHealth.COLORBLOCKSICK_TREE:
+				case ColorBlockHealth.COLORBLOCKSICKTYPE_TREE:
 					ParticleManager.Instance.Play( "ColorBlockSickBrokenTree", GetPos() );
 					SoundManager.Instance.PlaySe("SE17");
 				break;
@@ -724,14 +724,14 @@ public class ColorBlock : Block {
 		SetSelected( false );
 		
 		switch( iSick.Type ) {
-			case ColorBlockHealth.COLORBLOCKSICK_FROZEN:
+			case ColorBlockHealth.COLORBLOCKSICKTYPE_FROZEN:
 				if( iIsShowEffect == true ) {
 					ParticleManager.Instance.Play( "ColorBlockSickBrokenFrozen", GetPos() );
 					SoundManager.Instance.PlaySe("SE18");
 				}
 				break;
 				
-			case ColorBlockHealth.COLORBLOCKSICK_SPLIT:
+			case ColorBlockHealth.COLORBLOCKSICKTYPE_SPLIT:
 				ColorBlockManager.Instance.OnDeleteSplit();
 				if( iIsShowEffect == true ) {
 					ParticleManager.Instance.Play( "ColorBlockSickBrokenSplit", GetPos() );
@@ -743,7 +743,7 @@ public class ColorBlock : Block {
 				}
 				break;
 				
-			case ColorBlockHealth.COLORBLOCKSICK_TREE:
+			case ColorBlockHealth.COLORBLOCKSICKTYPE_TREE:
 				if( iIsShowEffect == true ) {
 					ParticleManager.Instance.Play( "ColorBlockSickBrokenTree", GetPos() );
 					SoundManager.Instance.PlaySe("SE17");
@@ -754,7 +754,7 @@ public class ColorBlock : Block {
 				}
 				break;
 				
-			case ColorBlockHealth.COLORBLOCKSICK_CHAIN:
+			case ColorBlockHealth.COLORBLOCKSICKTYPE_CHAIN:
 				if( iIsShowEffect == true ) {
 					ParticleManager.Instance.Play( "ColorBlockSickBrokenChain", GetPos() );
 					SoundManager.Instance.PlaySe("SE28");
@@ -822,7 +822,7 @@ public class ColorBlock : Block {
 	public void SplitTo( ColorBlock iFrom  ) {
 		NetLog.Log.d( "ColorBlock.SplitTo...", iFrom );
 		
-		ColorBlockHealth.AddSick( ColorBlockHealth.COLORBLOCKSICK_SPLIT, 1, false );
+		ColorBlockHealth.AddSick( ColorBlockHealth.COLORBLOCKSICKTYPE_SPLIT, 1, false );
 	}
 	
 	public void BlockToHeal() {
@@ -847,7 +847,7 @@ public class ColorBlock : Block {
 	public void ChangeColorType( int iColorType, bool iIsForce = false ) {		
 		// && binds before ||: tree and split tiles keep their colour unless forced. Negative
 		// colours are stored but draw no sprite.
-		if ( ColorBlockHealth.GetState( ColorBlockHealth.COLORBLOCKSICK_TREE ) == false && ColorBlockHealth.GetState( ColorBlockHealth.COLORBLOCKSICK_SPLIT ) == false  || iIsForce == true ) {
+		if ( ColorBlockHealth.GetState( ColorBlockHealth.COLORBLOCKSICKTYPE_TREE ) == false && ColorBlockHealth.GetState( ColorBlockHealth.COLORBLOCKSICKTYPE_SPLIT ) == false  || iIsForce == true ) {
 			ColorType = iColorType;
 			
 			if ( iColorType >= 0 ) {

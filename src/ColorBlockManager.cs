@@ -856,11 +856,11 @@ public class ColorBlockManager : MonoBehaviour {
 		}
 	}
 	
-	public void AddColorBlockSick(int iIdX, int iIdY, int iSickType, bool iIsSpawnBlock) {
+	public void AddColorBlockSick(int iIdX, int iIdY, int iSickType, bool iIsSpawnBlock = false) {
 		Blocks[iIdY, iIdX].SetColorBlockSick(iSickType, iIsSpawnBlock);
 	}
 
-    public List<ColorBlock> GetSickColorBlocks(int iSickType, bool iAllowOnSkillBlock)
+    public List<ColorBlock> GetSickColorBlocks(int iSickType = -1, bool iAllowOnSkillBlock = true)
     {
         List<ColorBlock> catchedColorBlocks = new List<ColorBlock>();
         // Sick type 99 means heal blocks. Type -1 matches any sickness. With iAllowOnSkillBlock

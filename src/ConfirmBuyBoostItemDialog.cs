@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using Mix.TotalResult;
 
 public class ConfirmBuyBoostItemDialog : BaseDialog
 {
@@ -63,7 +62,7 @@ public class ConfirmBuyBoostItemDialog : BaseDialog
             // way, and OnSaved handles the result.
             if (SGUtils.GetIsEnoughPrice(SelectedItem.priceType, SelectedItem.price))
             {
-                Reward award = new Reward(REWARD_TYPE.ITEM, SelectedItem.id, 1);
+                Reward award = new Reward(Types.ITEMTYPE_ITEM, SelectedItem.id, 1);
                 MyStatus.status.AddItem(award);
             }
 

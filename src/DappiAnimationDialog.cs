@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Gsc.MasterStorage;
 using System;
 
 /// <summary>
@@ -57,7 +56,7 @@ public class DappiAnimationDialog : BaseDialog
         dappiAnimeObj.GetComponent<StopAnimationObserver>().OnStop = EndAnimation;
         
         // 抜け殻表示欄の初期化
-        SGUtils.LoadPriceSmallIcon(emptyShellIcon, (int)SystemSettings.PriceType.EMPTY_SHELL);
+        SGUtils.LoadPriceSmallIcon(emptyShellIcon, Types.ITEMTYPE_EMPTYSHELL);
         // emptyShell was already increased by the confirm step, so subtracting 1 shows the count
         // before the molt.
         emptyShellText.text = "抜け殻所持数:" + (MyStatus.status.emptyShell - 1).ToString();

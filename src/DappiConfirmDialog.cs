@@ -1,5 +1,4 @@
 using UnityEngine;
-using Gsc.MasterStorage;
 using UnityEngine.UI;
 using System.Collections.Generic;
 
@@ -49,7 +48,7 @@ public class DappiConfirmDialog : BaseDialog
             string price = DappiLockItemMaster.GetDappiLockPrice((int)shimobeData.shimobeId, shimobeData.DappiCount).ToString();
             description.text = SystemSettings.Words.GEM + price + SystemSettings.Words.Descriptions.DAPPI_GEM_CONFIRM;
 
-            SGUtils.LoadPriceSmallIcon(GemIcon, (int)SystemSettings.PriceType.GEM);
+            SGUtils.LoadPriceSmallIcon(GemIcon, Types.ITEMTYPE_GEM);
             priceText.text = price;
         }
     }
@@ -63,12 +62,12 @@ public class DappiConfirmDialog : BaseDialog
             {
                 // Each listed lock item is consumed by its own Id and count, without a save
                 // callback.
-                MyStatus.status.ConsumeItem((int)SystemSettings.PriceType.ITEM, items[i].Value, false, null, items[i].Id);
+                MyStatus.status.ConsumeItem(Types.ITEMTYPE_ITEM, items[i].Value, false, null, items[i].Id);
             }
         }
         else
         {
-            MyStatus.status.ConsumeItem((int)SystemSettings.PriceType.GEM, DappiLockItemMaster.GetDappiLockPrice((int)data.shimobeId, data.DappiCount));
+            MyStatus.status.ConsumeItem(Types.ITEMTYPE_GEM, DappiLockItemMaster.GetDappiLockPrice((int)data.shimobeId, data.DappiCount));
         }
 
         // Counts change before saving. When isSave is false, the caller is left to persist them.

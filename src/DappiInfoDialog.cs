@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using DataTypes;
-using RettsuTypes;
 
 /// <summary>
 /// Unlock dialog for a ShimobeData, paid either with items (item button) or with gems (gem button).
@@ -86,7 +84,7 @@ public class DappiInfoDialog : BaseDialog
 			// so the remaining button is centred.
 			disableButton2.GetComponent<RectTransform>().anchoredPosition = new Vector2( 0.0f, disableButton2.GetComponent<RectTransform>().anchoredPosition.y );			
 			itemButton.GetComponent<RectTransform>().anchoredPosition = new Vector2( 0.0f, itemButton.GetComponent<RectTransform>().anchoredPosition.y );
-			if (shimobeData.CheckDappi ()!= ShimobeData.DappiErrorType.Successed)
+			if (shimobeData.CheckDappi ()!= ShimobeData.DappiStatus.Success)
 			{
 				attention.text = SystemSettings.Words.Descriptions.DAPPI_INFO_ATTENTION;
 				disableButton2.SetActive(true);
@@ -109,7 +107,7 @@ public class DappiInfoDialog : BaseDialog
 			}
 		} else {
 			SGUtils.LoadPriceSmallIcon( GemIcon, 2);
-			if (shimobeData.CheckDappi ()!= ShimobeData.DappiErrorType.Successed)
+			if (shimobeData.CheckDappi ()!= ShimobeData.DappiStatus.Success)
 			{
 				attention.text = SystemSettings.Words.Descriptions.DAPPI_INFO_ATTENTION;
 				disableButton1.SetActive(true);
@@ -150,7 +148,7 @@ public class DappiInfoDialog : BaseDialog
 	{
 		GameObject prefab = obj as GameObject;
 
-		if (shimobeData.CheckDappi() != ShimobeData.DappiErrorType.Successed)
+		if (shimobeData.CheckDappi() != ShimobeData.DappiStatus.Success)
 		{
 			prefab.GetComponent<Image>().color = SystemSettings.Parameters.ICON_NOT_SELECT_COLOR;
 		}
@@ -161,7 +159,7 @@ public class DappiInfoDialog : BaseDialog
     /// </summary>
     public void OnPressItem()
     {
-        if (shimobeData.CheckDappi() == ShimobeData.DappiErrorType.Successed)
+        if (shimobeData.CheckDappi() == ShimobeData.DappiStatus.Success)
         {
             List<DappiLockItemMaster.DAPPI_LOCK_ITEM> items = DappiLockItemMaster.GetDappiLockItems((int)shimobeData.shimobeId, shimobeData.DappiCount);
             bool isEnough = true;
@@ -187,7 +185,7 @@ public class DappiInfoDialog : BaseDialog
 	// ダッピ解放
 	public void OnPressGemButton()
 	{
-		if (shimobeData.CheckDappi () == ShimobeData.DappiErrorType.Successed) {
+		if (shimobeData.CheckDappi () == ShimobeData.DappiStatus.Success) {
 			int price = DappiLockItemMaster.GetDappiLockPrice ((int)shimobeData.shimobeId, shimobeData.DappiCount);			
 			// Price kind 2 is gems; the item button uses kind 3.
 			if (SGUtils.GetIsEnoughPrice(2, price))	{

@@ -1,4 +1,3 @@
-using SGF;
 using UnityEngine;
 using UnityEngine.UI;
 using NetLog;

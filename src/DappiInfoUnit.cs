@@ -68,7 +68,7 @@ public class DappiInfoUnit : MonoBehaviour
 			.setOnUpdate(OnUpdateArrowAnimation);
 
 
-		if(iShowType == ShimobeDetailScene.ShowType.DAPPI)
+		if(iShowType == ShimobeDetailScene.ShowType.MyShimobe)
 		{
 			InfoLabel.gameObject.SetActive(true);
 			DappiButton.gameObject.SetActive(true);

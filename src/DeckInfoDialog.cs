@@ -1,10 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using RettsuTypes;
-using NetLog = SERVICE.NetLog;
-using MyStatus = SERVICE.MyStatus;
-using DataTypes;
 
 // -------------------------------------------------------------------------
 // class DeckInfoDialog

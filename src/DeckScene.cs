@@ -311,7 +311,7 @@ public class DeckScene : BaseScene, APIBase.IAPIBaseEventHandler
 			ResetAllSelect( true );
 		}
 		else {
-			iShimobeDeckUnit.ResetSelect( true, true, false );
+			iShimobeDeckUnit.ResetSelect( true, true, false, false );
 			SelectedShimobeDeckUnit = iShimobeDeckUnit;
 		}
 	}
@@ -425,7 +425,7 @@ public class DeckScene : BaseScene, APIBase.IAPIBaseEventHandler
 		else {
 			for( int i = 0; i < infiniteScrollForDeck.m_itemList.Count; i++ ) {
 				DeckUnit du = infiniteScrollForDeck.m_itemList[ i ].GetComponent<DeckUnit>( );
-				du.ResetSelect( true, false, true );
+				du.ResetSelect( true, false, true, false );
 			}
 
 			for( int i = 0; i < infiniteScrollForShimobeList.m_itemList.Count; i++ ) {

@@ -82,9 +82,9 @@ public class DungeonConfirmScene : BaseScene, APIBase.IAPIBaseEventHandler
 		// Price type 3 and the key and coin types show the obtain button. The literal 3 is kept as
 		// written.
 		if (MyStatus.status.DungeonManager.GetSelectedDungeonData().priceType == 3 ||
-			MyStatus.status.DungeonManager.GetSelectedDungeonData().priceType == (int)RewardManager.TYPE.ENERGY_KEY || // エナジーキー
-			MyStatus.status.DungeonManager.GetSelectedDungeonData().priceType == (int)RewardManager.TYPE.ENERGY_KEY_TOWER || // エナジーキー（塔）
-			MyStatus.status.DungeonManager.GetSelectedDungeonData().priceType == (int)RewardManager.TYPE.SH_COIN)
+			MyStatus.status.DungeonManager.GetSelectedDungeonData().priceType == Types.ITEMTYPE_DAILYDUNGEONENERGYKEY || // エナジーキー
+			MyStatus.status.DungeonManager.GetSelectedDungeonData().priceType == Types.ITEMTYPE_TOWERDUNGEONENERGYKEY || // エナジーキー（塔）
+			MyStatus.status.DungeonManager.GetSelectedDungeonData().priceType == Types.ITEMTYPE_EMPTYSHELL)
 		{
 			this.ObtainButton.SetActive(true);
 		}
@@ -94,8 +94,8 @@ public class DungeonConfirmScene : BaseScene, APIBase.IAPIBaseEventHandler
 		}
 
 		// 回復ボタン（エナジーキー用）
-		this.RecoverKeyButton.gameObject.SetActive(MyStatus.status.DungeonManager.GetSelectedDungeonData().priceType == (int)RewardManager.TYPE.ENERGY_KEY || // エナジーキー
-			MyStatus.status.DungeonManager.GetSelectedDungeonData().priceType == (int)RewardManager.TYPE.ENERGY_KEY_TOWER); // エナジーキー（塔）
+		this.RecoverKeyButton.gameObject.SetActive(MyStatus.status.DungeonManager.GetSelectedDungeonData().priceType == Types.ITEMTYPE_DAILYDUNGEONENERGYKEY || // エナジーキー
+			MyStatus.status.DungeonManager.GetSelectedDungeonData().priceType == Types.ITEMTYPE_TOWERDUNGEONENERGYKEY); // エナジーキー（塔）
 
 		// 背景更新
 		IncWaitInitializeCount(1);
@@ -185,12 +185,12 @@ public class DungeonConfirmScene : BaseScene, APIBase.IAPIBaseEventHandler
 		int price = data.price;
 
 		bool isEnough = SGUtils.GetIsEnoughPrice(type, price, id, 0);
-		if (!isEnough && type == (int)RewardManager.TYPE.ENERGY_KEY_TOWER) // エナジーキー（塔）ならば、回復の薬許可
+		if (!isEnough && type == Types.ITEMTYPE_TOWERDUNGEONENERGYKEY) // エナジーキー（塔）ならば、回復の薬許可
 		{
 			SystemSettings.CHALLENGE_AREA_REWARD challengeArea = SystemSettings.GetChallengeAreaRewardData(data.areaId);
 			if (challengeArea != null && challengeArea.ENERGY > 0)
 			{
-				type = (int)RewardManager.TYPE.ENERGY;
+				type = Types.ITEMTYPE_ENERGY;
 				id = 0;
 				price = challengeArea.ENERGY;
 			}
@@ -235,12 +235,12 @@ public class DungeonConfirmScene : BaseScene, APIBase.IAPIBaseEventHandler
 		bool isEnough = SGUtils.GetIsEnoughPrice(type, price, id, 0);
 		// For a tower key that is short, the cost switches to the area's ENERGY price when one is
 		// set above zero. Enough is then judged against ENERGY only.
-		if (!isEnough && MyStatus.status.DungeonManager.GetSelectedDungeonData().priceType == (int)RewardManager.TYPE.ENERGY_KEY_TOWER) // エナジーキー（塔）
+		if (!isEnough && MyStatus.status.DungeonManager.GetSelectedDungeonData().priceType == Types.ITEMTYPE_TOWERDUNGEONENERGYKEY) // エナジーキー（塔）
 		{
 			SystemSettings.CHALLENGE_AREA_REWARD challengeArea = SystemSettings.GetChallengeAreaRewardData(data.areaId);
 			if (challengeArea != null && challengeArea.ENERGY > 0)
 			{
-				type = (int)RewardManager.TYPE.ENERGY;
+				type = Types.ITEMTYPE_ENERGY;
 				id = 0;
 				price = challengeArea.ENERGY;
 				isEnough = SGUtils.GetIsEnoughPrice(type, price, 0, 0);
@@ -499,12 +499,12 @@ public class DungeonConfirmScene : BaseScene, APIBase.IAPIBaseEventHandler
 		// OnClickGameStartButton. All three must stay in step, or the shown price, the check and
 		// the charge will disagree.
 		bool isEnough = SGUtils.GetIsEnoughPrice(type, price, id, 0);
-		if (!isEnough && type == (int)RewardManager.TYPE.ENERGY_KEY_TOWER) // エナジーキー（塔）ならば、回復の薬許可
+		if (!isEnough && type == Types.ITEMTYPE_TOWERDUNGEONENERGYKEY) // エナジーキー（塔）ならば、回復の薬許可
 		{
 			SystemSettings.CHALLENGE_AREA_REWARD challengeArea = SystemSettings.GetChallengeAreaRewardData(data.areaId);
 			if (challengeArea != null && challengeArea.ENERGY > 0)
 			{
-				type = (int)RewardManager.TYPE.ENERGY;
+				type = Types.ITEMTYPE_ENERGY;
 				id = 0;
 				price = challengeArea.ENERGY;
 			}
@@ -567,12 +567,12 @@ public class DungeonConfirmScene : BaseScene, APIBase.IAPIBaseEventHandler
 					{
 						// 消費アイテム処理（ゲーム開始用なので設定画面からでは無視する。）
 						NetLog.Log.d("DungeonConfirmScene.OnSaveCompelete -> ConsumeBoostItemA");
-						MyStatus.status.ConsumeItem((int)RewardManager.TYPE.ITEM, 1, false, this.OnSavedUseBoostItems, GameManager.Instance.SelectedBoostItemIds[i], false);
+						MyStatus.status.ConsumeItem(Types.ITEMTYPE_ITEM, 1, false, this.OnSavedUseBoostItems, GameManager.Instance.SelectedBoostItemIds[i], false);
 					}
 					else
 					{
 						NetLog.Log.d("DungeonConfirmScene.OnSaveCompelete -> ConsumeBoostItemB");
-						MyStatus.status.ConsumeItem((int)RewardManager.TYPE.ITEM, 1, false, null, GameManager.Instance.SelectedBoostItemIds[i], false);
+						MyStatus.status.ConsumeItem(Types.ITEMTYPE_ITEM, 1, false, null, GameManager.Instance.SelectedBoostItemIds[i], false);
 					}
 				}
 			}
@@ -782,11 +782,11 @@ public class DungeonConfirmScene : BaseScene, APIBase.IAPIBaseEventHandler
 
 	public void OnPressRecoverEnergyKeyButton()
 	{
-		if (MyStatus.status.DungeonManager.GetSelectedDungeonData().priceType == (int)RewardManager.TYPE.ENERGY_KEY)
+		if (MyStatus.status.DungeonManager.GetSelectedDungeonData().priceType == Types.ITEMTYPE_DAILYDUNGEONENERGYKEY)
 		{
 			RecoverEnergyKeyDialog.Show(UserFreeData.EnergyKeyType.Daily, this.OnCloseRecoverEnergyKeyDialog);
 		}
-		else if (MyStatus.status.DungeonManager.GetSelectedDungeonData().priceType == (int)RewardManager.TYPE.ENERGY_KEY_TOWER)
+		else if (MyStatus.status.DungeonManager.GetSelectedDungeonData().priceType == Types.ITEMTYPE_TOWERDUNGEONENERGYKEY)
 		{
 			RecoverEnergyKeyDialog.Show(UserFreeData.EnergyKeyType.Tower, this.OnCloseRecoverEnergyKeyDialog);
 		}

@@ -17,6 +17,14 @@ public class DungeonData
 	public const int EVENTTYPE_EPRANKING = 1;
 	public const int EVENTTYPE_DAMAGERANKING = 2;
 
+	// GetIsPlayableDungeonWithTimeLimit の戻り値（1 はエリアなし）
+	public enum MESSAGE
+	{
+		NONE = 0,
+		DUNGEON_LEVEL = 2,	// 曜日指定に合わない
+		COMING_SOON = 3,	// 時間指定の開始前か終了後
+	}
+
 	private static DateTime UNIX_EPOCH = new DateTime(1970, 1, 1, 0, 0, 0, 0);
 
 	public class AREA_AND_DUNGEON_DATA
@@ -918,7 +926,7 @@ public class DungeonData
 	/// <param name="iAreaData"></param>
 	/// <param name="iDifficulty"></param>
 	/// <returns></returns>
-	public static bool GetIsPlayableAreaByAreaData(AREA_DATA iAreaData, int iDifficulty)
+	public static bool GetIsPlayableAreaByAreaData(AREA_DATA iAreaData, int iDifficulty = 0)
 	{
 		DateTime current = SGUtils.GetServerDateTime();
 
@@ -1178,7 +1186,7 @@ public class DungeonData
 	/// 親エリアがあればその親を取得する
 	/// </summary>
 	/// <returns></returns>
-	public static int GetAreaIdOrParentAreaId(int iAreaId, int iDifficulty)
+	public static int GetAreaIdOrParentAreaId(int iAreaId, int iDifficulty = 0)
 	{
 		AREA_DATA areaData = GetAreaDataByAreaId(iAreaId);
 		// Falls back to the given id when the parent is missing or not playable at this
@@ -1203,7 +1211,7 @@ public class DungeonData
 	/// EVENTTYPE_* を返す（-1: RANKINGじゃない）
 	/// </summary>
 	/// <returns></returns>
-	public static int GetEventType(int iAreaId, bool iConsiderPlayable)
+	public static int GetEventType(int iAreaId, bool iConsiderPlayable = false)
 	{
 		AREA_DATA areaData = GetAreaDataByAreaId(iAreaId);
 		if(areaData != null)
@@ -1463,7 +1471,7 @@ public class DungeonData
 		return string.Empty;
 	}
 
-	public static DungeonData.DUNGEON_DATA GetFirstDungeonDataByAreaId( int iAreaId, int iChallengeType, bool iIsCheckPlayable, int iDifficulty )
+	public static DungeonData.DUNGEON_DATA GetFirstDungeonDataByAreaId( int iAreaId, int iChallengeType = 0, bool iIsCheckPlayable = false, int iDifficulty = 0 )
 	{
 		List<DungeonData.DUNGEON_DATA> datas = GetDungeonDatasByAreaId(iAreaId, iChallengeType, iIsCheckPlayable, iDifficulty);
 		if(datas.Count > 0)
@@ -1479,7 +1487,7 @@ public class DungeonData
 	/// </summary>
 	/// <param name="iAreaId"></param>
 	/// <returns></returns>
-	public static List<DungeonData.DUNGEON_DATA> GetDungeonDatasByAreaId(int iAreaId, int iChallengeType, bool iIsCheckPlayable, int iDifficulty, bool iIsAllAtChllenge = false, long iTargetTimeAtChallenge = 0)
+	public static List<DungeonData.DUNGEON_DATA> GetDungeonDatasByAreaId(int iAreaId, int iChallengeType = 0, bool iIsCheckPlayable = false, int iDifficulty = 0, bool iIsAllAtChllenge = false, long iTargetTimeAtChallenge = 0)
 	{
 		List<DungeonData.DUNGEON_DATA> dungeonDatas = null;
 		// This is the nested DUNGEON_DATA lookup, which checks event, challenge and special and
@@ -1832,7 +1840,7 @@ public class DungeonData
 	/// <param name="iAreaId"></param>
 	/// <param name="iDifficulty"></param>
 	/// <returns></returns>
-	public static bool GetIsExistNewIconByAreaId(int iAreaId, int iDifficulty)
+	public static bool GetIsExistNewIconByAreaId(int iAreaId, int iDifficulty = 0)
 	{
 		List<DungeonData.DUNGEON_DATA> data = GetDungeonDatasByAreaId(iAreaId, DungeonData.DUNGEON_DATA.CHALLENGETYPE_ALL, true, iDifficulty);
 
@@ -1879,7 +1887,7 @@ public class DungeonData
 		return cnt;
 	}
 
-	public static int GetDungeonCountByAreaId(int iAreaId, bool iIsStarDungeonOnly,  int iChallengeType, bool iIsCheckPlayable, int iDifficulty)
+	public static int GetDungeonCountByAreaId(int iAreaId, bool iIsStarDungeonOnly,  int iChallengeType, bool iIsCheckPlayable, int iDifficulty = 0)
 	{
 		List<DungeonData.DUNGEON_DATA> data = GetDungeonDatasByAreaId(iAreaId, iChallengeType, iIsCheckPlayable, iDifficulty);
 
@@ -1900,7 +1908,7 @@ public class DungeonData
 		}
 		return cnt;
 	}
-	public static int GetDungeonCountByAreaIdWithKeyDungeonId( int iAreaId, bool iIsStarDungeonOnly, int iChallengeType, bool iIsCheckPlayable, bool iIsExistKeyDungeonId, int iDifficulty )
+	public static int GetDungeonCountByAreaIdWithKeyDungeonId( int iAreaId, bool iIsStarDungeonOnly, int iChallengeType, bool iIsCheckPlayable, bool iIsExistKeyDungeonId, int iDifficulty = 0 )
 	{
 		List<DungeonData.DUNGEON_DATA> data = GetDungeonDatasByAreaId(iAreaId, iChallengeType, iIsCheckPlayable, iDifficulty);
 		int cnt = 0;

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ValraLix;
-using ValraLix.Net.API;
 
 /// <summary>
 /// Event area selector screen with a ranking panel above a dungeon list for a single area.

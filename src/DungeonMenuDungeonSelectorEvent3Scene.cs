@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ValraLix;
-using ValraLix.Net.API;
 
 
 /// <summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using ValraLix;
 
 /// <summary>
 /// Area dungeon list with difficulty tabs. Each difficulty above 0 stays locked until every dungeon

@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using ValraLix;
-using ValraLix.Net.API;
 
 /// <summary>
 /// <para>ダンジョン部探索画面scene</para>
@@ -69,19 +67,19 @@ public class DungeonMenuScene : BaseScene, APIBase.IAPIBaseEventHandler
 
     // Four waits: three key icons and the event balloons.
     IncWaitInitializeCount();
-    SGUtils.LoadPriceSmallIcon(DailyDungeonEnergyKeyIcon, (int)Key.PriceType.DUNGEON_ENERGY_KEY, OnLoadedDailyDungeonEnergyKeyIcon);
+    SGUtils.LoadPriceSmallIcon(DailyDungeonEnergyKeyIcon, Types.ITEMTYPE_DAILYDUNGEONENERGYKEY, OnLoadedDailyDungeonEnergyKeyIcon);
     // 所持数テキスト再描画
     RedrawDailyDungeonKeyCountText();
 
     IncWaitInitializeCount();
-    SGUtils.LoadPriceSmallIcon(TowerDungeonEnergyKeyIcon, (int)Key.PriceType.TOWER_ENERGY_KEY, OnLoadedTowerDungeonEnergyKeyIcon);
+    SGUtils.LoadPriceSmallIcon(TowerDungeonEnergyKeyIcon, Types.ITEMTYPE_TOWERDUNGEONENERGYKEY, OnLoadedTowerDungeonEnergyKeyIcon);
     // 所持数テキスト再描画
     RedrawTowerDungeonKeyCountText();
 
     IncWaitInitializeCount();
     // The challenge key icon reuses the tower callback. Both only decrement, so the count stays
     // balanced.
-    SGUtils.LoadPriceSmallIcon(ChallengeDungeonEnergyKeyIcon, (int)Key.PriceType.CHALLENGE_ENERGY_KEY, OnLoadedTowerDungeonEnergyKeyIcon);
+    SGUtils.LoadPriceSmallIcon(ChallengeDungeonEnergyKeyIcon, Types.ITEMTYPE_CHALLENGEDUNGEONENERGYKEY, OnLoadedTowerDungeonEnergyKeyIcon);
     // 所持数テキスト再描画
     RedrawChallengeDungeonKeyCountText();
 
@@ -152,7 +150,7 @@ public class DungeonMenuScene : BaseScene, APIBase.IAPIBaseEventHandler
   private void RedrawDailyDungeonKeyCountText()
   {
     //所持数取得
-    string keyCountString = "x" + SGUtils.GetHaveCountByPriceType((int)Key.PriceType.DUNGEON_ENERGY_KEY);
+    string keyCountString = "x" + SGUtils.GetHaveCountByPriceType(Types.ITEMTYPE_DAILYDUNGEONENERGYKEY);
     // 「挑戦チケット(キー)」の所持数を更新
     DailyDungeonEnergyKeyCount.text = keyCountString;
   }
@@ -172,7 +170,7 @@ public class DungeonMenuScene : BaseScene, APIBase.IAPIBaseEventHandler
   private void RedrawTowerDungeonKeyCountText()
   {
     //所持数取得
-    string keyCountString = "x" + SGUtils.GetHaveCountByPriceType((int)Key.PriceType.TOWER_ENERGY_KEY);
+    string keyCountString = "x" + SGUtils.GetHaveCountByPriceType(Types.ITEMTYPE_TOWERDUNGEONENERGYKEY);
     // 「挑戦チケット(キー)」の所持数を更新
     TowerDungeonEnergyKeyCount.text = keyCountString;
   }
@@ -192,7 +190,7 @@ public class DungeonMenuScene : BaseScene, APIBase.IAPIBaseEventHandler
   private void RedrawChallengeDungeonKeyCountText()
   {
     //所持数取得
-    string keyCountString = "x" + SGUtils.GetHaveCountByPriceType((int)Key.PriceType.CHALLENGE_ENERGY_KEY);
+    string keyCountString = "x" + SGUtils.GetHaveCountByPriceType(Types.ITEMTYPE_CHALLENGEDUNGEONENERGYKEY);
     // 「挑戦チケット(キー)」の所持数を更新
     ChallengeDungeonEnergyKeyCount.text = keyCountString;
   }
@@ -282,7 +280,7 @@ public class DungeonMenuScene : BaseScene, APIBase.IAPIBaseEventHandler
     pickups [1].image = "EvolveTimeschedule1";
     pickups [1].dialog = "DungeonMapDialog";
     pickups [1].dialogopt = "special";
-    PickupDialog.ShowPickups(pickups);
+    PickupDialog.ShowPickups(pickups, null);
   }
   
   /// <summary>

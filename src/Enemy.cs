@@ -508,10 +508,10 @@ public class Enemy {
 	public void OnSick( Health.Sick iSick ) {
 		ShowSickEffect( iSick );
 		switch( iSick.Type ) {
-		case (int)Shimobe.SICKTYPE.POISON:	break;
-		case (int)Shimobe.SICKTYPE.PARALYZE:	EnemyAnimator.SetTrigger( ANIMATION_TRIGGER_PARALYZE );	break;
-		case (int)Shimobe.SICKTYPE.SLEEP:		EnemyAnimator.SetTrigger( ANIMATION_TRIGGER_SLEEP );		break;
-		case (int)Shimobe.SICKTYPE.FROSEN:	break;
+		case Health.SICKTYPE_POISON:	break;
+		case Health.SICKTYPE_PARALYZE:	EnemyAnimator.SetTrigger( ANIMATION_TRIGGER_PARALYZE );	break;
+		case Health.SICKTYPE_SLEEP:		EnemyAnimator.SetTrigger( ANIMATION_TRIGGER_SLEEP );		break;
+		case Health.SICKTYPE_FORGET:	break;
 		}
 
 		WaveEnemyData.Sicks			= Health.GetSicksForContinue();
@@ -525,17 +525,17 @@ public class Enemy {
 		bool isAlive = true;
 		
 		switch( iSick.Type ) {
-		case (int)Shimobe.SICKTYPE.POISON:
+		case Health.SICKTYPE_POISON:
 			// Poison damage is the party's summed attack times POISON_DAMAGEBONUS, not a value
 			// from the enemy.
 			int iCnt = (int)( ShimobeManager.Instance.GetSumAttack( -2, 1, false ) * GameSettings.POISON_DAMAGEBONUS );
 			isAlive = AttackManager.Instance.AttackedFromEnemySick( this, 0, iCnt );
 			break;
-		case (int)Shimobe.SICKTYPE.PARALYZE:
+		case Health.SICKTYPE_PARALYZE:
 			break;
-		case (int)Shimobe.SICKTYPE.SLEEP:
+		case Health.SICKTYPE_SLEEP:
 			break;
-		case (int)Shimobe.SICKTYPE.FROSEN:
+		case Health.SICKTYPE_FORGET:
 			break;
 		}
 
@@ -551,15 +551,15 @@ public class Enemy {
 	public void OnRecoveredSick( Health.Sick iSick, bool iIsFullRecovered, bool iIsShowRecoverEffect ) {
 		HideSickEffect( iSick );
 		switch( iSick.Type ) {
-		case (int)Shimobe.SICKTYPE.POISON:
+		case Health.SICKTYPE_POISON:
 				break;
-		case (int)Shimobe.SICKTYPE.PARALYZE:
+		case Health.SICKTYPE_PARALYZE:
 				EnemyAnimator.SetTrigger( ANIMATION_TRIGGER_IDLE );
 				break;
-		case (int)Shimobe.SICKTYPE.SLEEP:
+		case Health.SICKTYPE_SLEEP:
 				EnemyAnimator.SetTrigger( ANIMATION_TRIGGER_IDLE );
 				break;
-		case (int)Shimobe.SICKTYPE.FROSEN:
+		case Health.SICKTYPE_FORGET:
 				break;
 		}
 
@@ -722,7 +722,7 @@ public class Enemy {
 	public float GetDamageBonusRate() {
 		float fltRate = 1f;
 
-		if( Health.GetState( (int)Shimobe.SICKTYPE.SLEEP ) ) {
+		if( Health.GetState( Health.SICKTYPE_SLEEP ) ) {
 			fltRate				*= GameSettings.SLEEP_DAMAGEBONUS;
 		}
 
@@ -732,7 +732,7 @@ public class Enemy {
 	public void Attacked( string iAttackType, int iLastHP, int iHP, int iMaxHP, Health.Sick[] iSicks, float iShakeSize, int iScream = 0, bool iIsAttackableBarrier = true ) {
 		// Type -1 means no barrier, so damage, sickness and wake-up apply only here.
 		if( BarrierType == -1 ) {
-			if( !Health.GetState( (int)Shimobe.SICKTYPE.PARALYZE ) ) {
+			if( !Health.GetState( Health.SICKTYPE_PARALYZE ) ) {
 				ChangeEnemyAnimation( ANIMATION_TRIGGER_DAMAGE );
 			}
 			if( iHP < iMaxHP ) {
@@ -742,8 +742,8 @@ public class Enemy {
 			}
 			
 			// 寝ていたら起きる
-			if( Health.GetState( (int)Shimobe.SICKTYPE.SLEEP ) ) {
-				Health.RecoverSick( (int)Shimobe.SICKTYPE.SLEEP, false );
+			if( Health.GetState( Health.SICKTYPE_SLEEP ) ) {
+				Health.RecoverSick( Health.SICKTYPE_SLEEP, false );
 			}
 			
 			// 追加状態異常
@@ -1177,7 +1177,7 @@ public class Enemy {
 		}
 
 		//	すでに敵の数がMAXだったらエスケープバグになるので
-		if( strAttackType == "call" && LayerObjectManager.Instance.GetMatchTypeCount( (int)LayerObject.TYPES.ENEMY ) >= GameSettings.MAX_ENEMY_COUNT ) {
+		if( strAttackType == "call" && LayerObjectManager.Instance.GetMatchTypeCount( LayerObject.TYPE_ENEMY ) >= GameSettings.MAX_ENEMY_COUNT ) {
 			strAttackType			= "magic";
 			intAttackSubType		= 0;
 			intBurst				= 1;
@@ -1218,7 +1218,7 @@ public class Enemy {
 					// is skipped by Length / 2. Each pair is capped against MAX_ENEMY_COUNT,
 					// counting enemies already queued in this call.
 					for( int intCnt = 0; intCnt < Datas.Length / 2; intCnt++ ) {
-						if( LayerObjectManager.Instance.GetMatchTypeCount( (int)LayerObject.TYPES.ENEMY ) + intHasColledEnemyCount < GameSettings.MAX_ENEMY_COUNT ) {
+						if( LayerObjectManager.Instance.GetMatchTypeCount( LayerObject.TYPE_ENEMY ) + intHasColledEnemyCount < GameSettings.MAX_ENEMY_COUNT ) {
 							intHasColledEnemyCount++;
 							int intTargetId						= int.Parse( Datas[ intCnt * 2 ] );
 							EnemyData.ENEMY_DATA TargetEnemyData	= EnemyData.GetEnmyDataByEnemyId( intTargetId );
@@ -1245,7 +1245,7 @@ public class Enemy {
 					}
 				} else {
 					//	一人
-					if( LayerObjectManager.Instance.GetMatchTypeCount( (int)LayerObject.TYPES.ENEMY ) + intHasColledEnemyCount < GameSettings.MAX_ENEMY_COUNT ) {
+					if( LayerObjectManager.Instance.GetMatchTypeCount( LayerObject.TYPE_ENEMY ) + intHasColledEnemyCount < GameSettings.MAX_ENEMY_COUNT ) {
 						intHasColledEnemyCount++;
 						WaveEnemys.Add( WaveEnemyData );
 					}

@@ -64,7 +64,7 @@ public class EnergyShopUnit : InfiniteScrollBaseItem
 
             priceText.text = EnergyShopItem.energyShopItem[count].price + "";
 
-            if (EnergyShopItem.energyShopItem[count].priceType == (int)SugorokuConstants.PRICES.GEM)
+            if (EnergyShopItem.energyShopItem[count].priceType == Types.ITEMTYPE_GEM)
             {
                 /// アイコンを差し替え
                 IncWaitInitializeCount();
@@ -74,7 +74,7 @@ public class EnergyShopUnit : InfiniteScrollBaseItem
                     OnLoaded
                 );
             }
-            else if (EnergyShopItem.energyShopItem[count].priceType == (int)SugorokuConstants.PRICES.ENERGYPORTION)
+            else if (EnergyShopItem.energyShopItem[count].priceType == Types.ITEMTYPE_ITEM)
             {
                 /// アイコンを差し替え
                 IncWaitInitializeCount();
@@ -209,7 +209,7 @@ public class EnergyShopUnit : InfiniteScrollBaseItem
         {
             EnergyShopScene.Instance.UpdateUnit();
 
-            if (EnergyShopItem.energyShopItem[index].priceType == (int)SugorokuConstants.PRICES.GEM)
+            if (EnergyShopItem.energyShopItem[index].priceType == Types.ITEMTYPE_GEM)
             {
                 IGAWorks.Retention("buyenergy_" + EnergyShopItem.energyShopItem[index].energy);
                 FabricManager.Retention("buyenergy", new System.Collections.Generic.Dictionary<string, object>() 
@@ -217,7 +217,7 @@ public class EnergyShopUnit : InfiniteScrollBaseItem
                     {"energy", EnergyShopItem.energyShopItem[index].energy.ToString()},
                 });
             }
-            else if (EnergyShopItem.energyShopItem[index].priceType == (int)SugorokuConstants.PRICES.ENERGYPORTION)
+            else if (EnergyShopItem.energyShopItem[index].priceType == Types.ITEMTYPE_ITEM)
             {
                 IGAWorks.Retention("useenergyportion_" + EnergyShopItem.energyShopItem[index].energy);
                 FabricManager.Retention("useenergyportion", new System.Collections.Generic.Dictionary<string, object>() 
@@ -239,11 +239,11 @@ public class EnergyShopUnit : InfiniteScrollBaseItem
 
     public void UpdateUnit()
     {
-        if (EnergyShopItem.energyShopItem[index].priceType == (int)SugorokuConstants.PRICES.GEM)
+        if (EnergyShopItem.energyShopItem[index].priceType == Types.ITEMTYPE_GEM)
         {
             priceText.text = SGUtils.GetPriceString(2, EnergyShopItem.energyShopItem[index].price, 0);
         }
-        else if (EnergyShopItem.energyShopItem[index].priceType == (int)SugorokuConstants.PRICES.ENERGYPORTION)
+        else if (EnergyShopItem.energyShopItem[index].priceType == Types.ITEMTYPE_ITEM)
         {
             priceText.text = SGUtils.GetPriceString(3, EnergyShopItem.energyShopItem[index].price, EnergyShopItem.energyShopItem[index].itemId, true, 99);
         }

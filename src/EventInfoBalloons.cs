@@ -51,7 +51,7 @@ public class EventInfoBalloons : MonoBehaviour
 		// ロード待ちの数を設定する
 		WaitInitializeCount	= iCount;
 		
-        string areaId;
+        int areaId;
         for (i = 0; i < iCount; i++)
         {
 			// 指定したファイル名の画像があるなら読み込み

@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using ValraLix;
-using ValraLix.Net.API;
 
 
 /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using CodeStage.AntiCheat.ObscuredTypes;
-using SGUtils;
 using LitJson;
 
 /// <summary>

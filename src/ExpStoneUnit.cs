@@ -42,7 +42,7 @@ public class ExpStoneUnit : MonoBehaviour
 		OnInitializedDelegate = iOnInitialized;
 
 		attachImage.LoadImage(URLs.GetItemMiddleURL((int)itemData.id), OnLoaded);
-		itemName.text = SGUtils.GetName((int)MyStatus.ItemData.EquipType.ItemAll, (int)itemData.id);
+		itemName.text = SGUtils.GetName(Types.ITEMTYPE_ITEM, (int)itemData.id);
 
 		AutoChangeNum = 0;
 		MasterData = ItemMaster.GetItemMasterDataById((int)itemData.id);
@@ -224,7 +224,7 @@ public class ExpStoneUnit : MonoBehaviour
 	}
 
 	public void OnPressIcon() {
-		ItemInfoUnit.ShowItemInfo((int)MyStatus.ItemData.EquipType.ItemAll, MasterData.itemId, false, Vector3.zero, true, true);
+		ItemInfoUnit.ShowItemInfo(Types.ITEMTYPE_ITEM, MasterData.itemId, false, Vector3.zero, true, true);
 	}
 	
 	public USE_ITEM_INFO GetUseItemInfo() {

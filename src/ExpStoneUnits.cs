@@ -31,7 +31,7 @@ public class ExpStoneUnits : MonoBehaviour
 		OnInitializedDelegate = iOnInitialized;
 		
 		// 取得した豆石リストを取得する
-		var beanStoneList = ItemMaster.GetItemsByType((int)MyStatus.ItemData.EquipType.ItemAll, (int)MyStatus.ItemData.NormalType.Bean);
+		var beanStoneList = ItemMaster.GetItemsByType(Types.ITEMTYPE_ITEM, Types.ITEMITEMCATEGORY_EXPSTONE);
 		units = new ExpStoneUnit[beanStoneList.Count];
 		
 		// One pending load per unit; the callback fires when the last one finishes. With no stones

@@ -1,4 +1,3 @@
-#if UNITY_IOS
 using UnityEngine;
 using System.Collections.Generic;
 using CodeStage.AntiCheat.ObscuredTypes;
@@ -47,4 +46,3 @@ public class FabricManager : MonoBehaviour
 		Answers.LogCustom (name, opt);
     }
 }
-#endif

@@ -52,9 +52,9 @@ public class FriendUnit : InfiniteScrollBaseItem
         // by 1000 to give seconds; a login 90,000 ms ago passes 90.
         LoginTimeText.text = "最終ログイン:" + SGUtils.getDayStringBySeconds((APIBase.GetEpochMills() - this.UserData.lastAccess)/1000);
 
-        // Energy can only be sent from the favorite and fb lists, and the cooldown is only drawn
+        // Energy can only be sent from the game and fb lists, and the cooldown is only drawn
         // while the button is shown.
-        EnergyButton.gameObject.SetActive(FriendListType == FriendScene.FriendListType.favorite
+        EnergyButton.gameObject.SetActive(FriendListType == FriendScene.FriendListType.game
             || FriendListType == FriendScene.FriendListType.fb);
         if (EnergyButton.gameObject.activeSelf) {
             this.RedrawSendButton();

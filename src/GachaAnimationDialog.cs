@@ -146,13 +146,13 @@ public class GachaAnimationDialog : BaseDialog
 		// Picks the item given for a duplicate, by currency type. Any other type leaves id 0.
 		int conflictImgId = 0;
 		switch (APIGachaDraw.DrawedGacha.type) {
-			case GachaItemData.GACHA_TYPE_CRYSTAL:
+			case Types.ITEMTYPE_GEM:
 				conflictImgId = SystemSettings.Parameters.GEM_GACHA_CONFICT_ITEM_ID;
 				break;
-			case GachaItemData.GACHA_TYPE_COIN:
+			case Types.ITEMTYPE_COIN:
 				conflictImgId = SystemSettings.Parameters.COIN_GACHA_CONFICT_ITEM_ID;
 				break;
-			case GachaItemData.GACHA_TYPE_GACHATICKET:
+			case Types.ITEMTYPE_ITEM:
 				conflictImgId = SystemSettings.Parameters.TICKET_GACHA_CONFICT_ITEM_ID;
 				break;
 		}
@@ -209,7 +209,7 @@ public class GachaAnimationDialog : BaseDialog
 		// Parked off screen while its texture loads, and moved into place in PlayAnimation3.
 		attachShimobeObj.transform.localPosition = new Vector3(1200, 0, 0);
 
-		SGTextureLoader.LoadImage(attachShimobeObj, URLs.GetShimobeTextureURL(shimobeData.GetResourceNameByDappiCount()), OnLoaded);
+		SGTextureLoader.LoadImage(attachShimobeObj, URLs.GetShimobeTextureURL(shimobeData.GetResourceNameByDappiCount(shimobeData.DappiCount), URLs.TEXTURE_SIZE.large), OnLoaded);
 	}
 
 
@@ -256,15 +256,15 @@ public class GachaAnimationDialog : BaseDialog
 							if(GachaResultData.gachaResultList[animation3Index].isPlusLevelOver){
 								string itemName=string.Empty;
 								switch(APIGachaDraw.DrawedGacha.type){
-									case GachaItemData.GACHA_TYPE_CRYSTAL:
+									case Types.ITEMTYPE_GEM:
 										var gachaItem = ItemMaster.GetItemMasterDataById(SystemSettings.Parameters.GEM_GACHA_CONFICT_ITEM_ID);
 										itemName = gachaItem.itemName;
 										break;
-									case GachaItemData.GACHA_TYPE_COIN:
+									case Types.ITEMTYPE_COIN:
 										var coinItem = ItemMaster.GetItemMasterDataById(SystemSettings.Parameters.COIN_GACHA_CONFICT_ITEM_ID);
 										itemName = coinItem.itemName;
 										break;
-									case GachaItemData.GACHA_TYPE_GACHATICKET:
+									case Types.ITEMTYPE_ITEM:
 										itemName = ItemMaster.GetItemMasterDataById(SystemSettings.Parameters.TICKET_GACHA_CONFICT_ITEM_ID).itemName;
 										break;
 								}
@@ -296,15 +296,15 @@ public class GachaAnimationDialog : BaseDialog
 				if(GachaResultData.gachaResultList[animation3Index].isPlusLevelOver){
 								string itemName=string.Empty;
 								switch(APIGachaDraw.DrawedGacha.type){
-									case GachaItemData.GACHA_TYPE_CRYSTAL:
+									case Types.ITEMTYPE_GEM:
 										var gachaItem = ItemMaster.GetItemMasterDataById(SystemSettings.Parameters.GEM_GACHA_CONFICT_ITEM_ID);
 										itemName = gachaItem.itemName;
 										break;
-									case GachaItemData.GACHA_TYPE_COIN:
+									case Types.ITEMTYPE_COIN:
 										var coinItem = ItemMaster.GetItemMasterDataById(SystemSettings.Parameters.COIN_GACHA_CONFICT_ITEM_ID);
 										itemName = coinItem.itemName;
 										break;
-									case GachaItemData.GACHA_TYPE_GACHATICKET:
+									case Types.ITEMTYPE_ITEM:
 										itemName = ItemMaster.GetItemMasterDataById(SystemSettings.Parameters.TICKET_GACHA_CONFICT_ITEM_ID).itemName;
 										break;
 								}
@@ -333,15 +333,15 @@ public class GachaAnimationDialog : BaseDialog
 
 					int subItemCount = 0;
 						switch (APIGachaDraw.DrawedGacha.type) {
-							case GachaItemData.GACHA_TYPE_CRYSTAL:
+							case Types.ITEMTYPE_GEM:
 								// The duplicate count is looked up by rarity, with rarity 1 at
 								// index 0. Rarity must be 1 or higher and within the list length.
 								subItemCount = SystemSettings.Parameters.GEM_GACHA_CONFICT_ITEM_NUM_LIST [shimobeData.Rarity - 1];
 								break;
-							case GachaItemData.GACHA_TYPE_COIN:
+							case Types.ITEMTYPE_COIN:
 								subItemCount = SystemSettings.Parameters.COIN_GACHA_CONFICT_ITEM_NUM_LIST [shimobeData.Rarity - 1];
 								break;
-							case GachaItemData.GACHA_TYPE_GACHATICKET:
+							case Types.ITEMTYPE_ITEM:
 								subItemCount = SystemSettings.Parameters.TICKET_GACHA_CONFICT_ITEM_NUM_LIST [shimobeData.Rarity - 1];
 								break;
 						}
@@ -429,13 +429,13 @@ public class GachaAnimationDialog : BaseDialog
 			attachSubItemObj.GetComponent<Animator>().enabled = true;
 			int subItemCount = 0;
 			switch (APIGachaDraw.DrawedGacha.type) {
-				case GachaItemData.GACHA_TYPE_CRYSTAL:
+				case Types.ITEMTYPE_GEM:
 					subItemCount = SystemSettings.Parameters.GEM_GACHA_CONFICT_ITEM_NUM_LIST [shimobeData.Rarity - 1];
 					break;
-				case GachaItemData.GACHA_TYPE_COIN:
+				case Types.ITEMTYPE_COIN:
 					subItemCount = SystemSettings.Parameters.COIN_GACHA_CONFICT_ITEM_NUM_LIST [shimobeData.Rarity - 1];
 					break;
-				case GachaItemData.GACHA_TYPE_GACHATICKET:
+				case Types.ITEMTYPE_ITEM:
 					subItemCount = SystemSettings.Parameters.TICKET_GACHA_CONFICT_ITEM_NUM_LIST [shimobeData.Rarity - 1];
 					break;
 			}
@@ -504,15 +504,15 @@ public class GachaAnimationDialog : BaseDialog
 	void OnClosePlusLevelOver(){
 		string itemName=string.Empty;
 		switch(APIGachaDraw.DrawedGacha.type){
-			case GachaItemData.GACHA_TYPE_CRYSTAL:
+			case Types.ITEMTYPE_GEM:
 				var gachaItem = ItemMaster.GetItemMasterDataById(SystemSettings.Parameters.GEM_GACHA_CONFICT_ITEM_ID);
 				itemName = gachaItem.itemName;
 				break;
-			case GachaItemData.GACHA_TYPE_COIN:
+			case Types.ITEMTYPE_COIN:
 				var coinItem = ItemMaster.GetItemMasterDataById(SystemSettings.Parameters.COIN_GACHA_CONFICT_ITEM_ID);
 				itemName = coinItem.itemName;
 				break;
-			case GachaItemData.GACHA_TYPE_GACHATICKET:
+			case Types.ITEMTYPE_ITEM:
 				itemName = ItemMaster.GetItemMasterDataById(SystemSettings.Parameters.TICKET_GACHA_CONFICT_ITEM_ID).itemName;
 				break;
 		}

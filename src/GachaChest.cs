@@ -164,7 +164,7 @@ public class GachaChest : MonoBehaviour
         }
         Instance.ChestImage.ChangeImage(Instance.CurrentRarityStep);
 
-        if (iReward.type == Reward.SHIMOBE)
+        if (iReward.type == Types.ITEMTYPE_SHIMOBE)
         {
             Instance.ShimobeRarityStepImageSwitcher.gameObject.SetActive(true);
             Instance.OtherRarityStepImageSwitcher.gameObject.SetActive(false);
@@ -204,7 +204,7 @@ public class GachaChest : MonoBehaviour
         string coUrl = URLs.GetLargeResourceURLByReward(iReward);
         Instance.GotItem.LoadImage(coUrl, Instance.OnLoadGotItem);
 
-        int rareStarsKind = iReward.type != Reward.SHIMOBE ? RareStarsUnit.NORMAL : RareStarsUnit.SHIMOBE;
+        int rareStarsKind = iReward.type != Types.ITEMTYPE_SHIMOBE ? RareStarsUnit.NORMAL : RareStarsUnit.SHIMOBE;
         Instance.RareStarsUnit.Initialize(iReward.GetRarity(), rareStarsKind);
         Instance.RareStarsUnit.gameObject.SetActive(false);
 
@@ -231,7 +231,7 @@ public class GachaChest : MonoBehaviour
 
         // For accessories the "new" flag comes from local data instead of the draw result. It must
         // be read before GotAccessory marks the item as owned, or it would always be false.
-        if (Instance.MyGachaResult.messageType == APIDefine.MessageType.MESSAGE_TYPE_ACCESSORY)
+        if (Instance.MyGachaResult.messageType == Types.ITEMTYPE_ACCESSORY)
         {
             Instance.IsNew = !UserAccessoryData.Instance.GetIsGotAccessory(Instance.MyGachaResult.itemId);
             UserAccessoryData.Instance.GotAccessory(Instance.MyGachaResult.itemId, false);
@@ -386,7 +386,7 @@ public class GachaChest : MonoBehaviour
         {
             int RarityStep = MyReward.GetRarityStep(); // 上書き
 
-            if (MyReward.type == Reward.SHIMOBE)
+            if (MyReward.type == Types.ITEMTYPE_SHIMOBE)
             {
                 switch (RarityStep)
                 {
@@ -500,7 +500,7 @@ public class GachaChest : MonoBehaviour
 
         ChestTail.Stop();
 
-        bool IsCard = (MyGachaResult.messageType == APIDefine.MessageType.MESSAGE_TYPE_CHARACTER || MyGachaResult.messageType == APIDefine.MessageType.MESSAGE_TYPE_ACCESSORY);
+        bool IsCard = (MyGachaResult.messageType == Types.ITEMTYPE_SHIMOBE || MyGachaResult.messageType == Types.ITEMTYPE_ACCESSORY);
 
         ChestImage.gameObject.SetActive(false);
         GotItemIcon.gameObject.SetActive(true);
@@ -553,7 +553,7 @@ public class GachaChest : MonoBehaviour
             GotFeverPointInfo.text = "<size=32>" + MyGachaResult.feverPoint + "</size>フィーバーポイントゲット";
         }
 
-        bool IsCard = (MyGachaResult.messageType == APIDefine.MessageType.MESSAGE_TYPE_CHARACTER || MyGachaResult.messageType == APIDefine.MessageType.MESSAGE_TYPE_ACCESSORY);
+        bool IsCard = (MyGachaResult.messageType == Types.ITEMTYPE_SHIMOBE || MyGachaResult.messageType == Types.ITEMTYPE_ACCESSORY);
 
         RareStarsUnit.gameObject.SetActive(true);
         ItemName.gameObject.SetActive(true);
@@ -602,7 +602,7 @@ public class GachaChest : MonoBehaviour
         }
 
         // Marks the accessory owned again here, in case it was not recorded at initialization.
-        if (MyGachaResult.messageType == APIDefine.MessageType.MESSAGE_TYPE_ACCESSORY)
+        if (MyGachaResult.messageType == Types.ITEMTYPE_ACCESSORY)
         {
             UserAccessoryData.Instance.GotAccessory(MyGachaResult.itemId, false);
         }
@@ -633,7 +633,7 @@ public class GachaChest : MonoBehaviour
     /// </summary>
     public void OnPressDetail()
     {
-        if (MyGachaResult.messageType == APIDefine.MessageType.MESSAGE_TYPE_CHARACTER)
+        if (MyGachaResult.messageType == Types.ITEMTYPE_SHIMOBE)
         {
             ShimobeData ShimobeDataTemp = new ShimobeData();
 
@@ -641,7 +641,7 @@ public class GachaChest : MonoBehaviour
 
             ShimobeDetailScene.Show(ShimobeDataTemp, null, ShimobeDetailScene.ShowType.PickupShimobe, false);
         }
-        else if (MyGachaResult.messageType == APIDefine.MessageType.MESSAGE_TYPE_ACCESSORY)
+        else if (MyGachaResult.messageType == Types.ITEMTYPE_ACCESSORY)
         {
             UserAccessoryData.UserAccessory UserAccessoryTemp = UserAccessoryData.Instance.GetInitialUserAccessory(MyGachaResult.itemId);
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System;
 using LitJson;
 using CodeStage.AntiCheat.ObscuredTypes;
-using SGUtils;
 
 public class GachaList
 {
@@ -105,7 +104,7 @@ public class GachaList
 		{
             // A hidden ticket gacha is still listed while the player holds its ticket. Any other
             // hidden gacha is skipped.
-            if (GachaResponse.gachaList[i].type == (int)MasterDataTable.CommonRewardType.SHIMOBE_TICKET)
+            if (GachaResponse.gachaList[i].type == Types.ITEMTYPE_ITEM)
             {
                 //スカウトチケットの場合
                 if (GachaResponse.gachaList[i].display == (int)GachaScene.GachaDisplayType.NotDisplay)
@@ -181,7 +180,7 @@ public class GachaList
 			if (groupList.ContainsKey(i) == true)
 			{
                 // The head entry of a group decides its type and tab for the whole group.
-                if (groupList[i][(int)GachaScene.GachaDataIndex.Head].type != (int)MasterDataTable.CommonRewardType.SHIMOBE_TICKET)
+                if (groupList[i][(int)GachaScene.GachaDataIndex.Head].type != Types.ITEMTYPE_ITEM)
 				{
 					ArrangedGachaList[groupList[i][(int)GachaScene.GachaDataIndex.Head].tabId].Add(groupList[i]);
 				}
@@ -192,7 +191,7 @@ public class GachaList
 		{
 			if (groupList.ContainsKey(i) == true)
 			{
-                if (groupList[i][(int)GachaScene.GachaDataIndex.Head].type == (int)MasterDataTable.CommonRewardType.SHIMOBE_TICKET)
+                if (groupList[i][(int)GachaScene.GachaDataIndex.Head].type == Types.ITEMTYPE_ITEM)
 				{
 					ArrangedGachaList[groupList[i][(int)GachaScene.GachaDataIndex.Head].tabId].Add(groupList[i]);
 				}

@@ -175,8 +175,8 @@ public class GachaManager : APIBase.IAPIBaseEventHandler
                 }
 
                 // ミッションデータを保存する
-                UserMissionData.Instance.SaveMissionData(OnSucess: null,
-                                                            KindOfAPIName: "CompleteGacha");
+                UserMissionData.Instance.SaveMissionData(iOnSaveComplete: null,
+                                                            iFrom: "CompleteGacha");
 
                 Disabler.Instance.Show(false, true);
                 MyStatus.status.UpdateFreeData();
@@ -269,7 +269,7 @@ public class GachaManager : APIBase.IAPIBaseEventHandler
         // The tab id is always taken from the first gacha entry, while type and id come from the
         // one played.
         int tabId = MyGachaData[0].tabId;
-        UserMissionData.Instance.DrawGacha(MyGachaData[PlayedTurnIndex].type, MyGachaData[PlayedTurnIndex].gachaId, tabId);
+        UserMissionData.Instance.DrawGacha(MyGachaData[PlayedTurnIndex].type, MyGachaData[PlayedTurnIndex].gachaId, tabId, true);
 
         if (OnTurnedGachaDelegate != null)
         {

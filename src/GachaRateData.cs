@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using CodeStage.AntiCheat.ObscuredTypes;
-using SGUtils;
 using LitJson;
 
 /// <summary>
@@ -86,7 +85,7 @@ public class GachaRateData
 		// null accessory) are dropped.
 		for(int i = 0; i < dropRates.Length; i ++)
 		{
-			if(dropRates[i].messageType == (int)MasterDataTable.CommonRewardType.SHIMOBE)
+			if(dropRates[i].messageType == Types.ITEMTYPE_SHIMOBE)
 			{
 				// A single shimobe row switches every later rarity read to shimobeMasterData.
 				isShimobe = true;
@@ -101,7 +100,7 @@ public class GachaRateData
 					rateDataList.Add(rateData);
 				}
 			}
-			else if(dropRates[i].messageType == (int)MasterDataTable.CommonRewardType.ACCESSORY)
+			else if(dropRates[i].messageType == Types.ITEMTYPE_ACCESSORY)
 			{
 				RateData rateData = new RateData();
 				rateData.accessoryMasterData = AccessoryMaster.GetAccessoryDataById(dropRates[i].itemId);

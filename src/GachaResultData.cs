@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using CodeStage.AntiCheat.ObscuredTypes;
-using SGUtils;
 using LitJson;
 
 public class GachaResultData

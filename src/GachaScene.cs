@@ -13,6 +13,21 @@ public class GachaScene : BaseScene, APIBase.IAPIBaseEventHandler
 		friend,
 		tower,
 	}
+
+	// グループ内の先頭のガチャがグループの種類とタブを決める
+	public enum GachaDataIndex {
+		Head = 0,
+	}
+
+	// GachaList.Gacha.display の値
+	public enum GachaDisplayType {
+		NotDisplay = 0,
+	}
+
+	// チケットの所持数
+	public enum TicketHaveCount {
+		NeverHave = 0,
+	}
 	
 	[SerializeField] private GameObject AttachGachaUnitTarget;
 	[SerializeField] private RectTransform ScrollContent;

@@ -39,7 +39,7 @@ public class GameFooter : MonoBehaviour
         NumberSpriteWave.Initialize(SpriteResourceManager.Instance.NumbersSpriteGP3UI, false, 2, false);
 
         NumberSpriteMyDamageAndHeal = transform.FindChild("NumberSpriteMyDamage").GetComponent<NumberSpriteDamageAndHeal>();
-        NumberSpriteMyDamageAndHeal.Initialize();
+        NumberSpriteMyDamageAndHeal.Initialize(false, 0);
     }
 
     public void InitializeGame()

@@ -471,7 +471,7 @@ public class GameManager : MonoBehaviour, APIBase.IAPIBaseEventHandler {
 			ChallengeDungeonWeekIndex = DungeonPlayData.DungeonPlayDatas.ChallengeDungeonWeekIndex;
 		} else {
 			int seed = UnityEngine.Random.Range(0, 10000000);
-			RandomManager.InitializeSeedAndCounter(seed);
+			RandomManager.InitializeSeedAndCounter(seed, 0);
 
 			ChallengeDungeonWeekIndex = SGUtils.GetFirst2WeekYearAndMonthAndDayStrByMilliSeconds(APIBase.GetEpochMills());
 		}

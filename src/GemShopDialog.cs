@@ -145,9 +145,9 @@ public class GemShopDialog : BaseDialog, APIBase.IAPIBaseEventHandler
         // number count as the same day.
         if (getTime.Day != todayDate.Day)
         {
-            if (UserFreeData.freeData.ageType == (int)UserFreeData.AGE_TYPE.UNDER_12 ||
-                UserFreeData.freeData.ageType == (int)UserFreeData.AGE_TYPE.OVER_12 ||
-                UserFreeData.freeData.ageType == (int)UserFreeData.AGE_TYPE.IS_12)
+            if (UserFreeData.freeData.ageType == (int)UserFreeData.AgeType.NONE ||
+                UserFreeData.freeData.ageType == (int)UserFreeData.AgeType.AGE_1 ||
+                UserFreeData.freeData.ageType == (int)UserFreeData.AgeType.AGE_2)
             {
                 AgeVerificationDialog.Show();
             }

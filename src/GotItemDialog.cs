@@ -49,7 +49,7 @@ public class GotItemDialog : BaseDialog
 
         // flag stays -1 unless the reward is a shimobe found in the master.
         int rarity = 0, flag = -1;
-        if (type == (int)SystemSettings.RewardType.SHIMOBE)
+        if (type == Types.ITEMTYPE_SHIMOBE)
         {
             ShimobeMaster.ShimobeMasterData data = ShimobeMaster.GetShimobeDataById(id);
             if (data.shimobeId != 0)
@@ -58,7 +58,7 @@ public class GotItemDialog : BaseDialog
                 flag = 0;
             }
         }
-        else if (type == (int)SystemSettings.RewardType.ACCESSORY)
+        else if (type == Types.ITEMTYPE_ACCESSORY)
         {
             AccessoryMaster.ACCESSORY_DATA data = AccessoryMaster.GetAccessoryDataById(id);
             if (data != null)
@@ -66,7 +66,7 @@ public class GotItemDialog : BaseDialog
                 rarity = data.rarity;
             }
         }
-        else if (type == (int)SystemSettings.RewardType.ITEM)
+        else if (type == Types.ITEMTYPE_ITEM)
         {
             ItemMaster.ItemData data = ItemMaster.GetItemMasterDataById(id);
             if (data.itemId != 0)
@@ -82,7 +82,7 @@ public class GotItemDialog : BaseDialog
         DialogFireworks.Instance.Show();
     }
 
-    public static GameObject Show(List<Reward> iRewards, OnCloseGotItemDialog iOnCloseGotItemDialog)
+    public static GameObject Show(List<Reward> iRewards, OnCloseGotItemDialog iOnCloseGotItemDialog = null)
     {
         GameObject dialog = Object.Instantiate(Resources.Load("Prefabs/UI/Dialog/GotItemDialog")) as GameObject;
 
@@ -93,7 +93,7 @@ public class GotItemDialog : BaseDialog
         return dialog;
     }
 
-    public static GameObject Show(Reward iReward, OnCloseGotItemDialog iOnCloseGotItemDialog)
+    public static GameObject Show(Reward iReward, OnCloseGotItemDialog iOnCloseGotItemDialog = null)
     {
         List<Reward> rewards = new List<Reward>();
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using NetLog = Logger.NetLog;
 
 public class Health {
 	public class Sick {
@@ -116,14 +115,14 @@ public class Health {
 	}
 
 
-	public void AddSick (int iSickType, int iSickLevel, int iSickTurn, bool iIsOverwrite) {
-		NetLog.Log.d(new object[]{"Health.AddSick Shimobe...", iSickType, iSickLevel, iSickTurn, iIsOverwrite, Sicks[iSickType].Has, IsShimobe, BuffIcons.Instance.IsExistBuff(BuffIcons.BuffIcon.Type.TATAMIIKA)});
+	public void AddSick (int iSickType, int iSickLevel, int iSickTurn, bool iIsOverwrite = false) {
+		NetLog.Log.d(new object[]{"Health.AddSick Shimobe...", iSickType, iSickLevel, iSickTurn, iIsOverwrite, Sicks[iSickType].Has, IsShimobe, BuffIcons.Instance.IsExistBuff(BuffIcons.TYPE_SICKSHIELD)});
 		// 自分 && 対応バフを持っていたら
 		if (!Sicks[iSickType].Has || iIsOverwrite) {
 			// The buff blocks only the IsShimobe side, and only when a new or overwriting ailment
 			// would apply. It returns before any state change.
-			if (this.IsShimobe && BuffIcons.Instance.IsExistBuff(BuffIcons.BuffIcon.Type.TATAMIIKA)) {
-				BuffIcons.Instance.PlayUseEffect(BuffIcons.BuffIcon.Type.TATAMIIKA);
+			if (this.IsShimobe && BuffIcons.Instance.IsExistBuff(BuffIcons.TYPE_SICKSHIELD)) {
+				BuffIcons.Instance.PlayUseEffect(BuffIcons.TYPE_SICKSHIELD);
 				return;
 			}
 

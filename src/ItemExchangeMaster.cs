@@ -203,7 +203,7 @@ public class ItemExchangeMaster {
     {
         for (int i = 0; i < ItemExchangeMaster.itemExchangeMaster.Length; i++)
         {
-            if (ItemExchangeMaster.itemExchangeMaster[i].itemType == (int)ItemExchangeShop.Exchange_Type.SHIMOBE)
+            if (ItemExchangeMaster.itemExchangeMaster[i].itemType == Types.ITEMTYPE_SHIMOBE)
             {
                 ShimobeMaster.ShimobeMasterData tShimobeData = ShimobeMaster.GetShimobeDataById(ItemExchangeMaster.itemExchangeMaster[i].itemId);
                 // A shimobeId of 0 is read as a failed lookup and skipped.

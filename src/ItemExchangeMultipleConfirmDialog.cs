@@ -255,7 +255,7 @@ public class ItemExchangeMultipleConfirmDialog : BaseDialog
         }
 
         // Accessory data is saved before the price is consumed; other types consume right away.
-        if (MyData.itemType == (int)SystemSettings.RewardType.ACCESSORY)
+        if (MyData.itemType == Types.ITEMTYPE_ACCESSORY)
         {
             UserAccessoryData.Instance.SaveAccessoryData(OnSaveAccessoryData);
         }
@@ -304,7 +304,7 @@ public class ItemExchangeMultipleConfirmDialog : BaseDialog
             MessageReceiveDialog.Show(addMessage, () =>
             {
                 // A shimobe reward opens its detail screen using the id AddItem returned.
-                if (MyData.itemType == (int)SystemSettings.RewardType.SHIMOBE)
+                if (MyData.itemType == Types.ITEMTYPE_SHIMOBE)
                 {
                     // フレンズ獲得
                     ShimobeData data = new ShimobeData();

@@ -18,7 +18,7 @@ public class ItemInfoDialog : BaseDialog
 	public static GameObject Show(MyStatus.ItemData iItemData)
 	{
 		var itemMasterData = ItemMaster.GetItemMasterDataById((int)iItemData.id);
-		if(itemMasterData.itemId != 0 && ItemMaster.GetItemTypeByItemId(itemMasterData.itemId) == ItemMaster.ItemType.Material)
+		if(itemMasterData.itemId != 0 && ItemMaster.GetItemTypeByItemId(itemMasterData.itemId) == Types.ITEMTYPE_ITEM)
 		{
 			GameObject obj = Instantiate(Resources.Load("Prefabs/UI/Dialog/ItemInfoDialog")) as GameObject;
 			ItemInfoDialog itemInfoDialog = obj.GetComponent<ItemInfoDialog>();

@@ -69,7 +69,7 @@ public class ItemInfoUnit : MonoBehaviour {
 		return VPoint;
 	}
 
-	public static void ShowItemInfo(int iItemType, int iItemId, bool IsUseable, Vector3 iPosition, bool iIsUseDisabler, bool iAutoHide) {
+	public static void ShowItemInfo(int iItemType, int iItemId, bool IsUseable = false, Vector3 iPosition = default(Vector3), bool iIsUseDisabler = true, bool iAutoHide = true) {
 		// Vector3.zero means "no position given", so the panel follows the last tap; an exact
 		// origin cannot be requested.
 		if(iPosition == Vector3.zero) {
@@ -174,8 +174,8 @@ public class ItemInfoUnit : MonoBehaviour {
 		Hide(true);
 		ItemMaster.ItemData VItemMaster = ItemMaster.GetItemMasterDataById(MyItemId);
 		if(VItemMaster.itemId != 0) {
-			switch((ItemMaster.ItemCategory)VItemMaster.itemCategory) {
-				case ItemMaster.ItemCategory.RENZOKU_GACHA_COUNTER:
+			switch(VItemMaster.itemCategory) {
+				case Types.ITEMITEMCATEGORY_GACHATICKET:
 					// Which draw screen opens is chosen by substrings of the item name, so
 					// renaming an item changes where it leads.
 					if(VItemMaster.itemName.Contains("アクセ")) {
@@ -188,10 +188,10 @@ public class ItemInfoUnit : MonoBehaviour {
 						GachaScene.Show(GachaScene.GachaType.shimobe);
 					}
 					break;
-				case ItemMaster.ItemCategory.ENERGY_AND_KAIFUKUYAKU:
+				case Types.ITEMITEMCATEGORY_ENERGYPOTION:
 					EnergyShopScene.Show();
 					break;
-				case ItemMaster.ItemCategory.NAZUKE_TICKET:
+				case Types.ITEMITEMCATEGORY_EXPSTONE:
 					ShimobeListScene.Show(ShimobeListScene.ShowType.selector);
 					break;
 			}

@@ -30,11 +30,11 @@ public class ItemListDialog : BaseDialog, APIBase.IAPIBaseEventHandler
 		
 		// Copies id and count in ItemMaster's material order. Materials the player does not hold
 		// are skipped, and only the first matching holding is used.
-		for(int k = 0; k < ItemMaster.GetItemsByType(ItemMaster.ItemType.Material).Length; k++)
+		for(int k = 0; k < ItemMaster.GetItemsByType(Types.ITEMTYPE_ITEM).Length; k++)
 		{
 			for(int i = 0; i < MyStatus.status.itemDataList.Count; i++)
 			{
-				if(ItemMaster.GetItemsByType(ItemMaster.ItemType.Material)[k].itemId == (int)MyStatus.status.itemDataList[i].id)
+				if(ItemMaster.GetItemsByType(Types.ITEMTYPE_ITEM)[k].itemId == (int)MyStatus.status.itemDataList[i].id)
 				{
 					MyStatus.ItemData itemData = new MyStatus.ItemData();
 					itemData.id = MyStatus.status.itemDataList[i].id;

@@ -78,7 +78,7 @@ public class ItemListScene : BaseScene, APIBase.IAPIBaseEventHandler
         // マスターの並び順で、所持しているアイテムのデータを作成
 
         // アイテム数計算
-        int tAllItemNum = ItemMaster.GetItemsByType(MY_CONST.ItemType.ITEM).Length;
+        int tAllItemNum = ItemMaster.GetItemsByType(Types.ITEMTYPE_ITEM).Length;
         int tMyItemNum = MyStatus.status.itemDataList.Count;
 
         // The result follows the master order, and only items the player owns are added. The
@@ -87,7 +87,7 @@ public class ItemListScene : BaseScene, APIBase.IAPIBaseEventHandler
         {
             for (int j = 0; j < tMyItemNum; j++)
             {
-                if (ItemMaster.GetItemsByType(MY_CONST.ItemType.ITEM)[i].itemId == MyStatus.status.itemDataList[j].id)
+                if (ItemMaster.GetItemsByType(Types.ITEMTYPE_ITEM)[i].itemId == MyStatus.status.itemDataList[j].id)
                 {
                     MyStatus.ItemData newItemData = new MyStatus.ItemData();
                     newItemData.id = MyStatus.status.itemDataList[j].id;

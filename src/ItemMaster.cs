@@ -151,11 +151,11 @@ public class ItemMaster
     {
         for (int i = 0; i < ItemMaster.itemMaster.Length; i++)
         {
-            if (ItemMaster.itemMaster[i].type == (int)ItemTypeCode.EnergyPortion)
+            if (ItemMaster.itemMaster[i].type == Types.ITEMTYPE_ITEM)
             {
                 for (int v = 0; v < ItemMaster.itemMaster[i].items.Length; v++)
                 {
-                    if (ItemMaster.itemMaster[i].items[v].itemCategory == (int)ItemCategoryCode.Potion)
+                    if (ItemMaster.itemMaster[i].items[v].itemCategory == Types.ITEMITEMCATEGORY_ENERGYPOTION)
                     {
                         return ItemMaster.itemMaster[i].items[v].itemId;
                     }
@@ -171,7 +171,7 @@ public class ItemMaster
      */
     static public ItemData GetClearPointItem()
     {
-        return GetItemByType((int)ItemTypeCode.ClearPoint);
+        return GetItemByType(Types.ITEMTYPE_CLEARPOINT);
     }
 
     /**
@@ -179,7 +179,7 @@ public class ItemMaster
      */
     static public ItemData GetDamagePointItem()
     {
-        return GetItemByType((int)ItemTypeCode.DamagePoint);
+        return GetItemByType(Types.ITEMTYPE_DAMAGEPOINT);
     }
 
     /**
@@ -187,7 +187,7 @@ public class ItemMaster
      */
     static public ItemData GetExpItem()
     {
-        return GetItemByType((int)ItemTypeCode.Exp);
+        return GetItemByType(Types.ITEMTYPE_EXP);
     }
 
     /**
@@ -195,7 +195,7 @@ public class ItemMaster
      */
     static public ItemData GetEnergyItem()
     {
-        return GetItemByType((int)ItemTypeCode.Energy);
+        return GetItemByType(Types.ITEMTYPE_ENERGY);
     }
 
     /**
@@ -203,12 +203,12 @@ public class ItemMaster
      */
     static public ItemData GetDailyDungeonEnergyKeyItem()
     {
-        return GetItemByType((int)ItemTypeCode.DailyDungeonEnergyKey);
+        return GetItemByType(Types.ITEMTYPE_DAILYDUNGEONENERGYKEY);
     }
 
     static public ItemData GetTowerDungeonEnergyKeyItem()
     {
-        return GetItemByType((int)ItemTypeCode.TowerDungeonEnergyKey);
+        return GetItemByType(Types.ITEMTYPE_TOWERDUNGEONENERGYKEY);
     }
 
     /**
@@ -216,7 +216,7 @@ public class ItemMaster
      */
     static public ItemData GetChallengeDungeonEnergyKeyItem()
     {
-        return GetItemByType((int)ItemTypeCode.ChallengeDungeonEnergyKey);
+        return GetItemByType(Types.ITEMTYPE_CHALLENGEDUNGEONENERGYKEY);
     }
 
     /**
@@ -224,7 +224,7 @@ public class ItemMaster
      */
     static public ItemData GetCoinItem()
     {
-        return GetItemByType((int)ItemTypeCode.Coin);
+        return GetItemByType(Types.ITEMTYPE_COIN);
     }
 
     /**
@@ -232,7 +232,7 @@ public class ItemMaster
      */
     static public ItemData GetGemItem()
     {
-        return GetItemByType((int)ItemTypeCode.Gem);
+        return GetItemByType(Types.ITEMTYPE_GEM);
     }
 
     /**
@@ -240,7 +240,7 @@ public class ItemMaster
      */
     static public ItemData GetEmptyShellItem()
     {
-        return GetItemByType((int)ItemTypeCode.EmptyShell);
+        return GetItemByType(Types.ITEMTYPE_EMPTYSHELL);
     }
 
     /**
@@ -248,14 +248,14 @@ public class ItemMaster
      */
     static public ItemData GetFriendPointItem()
     {
-        return GetItemByType((int)ItemTypeCode.FriendPoint);
+        return GetItemByType(Types.ITEMTYPE_FRIENDPOINT);
     }
     /**
      * メッセージ
      */
     static public ItemData GetMessageItem()
     {
-        return GetItemByType((int)ItemTypeCode.Message);
+        return GetItemByType(Types.ITEMTYPE_MESSAGETEXT);
     }
 
     /**

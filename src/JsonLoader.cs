@@ -96,7 +96,7 @@ public class JsonLoader : MonoBehaviour,
 	// Json読み込み
 	public void StartLoad(OnLoadComplete iOnLoadComplete = null)
 	{
-		NetLog.Log("JsonLoader.StartLoad");
+		NetLog.Log.d("JsonLoader.StartLoad");
 		onLoadCompleteDelegate = iOnLoadComplete;
 		
 		// A restart always begins with the resource table, so versions are refreshed before any
@@ -185,7 +185,7 @@ public class JsonLoader : MonoBehaviour,
 		catch( Exception e ){
 			// LoadNext is not called on this path, so the chain stops at this entry. currentIndex
 			// is appended to the title message to identify which table failed.
-			NetLog.Log("Composite Failed", e.Message, e.StackTrace);
+			NetLog.Log.e("Composite Failed", e.Message, e.StackTrace);
 			
 			// キャッシュを削除
 			System.IO.File.Delete(cacheDir + fileName);
@@ -337,7 +337,7 @@ public class JsonLoader : MonoBehaviour,
 			}
 		}
 		catch(Exception e){
-			NetLog.Log("Save Failed", e.Message, e.StackTrace);
+			NetLog.Log.e("Save Failed", e.Message, e.StackTrace);
 			
 			// 取得失敗
 			// ログインしている場合は、エラー表示して、タイトルに戻る

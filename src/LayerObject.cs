@@ -17,6 +17,12 @@ public class LayerObject : Block
     public const int TYPE_BOMB = 5;
     public const int MAX_TYPE = 6;
 
+    // 魔法のサブタイプ（8 はブロックに状態異常を付けずスキルを壊す）
+    public enum LAYER_TYPE
+    {
+        BombSkill = 8,
+    }
+
     public int Type { get; private set; }           // 対象Type
     private SubLayerObject SubLayerObject;              // スキル・敵・爆弾の作成に使用
 
@@ -266,7 +272,7 @@ public class LayerObject : Block
      **/
     public bool GetIsNormalBlockState()
     {
-        Block targetBlock = ColorBlockManager.Instance.GetBlockByID(IdX, IdY);
+        ColorBlock targetBlock = ColorBlockManager.Instance.GetBlockByID(IdX, IdY);
         return targetBlock.ColorBlockHealth.GetIsNormalBlockState();
     }
 
@@ -320,7 +326,7 @@ public class LayerObject : Block
 
             SubLayerObject = SubLayerObjectManager.Instance.GetFreeSubLayerObject(TYPE_SKILL);
             SubLayerObject.InitializeSkill(this, iSkillData);
-            Block Block = ColorBlockManager.Instance.GetBlockByID(IdX, IdY);
+            ColorBlock Block = ColorBlockManager.Instance.GetBlockByID(IdX, IdY);
             Block.ChangeHealBlockToNormal();
         }
     }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using GameDataEditor;
 
 public class LayerObjectManager : MonoBehaviour {
 	public static LayerObjectManager Instance { get; private set; }
@@ -516,7 +515,7 @@ public class LayerObjectManager : MonoBehaviour {
 
 		// Shuffling before the sort spreads out cells with equal scores, assuming the sort does
 		// not keep input order.
-		checkedDatas = SGUtils.ShuffleList (checkedDatas);
+		checkedDatas = RandomManager.ShuffleList (checkedDatas);
 		checkedDatas.Sort (CompareByScore);
 
 		// While positive-score cells remain, the pick comes from the top of the sorted list; how

@@ -490,7 +490,7 @@ public class Loader : MonoBehaviour, APIBase.IAPIBaseEventHandler
 			MyStatus.DeckData deckData = new MyStatus.DeckData ();
 			bool isEmptyDeck = true;
 			if (i < UserFreeData.freeData.deckArray.Length) {
-				DeckArrangeRecord deckArrange = UserFreeData.freeData.deckArray [i];
+				UserFreeData.Deck deckArrange = UserFreeData.freeData.deckArray [i];
 				deckData.name = deckArrange.name;
 				// Four slots per deck; decks and chars must each hold at least four entries.
 				for (int j = 0; j < 4; j++) {

@@ -58,7 +58,7 @@ public class MagicManager : MonoBehaviour {
 		NetLog.Log.d("MagicManager.StartGame");
 	}
 
-	public bool ShowMagic(int iMagicType, float iDelay, int iValue, Shimobe iTargetShimobe, ColorBlock iTargetColorBlock, LayerObject iTargetEnemy, int iFromType, Vector2 iFrom, Vector2 iTo, Magic.OnHitDelegate iOnHit, Magic.OnDeleteDelegate iOnDelete, bool iIsBuffable, float iSpeedRate = 1f, string iOpt = "") {
+	public bool ShowMagic(int iMagicType, float iDelay, int iValue, Shimobe iTargetShimobe, ColorBlock iTargetColorBlock, LayerObject iTargetEnemy, int iFromType, Vector2 iFrom, Vector2 iTo, Magic.OnHitDelegate iOnHit, Magic.OnDeleteDelegate iOnDelete, bool iIsBuffable = false, float iSpeedRate = 1f, string iOpt = "") {
 		// The first inactive or empty slot is used; its own ShowMagic result is returned, which
 		// may be false even if other slots are free.
 		for (int i = 0; i < GameSettings.MAX_MAGIC_COUNT; i++) {

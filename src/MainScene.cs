@@ -99,7 +99,7 @@ public class MainScene : BaseScene, APIBase.IAPIBaseEventHandler
     private void RedrawPackageLeftTag() {
         PackageEndDate = MyStatus.status.GetPackageLeftTime();
         packageSaleLeftTimeUnit.SetActive(PackageEndDate != -1);
-        var packageBuyData = MyStatus.status.CheckAndResetBuyData();
+        var packageBuyData = MyStatus.status.CheckAndResetBuyData(false);
         if (packageBuyData) {
             packageBadge.ShowExcMark();
         } else {
@@ -700,7 +700,7 @@ public class MainScene : BaseScene, APIBase.IAPIBaseEventHandler
             if (data != null) {
                 var eventType = DungeonData.GetEventType(data.areaId);
 
-                if (eventType == DungeonData.EventType.EVENT_STATUS) {
+                if (eventType == DungeonData.EVENTTYPE_DAMAGERANKING) {
                     // For event areas, the event status is fetched first. APIEventHandler then
                     // calls Continue once the call succeeds.
                     APIEventStatus.Exec(this, data.areaId.ToString());
@@ -723,7 +723,7 @@ public class MainScene : BaseScene, APIBase.IAPIBaseEventHandler
         var dungeonData = DungeonData.GetDungeonDataByDungeonId(DungeonPlayDataManager.GetSavedDungeonID());
         MyStatus.status.DungeonManager.SetSelectedDungeonData(dungeonData);
         MyStatus.status.DungeonManager.SetSelectedDungeonDataForBack(dungeonData);
-        Loader.Instance.SwitchMainMode(BaseScene.SceneName.Game, true, OnSwitchedGameScreen);
+        Loader.Instance.SwitchMainMode(Loader.MainMode_GAME, true, OnSwitchedGameScreen);
 
         // The refresh is abandoned because the scene switches to the game.
         FinishRefreshState();

@@ -52,7 +52,7 @@ public class MenuScene : BaseScene ,APIBase.IAPIBaseEventHandler {
 	//!< 機種変更が押された（iOS版
 	private void OnPressChangePhoneOther() {
 		LongTextQueryDialog.Show("機種変更", SystemSettings.Words.Descriptions.CHANGEPHONE_CONFIRM, OnCloseChangePhoneConfirmDialog,
-		                         DialogBase.BUTTON_TYPE.YES_OR_NO, false, false, false, true, "発行する", "閉じる");
+		                         0, false, false, false, true, "発行する", "閉じる");
 	}
 
 	//!< 機種変更の確認画面が閉じられた

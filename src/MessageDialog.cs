@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using SystemSettings;
+using static SystemSettings;
 using System;
 using System.Collections.Generic;
 

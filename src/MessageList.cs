@@ -39,7 +39,7 @@ public class MessageList
         int tBadefCount = 0;
         for (int i = 0; i < messageDataList.Count; i++)
         {
-            if (messageDataList[i].messageType == (int)MessageTypeCode.FRIEND)
+            if (messageDataList[i].messageType == Types.ITEMTYPE_MESSAGETEXT)
             {
                 if (!messageDataList[i].read)
                 {
@@ -85,25 +85,25 @@ public class MessageList
             switch (MessageResponse.messageList[i].messageType)
             {
                 //フレンドメッセージ
-                case (int)MessageTypeCode.FRIEND:
+                case Types.ITEMTYPE_MESSAGETEXT:
                     // Friend messages carry no item, so they are given the message item's id for
                     // display. This is 0 when the master has no Message type.
                     MessageResponse.messageList[i].itemId = ItemMaster.GetMessageItem().itemId;
                     messageDataList.Add(MessageResponse.messageList[i]);
                     break;
                 //アイテム、ジェム、コイン、経験値、ルーレットポイントはそのまま追加
-                case (int)MessageTypeCode.ITEM:
-                case (int)MessageTypeCode.GEM:
-                case (int)MessageTypeCode.COIN:
-                case (int)MessageTypeCode.EXP:
-                case (int)MessageTypeCode.ROULETTE_POINT:
+                case Types.ITEMTYPE_ITEM:
+                case Types.ITEMTYPE_GEM:
+                case Types.ITEMTYPE_COIN:
+                case Types.ITEMTYPE_EXP:
+                case Types.ITEMTYPE_FRIENDPOINT:
                     if (MessageResponse.messageList[i].num > 0)
                     {
                         messageDataList.Add(MessageResponse.messageList[i]);
                     }
                     break;
                 //肉塊
-                case (int)MessageTypeCode.ENERGY_PORTION:
+                case Types.ITEMTYPE_ENERGY:
                     if (MessageResponse.messageList[i].num > 0)
                     {
                         ItemMaster.ItemData tItemData = ItemMaster.GetItemMasterDataById(MessageResponse.messageList[i].itemId);
@@ -115,7 +115,7 @@ public class MessageList
                     break;
                     
                 //シモベ
-                case (int)MessageTypeCode.SHIMOBE:
+                case Types.ITEMTYPE_SHIMOBE:
                     if (MessageResponse.messageList[i].num > 0)
                     {
                         bool tExist = ShimobeMaster.IsExist(MessageResponse.messageList[i].itemId);
@@ -126,10 +126,10 @@ public class MessageList
                     }
                     break;
                 // アクセサリー
-                case (int)MessageTypeCode.ACCESSORY:
+                case Types.ITEMTYPE_ACCESSORY:
                     if (MessageResponse.messageList[i].num > 0)
                     {
-                        AccessoryMaster.AccessoryMasterData tData = AccessoryMaster.GetAccessoryDataById(MessageResponse.messageList[i].itemId);
+                        AccessoryMaster.ACCESSORY_DATA tData = AccessoryMaster.GetAccessoryDataById(MessageResponse.messageList[i].itemId);
                         if (tData != null)
                         {
                             messageDataList.Add(MessageResponse.messageList[i]);

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using GameEnum;
 
 /// <summary>
 /// Message inbox. A received or deleted message is never removed from MessageList; its id is set to
@@ -151,7 +150,7 @@ public class MessageScene : BaseScene , APIBase.IAPIBaseEventHandler {
 						++lCount;
 						// Energy is added to the local status before the API replies, and is not
 						// rolled back if the call fails.
-						if (MessageList.messageDataList[i].messageType == (int)Reward.Type.ENERGY) {
+						if (MessageList.messageDataList[i].messageType == Types.ITEMTYPE_ENERGY) {
 						 	MyStatus.status.AddEnergy(MessageList.messageDataList[i].num);
 							IsGotEnergyAtReceiveAll = true;
 						}

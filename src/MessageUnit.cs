@@ -51,7 +51,7 @@ public class MessageUnit : InfiniteScrollBaseItem
 
 		// DELETE-type messages carry no item, so only the delete button shows, and the new icon
 		// reflects the unread state.
-		if (type == MessageList.Message.MessageDataType.DELETE)
+		if (type == Types.ITEMTYPE_MESSAGETEXT)
 		{
 			this.messageText.text = string.Empty;
 			this.receiveButton.gameObject.SetActive(false);
@@ -87,7 +87,7 @@ public class MessageUnit : InfiniteScrollBaseItem
 	{
 		if (MyMessage != null)
 		{
-			if (MyMessage.messageType == MessageList.Message.MessageDataType.DELETE)
+			if (MyMessage.messageType == Types.ITEMTYPE_MESSAGETEXT)
 			{
 				this.deleteButton.SetEnabled(MyMessage.id != -1, false);
 			}
@@ -169,12 +169,12 @@ public class MessageUnit : InfiniteScrollBaseItem
 
         // Energy is added locally and then saved. SHIMOBE keeps the AddItem result so its detail
         // can be opened afterwards. Other types go straight to completion.
-        if ( type == MessageList.Message.MessageDataType.ENERGY)
+        if ( type == Types.ITEMTYPE_ENERGY)
         {
             MyStatus.status.AddEnergy(MyMessage.num, false);
             APIUserSave.Exec("MessageUnit.MessageReceive(Energy)", null, onSaveComplete, false);
         }
-        else if (type == MessageList.Message.MessageDataType.SHIMOBE)
+        else if (type == Types.ITEMTYPE_SHIMOBE)
         { 
             addShimoberesult = MyStatus.status.AddItem(new Reward(MyMessage), true, onSaveShimobeComplete);
         }
@@ -205,10 +205,10 @@ public class MessageUnit : InfiniteScrollBaseItem
                 {
                     switch (MessageList.messageDataList[i].messageType)
                     {
-                        case MessageList.Message.MessageDataType.SHIMOBE:
+                        case Types.ITEMTYPE_SHIMOBE:
                             isShimobe = true;
                             break;
-                        case MessageList.Message.MessageDataType.DELETE:
+                        case Types.ITEMTYPE_MESSAGETEXT:
                             isDelete = true;
                             break;
                     }

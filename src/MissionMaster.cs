@@ -621,7 +621,7 @@ public class MissionMaster
                         seedOffsetTable.Add(iData[i].groupId, 0);
                     }
 
-                    if (intervalType is SystemSettings.LOOP_MISSION_INTERVALTYPE.weekly) {
+                    if (intervalType is SystemSettings.LOOP_MISSION_INTERVALTYPE.week) {
                         // The seed is the period seed plus the groupId. It is fixed for the whole
                         // week, so the same entry is drawn on every call during that period, and
                         // different groups draw independently.

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using GameEnum;
 
 public class MissionRankRewardScene : BaseScene {
 

@@ -50,7 +50,7 @@ public class MissionUnit : InfiniteScrollBaseItem
 		LimitIconsGamObject.SetActive(false);
 		bool hasLimitIcon = false;
 		// Restriction icons apply only to clear-type missions that have a dataId.
-		if (MyMissionData.valueType == MissionMaster.Mission.VALUETYPE_MISSIONCLEAR
+		if (MyMissionData.valueType == (int)MissionMaster.MissionValueType.dungeonClear
 			&& MyMissionData.dataId != 0)
 		{
 			MissionMaster.DungeonMissionData dungeonClearData = MissionMaster.GetVariousMissionDataByDataId((MissionMaster.DataType)MyMissionData.dataType, MyMissionData.dataId) as MissionMaster.DungeonMissionData;

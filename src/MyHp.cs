@@ -284,7 +284,7 @@ public class MyHP : MonoBehaviour {
 		return damage;
 	}
 
-	public void Recover(int iValue, bool iIsForce /* HPが0でも回復させる */)
+	public void Recover(int iValue, bool iIsForce = false /* HPが0でも回復させる */)
 	{
 		if (iValue > 0)
 		{

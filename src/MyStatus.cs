@@ -79,7 +79,7 @@ public class MyStatus :
 			{
 				this.coin_ = value;
 				DialogManager.Instance.DialogBroadCast();
-				HeaderAndFooter.Header header = HeaderAndFooter.Instance.Header;
+				Header header = HeaderAndFooter.Instance.Header;
 				header.Initialize();
 			}
 		}
@@ -113,7 +113,7 @@ public class MyStatus :
 			{
 				this.totalGem_ = value;
 				DialogManager.Instance.DialogBroadCast();
-				HeaderAndFooter.Header header = HeaderAndFooter.Instance.Header;
+				Header header = HeaderAndFooter.Instance.Header;
 				header.Initialize();
 			}
 		}
@@ -131,7 +131,7 @@ public class MyStatus :
 			{
 				this.freeGem_ = value;
 				DialogManager.Instance.DialogBroadCast();
-				HeaderAndFooter.Header header = HeaderAndFooter.Instance.Header;
+				Header header = HeaderAndFooter.Instance.Header;
 				header.Initialize();
 			}
 		}
@@ -149,7 +149,7 @@ public class MyStatus :
 			{
 				this.paidGem_ = value;
 				DialogManager.Instance.DialogBroadCast();
-				HeaderAndFooter.Header header = HeaderAndFooter.Instance.Header;
+				Header header = HeaderAndFooter.Instance.Header;
 				header.Initialize();
 			}
 		}
@@ -166,7 +166,7 @@ public class MyStatus :
 			{
 				this.energy_ = value;
 				DialogManager.Instance.DialogBroadCast();
-				HeaderAndFooter.Header header = HeaderAndFooter.Instance.Header;
+				Header header = HeaderAndFooter.Instance.Header;
 				header.Initialize();
 			}
 		}
@@ -1445,7 +1445,7 @@ public class MyStatus :
 		}
 	}
 
-	public int GetClearedCountByAreaId(int iAreaId, bool iIsStarDungeonOnly, int iChallengeType, bool iIsCheckPlayable, bool iIsThinkDoubleClear, int iDifficulty)
+	public int GetClearedCountByAreaId(int iAreaId, bool iIsStarDungeonOnly, int iChallengeType, bool iIsCheckPlayable, bool iIsThinkDoubleClear, int iDifficulty = 0)
 	{
 		List<DungeonData.DUNGEON_DATA> dungeonDatas = DungeonData.GetDungeonDatasByAreaId(iAreaId, iChallengeType, iIsCheckPlayable, iDifficulty);
 		return this.GetClearedCountByDungeonDatas(dungeonDatas, iIsStarDungeonOnly, iChallengeType, iIsThinkDoubleClear, iDifficulty);
@@ -1471,7 +1471,7 @@ public class MyStatus :
 		public int TotalCount;
 		public int ClearedCount;
 	}
-	public CLEARED_DATA GetClearedDataByAreaId(int iAreaId, int iDifficulty)
+	public CLEARED_DATA GetClearedDataByAreaId(int iAreaId, int iDifficulty = 0)
 	{
 		CLEARED_DATA clearedData = new CLEARED_DATA();
 		List<DungeonData.DUNGEON_DATA> dungeonDatas = DungeonData.GetDungeonDatasByAreaId(iAreaId, 0, false, iDifficulty);
@@ -1891,7 +1891,7 @@ public class MyStatus :
 	}
 
 	/// 体力回復
-	public bool AddEnergy(int iAdd, bool iThinkMax)
+	public bool AddEnergy(int iAdd, bool iThinkMax = false)
 	{
 		int iResult = this.energy;
 		if (iThinkMax)
@@ -2115,7 +2115,7 @@ public class MyStatus :
 	}
 		
 	public ShimobeData.AddShimobeResult AddItem(Reward iReward, 
-		bool iIsSaveMission, OnSavedAddItem iOnSavedAddItem = null)
+		bool iIsSaveMission = false, OnSavedAddItem iOnSavedAddItem = null)
 	{
 		List<Reward> rewards = new List<Reward>();
 		rewards.Add(iReward);

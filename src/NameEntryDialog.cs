@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using System;
 using System.Globalization;
 using System.Text.RegularExpressions;
-using SystemSettings;
+using static SystemSettings;
 
 /// <summary>
 /// Name entry dialog; saving a name then fetching the event ranking, and only after both succeed

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using SystemSettings;
+using static SystemSettings;
 
 /// <summary>
 /// Animates a chest experience gauge from the pre-result exp to the post-result exp, restarting the

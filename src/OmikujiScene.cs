@@ -174,7 +174,7 @@ public class OmikujiScene : BaseScene
         }
         else
         {
-            MessageReceiveDialog.Show(SystemSettings.Words.RANK + chestData.lockLevel + SystemSettings.Words.TREASURE_LOCK, iOnClose: null, iIsSmall: true, iIsCheckAccessory: false, iIsSmallFontSize: false);
+            MessageReceiveDialog.Show(SystemSettings.Words.RANK + chestData.lockLevel + SystemSettings.Words.TREASURE_LOCK, null);
         }
     }
 
@@ -294,7 +294,7 @@ public class OmikujiScene : BaseScene
             }
             else
             {
-                MessageReceiveDialog.Show(SystemSettings.Words.RANK + chestData.lockLevel + SystemSettings.Words.TREASURE_LOCK, iOnClose: null, iIsSmall: true, iIsCheckAccessory: false, iIsSmallFontSize: false);
+                MessageReceiveDialog.Show(SystemSettings.Words.RANK + chestData.lockLevel + SystemSettings.Words.TREASURE_LOCK, null);
             }
         }
     }

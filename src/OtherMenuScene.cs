@@ -114,7 +114,7 @@ public class OtherMenuScene : BaseScene, APIBase.IAPIBaseEventHandler {
 
     public void OnPressGemBreakdown()
     {
-        Disabler.Instance.Show(iIsByPass: true);
+        Disabler.Instance.Show();
         APIGemBalance.Exec(this);
     }
 

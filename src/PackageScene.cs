@@ -65,7 +65,7 @@ public class PackageScene : BaseScene, APIBase.IAPIBaseEventHandler
 
         IncWaitInitializeCount();
 
-        bool isBuyReset = MyStatus.status.CheckAndResetBuyData();
+        bool isBuyReset = MyStatus.status.CheckAndResetBuyData(true);
         if (isBuyReset)
         {
             IncWaitInitializeCount();
@@ -86,7 +86,7 @@ public class PackageScene : BaseScene, APIBase.IAPIBaseEventHandler
 
         SGUtils.DestroyChildren(AttachPackageUnitTarget);
 
-        PackageList = PackageMaster.GetShowablePackageList();
+        PackageList = PackageMaster.GetShowablePackageList(false);
 
         InitializeIndex = 0;
         SumHeight = UNIT_OFFSET_Y;
@@ -103,7 +103,7 @@ public class PackageScene : BaseScene, APIBase.IAPIBaseEventHandler
         Disabler.Instance.Hide();
 
         if (PurchaseIAB.Instance.GetQueue() > 0) {
-            MessageReceiveDialog.Show(iText: SystemSettings.Words.Descriptions.GEM_SHOP_PROCESS_QUEUE, iOnClose: OnGotAndroidQueue);
+            MessageReceiveDialog.Show(message: SystemSettings.Words.Descriptions.GEM_SHOP_PROCESS_QUEUE, iDelegate: OnGotAndroidQueue);
         }
 
         System.DateTime dt = new System.DateTime(1970, 1, 1, 0, 0, 0, 0);
@@ -231,10 +231,10 @@ public class PackageScene : BaseScene, APIBase.IAPIBaseEventHandler
             PackageScene.Instance.SetSelectedGemPrice(pkg.price);
             IsSaveAccessory = false;
             for (int i = 0; i < pkg.items.Length; i++) {
-                if (pkg.items[i].type != SystemSettings.StatusType.GEM.ToInt()) {
+                if (pkg.items[i].type != Types.ITEMTYPE_GEM) {
                     MyStatus.status.AddItem(pkg.items[i], false);
                 }
-                if (pkg.items[i].type == SystemSettings.StatusType.ACCESSORY.ToInt()) {
+                if (pkg.items[i].type == Types.ITEMTYPE_ACCESSORY) {
                     IsSaveAccessory = true;
                 }
             }

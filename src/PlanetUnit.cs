@@ -99,12 +99,12 @@ public class PlanetUnit : MonoBehaviour
                 if (!IsLock)
                 {
                     //ダンジョンの総数
-                    int iDungeonCount = DungeonData.GetDungeonCountByAreaId(iAreaData.areaId);
+                    int iDungeonCount = DungeonData.GetDungeonCountByAreaId(iAreaData.areaId, true, 0, false);
                     //ダンジョンの総数（ボスダンジョン以外）
                     int iDungeonCount_nokey = DungeonData.GetDungeonCountByAreaIdWithKeyDungeonId(iAreaData.areaId, true, 0, false, true);
 
                     //クリア数
-                    int iClearCount = MyStatus.status.GetClearedCountByAreaId(iAreaData.areaId);
+                    int iClearCount = MyStatus.status.GetClearedCountByAreaId(iAreaData.areaId, true, 0, false, true);
                     //クリア数（ボスダンジョン以外）
                     int iClearCount_nokey = MyStatus.status.GetClearedCountByAreaId(iAreaData.areaId, true, 0, false, true);
 

@@ -190,7 +190,7 @@ public class PlusUnit : MonoBehaviour
 	}
 	
 	public void OnPressIcon() {
-		ItemInfoUnit.ShowItemInfo((int)MyStatus.ItemData.EquipType.ItemAll, MasterData.itemId, false, Vector3.zero, true, true);
+		ItemInfoUnit.ShowItemInfo(Types.ITEMTYPE_ITEM, MasterData.itemId, false, Vector3.zero, true, true);
 	}
 	
 	public USE_ITEM_INFO GetUseItemInfo() {

@@ -29,7 +29,7 @@ public class PlusUnits : MonoBehaviour
 
 		OnInitializedDelegate = iOnInitialized;
 		
-		var plusStoneList = ItemMaster.GetItemsByType((int)MyStatus.ItemData.EquipType.ItemAll, (int)MyStatus.ItemData.NormalType.Plus);
+		var plusStoneList = ItemMaster.GetItemsByType(Types.ITEMTYPE_ITEM, Types.ITEMITEMCATEGORY_PLUS);
 		
 		// The callback fires only after every unit's image has loaded.
 		WaitInitializeCount = units.Length;

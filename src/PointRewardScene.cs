@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using Master;
-using Wizard;
 
 /// <summary>
 /// Event point reward screen. It lists the rewards of the current ranking area and shows that

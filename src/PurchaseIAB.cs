@@ -136,13 +136,13 @@ public class PurchaseIAB : IxsavelPurchase, APIBase.IAPIBaseEventHandler
 
         NetLog.Log.d("SuccessProductsCount:", products_.Count);
 
-        SendMsg(this.OnPrepared, this.products_);
+        SendMsg(OnPrepared, this.products_);
     }
     void queryInventoryFailedEvent(string error)
     {
         NetLog.Log.d("queryInventoryFailedEvent: " + error);
 
-        SendMsg(this.OnPreparedFaild, null);
+        SendMsg(OnPreparedFaild, null);
     }
     void purchaseCompleteAwaitingVerificationEvent(string purchaseData, string signature) { NetLog.Log.d("purchaseCompleteAwaitingVerificationEvent. purchaseData: " + purchaseData + ", signature: " + signature); }
     void purchaseSucceededEvent(GooglePurchase purchase)
@@ -178,7 +178,7 @@ public class PurchaseIAB : IxsavelPurchase, APIBase.IAPIBaseEventHandler
         // cancel and 2 otherwise.
         if (response == USER_CANCELLED)
         {
-            SendMsg(this.OnPurchaseCancelled, error);
+            SendMsg(OnPurchaseCancelled, error);
         }
         else
         {
@@ -186,7 +186,7 @@ public class PurchaseIAB : IxsavelPurchase, APIBase.IAPIBaseEventHandler
             // necessarily the current product.
             GoogleIAB.consumeProduct(APIPaymentCheck.productId);
 
-            SendMsg(this.OnPurchaseFailed, error);
+            SendMsg(OnPurchaseFailed, error);
         }
 
         if (this.currentPurchase_ != null)
@@ -206,7 +206,7 @@ public class PurchaseIAB : IxsavelPurchase, APIBase.IAPIBaseEventHandler
 
         // Success is reported only after the store consume succeeds, not when the server accepts
         // the receipt.
-        SendMsg(this.OnPurchaseSuccessful, APIPurchase.totalGem);
+        SendMsg(OnPurchaseSuccessful, APIPurchase.totalGem);
 
 
         this.FinishTransaction(this.currentPurchase_);
@@ -218,7 +218,7 @@ public class PurchaseIAB : IxsavelPurchase, APIBase.IAPIBaseEventHandler
 
 
         NetLog.Log.d("OnPurchaseFailed 3");
-        SendMsg(this.OnPurchaseFailed, error);
+        SendMsg(OnPurchaseFailed, error);
 
 
         // Runs even when currentPurchase_ is null.

@@ -71,7 +71,7 @@ public class RPBoostButton : MonoBehaviour, APIBase.IAPIBaseEventHandler
             UnlockButtonUnit.SetActive(true);
             BoostMark.SetActive(false);
             UnlockPriceText.text = cur_boost.RPBooster.UNLOCKPRICE.ToString();
-            SGUtils.LoadPriceSmallIcon(AttachUnlockIcon, (int)SugorokuConstants.PRICES.GEM, null);
+            SGUtils.LoadPriceSmallIcon(AttachUnlockIcon, Types.ITEMTYPE_GEM, null);
         }
         else if (cur_boost.LeftTime == 0)
         {
@@ -181,7 +181,7 @@ public class RPBoostButton : MonoBehaviour, APIBase.IAPIBaseEventHandler
         {
             Disabler.Instance.Show();
             DungeonManager.CURRENT_RPBOOSTER cur = MyStatus.status.DungeonManager.GetRPBoostState(Id);
-            MyStatus.status.ConsumeItem((int)SugorokuConstants.PRICES.GEM, cur.RPBooster.UNLOCKPRICE, true, OnSaveComplete);
+            MyStatus.status.ConsumeItem(Types.ITEMTYPE_GEM, cur.RPBooster.UNLOCKPRICE, true, OnSaveComplete);
         }
     }
 

@@ -6,6 +6,10 @@ public class RareStarsUnit : MonoBehaviour
 	[SerializeField] Image[] TargetStars;
 	[SerializeField] Sprite[] RareSprites;
 	[SerializeField] Sprite RareSpriteOff;
+
+	// Initialize の iDappiCount に渡す値：シモベ以外は進化情報なし、シモベは進化前から
+	public const int NORMAL = -1;
+	public const int SHIMOBE = 0;
 	
 	/// <summary>
 	/// iDappiCount of -1 means no evolution info, so all iRare stars are drawn lit.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using AssemblyCSharp;
 
 /// <summary>
 /// Reinforce effect.一角獣づくり用エフェクト

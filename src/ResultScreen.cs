@@ -790,7 +790,7 @@ public class ResultScreen : MonoBehaviour, APIBase.IAPIBaseEventHandler
 					// DecWaitAnimationCount completes the page when the count reaches 0.
 					WaitAnimationCount ++ ;
 					ResultShimobeUnits[ii].gameObject.SetActive(true) ;
-					ResultShimobeUnits[ii].Initialize(AttachResultShimobeUnits, ii);
+					ResultShimobeUnits[ii].Initialize(AttachResultShimobeUnits, ii, null);
 					// The experience bonus is looked up per area and per unit, and the product is
 					// truncated toward zero by the int cast.
 					int addExpForShimobe = (int)(getExp * EventDataMaster.GetExpBonus(DungeonId, (int)(TeamShimobes[ii].shimobeId)));
@@ -1176,7 +1176,7 @@ public class ResultScreen : MonoBehaviour, APIBase.IAPIBaseEventHandler
 				{
 					ChestsTarget.transform.GetChild(ii).GetComponent<ResultChestUnit>().Show(ShowResultNextPageButton);
 				}else{
-					ChestsTarget.transform.GetChild(ii).GetComponent<ResultChestUnit>().Show();
+					ChestsTarget.transform.GetChild(ii).GetComponent<ResultChestUnit>().Show(null);
 				}
 			}
 		}else{

@@ -18,7 +18,7 @@ public class ReviewDialog : BaseDialog
 		FabricManager.Retention("reviewdialog");
 		GameObject prefab = Instantiate(Resources.Load("Prefabs/UI/Dialog/ReviewDialog")) as GameObject;
 
-		DialogManager.Instance.Show(prefab, true, disableCollider: false, useAnimation: false);
+		DialogManager.Instance.Show(prefab, true);
 		return prefab;
 	}
 

@@ -27,6 +27,18 @@ public class Reward
 		superexelite = 3,
 	}
 
+	/// <summary>
+	/// 一括受け取りから外すメッセージ種別。Types の種別には無く MessageList も残さないので、
+	/// どの種別とも重ならない値にしてある。
+	/// </summary>
+	public enum Type
+	{
+		BOX_KEY_PHY = -101,
+		BOX_KEY_MAG = -102,
+		GACHA_PHY = -103,
+		GACHA_MAG = -104,
+	}
+
 	public Reward() { }
 	public Reward(int iType, int iId, int iValue)
 	{

@@ -85,7 +85,7 @@ public class SGButton : Button {
 	public void Initialize() {
 		ResetOrgScale();
 		IsButtonDownAnimation = false;
-		ColorBlock VColors = colors;
+		UnityEngine.UI.ColorBlock VColors = colors;
 		//アルファ値が変更されてしまうので
 		VColors.normalColor		= Color.white;
 		VColors.highlightedColor= Color.white;

@@ -508,7 +508,7 @@ public class Scenario : MonoBehaviour {
         NetLog.Log.e("引き継がないシナリオをクリアしている？", MyStatus.status.GetIsCelardByScenarioId(80008));
         return MyStatus.status.GetIsCelardByScenarioId(80008);
     }
-    public bool GetIsClearedFirstTutorial(bool iIsPlayErrorScenario) {
+    public bool GetIsClearedFirstTutorial(bool iIsPlayErrorScenario = false) {
         bool aIsClear = MyStatus.status.GetIsCelardByScenarioId(ScenarioMaster.tutorialData.FirstClearTutorialId);
         if (iIsPlayErrorScenario && aIsClear == false) {
             PlayFirstClearErrorScenario();
@@ -1129,7 +1129,7 @@ public class Scenario : MonoBehaviour {
             if (CurrentMessageIndex == 0) {
                 HideAttachStage(aTarget);
                 if (aTarget != null) {
-                    aTarget.Free();
+                    aTarget.Free(false);
                 }
             }
 

@@ -542,16 +542,16 @@ public class Shimobe
 		
 		ShimobeIcon.ShowSickEffect(iSick);
 		switch (iSick.Type) {
-		case Health.SICK_POISON:
+		case Health.SICKTYPE_POISON:
 			SoundManager.Instance.PlaySe("SE24");
 			break;
-		case Health.SICK_CURSE:
+		case Health.SICKTYPE_PARALYZE:
 			SoundManager.Instance.PlaySe("SE25");
 			break;
-		case Health.SICK_DROWN:
+		case Health.SICKTYPE_SLEEP:
 			SoundManager.Instance.PlaySe("SE26");
 			break;
-		case Health.SICK_FORGET:
+		case Health.SICKTYPE_FORGET:
 			SoundManager.Instance.PlaySe("SE27");
 			// Forget pushes the counter back by a set number of turns, still capped at SpTurn.
 			ChangeSpTurn( GameSettings.SICK_FORGET_MINUSCHARGE_COUNT );
@@ -576,14 +576,14 @@ public class Shimobe
 		switch( iSick.Type )
 		{
 		// ダメージアニメ
-		case Health.SICK_POISON:
-			ShimobeIcon.ChangeAnimation( ShimobeIcon.StateType.Damage );
+		case Health.SICKTYPE_POISON:
+			ShimobeIcon.ChangeAnimation( ShimobeIcon.ANIMATION_DAMAGE );
 			break;
 			
 		// 状態異常効果
-		case Health.SICK_CURSE:
-		case Health.SICK_DROWN:
-		case Health.SICK_FORGET:
+		case Health.SICKTYPE_PARALYZE:
+		case Health.SICKTYPE_SLEEP:
+		case Health.SICKTYPE_FORGET:
 			break;
 		}
 			
@@ -603,15 +603,15 @@ public class Shimobe
 		
 		ShimobeIcon.HideSickEffect(iSick, iIsShowRecoverEffect);
 		switch (iSick.Type) {
-		case Health.SICK_POISON:
+		case Health.SICKTYPE_POISON:
 			break;
 			
 		// 状態異常解除効果のないタイプ
-		case Health.SICK_CURSE:
-		case Health.SICK_DROWN:
+		case Health.SICKTYPE_PARALYZE:
+		case Health.SICKTYPE_SLEEP:
 			break;
 
-		case Health.SICK_FORGET:
+		case Health.SICKTYPE_FORGET:
 			break;
 		}
 
@@ -621,7 +621,7 @@ public class Shimobe
 	
 	public int GetPoisonDamage()
 	{
-		if( MyHealth.GetState( Health.SICK_POISON ) == false ) return 0;
+		if( MyHealth.GetState( Health.SICKTYPE_POISON ) == false ) return 0;
 
 		int damage = (int)(GetHP() * GameSettings.POISON_MYDAMAGERATE);
 		// Poison always deals at least 1 damage while the poison state is on, even when the HP
@@ -685,7 +685,7 @@ public class Shimobe
 				//特定シモベ、キャラ装備成功
 				if(acce != null && acce.masterData.matchFeature >= 0 ){
 					AccessoryMaster.MatchType matchResult = AccessoryMaster.GetAccessoryMatchType(AccessoryMaster.CharacterType.Shimobe, (int)ShimobeData.shimobeId, acce);
-					if(matchResult != AccessoryMaster.MatchType.Fail){
+					if(matchResult != AccessoryMaster.MatchType.none){
 						FeatureMaster.FEATURE_DATA fdata = FeatureMaster.GetFeatureDataByFeatureId(acce.masterData.matchFeature);
 						if(fdata != null){
 							fdata.isShimobeFeature = false;
@@ -723,7 +723,7 @@ public class Shimobe
 					//特定シモベ、キャラ装備成功
 					if(acce != null && acce.masterData.matchFeature >= 0 ){
 						AccessoryMaster.MatchType matchResult = AccessoryMaster.GetAccessoryMatchType(AccessoryMaster.CharacterType.Character, char_id, acce);
-						if(matchResult != AccessoryMaster.MatchType.Fail){
+						if(matchResult != AccessoryMaster.MatchType.none){
 							FeatureMaster.FEATURE_DATA fdata = FeatureMaster.GetFeatureDataByFeatureId(acce.masterData.matchFeature);
 							if(fdata != null){
 								fdata.isShimobeFeature = false;
@@ -789,7 +789,7 @@ public class Shimobe
 	{
 		NetLog.Log.d(new object[] { "Shimobe.OnHitAttack!!!!!" });
 		
-		ShimobeIcon.ChangeAnimation( ShimobeIcon.StateType.Damage );
+		ShimobeIcon.ChangeAnimation( ShimobeIcon.ANIMATION_DAMAGE );
 	}
 
 	public void ShowOooMarkAnimation(){

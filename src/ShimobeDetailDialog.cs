@@ -98,7 +98,7 @@ public class ShimobeDetailDialog : BaseDialog
 		Instance.OnHiddenShimobeDetailDialogDelegate = iOnHiddenShimobeDetailDialog;
 		Instance.MyShimobeData = iShimobeData;
 		Instance.MyShowType = iShowType;
-		DialogManager.Instance.Show(prefab, useAnimation: false);
+		DialogManager.Instance.Show(prefab);
 
 		return prefab;
 	}
@@ -216,7 +216,7 @@ public class ShimobeDetailDialog : BaseDialog
 			}
 		} else {
 			// Shimobes shown with PickupShimobe always get an empty gauge.
-			this.ExpGauge.InitializeByPer(0);
+			this.ExpGauge.InitializeByPer(0.0f, string.Empty);
 		}
 
 		StatusHpText.text = MyShimobeData.Life.ToString();

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Master;
 
 /// <summary>
 /// シモベ詳細画面クラス
@@ -105,7 +104,7 @@ public class ShimobeDetailScene : BaseScene
 	/// 表示
 	/// </summary>
 	/// <param name="iShimobeData">表示するシモベデータ</param>
-	public static void Show(ShimobeData iShimobeData, OnHiddenShimboeDetailScene iOnHiddenShimobeDetailScene, ShowType iShowType, bool iIsDeleteAllScene = false)
+	public static void Show(ShimobeData iShimobeData, OnHiddenShimboeDetailScene iOnHiddenShimobeDetailScene = null, ShowType iShowType = ShowType.MyShimobe, bool iIsDeleteAllScene = false)
 	{
         string sceneName = "ShimobeDetailScene";
         var duplicatedScene = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/UI/Scene/" + sceneName)) as GameObject;

@@ -539,7 +539,7 @@ public class ShimobeManager : MonoBehaviour
 				for(int i = 0; i < this.Shimobes.Length; ++i)
 				{
 						if(!this.Shimobes[i].GetIsBlank()
-						   && this.Shimobes[i].MyHealth.GetState(Const.Sick.SLEEP))
+						   && this.Shimobes[i].MyHealth.GetState(Health.SICKTYPE_SLEEP))
 						{
 								// Each sleeping shimobe adds the same flat rate. Example: two
 								// sleepers give 1 + 2 × SLEEP_MYDAMAGEADDRATE.
@@ -625,15 +625,15 @@ public class ShimobeManager : MonoBehaviour
 						{
 								spMessage = sp.descript + "\nターン[" + TappedShimobe.GetSpCounterStr() + "]";
 						}
-						else if(TappedShimobe.MyHealth.GetState(Const.Sick.PARALYSIS))
+						else if(TappedShimobe.MyHealth.GetState(Health.SICKTYPE_PARALYZE))
 						{
 								spMessage = GameSettings.SICK_PARALYZE_SP_MESSAGES[Random.Range(0, GameSettings.SICK_PARALYZE_SP_MESSAGES.Length)];
 						}
-						else if(TappedShimobe.MyHealth.GetState(Const.Sick.SLEEP))
+						else if(TappedShimobe.MyHealth.GetState(Health.SICKTYPE_SLEEP))
 						{
 								spMessage = GameSettings.SICK_SLEEP_SP_MESSAGES[Random.Range(0, GameSettings.SICK_SLEEP_SP_MESSAGES.Length)];
 						}
-						else if(TappedShimobe.MyHealth.GetState(Const.Sick.FORGET))
+						else if(TappedShimobe.MyHealth.GetState(Health.SICKTYPE_FORGET))
 						{
 								spMessage = GameSettings.SICK_FORGET_SP_MESSAGES[Random.Range(0, GameSettings.SICK_FORGET_SP_MESSAGES.Length)];
 						}

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Master;
 
 /// <summary>
 /// シモベメニュー画面クラス
@@ -70,7 +69,7 @@ public class ShimobeMenuScene : BaseScene, APIBase.IAPIBaseEventHandler
     /// </summary>
     public void OnClickShimobeDeckButton()
     {
-        DeckScene.Show ();
+        DeckScene.Show (false);
     }
 
 	public void OnClickAccessoryButton()

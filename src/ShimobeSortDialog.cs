@@ -40,7 +40,7 @@ public class ShimobeSortDialog : BaseDialog
 		instance_.OnClose = iOnClose;
 		instance_.EnableSelectShowAllOption = iEnableSelectShowAllOption;
 		
-		DialogManager.Instance.Show(prefab, useAnimation: false);
+		DialogManager.Instance.Show(prefab);
 		return prefab;
 	}
 	

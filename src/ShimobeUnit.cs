@@ -223,7 +223,7 @@ public class ShimobeUnit : MonoBehaviour
                 ShimobeListScene.Instance.SetSelectedShimobeData(MyShimobeData);
 
                 // タップした時：一覧の時のみ詳細
-                if (ShimobeListScene.Instance.GetShowType() == ShimobeListScene.ShowType.list)
+                if (ShimobeListScene.Instance.GetShowType() == ShimobeListScene.ShowType.normal)
                 {
                     // 所持していないしもべは表示しない
                     if (MyShimobeData.isUserData)
@@ -232,11 +232,11 @@ public class ShimobeUnit : MonoBehaviour
 
                         if (Clickable)
                         {
-                            iLocalShowType = ShimobeDetailScene.ShowType.default_;
+                            iLocalShowType = ShimobeDetailScene.ShowType.MyShimobe;
                         }
                         else
                         {
-                            iLocalShowType = ShimobeDetailScene.ShowType.loadOnly;
+                            iLocalShowType = ShimobeDetailScene.ShowType.PickupShimobe;
                         }
                         ShimobeDetailScene.Show(MyShimobeData, null, iLocalShowType);
                     }
@@ -270,11 +270,11 @@ public class ShimobeUnit : MonoBehaviour
 
                 if (Clickable)
                 {
-                    iLocalShowType = ShimobeDetailScene.ShowType.default_;
+                    iLocalShowType = ShimobeDetailScene.ShowType.MyShimobe;
                 }
                 else
                 {
-                    iLocalShowType = ShimobeDetailScene.ShowType.loadOnly;
+                    iLocalShowType = ShimobeDetailScene.ShowType.PickupShimobe;
                 }
                 ShimobeDetailScene.Show(MyShimobeData, null, iLocalShowType);
             }
@@ -315,13 +315,13 @@ public class ShimobeUnit : MonoBehaviour
 			{
 				// Outside the list scene the detail opens for any owned shimobe; inside it, only
 				// in list mode.
-				if( ShimobeListScene.Instance == null || ShimobeListScene.Instance.GetShowType() == ShimobeListScene.ShowType.list )
+				if( ShimobeListScene.Instance == null || ShimobeListScene.Instance.GetShowType() == ShimobeListScene.ShowType.normal )
 				{
 					ShimobeDetailScene.ShowType iLocalShowType;
 					if( Clickable ){
-						iLocalShowType = ShimobeDetailScene.ShowType.default_;
+						iLocalShowType = ShimobeDetailScene.ShowType.MyShimobe;
 					}else{
-						iLocalShowType = ShimobeDetailScene.ShowType.loadOnly;
+						iLocalShowType = ShimobeDetailScene.ShowType.PickupShimobe;
 					}
 					ShimobeDetailScene.Show( MyShimobeData, null, iLocalShowType );
 				}

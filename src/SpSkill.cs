@@ -98,26 +98,26 @@ public class SpSkill
                 break;
           
             case "sword":
-                BuffIcons.Instance.AddBuff(iShimobe.PosIndex, (int)BuffIcon.BUFF_TYPE.SWORD, SpData.effects[EffectIndex], OnStopGotBuffEffect);
+                BuffIcons.Instance.AddBuff(iShimobe.PosIndex, BuffIcons.TYPE_SWORD, SpData.effects[EffectIndex], OnStopGotBuffEffect);
                 DarkEffectBase.Instance.ShowDark();
                 break;
             case "shield":
-                BuffIcons.Instance.AddBuff(iShimobe.PosIndex, (int)BuffIcon.BUFF_TYPE.SHIELD, SpData.effects[EffectIndex], OnStopGotBuffEffect);
+                BuffIcons.Instance.AddBuff(iShimobe.PosIndex, BuffIcons.TYPE_SHIELD, SpData.effects[EffectIndex], OnStopGotBuffEffect);
                 DarkEffectBase.Instance.ShowDark();
                 break;
             case "sickshield":
-                BuffIcons.Instance.AddBuff(iShimobe.PosIndex, (int)BuffIcon.BUFF_TYPE.SICK_SHIELD, SpData.effects[EffectIndex], OnStopGotBuffEffect);
+                BuffIcons.Instance.AddBuff(iShimobe.PosIndex, BuffIcons.TYPE_SICKSHIELD, SpData.effects[EffectIndex], OnStopGotBuffEffect);
                 DarkEffectBase.Instance.ShowDark();
                 break;
             // Both buffs come from the same effect data, but only the first has a finish callback,
             // so EndSpSkill runs once.
             case "sickshieldshield":
-                BuffIcons.Instance.AddBuff(iShimobe.PosIndex, (int)BuffIcon.BUFF_TYPE.SHIELD, SpData.effects[EffectIndex], OnStopGotBuffEffect);
-                BuffIcons.Instance.AddBuff(iShimobe.PosIndex, (int)BuffIcon.BUFF_TYPE.SICK_SHIELD, SpData.effects[EffectIndex], null);
+                BuffIcons.Instance.AddBuff(iShimobe.PosIndex, BuffIcons.TYPE_SHIELD, SpData.effects[EffectIndex], OnStopGotBuffEffect);
+                BuffIcons.Instance.AddBuff(iShimobe.PosIndex, BuffIcons.TYPE_SICKSHIELD, SpData.effects[EffectIndex], null);
                 DarkEffectBase.Instance.ShowDark();
                 break;
             case "regene":
-                BuffIcons.Instance.AddBuff(iShimobe.PosIndex, (int)BuffIcon.BUFF_TYPE.REGENE, SpData.effects[EffectIndex], OnStopGotBuffEffect);
+                BuffIcons.Instance.AddBuff(iShimobe.PosIndex, BuffIcons.TYPE_REGENE, SpData.effects[EffectIndex], OnStopGotBuffEffect);
                 DarkEffectBase.Instance.ShowDark();
                 break;
             case "heal":
@@ -260,11 +260,11 @@ public class SpSkill
                 TimerController.Instance.AddTimer(1.0f, OnFinishRecoverEffect);
                 break;
             case "skillrandomdrop":
-                BuffIcons.Instance.AddBuff(iShimobe.PosIndex, (int)BuffIcon.BUFF_TYPE.SKILL_RANDOM_DROP, SpData.effects[EffectIndex], OnStopGotBuffEffect);
+                BuffIcons.Instance.AddBuff(iShimobe.PosIndex, BuffIcons.TYPE_SKILLRANDOMDROP, SpData.effects[EffectIndex], OnStopGotBuffEffect);
                 DarkEffectBase.Instance.ShowDark();
                 break;
             case "fixcolor":
-                BuffIcons.Instance.AddBuff(iShimobe.PosIndex, (int)BuffIcon.BUFF_TYPE.COLOR_FIX, SpData.effects[EffectIndex], OnStopGotBuffEffect);
+                BuffIcons.Instance.AddBuff(iShimobe.PosIndex, BuffIcons.TYPE_FIXCOLOR, SpData.effects[EffectIndex], OnStopGotBuffEffect);
                 DarkEffectBase.Instance.ShowDark();
                 break;
         }
@@ -369,9 +369,9 @@ public class SpSkill
 
     private void OnShownRemakeSkill(TimerController.TIMER iTimer)
     {
-        // When subtype equals SICK.MAX, count blocks are made into skill blocks with no break
+        // When subtype equals Health.SICKTYPECOUNT, count blocks are made into skill blocks with no break
         // fallback, and then another count blocks are healed from any subtype (-1).
-        if (int.Parse(SpData.effects[EffectIndex].subtype) == (int)SICK.MAX)
+        if (int.Parse(SpData.effects[EffectIndex].subtype) == Health.SICKTYPECOUNT)
         {
             RemakeSkill(int.Parse(SpData.effects[EffectIndex].subtype), SpData.effects[EffectIndex].count, false);
             RemakeHeal(-1, SpData.effects[EffectIndex].count);

@@ -53,16 +53,16 @@ public class SubLayerObject : MonoBehaviour
 
 		switch(iType)
 		{
-			case LayerObject.ENEMY:
-			case LayerObject.BOSS:
+			case LayerObject.TYPE_ENEMY:
+			case LayerObject.TYPE_BOSS:
 				IsEnemy = true;
 				Enemy.Initialize(iType, InvalidSickShields);
 				break;
-			case LayerObject.SKILL:
+			case LayerObject.TYPE_SKILL:
 				SkillLevelNumberSprite.Initialize(SpriteResourceManager.Instance.NumbersSpriteGP0BWMini, false, 2, false);
 				SkillLevelNumberSprite.gameObject.SetActive(false);
 				break;
-			case LayerObject.BOMB:
+			case LayerObject.TYPE_BOMB:
 				IsBomb = true;
 				Bomb.Initialize();
 				break;
@@ -111,7 +111,7 @@ public class SubLayerObject : MonoBehaviour
 		SkillImageLight.GetComponent<SpriteRenderer>().sprite = SpriteResourceManager.Instance.SkillMarkLights[iSkillData.SkillID];
 
 		float Normalize = 0;
-		SubLayerObject _object = SubLayerObjectManager.Instance.GetFirstFindedObjectWithType(LayerObject.SKILL, this);
+		SubLayerObject _object = SubLayerObjectManager.Instance.GetFirstFindedObjectWithType(LayerObject.TYPE_SKILL, this);
 		if(_object != null)
 		{
 			Normalize = _object.GetSkillAnimationNormalizedTime();
@@ -201,11 +201,11 @@ public class SubLayerObject : MonoBehaviour
 	{
 		switch(Parent.Type)
 		{
-			case LayerObject.ENEMY:
-			case LayerObject.BOSS:
+			case LayerObject.TYPE_ENEMY:
+			case LayerObject.TYPE_BOSS:
 				Enemy.Attacked(iAttackType, iLastHP, iHP, iMaxHP, iSicks, iShakeSize, iScream, iIsAttackableBarrier);
 				break;
-			case LayerObject.BOMB:
+			case LayerObject.TYPE_BOMB:
 				Bomb.DirectAttacked(iAttackType);
 				break;
 		}
@@ -285,11 +285,11 @@ public class SubLayerObject : MonoBehaviour
 
 		ChangeAlpha(Color.white);
 
-		if(Parent.Type == LayerObject.ENEMY)
+		if(Parent.Type == LayerObject.TYPE_ENEMY)
 		{
 			transform.localPosition = GameSettings.ENEMY_POSITION;
 		}
-		else if(Parent.Type == LayerObject.BOSS)
+		else if(Parent.Type == LayerObject.TYPE_BOSS)
 		{
 			transform.localPosition = GameSettings.BOSS_POSITION;
 		}
@@ -316,7 +316,7 @@ public class SubLayerObject : MonoBehaviour
 	{
 		if(Parent != null)
 		{
-			if(Parent.Type == LayerObject.ENEMY || Parent.Type == LayerObject.BOSS)
+			if(Parent.Type == LayerObject.TYPE_ENEMY || Parent.Type == LayerObject.TYPE_BOSS)
 			{
 				Enemy.ChangeAlpha(iColor);
 			}
@@ -334,7 +334,7 @@ public class SubLayerObject : MonoBehaviour
 	{
 		if(!Parent.GetIsBlank())
 		{
-			if(Parent.Type == LayerObject.ENEMY || Parent.Type == LayerObject.BOSS)
+			if(Parent.Type == LayerObject.TYPE_ENEMY || Parent.Type == LayerObject.TYPE_BOSS)
 			{
 				Enemy.ChangeActive(iIsActive);
 			}

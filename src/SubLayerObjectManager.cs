@@ -31,8 +31,8 @@ public class SubLayerObjectManager : MonoBehaviour
 	{
 		// 必要数字だけ前もっていくつか生成しておく、ブロックの生成時にはここのオブジェクトを持ってきて初期化して対応する
 	
-		SubLayerObjects = new SubLayerObject[LayerObject.TYPECOUNTS][];
-		for(int i = 0; i < LayerObject.TYPECOUNTS; i++)
+		SubLayerObjects = new SubLayerObject[LayerObject.MAX_TYPE][];
+		for(int i = 0; i < LayerObject.MAX_TYPE; i++)
 		{
 			SubLayerObjects[i] = new SubLayerObject[GameSettings.MAX_BLOCK_COUNT];
 			for(int j = 0; j < GameSettings.DEFAULT_LAYEROBJECT_COUNTS[i]; j++)
@@ -165,9 +165,9 @@ public class SubLayerObjectManager : MonoBehaviour
 		int CurrentShimobeType = ShimobeManager.Instance.GetCurrentShimobeType();
 		for(int i = 0; i < GameSettings.MAX_BLOCK_COUNT; i++)
 		{
-			if(SubLayerObjects[LayerObject.ENEMY][i] != null && SubLayerObjects[LayerObject.ENEMY][i].IsActive)
+			if(SubLayerObjects[LayerObject.TYPE_ENEMY][i] != null && SubLayerObjects[LayerObject.TYPE_ENEMY][i].IsActive)
 			{
-				LayerObject _layerObject = SubLayerObjects[LayerObject.ENEMY][i].GetLayerObject();
+				LayerObject _layerObject = SubLayerObjects[LayerObject.TYPE_ENEMY][i].GetLayerObject();
 				if(_layerObject != null)
 				{
 					Enemy _enemy = _layerObject.GetEnemy();
@@ -176,14 +176,14 @@ public class SubLayerObjectManager : MonoBehaviour
 						int TargetType = _enemy.EnemyType;
 						AttackManager.HIT_TYPE ResultType = AttackManager.GetHitType(CurrentShimobeType, TargetType);
 
-						SubLayerObjects[LayerObject.ENEMY][i].SetMatchType(ResultType);
+						SubLayerObjects[LayerObject.TYPE_ENEMY][i].SetMatchType(ResultType);
 					}
 				}
 			}
 			
-			if(SubLayerObjects[LayerObject.BOSS][i] != null && SubLayerObjects[LayerObject.BOSS][i].IsActive)
+			if(SubLayerObjects[LayerObject.TYPE_BOSS][i] != null && SubLayerObjects[LayerObject.TYPE_BOSS][i].IsActive)
 			{
-				LayerObject _layerObject = SubLayerObjects[LayerObject.BOSS][i].GetLayerObject();
+				LayerObject _layerObject = SubLayerObjects[LayerObject.TYPE_BOSS][i].GetLayerObject();
 				if(_layerObject != null)
 				{
 					Enemy _enemy = _layerObject.GetEnemy();
@@ -192,7 +192,7 @@ public class SubLayerObjectManager : MonoBehaviour
 						int TargetType = _enemy.EnemyType;
 						AttackManager.HIT_TYPE ResultType = AttackManager.GetHitType(CurrentShimobeType, TargetType);
 						
-						SubLayerObjects[LayerObject.BOSS][i].SetMatchType(ResultType);
+						SubLayerObjects[LayerObject.TYPE_BOSS][i].SetMatchType(ResultType);
 					}
 				}
 			}

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Master;
-using Wizard;
 
 /// <summary>
 /// サポーター画面クラス
@@ -78,7 +76,7 @@ public class SupporterScene : BaseScene, APIBase.IAPIBaseEventHandler
 			List<Reward> gotItemList = new List<Reward>();
 			// The reward amount is the number of users the energy was sent to, using the energy
 			// item's id.
-			Reward reward = new Reward(Reward.REWARD_TYPE.ITEM, ItemMaster.GetEnergyItem().itemId, EnergySendData.EnergySendResponse.sentUids.Length);
+			Reward reward = new Reward(Types.ITEMTYPE_ITEM, ItemMaster.GetEnergyItem().itemId, EnergySendData.EnergySendResponse.sentUids.Length);
 			gotItemList.Add(reward);
 			GotItemDialog.Show(gotItemList);
 		}

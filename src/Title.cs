@@ -394,7 +394,7 @@ public class Title : MonoBehaviour, APIBase.IAPIBaseEventHandler
                 ShowDebugTime("APIEventSchedule");
 				if (APIInfo.Named)
 				{
-					APIEventRanking.Exec(this);
+					APIEventRanking.Exec(this, 0);
 				}
 				else
 				{
@@ -669,7 +669,7 @@ public class Title : MonoBehaviour, APIBase.IAPIBaseEventHandler
 
     public void OnCacheClear()
     {
-        SGUtils.ClearCache();
+        WWWUtils.ClearCache();
     }
 
     public void OnPressSenderIp()

@@ -174,7 +174,7 @@ public class UFOAndIxsavel : MonoBehaviour
 	/// <summary>
 	/// Opt1 and Opt2 are only read for WaveNormalShow, as the current and total wave numbers.
 	/// </summary>
-	public void ShowAnimation(string iType, OnShownAnimation iOnShownAnimation, int iOpt1 = 0, int iOpt2 = 0)
+	public void ShowAnimation(string iType, OnShownAnimation iOnShownAnimation = null, int iOpt1 = 0, int iOpt2 = 0)
 	{
 		ANIMATION_DATA animation_data = new ANIMATION_DATA();
 		animation_data.Type = iType;

@@ -360,12 +360,12 @@ public class URLs
 	
 	public static string GetLargeResourceURLByReward( Reward iReward )
 	{
-		if(iReward.type == Def.REWARD_TYPE.SHIMOBE)
+		if(iReward.type == Types.ITEMTYPE_SHIMOBE)
 		{
 			var resource_name = ShimobeMaster.GetShimobeResourceName( iReward.id, 0);
 			return GetShimobeTextureURL( resource_name, URLs.TEXTURE_SIZE.large);
 		}
-		else if( iReward.type == Def.REWARD_TYPE.ACCESSORY )
+		else if( iReward.type == Types.ITEMTYPE_ACCESSORY )
 		{
 			return GetAccessoryTextureURL( iReward.id.ToString(), TEXTURE_SIZE.large);
 		}

@@ -26,7 +26,7 @@ public class UseLimitBreakDialog : BaseDialog
 		UseLimitBreakDialog useLimitBreakDialog = prefab.GetComponent<UseLimitBreakDialog>();
 		useLimitBreakDialog.OnClose = iOnClose;
 		useLimitBreakDialog.MyShimobeData = iShimobeData;
-		DialogManager.Instance.Show(prefab, useAnimation: false);
+		DialogManager.Instance.Show(prefab);
 		return prefab;
 	}
 
@@ -44,7 +44,7 @@ public class UseLimitBreakDialog : BaseDialog
 		}
 
 		SGUtils.LoadIcon(this.IconObj, iData.itemCategory, iData.itemId);
-		this.HaveCount.text = SGUtils.GetHaveCountByPriceType(SystemSettings.UseItemType.ITEM_, itemId).ToString();
+		this.HaveCount.text = SGUtils.GetHaveCountByPriceType(Types.ITEMTYPE_ITEM, itemId).ToString();
 
 		int LastMaxLevel = MyShimobeData.MaxLevel;
 		// Both caps use the same MaxLevel and differ only by the plus bonus for Plus versus Plus +
@@ -71,11 +71,11 @@ public class UseLimitBreakDialog : BaseDialog
 
 			// Items are consumed first; one copy of the shimobe is added only after consumption
 			// succeeds.
-			MyStatus.status.ConsumeItem(SystemSettings.UseItemType.ITEM_, haveNum, true, delegate(bool iSuccess){
+			MyStatus.status.ConsumeItem(Types.ITEMTYPE_ITEM, haveNum, true, delegate(bool iSuccess){
 
 				NetLog.Log.d("UseLimitBreakDialog.OnSaved", iSuccess);
 				if(iSuccess){
-					AddShimobeResult = MyStatus.status.AddItem(new Reward(SystemSettings.RewardType.SHIMOBE, (int)MyShimobeData.shimobeId, 1), true, null);
+					AddShimobeResult = MyStatus.status.AddItem(new Reward(Types.ITEMTYPE_SHIMOBE, (int)MyShimobeData.shimobeId, 1), true, null);
 
 					MyStatus.status.UpdateFreeData();
 					APIUserSave.Exec("UseLimitBreakDialog", null, delegate(bool iSuccess2){

@@ -76,7 +76,7 @@ public class UserFreeData
         public bool reviewShow; //未使用
         public int opendNormalAreaCount;
         /// <summary>
-        /// 年齢確認をしたかどうか(0=未確認、1=年少者、2=成人)
+        /// 年齢確認をしたかどうか(AgeType の値)
         /// </summary>
         public int ageType;
         /// <summary>
@@ -285,6 +285,16 @@ public class UserFreeData
         Daily,
         Tower,
         Dungeon
+    }
+    /// <summary>
+    /// ageType の値。NONE=未確認、AGE_1・AGE_2=月の上限額あり（年少者）、AGE_3=上限なし
+    /// </summary>
+    public enum AgeType
+    {
+        NONE = 0,
+        AGE_1 = 1,
+        AGE_2 = 2,
+        AGE_3 = 3,
     }
 
     public struct PLAYEDDUNGEONTIME_DATA
@@ -560,7 +570,7 @@ public class UserFreeData
         return false;
     }
 
-    public static bool AddEnergyByType(EnergyKeyType iKeyType, int iAdd, bool iThinkMax)
+    public static bool AddEnergyByType(EnergyKeyType iKeyType, int iAdd, bool iThinkMax = false)
     {
         int aCurrentEnegy = GetEnergyByType(iKeyType);
         int aNewEnergy = aCurrentEnegy;

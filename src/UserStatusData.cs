@@ -58,9 +58,9 @@ public class UserStatusData
         // are dropped. The result follows master order, not server order.
         MyStatus.status.itemDataList.Clear();
         MyStatus.status.friendPoint = UserStatusResponse.friendPoint;
-        for(int i = 0; i < ItemMaster.GetItemsByType(CommonEnum.ItemType.ITEM).Length; i++) {
+        for(int i = 0; i < ItemMaster.GetItemsByType(Types.ITEMTYPE_ITEM).Length; i++) {
             for(int j = 0; j < UserStatusResponse.itemList.Count; j++) {
-                if(ItemMaster.GetItemsByType(CommonEnum.ItemType.ITEM)[i].itemId == UserStatusResponse.itemList[j].itemId) {
+                if(ItemMaster.GetItemsByType(Types.ITEMTYPE_ITEM)[i].itemId == UserStatusResponse.itemList[j].itemId) {
                     MyStatus.ItemData item = new MyStatus.ItemData();
                     item.id = UserStatusResponse.itemList[j].itemId;
                     item.num = UserStatusResponse.itemList[j].num;

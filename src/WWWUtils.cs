@@ -34,6 +34,28 @@ public partial class WWWUtils
         File.Delete(iPath);
     }
 
+    // ロードするURL。GetFiledWWWは渡されたURLからファイル名を作るので、同じファイル名になるよう変えずに返す
+    private static string CreateUrl(string iUrl)
+    {
+        return iUrl;
+    }
+
+    // 書き込み中などで他から排他的に開けない間はtrue
+    private static bool IsFileLocked(FileInfo iFile)
+    {
+        try
+        {
+            using (FileStream stream = iFile.Open(FileMode.Open, FileAccess.Read, FileShare.None))
+            {
+            }
+        }
+        catch (IOException)
+        {
+            return true;
+        }
+        return false;
+    }
+
     // 初期化
     public static void Initialize()
     {
