@@ -2,6 +2,7 @@
 // The engine stand-in fills their serialized fields with blank placeholders; no scene file, prefab or art
 // is written.
 using System;
+using System.Reflection;
 using UnityEngine;
 
 public static class Scenes
@@ -12,7 +13,7 @@ public static class Scenes
 		typeof(SoundManager), typeof(FadeManager), typeof(HeaderAndFooter), typeof(DialogManager), typeof(Scenario),
 		typeof(APIDisabler), typeof(Disabler), typeof(InputCanvas), typeof(UFOTransition), typeof(PurchaseIAB),
 		typeof(BGMManager), typeof(EnergyManager), typeof(MissionManager), typeof(SpriteResourceManager),
-		typeof(GachaEffect), typeof(VoiceManager),
+		typeof(VoiceManager),
 	};
 
 	/// <summary>GameManager and the managers of the battle, under the Loader root too.</summary>
@@ -28,6 +29,15 @@ public static class Scenes
 	public static void Register()
 	{
 		Engine.SetArrayLength(typeof(Footer), "FooterButtons", 6);
+		// The sprite sheets of the board (blocks by colour, chests, ailments, numbers ...): blank art.
+		foreach (FieldInfo field in typeof(SpriteResourceManager).GetFields())
+		{
+			if (field.FieldType.IsArray)
+			{
+				Engine.SetArrayLength(typeof(SpriteResourceManager), field.Name, 16);
+			}
+		}
+		Engine.SetArrayLength(typeof(SpriteResourceManager), "Sprites", 16);
 		Engine.RegisterScene(Loader.SCENE_LOADER, BuildLoader);
 		Engine.RegisterScene(Loader.SCENE_SPLASH, () => Engine.CreatePlaceholder("Splash", typeof(Splash)));
 		Engine.RegisterScene(Loader.SCENE_TITLE, () => Engine.CreatePlaceholder("Title", typeof(Title)));

@@ -246,6 +246,13 @@ namespace UnityEngine
 				&& type != typeof(Component) && type != typeof(Behaviour) && type != typeof(MonoBehaviour);
 		}
 
+		// A placeholder answers what the missing prefab would have held: any concrete component but a singleton's.
+		internal static bool IsPlaceholderPart(Type type)
+		{
+			return IsEngineComponent(type) || (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract
+				&& type.Assembly != typeof(Object).Assembly && !IsSingleton(type));
+		}
+
 		internal static void MakeLive(GameObject root)
 		{
 			MarkLive(root);
@@ -400,6 +407,23 @@ namespace UnityEngine
 			for (int i = before; i < go.components.Count; i++)
 			{
 				FillFields(go.components[i], go.components[i], depth, placeholders);
+				var renderer = go.components[i] as SpriteRenderer;
+				if (placeholders && renderer != null && renderer.sprite == null)
+				{
+					renderer.sprite = new Sprite();	// the missing art
+				}
+			}
+			return c;
+		}
+
+		// A part that a placeholder holds, made on first ask and woken if its object is live.
+		internal static Component AddPart(GameObject go, Type type)
+		{
+			int before = go.components.Count;
+			Component c = AddFilled(go, type, 1, true);
+			for (int i = before; i < go.components.Count && go.live && go.activeInHierarchy; i++)
+			{
+				Wake(go.components[i]);
 			}
 			return c;
 		}

@@ -108,14 +108,9 @@ namespace UnityEngine
 					return c;
 				}
 			}
-			if (placeholder && Engine.IsEngineComponent(type))
+			if (placeholder && Engine.IsPlaceholderPart(type))
 			{
-				Component c = Engine.AddInternal(this, type);
-				if (live && activeInHierarchy)
-				{
-					Engine.Wake(c);
-				}
-				return c;
+				return Engine.AddPart(this, type);
 			}
 			return null;
 		}
