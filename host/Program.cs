@@ -13,6 +13,11 @@ public static class Program
 		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER_URL")))
 		{
 			server = new GameServer.Server();
+			if (string.IsNullOrEmpty(server.StateFile))
+			{
+				// The server's users live as long as the device's data, so a second run logs in as the same player.
+				server.StateFile = Path.Combine(Application.persistentDataPath, "gameserver-state.json");
+			}
 			server.Start(0);
 			Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.BaseUrl);
 		}

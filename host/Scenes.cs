@@ -13,7 +13,7 @@ public static class Scenes
 		typeof(SoundManager), typeof(FadeManager), typeof(HeaderAndFooter), typeof(DialogManager), typeof(Scenario),
 		typeof(APIDisabler), typeof(Disabler), typeof(InputCanvas), typeof(UFOTransition), typeof(PurchaseIAB),
 		typeof(BGMManager), typeof(EnergyManager), typeof(MissionManager), typeof(SpriteResourceManager),
-		typeof(VoiceManager),
+		typeof(VoiceManager), typeof(ItemInfoUnit),
 	};
 
 	/// <summary>GameManager and the managers of the battle, under the Loader root too.</summary>
@@ -29,6 +29,8 @@ public static class Scenes
 	public static void Register()
 	{
 		Engine.SetArrayLength(typeof(Footer), "FooterButtons", 6);
+		Engine.SetArrayLength(typeof(MainScene), "CharacterUnits", 4);
+		Engine.SetArrayLength(typeof(MainScene), "ShimobeUnits", 4);
 		// The sprite sheets of the board (blocks by colour, chests, ailments, numbers ...): blank art.
 		foreach (FieldInfo field in typeof(SpriteResourceManager).GetFields())
 		{
@@ -38,6 +40,7 @@ public static class Scenes
 			}
 		}
 		Engine.SetArrayLength(typeof(SpriteResourceManager), "Sprites", 16);
+		Engine.AddPrefabPart("MainScene", typeof(MainBanner));
 		Engine.RegisterScene(Loader.SCENE_LOADER, BuildLoader);
 		Engine.RegisterScene(Loader.SCENE_SPLASH, () => Engine.CreatePlaceholder("Splash", typeof(Splash)));
 		Engine.RegisterScene(Loader.SCENE_TITLE, () => Engine.CreatePlaceholder("Title", typeof(Title)));

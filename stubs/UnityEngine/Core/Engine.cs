@@ -33,6 +33,7 @@ namespace UnityEngine
 		static readonly List<Object> destroyQueue = new List<Object>();
 		static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		static readonly Dictionary<string, Type> prefabTypes = new Dictionary<string, Type>();
+		static readonly Dictionary<string, List<Type>> prefabParts = new Dictionary<string, List<Type>>();
 		static readonly Dictionary<string, Type> typesByName = new Dictionary<string, Type>();
 		static readonly Dictionary<string, int> arrayLengths = new Dictionary<string, int>();
 		static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
@@ -46,6 +47,9 @@ namespace UnityEngine
 		public static int PendingRequests { get { return Volatile.Read(ref pending); } }
 		public static string PendingScene { get { return pendingScene; } }
 		public static bool QuitRequested { get; private set; }
+		// How many children of a numbered series ("num0", "num1" ...) a placeholder holds: code that probes a
+		// series until a name is missing stops there.
+		public static int SeriesLength { get; set; } = 8;
 		public static event Action<string> SceneLoaded;
 		public static event Action<string, string, string> RequestFinished;
 
@@ -55,6 +59,17 @@ namespace UnityEngine
 		// resourceName: the resource's last name, its whole path, or a folder ("Prefabs/Game/Particles/") whose
 		// resources carry componentType unless a class bears their own name.
 		public static void MapPrefab(string resourceName, Type componentType) { prefabTypes[resourceName] = componentType; }
+		// The prefab of that name (its last name) also holds a child carrying the part (a unit the code reaches only
+		// through the part's Instance).
+		public static void AddPrefabPart(string resourceName, Type part)
+		{
+			List<Type> parts;
+			if (!prefabParts.TryGetValue(resourceName, out parts))
+			{
+				prefabParts[resourceName] = parts = new List<Type>();
+			}
+			parts.Add(part);
+		}
 		public static void SetArrayLength(Type componentType, string fieldName, int length) { arrayLengths[componentType.FullName + "." + fieldName] = length; }
 
 		public static GameObject CreatePlaceholder(string name, params Type[] components)
@@ -85,6 +100,7 @@ namespace UnityEngine
 
 		public static void LoadFirstScene(string name)
 		{
+			RuntimeProxy.Install();
 			LoadSceneNow(name);
 			foreach (MonoBehaviour b in behaviours.ToArray())
 			{
@@ -100,15 +116,23 @@ namespace UnityEngine
 			WaitForRequests();
 			ReportRequests();
 			Time.Advance(FrameStep);
-			MonoBehaviour[] all = behaviours.ToArray();
-			foreach (MonoBehaviour b in all)
+			// Behaviours made during a Start get theirs in the same frame, as in Unity.
+			MonoBehaviour[] all;
+			bool startedAny = true;
+			while (startedAny)
 			{
-				if (!b.destroyed && !b.started && b.isActiveAndEnabled)
+				startedAny = false;
+				foreach (MonoBehaviour b in behaviours.ToArray())
 				{
-					b.started = true;
-					Send(b, "Start");
+					if (!b.destroyed && !b.started && b.isActiveAndEnabled)
+					{
+						b.started = true;
+						startedAny = true;
+						Send(b, "Start");
+					}
 				}
 			}
+			all = behaviours.ToArray();
 			CallAll(all, "FixedUpdate");
 			CallAll(all, "Update");
 			RunCoroutines(false);
@@ -167,6 +191,7 @@ namespace UnityEngine
 			destroyQueue.Clear();
 			scenes.Clear();
 			prefabTypes.Clear();
+			prefabParts.Clear();
 			arrayLengths.Clear();
 			resources.Clear();
 			pendingScene = null;
@@ -244,6 +269,17 @@ namespace UnityEngine
 		{
 			return type.Assembly == typeof(Object).Assembly && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract
 				&& type != typeof(Component) && type != typeof(Behaviour) && type != typeof(MonoBehaviour);
+		}
+
+		internal static bool BeyondSeries(string name)
+		{
+			int i = name.Length;
+			while (i > 0 && char.IsDigit(name[i - 1]))
+			{
+				i--;
+			}
+			int index;
+			return i < name.Length && int.TryParse(name.Substring(i), out index) && index >= SeriesLength;
 		}
 
 		// A placeholder answers what the missing prefab would have held: any concrete component but a singleton's.
@@ -545,8 +581,10 @@ namespace UnityEngine
 			{
 				return placeholders && depth < MaxDepth ? Placeholder(owner, ft, name, depth) : null;
 			}
-			if (ft.IsClass && !ft.IsAbstract && depth < MaxDepth && ft.Assembly != typeof(object).Assembly && !typeof(Delegate).IsAssignableFrom(ft)
-				&& (ft.IsDefined(typeof(SerializableAttribute), false) || ft.Assembly == typeof(Object).Assembly) && ft.GetConstructor(Type.EmptyTypes) != null)
+			bool serializableStruct = ft.IsValueType && !ft.IsPrimitive && !ft.IsEnum && ft.IsDefined(typeof(SerializableAttribute), false);
+			if ((serializableStruct || (ft.IsClass && !ft.IsAbstract && ft.GetConstructor(Type.EmptyTypes) != null)) && depth < MaxDepth
+				&& ft.Assembly != typeof(object).Assembly && !typeof(Delegate).IsAssignableFrom(ft)
+				&& (ft.IsDefined(typeof(SerializableAttribute), false) || ft.Assembly == typeof(Object).Assembly))
 			{
 				object o = Activator.CreateInstance(ft);
 				if (ft.Assembly != typeof(Object).Assembly)
@@ -1028,6 +1066,14 @@ namespace UnityEngine
 				if (ct != null)
 				{
 					AddFilled(prefab, ct, 0, true);
+				}
+				List<Type> parts;
+				if (prefabParts.TryGetValue(last, out parts))
+				{
+					foreach (Type part in parts)
+					{
+						NewChildWith(prefab, part.Name, part, 1);
+					}
 				}
 				result = type == typeof(GameObject) ? prefab : prefab.GetComponent(type);
 			}

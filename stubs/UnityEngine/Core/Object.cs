@@ -220,7 +220,10 @@ namespace UnityEngine
 				}
 				return true;
 			}
-			if (type.IsValueType)
+			Type vt = v.GetType();
+			bool gameStruct = vt.IsValueType && vt.Assembly != typeof(Object).Assembly && vt.Assembly != typeof(object).Assembly
+				&& vt.IsDefined(typeof(SerializableAttribute), false);
+			if (type.IsValueType && !gameStruct)
 			{
 				return true;
 			}
@@ -242,7 +245,6 @@ namespace UnityEngine
 				result = copy;
 				return true;
 			}
-			Type vt = v.GetType();
 			if (vt.Assembly == typeof(object).Assembly && !(vt.IsGenericType && vt.GetGenericTypeDefinition() == typeof(List<>)))
 			{
 				return false;

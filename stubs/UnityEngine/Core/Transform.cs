@@ -160,7 +160,7 @@ namespace UnityEngine
 				}
 				if (next == null)
 				{
-					if (!t.gameObject.placeholder)
+					if (!t.gameObject.placeholder || Engine.BeyondSeries(part))
 					{
 						return null;
 					}

@@ -136,7 +136,7 @@ namespace UnityEngine
 		}
 
 		// The code's own hosts go to GAME_SERVER_URL (path and query kept); only this machine is ever reached.
-		static Uri Redirect(Uri uri)
+		internal static Uri Redirect(Uri uri)
 		{
 			string setting = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
 			if (Array.IndexOf(serverHosts, uri.Host) >= 0)
