@@ -48,6 +48,12 @@ public static class Program
 			}
 		}
 		Console.WriteLine("host: stopped after " + frame + " frames" + (touch.Ended ? "" : " (frame limit)") + "; scene " + Application.loadedLevelName);
+		if (Loader.Instance != null && Loader.Instance.IsLogin)
+		{
+			MyStatus status = MyStatus.status;
+			Console.WriteLine("host: logged in as uid " + (long)status.uid + " \"" + UserStatusData.UserStatusResponse.userName + "\", rank " + status.userRank
+				+ ", coin " + status.coin + ", gem " + status.totalGem + ", energy " + status.energy + ", friend points " + status.friendPoint);
+		}
 		Engine.Quit();
 		if (server != null)
 		{

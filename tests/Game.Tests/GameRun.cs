@@ -1,0 +1,70 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Runs the game as a user does: the host program (the start) with taps on standard input, against the game
+	/// server stand-in it starts, on a device data folder of the test's own.
+	/// </summary>
+	public sealed class GameRun
+	{
+		public string DataPath { get; }
+		public string Output { get; private set; }
+
+		public GameRun()
+		{
+			DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(DataPath);
+		}
+
+		/// <summary>Starts the game from its first scene, taps the given lines and returns what the run printed.</summary>
+		public string Play(params string[] taps)
+		{
+			var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\"")
+			{
+				RedirectStandardInput = true,
+				RedirectStandardOutput = true,
+				RedirectStandardError = true,
+				WorkingDirectory = AppContext.BaseDirectory,
+			};
+			start.Environment["UNITY_PERSISTENT_DATA_PATH"] = DataPath;
+			start.Environment["GAME_SERVER_URL"] = "";
+			start.Environment["HOST_MAX_FRAMES"] = "20000";
+			using (Process host = Process.Start(start))
+			{
+				var error = host.StandardError.ReadToEndAsync();
+				foreach (string tap in taps)
+				{
+					host.StandardInput.WriteLine(tap);
+				}
+				host.StandardInput.Close();
+				Output = host.StandardOutput.ReadToEnd() + error.Result;
+				host.WaitForExit();
+			}
+			return Output;
+		}
+
+		/// <summary>The API paths requested, in order ("user/status", ...).</summary>
+		public string[] Requests()
+		{
+			const string api = "https://api.game.example/v1/";
+			return Output.Split('\n').Where(l => l.StartsWith("request: POST " + api))
+				.Select(l => l.Substring(("request: POST " + api).Length).Split(' ')[0]).ToArray();
+		}
+
+		/// <summary>The server's saved state: its users with their status and free data.</summary>
+		public string ServerState()
+		{
+			return File.ReadAllText(Path.Combine(DataPath, "gameserver-state.json"));
+		}
+
+		public static readonly string[] NewPlayer =
+		{
+			"tap Title.OnMain", "tap Title.OnPressNew", "tap QueryDialog.OnPressOK",
+			"when InputCanvas.isShow", "type InputCanvas.inputField Taro", "tap InputCanvas.OnOK", "wait MainScene",
+		};
+	}
+}
