@@ -23,7 +23,7 @@ public static class Scenes
 		typeof(GotChestManager), typeof(GotFeverManager), typeof(GotHealManager), typeof(LaserManager),
 		typeof(LayerObjectManager), typeof(MagicManager), typeof(NumberSpriteComboManager),
 		typeof(NumberSpriteDamageAndHealManager), typeof(ParticleManager), typeof(ShimobeManager),
-		typeof(SubLayerObjectManager), typeof(WaveManager),
+		typeof(SubLayerObjectManager), typeof(WaveManager), typeof(ResultScreen),
 	};
 
 	public static void Register()

@@ -233,6 +233,16 @@ public partial class Server
 				user.Uuid = Str(d, "uuid");
 				user.UserId = Str(d, "userId");
 				user.UserName = Str(d, "userName");
+				// The default user is a player past the first tutorial: its freeData takes the entries given.
+				if (d["freeData"] is JsonObject played)
+				{
+					JsonObject free = JsonNode.Parse(user.FreeData) as JsonObject;
+					foreach (KeyValuePair<string, JsonNode> entry in played)
+					{
+						free[entry.Key] = entry.Value == null ? null : entry.Value.DeepClone();
+					}
+					user.FreeData = free.ToJsonString();
+				}
 			}
 			if (config["bots"] is JsonArray bots)
 			{

@@ -20,6 +20,17 @@ namespace Game.Tests
 			Directory.CreateDirectory(DataPath);
 		}
 
+		/// <summary>
+		/// Puts the account of the server's default player (past the first tutorial) on this device, as a device
+		/// that has played before holds it: its uuid and friend code in PlayerPrefs.
+		/// </summary>
+		public GameRun AsDefaultPlayer()
+		{
+			File.WriteAllText(Path.Combine(DataPath, "PlayerPrefs.json"),
+				"{\"pro_uuid\":[\"string\",\"00000000-0000-4000-8000-000000000001\"],\"pro_friendCode\":[\"string\",\"100000001\"]}");
+			return this;
+		}
+
 		/// <summary>Starts the game from its first scene, taps the given lines and returns what the run printed.</summary>
 		public string Play(params string[] taps)
 		{
