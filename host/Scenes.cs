@@ -10,20 +10,45 @@ public static class Scenes
 	/// <summary>The singletons that live under the Loader root, so they survive every LoadLevel.</summary>
 	static readonly Type[] LoaderSingletons =
 	{
-		typeof(SoundManager), typeof(FadeManager), typeof(HeaderAndFooter), typeof(DialogManager), typeof(Scenario),
-		typeof(APIDisabler), typeof(Disabler), typeof(InputCanvas), typeof(UFOTransition), typeof(PurchaseIAB),
-		typeof(BGMManager), typeof(EnergyManager), typeof(MissionManager), typeof(SpriteResourceManager),
-		typeof(VoiceManager), typeof(ItemInfoUnit),
+		typeof(SoundManager),
+		typeof(FadeManager),
+		typeof(HeaderAndFooter),
+		typeof(DialogManager),
+		typeof(Scenario),
+		typeof(APIDisabler),
+		typeof(Disabler),
+		typeof(InputCanvas),
+		typeof(UFOTransition),
+		typeof(PurchaseIAB),
+		typeof(BGMManager),
+		typeof(EnergyManager),
+		typeof(MissionManager),
+		typeof(SpriteResourceManager),
+		typeof(VoiceManager),
+		typeof(ItemInfoUnit),
 	};
 
 	/// <summary>GameManager and the managers of the battle, under the Loader root too.</summary>
 	static readonly Type[] GameManagers =
 	{
-		typeof(GameManager), typeof(ArrowManager), typeof(AttackManager), typeof(ColorBlockManager), typeof(FeverManager),
-		typeof(GotChestManager), typeof(GotFeverManager), typeof(GotHealManager), typeof(LaserManager),
-		typeof(LayerObjectManager), typeof(MagicManager), typeof(NumberSpriteComboManager),
-		typeof(NumberSpriteDamageAndHealManager), typeof(ParticleManager), typeof(ShimobeManager),
-		typeof(SubLayerObjectManager), typeof(WaveManager), typeof(ResultScreen),
+		typeof(GameManager),
+		typeof(ArrowManager),
+		typeof(AttackManager),
+		typeof(ColorBlockManager),
+		typeof(FeverManager),
+		typeof(GotChestManager),
+		typeof(GotFeverManager),
+		typeof(GotHealManager),
+		typeof(LaserManager),
+		typeof(LayerObjectManager),
+		typeof(MagicManager),
+		typeof(NumberSpriteComboManager),
+		typeof(NumberSpriteDamageAndHealManager),
+		typeof(ParticleManager),
+		typeof(ShimobeManager),
+		typeof(SubLayerObjectManager),
+		typeof(WaveManager),
+		typeof(ResultScreen),
 	};
 
 	public static void Register()
