@@ -170,6 +170,11 @@ namespace UnityEngine
 					}
 				}
 			}
+			// The missing prefab held it above: a placeholder answers with one made on itself.
+			if (placeholder && Engine.IsPlaceholderPart(typeof(T)))
+			{
+				return (T)(object)Engine.AddPart(this, typeof(T));
+			}
 			return default(T);
 		}
 
