@@ -1,0 +1,105 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.Json;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class GachaTests
+	{
+		/// <summary>The gem gacha as a player draws it: the footer's gacha tab, a draw, the reveal, then a draw without gems.</summary>
+		public static readonly string[] DrawTaps =
+		{
+			"tap Title.OnMain", "wait MainScene", "frames 600", "tap DailyBonusDialog.OnPressClose",
+			"tap Footer.SelectButton 3", "wait GachaUnit", "tap GachaUnit.OnPressTurnGacha 0",
+			// The reveal's animation events (no animation clip exists) and the player's taps on it.
+			"tap GachaEffect.OnEndStartAnimation", "tap GachaEffect.OnPressScene", "tap GachaEffect.OnPressSkipButton",
+			"tap GachaEffect.OnPressScene", "tap GachaEffect.OnEndHideAnimation",
+			"tap GachaUnit.OnPressTurnGacha 0", "wait ItemPurchaseConfirmDialog",
+		};
+
+		[Fact]
+		public void DrawAddsTheDrawnMinionAndSavesItAndADrawWithoutGemsIsRefused()
+		{
+			var run = new GameRun().AsDefaultPlayer();
+			string output = run.Play(DrawTaps);
+			string[] requests = run.Requests().SkipWhile(r => r != "gacha/draw").ToArray();
+			Assert.DoesNotContain("Exception", output);
+			Assert.Equal(1, requests.Count(r => r == "gacha/draw"));
+			Assert.Contains("user/save", requests);
+			Assert.Contains("touch: ItemPurchaseConfirmDialog is live", output);
+
+			JsonElement user = JsonDocument.Parse(run.ServerState()).RootElement.GetProperty("Users")[0];
+			Assert.Equal(0, user.GetProperty("TotalGem").GetInt32());
+			Assert.Equal(1, user.GetProperty("GachaDrawn").GetProperty("1").GetInt32());
+			JsonElement box = JsonDocument.Parse(user.GetProperty("FreeData").GetString()).RootElement.GetProperty("shimobe");
+			int[] ids = box.EnumerateArray().Select(s => s.GetProperty("id").GetInt32()).ToArray();
+			Assert.Equal(5, ids.Length);
+			Assert.Contains(ids[4], new[] { 2003, 2002, 2001, 1005, 1006, 3001 });
+		}
+
+		static readonly object masters = LoadMasters();
+
+		static object LoadMasters()
+		{
+			string data = Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "data");
+			SystemSettings.Initialize(File.ReadAllText(Path.Combine(data, "res_json_v2_systemSettings.json")));
+			ShimobeMaster.Initialize(File.ReadAllText(Path.Combine(data, "res_json_v2_shimobeMaster.json")));
+			ShimobeRankMasterData.Initialize(File.ReadAllText(Path.Combine(data, "res_json_v2_shimobeRankMaster.json")));
+			UserFreeData.freeData = new UserFreeData.FreeData { shimobe = new UserFreeData.Shimobe[0] };
+			return null;
+		}
+
+		static ShimobeData.AddShimobeResult AddShimobe(MyStatus status, int id)
+		{
+			MethodInfo add = typeof(MyStatus).GetMethod("AddShimobe", BindingFlags.NonPublic | BindingFlags.Instance);
+			return (ShimobeData.AddShimobeResult)add.Invoke(status, new object[] { id });
+		}
+
+		/// <summary>A drawn minion is new the first time, a duplicate raises its plus level, and past the rarity's
+		/// plus cap it is reported as over (the draw then gives the conversion item instead).</summary>
+		[Fact]
+		public void DrawnMinionIsNewThenDuplicateRaisesPlusThenOverTheCap()
+		{
+			Assert.Null(masters);
+			var status = new MyStatus();
+			ShimobeData.AddShimobeResult first = AddShimobe(status, 1001);
+			Assert.True(first.isNew);
+			Assert.Single(status.userShimobeData);
+
+			ShimobeData.AddShimobeResult second = AddShimobe(status, 1001);
+			Assert.False(second.isNew);
+			Assert.Equal(second.beforePlus + 1, second.afterPlus);
+			Assert.False(second.isPlusLevelOver);
+			Assert.Single(status.userShimobeData);
+
+			int cap = ShimobeRankMasterData.GetMaxPlus(ShimobeMaster.GetShimobeDataById(1002).rarity);
+			var full = new ShimobeData();
+			full.Init(1002, 0, cap, 0);
+			status.userShimobeData.Add(full);
+			ShimobeData.AddShimobeResult over = AddShimobe(status, 1002);
+			Assert.True(over.isPlusLevelOver);
+			Assert.Equal(cap, over.afterPlus);
+		}
+
+		/// <summary>A draw goes ahead only when the player holds the price in the gacha's currency.</summary>
+		[Theory]
+		[InlineData(Types.ITEMTYPE_COIN, 1000, true)]
+		[InlineData(Types.ITEMTYPE_COIN, 1001, false)]
+		[InlineData(Types.ITEMTYPE_GEM, 50, true)]
+		[InlineData(Types.ITEMTYPE_GEM, 51, false)]
+		[InlineData(Types.ITEMTYPE_FRIENDPOINT, 100, true)]
+		[InlineData(Types.ITEMTYPE_FRIENDPOINT, 101, false)]
+		public void DrawNeedsThePriceInTheGachasCurrency(int type, int price, bool enough)
+		{
+			// The held amounts as user/status left them (the setters also redraw the header).
+			foreach (var (field, value) in new[] { ("coin_", 1000), ("totalGem_", 50), ("friendPoint_", 100) })
+			{
+				typeof(MyStatus).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(MyStatus.status, (CodeStage.AntiCheat.ObscuredTypes.ObscuredInt)value);
+			}
+			Assert.Equal(enough, SGUtils.GetIsEnoughPrice(type, price));
+		}
+	}
+}
