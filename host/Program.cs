@@ -34,6 +34,11 @@ public static class Program
 		Engine.SceneLoaded += name => Console.WriteLine("scene: " + name);
 		Engine.RequestFinished += (request, status, error) => Console.WriteLine("request: " + ShortUrl(request) + " -> " + status + (string.IsNullOrEmpty(error) ? "" : " (" + error + ")"));
 
+		// The device's store (the billing stand-in) sells the game's products at the prices of its own catalogue.
+		Prime31.GoogleIAB.SkuPrices["gem_100"] = "¥120";
+		Prime31.GoogleIAB.SkuPrices["gem_600"] = "¥600";
+		Prime31.GoogleIAB.SkuPrices["package_beginner"] = "¥120";
+		Prime31.GoogleIAB.SkuPrices["package_weekly"] = "¥360";
 		var touch = new Touch(Console.In);
 		Scenes.Register();
 		Engine.LoadFirstScene(Loader.SCENE_LOADER);
