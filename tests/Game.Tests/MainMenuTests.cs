@@ -34,15 +34,22 @@ namespace Game.Tests
 			Assert.Contains("\"Hanako\", rank 1, coin 9000, gem 210", output);
 			Assert.Contains("\"Coin\":9000", state);
 
-			// The next day: the sheet advances, news and the once-per-account pickup are not shown again.
-			File.WriteAllText(Path.Combine(run.DataPath, "gameserver-state.json"), Regex.Replace(state, "\"(DailyNext|BeginnerNext)\":\\d+", "\"$1\":0"));
+			// The next day, back after weeks away: the sheets advance and the replay bonus is given; news and the
+			// once-per-account pickup are not shown again.
+			File.WriteAllText(Path.Combine(run.DataPath, "gameserver-state.json"),
+				Regex.Replace(state, "\"(DailyNext|BeginnerNext|LimitedNext|LastAccess)\":\\d+", "\"$1\":0"));
 			string next = run.Play("tap Title.OnMain", "wait MainScene", "tap DailyBonusDialog.OnPressClose",
-				"tap BeginnerBonusDialog.OnPressClose", "frames 200");
+				"tap LimitedLoginBonusDialog.OnPressClose", "tap BeginnerBonusDialog.OnPressClose", "wait MessageReceiveDialog",
+				"tap MessageReceiveDialog.OnPressCloseDialog", "frames 200");
 			Assert.DoesNotContain("Exception", next);
+			Assert.Contains("user/replaybonus", run.Requests());
 			Assert.DoesNotContain("NewsScene is live", next);
 			Assert.DoesNotContain("PickupDialog", next);
-			Assert.Contains("\"DailyDay\":2", run.ServerState());
-			Assert.Contains("\"BeginnerPointer\":2", run.ServerState());
+			state = run.ServerState();
+			Assert.Contains("\"DailyDay\":2", state);
+			Assert.Contains("\"LimitedPointer\":2", state);
+			Assert.Contains("\"BeginnerPointer\":2", state);
+			Assert.Contains("\"title\":\"おかえりなさい\"", Regex.Unescape(state));
 		}
 
 		static BannerData.Banner Banner(int id, long start, long end, bool hidden = false, int[] week = null, int autopickup = 0)
