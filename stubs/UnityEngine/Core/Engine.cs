@@ -615,7 +615,8 @@ namespace UnityEngine
 			{
 				foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
 				{
-					if (t != null && t != typeof(Transform) && t != typeof(RectTransform) && t.IsAssignableFrom(other))
+					// Engine parts (Image, Transform ...) stand on many objects: only the game's own pair is joined.
+					if (t != null && t.Assembly != typeof(Object).Assembly && t.IsAssignableFrom(other))
 					{
 						return true;
 					}
