@@ -50,6 +50,13 @@ namespace Game.Tests
 			Assert.Contains("\"LimitedPointer\":2", state);
 			Assert.Contains("\"BeginnerPointer\":2", state);
 			Assert.Contains("\"title\":\"おかえりなさい\"", Regex.Unescape(state));
+
+			// A new player who leaves the name empty is asked again; skipping saves the default name.
+			var fresh = new GameRun();
+			string named = fresh.Play("tap Title.OnMain", "tap Title.OnPressNew", "tap QueryDialog.OnPressOK", "when InputCanvas.isShow",
+				"type InputCanvas.inputField", "tap InputCanvas.OnOK", "when InputCanvas.isShow", "tap InputCanvas.OnCancel", "wait MainScene");
+			Assert.Equal(1, fresh.Requests().Count(r => r == "user/username/save"));
+			Assert.Contains("\"名無しさん\", rank 1", named);
 		}
 
 		static BannerData.Banner Banner(int id, long start, long end, bool hidden = false, int[] week = null, int autopickup = 0)
