@@ -34,13 +34,14 @@ namespace Game.Tests
 			Assert.Contains("\"Hanako\", rank 1, coin 9000, gem 210", output);
 			Assert.Contains("\"Coin\":9000", state);
 
-			// The next day, back after weeks away: the sheets advance and the replay bonus is given; news and the
-			// once-per-account pickup are not shown again.
+			// The next day, back after weeks away and placed in the last event: the sheets advance, the replay bonus is
+			// given and the event's result is shown; news and the once-per-account pickup are not shown again.
 			File.WriteAllText(Path.Combine(run.DataPath, "gameserver-state.json"),
-				Regex.Replace(state, "\"(DailyNext|BeginnerNext|LimitedNext|LastAccess)\":\\d+", "\"$1\":0"));
+				Regex.Replace(state, "\"(DailyNext|BeginnerNext|LimitedNext|LastAccess)\":\\d+", "\"$1\":0")
+					.Replace("\"EventPoints\":{}", "\"EventPoints\":{\"100000\":500}"));
 			string next = run.Play("tap Title.OnMain", "wait MainScene", "tap DailyBonusDialog.OnPressClose",
 				"tap LimitedLoginBonusDialog.OnPressClose", "tap BeginnerBonusDialog.OnPressClose", "wait MessageReceiveDialog",
-				"tap MessageReceiveDialog.OnPressCloseDialog", "frames 200");
+				"tap MessageReceiveDialog.OnPressCloseDialog", "wait RankingResultDialog", "tap RankingResultDialog.OnPressClose", "frames 200");
 			Assert.DoesNotContain("Exception", next);
 			Assert.Contains("user/replaybonus", run.Requests());
 			Assert.DoesNotContain("NewsScene is live", next);
@@ -49,6 +50,7 @@ namespace Game.Tests
 			Assert.Contains("\"DailyDay\":2", state);
 			Assert.Contains("\"LimitedPointer\":2", state);
 			Assert.Contains("\"BeginnerPointer\":2", state);
+			Assert.Contains("eventId\\\":\\\"100000\\\"", state);	// the last event's result, seen once
 			Assert.Contains("\"title\":\"おかえりなさい\"", Regex.Unescape(state));
 
 			// A new player who leaves the name empty is asked again; skipping saves the default name.
