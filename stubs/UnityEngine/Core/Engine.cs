@@ -609,6 +609,22 @@ namespace UnityEngine
 			return null;
 		}
 
+		static bool Requires(Type type, Type other)
+		{
+			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
+			{
+				foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+				{
+					// Engine parts (Image, Transform ...) stand on many objects: only the game's own pair is joined.
+					if (t != null && t.Assembly != typeof(Object).Assembly && t.IsAssignableFrom(other))
+					{
+						return true;
+					}
+				}
+			}
+			return false;
+		}
+
 		// The parts that the host's table gives the placeholder of this field under the owner's ancestors.
 		static GameObject WithFieldParts(Component owner, string name, GameObject go)
 		{
@@ -628,29 +644,6 @@ namespace UnityEngine
 				}
 			}
 			return go;
-		}
-
-		// The object of a component that the owner's fields already hold and that type requires (not a Transform).
-		static GameObject RequiredHolder(Component owner, Type type)
-		{
-			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-			{
-				foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-				{
-					for (Type o = owner.GetType(); t != null && !typeof(Transform).IsAssignableFrom(t) && o != null && o != typeof(MonoBehaviour); o = o.BaseType)
-					{
-						foreach (FieldInfo f in o.GetFields(AllInstance))
-						{
-							var held = IsSerialized(f) ? f.GetValue(owner) as Component : null;
-							if (held != null && t.IsInstanceOfType(held) && held.gameObject != owner.gameObject)
-							{
-								return held.gameObject;
-							}
-						}
-					}
-				}
-			}
-			return null;
 		}
 
 		static object Placeholder(Component owner, Type ft, string name, int depth)
@@ -694,11 +687,21 @@ namespace UnityEngine
 						}
 					}
 				}
-				// A part that needs another (RequireComponent) sits where the owner already holds that one (a list's controller on the list).
-				GameObject holder = RequiredHolder(owner, ft);
-				if (holder != null)
+				// A component that requires another (a list's controller and the list) shares the object made for it.
+				foreach (Transform child in owner.transform.children.ToArray())
 				{
-					return AddPart(holder, ft);
+					foreach (Component c in child.gameObject.components.ToArray())
+					{
+						if (child.gameObject.placeholder && (Requires(ft, c.GetType()) || Requires(c.GetType(), ft)))
+						{
+							Component shared = AddFilled(child.gameObject, ft, depth + 1, true);
+							if (child.gameObject.live && child.gameObject.activeInHierarchy)
+							{
+								Wake(shared);
+							}
+							return shared;
+						}
+					}
 				}
 				return NewChildWith(owner.gameObject, name, ft, depth + 1);
 			}
