@@ -27,6 +27,7 @@ public static class Scenes
 		typeof(VoiceManager),
 		typeof(ItemInfoUnit),
 		typeof(DialogFireworks),
+		typeof(CameraForWorldPosition),
 	};
 
 	/// <summary>GameManager and the managers of the battle, under the Loader root too.</summary>
@@ -75,6 +76,29 @@ public static class Scenes
 		Engine.AddFieldPart(typeof(BeginnerBonusDialog), "itemBase", typeof(BeginnerBonusUnit));
 		Engine.SetArrayLength(typeof(BeginnerBonusUnit), "item", 4);
 		Engine.AddFieldPart(typeof(NewsScene), "itemBase", typeof(NewsUnit));
+		// Accessories, item box and item exchange: their lists' rows and the accessory slots of the screens.
+		Engine.AddFieldPart(typeof(AccessoryScene), "itemBase", typeof(AccessoryLineUnit));
+		Engine.SetArrayLength(typeof(AccessoryLineUnit), "AccessoryUnits", 5);
+		Engine.AddFieldPart(typeof(AccessoryReinforceScene), "itemBase", typeof(AccessoryLineUnitForReinforce));
+		Engine.SetArrayLength(typeof(AccessoryLineUnitForReinforce), "AccessoryUnits", 5);
+		Engine.SetArrayLength(typeof(AccessoryReinforceScene), "MaterialAccessories", 4);
+		Engine.AddFieldPart(typeof(AccessoryEquipScene), "itemBase", typeof(AccessoryLineUnitForEquip));
+		Engine.SetArrayLength(typeof(AccessoryLineUnitForEquip), "AccessoryUnits", 5);
+		Engine.SetArrayLength(typeof(AccessoryEquipScene), "AccessoryUnits", 3);
+		Engine.SetArrayLength(typeof(CharacterDetailScene), "AccessoryUnits", 3);
+		Engine.SetArrayLength(typeof(ReinforceEffect), "Materials", 4);
+		Engine.SetArrayLength(typeof(AccessorySortDialog), "FilterTypeButtons", 3);
+		Engine.SetArrayLength(typeof(AccessorySortDialog), "SortTypeButtons", 6);
+		Engine.SetArrayLength(typeof(AccessorySortDialog), "SortOrderButtons", 2);
+		Engine.SetArrayLength(typeof(AccessoryBoxExtensionDialog), "ExtensionButtonIcons", 2);
+		Engine.SetArrayLength(typeof(AccessoryBoxExtensionDialog), "ExtensionButtonTexts", 2);
+		Engine.SetArrayLength(typeof(AccessoryBoxExtensionDialog), "ExtensionInfos", 2);
+		Engine.SetArrayLength(typeof(AccessoryDetailScene), "MatchShimobeTypeSprites", 8);
+		Engine.SetArrayLength(typeof(AccessoryDetailScene), "MatchCharacterSprites", 8);
+		Engine.SetArrayLength(typeof(AccessoryEquipScene), "MatchCharacterSprites", 8);
+		Engine.AddFieldPart(typeof(ItemListScene), "itemBase", typeof(ItemLineUnit));
+		Engine.SetArrayLength(typeof(ItemLineUnit), "itemUnits", 5);
+		Engine.AddFieldPart(typeof(ItemExchangeScene), "itemBase", typeof(ItemExchangeUnit));
 		Engine.RegisterScene(Loader.SCENE_LOADER, BuildLoader);
 		Engine.RegisterScene(Loader.SCENE_SPLASH, () => Engine.CreatePlaceholder("Splash", typeof(Splash)));
 		Engine.RegisterScene(Loader.SCENE_TITLE, () => Engine.CreatePlaceholder("Title", typeof(Title)));

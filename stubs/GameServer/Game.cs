@@ -243,6 +243,16 @@ public partial class Server
 					}
 					user.FreeData = free.ToJsonString();
 				}
+				// ... and holds the accessories, items and empty shells given.
+				foreach (long id in Longs(d, "accessories"))
+				{
+					AddAccessory(user, (int)id, 1, user.Created);
+				}
+				foreach (JsonObject i in (d["items"] as JsonArray ?? new JsonArray()).OfType<JsonObject>())
+				{
+					user.Items.Add(new[] { Int(i, "itemId"), Int(i, "num") });
+				}
+				user.EmptyShell += Int(d, "emptyShell");
 			}
 			if (config["bots"] is JsonArray bots)
 			{
