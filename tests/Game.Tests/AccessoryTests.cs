@@ -1,0 +1,162 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Text.Json;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class AccessoryTests
+	{
+		static string Root()
+		{
+			string dir = AppContext.BaseDirectory;
+			while (!File.Exists(Path.Combine(dir, "host", "taps-accessories.txt")))
+			{
+				dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
+			}
+			return dir;
+		}
+
+		/// <summary>The masters of the job as the game loads them from data/.</summary>
+		static void LoadMasters()
+		{
+			Func<string, string> table = name => File.ReadAllText(Path.Combine(Root(), "data", "res_json_v2_" + name + ".json"));
+			AccessoryMaster.Initialize(table("accessoryMaster"));
+			AccessoryRankMasterData.Initialize(table("accessoryRankMaster"));
+			ItemExchangeMaster.Initialize(table("itemExchangeMaster"));
+			UserRankMaster.Initialize(table("userRankMaster"));
+			SystemSettings.Initialize(table("systemSettings"));
+		}
+
+		[Fact]
+		public void EquipReinforceExtendTheBoxAndExchangeShellsAsAPlayerDoes()
+		{
+			var run = new GameRun().AsDefaultPlayer();
+			string output = run.Play(File.ReadAllLines(Path.Combine(Root(), "host", "taps-accessories.txt")));
+			string[] requests = run.Requests();
+			Assert.DoesNotContain("Exception", output);
+			Assert.Contains("touch: tap ItemPurchaseConfirmDialog.OnPressClose()", output);
+			Assert.Equal(2, requests.Count(r => r == "accessory/save"));	// the reinforce, and the refused exchange of an accessory
+
+			JsonElement user = JsonDocument.Parse(run.ServerState()).RootElement.GetProperty("Users").EnumerateArray()
+				.First(u => u.GetProperty("Uid").GetInt32() == 100001);
+			JsonElement free = JsonDocument.Parse(user.GetProperty("FreeData").GetString()).RootElement;
+			string accessories = JsonDocument.Parse(user.GetProperty("AccessoryData").GetString()).RootElement.GetProperty("accessories").ToString();
+			// Equipped: the first character's first slot holds the 5102 (instance 3).
+			Assert.Equal("[[3],[],[],[]]", free.GetProperty("accessories").ToString());
+			// Reinforced: the 5101 (instance 1) took the other 5101 (50 exp, one plus) for level 1 x 10 x 1 = 10 coins.
+			Assert.Contains("{\"insId\":1,\"id\":5101,\"exp\":50,\"plus\":1,", accessories);
+			Assert.DoesNotContain("\"insId\":2", accessories);
+			Assert.Equal(2990, user.GetProperty("Coin").GetInt32());
+			// The box took 5 slots for 10 gems.
+			Assert.Equal(5, free.GetProperty("accessoryExtensionCount").GetInt32());
+			Assert.Equal(40, user.GetProperty("FreeGem").GetInt32());
+			// 5 of the 15 shells bought an energy potion; the accessory for 30 was refused with 10 left.
+			Assert.Equal(10, user.GetProperty("EmptyShell").GetInt32());
+			Assert.Equal("[[101,2],[201,3],[301,3]]", user.GetProperty("Items").ToString());
+			Assert.Equal("[[5,1]]", free.GetProperty("itemExchangeCount").ToString());
+			Assert.DoesNotContain("5103", accessories);
+		}
+
+		static UserAccessoryData.UserAccessory Accessory(int id, long exp = 0, int plus = 0)
+		{
+			return new UserAccessoryData.UserAccessory(new UserAccessoryData.Accessory { id = id, exp = exp, plus = plus });
+		}
+
+		// An AccessoryUnit holding the accessory, as the screen's slots hold one (no engine object behind it).
+		static AccessoryUnit Unit(UserAccessoryData.UserAccessory data)
+		{
+			var unit = (AccessoryUnit)RuntimeHelpers.GetUninitializedObject(typeof(AccessoryUnit));
+			typeof(AccessoryUnit).GetField("MyAccessoryData", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(unit, data);
+			return unit;
+		}
+
+		// The player's currency as the status holds it (the property's setter refreshes the dialogs and the header).
+		static void Hold(string field, int value)
+		{
+			FieldInfo f = typeof(MyStatus).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance);
+			f.SetValue(MyStatus.status, f.FieldType.GetMethod("op_Implicit", new[] { typeof(int) }).Invoke(null, new object[] { value }));
+		}
+
+		static int Call(AccessoryReinforceScene scene, string method)
+		{
+			return (int)typeof(AccessoryReinforceScene).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(scene, null);
+		}
+
+		[Theory]
+		// same id: 50 exp and one plus, level 1 -> 2; 1 x rate 10 x 1 material
+		[InlineData(5101, 0, new[] { 5101 }, 10, 50, 1, 2, 11)]
+		// another id gives no plus; rarity 2 costs 20 a level and material: 1 x 20 x 2
+		[InlineData(5102, 0, new[] { 5101, 5101 }, 40, 100, 0, 2, 33)]
+		// level 10 is rarity 1's cap: 10 x 10 x 1; the plus lifts the cap to 11
+		[InlineData(5101, 3700, new[] { 5101 }, 100, 3750, 1, 11, 20)]
+		public void ReinforceAddsTheMaterialsExpAndSameIdPlusesForLevelTimesRateTimesMaterialsCoins(int baseId, long baseExp, int[] materials,
+			int price, long exp, int plus, int level, int attack)
+		{
+			LoadMasters();
+			var scene = (AccessoryReinforceScene)RuntimeHelpers.GetUninitializedObject(typeof(AccessoryReinforceScene));
+			UserAccessoryData.UserAccessory baseAccessory = Accessory(baseId, baseExp);
+			AccessoryUnit[] slots = materials.Select(id => Unit(Accessory(id))).Concat(new[] { Unit(null) }).ToArray();
+			typeof(AccessoryReinforceScene).GetField("BaseAccessory", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(scene, Unit(baseAccessory));
+			typeof(AccessoryReinforceScene).GetField("MaterialAccessories", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(scene, slots);
+
+			Assert.Equal(price, Call(scene, "GetReinforcePrice"));
+			Result preview = baseAccessory.AddExp(Call(scene, "GetSumReinforceExp"), Call(scene, "GetSumReinforcePlus"), true);
+			Assert.Equal(baseExp, baseAccessory.exp);
+			Assert.Equal(exp, preview.afterExp);
+			baseAccessory.AddExp(Call(scene, "GetSumReinforceExp"), Call(scene, "GetSumReinforcePlus"));
+			Assert.Equal(new long[] { exp, plus, level, attack }, new long[] { baseAccessory.exp, baseAccessory.plus, baseAccessory.level, baseAccessory.attack });
+		}
+
+		[Fact]
+		public void ASlotTakesAnAccessoryFromItsRankReleaseEmptiesItAndTheSafetyReleaseCostsTheRetryPriceInGems()
+		{
+			LoadMasters();
+			UserFreeData.freeData = new UserFreeData.FreeData { accessories = new List<List<long>>(), shimobe = new UserFreeData.Shimobe[0] };
+			MyStatus.status.exp = 0;	// rank 1: the first slot only (CHARACTER_ACCESSORY_RANK 1, 10, 30)
+			MyStatus.status.EquipAccessoryToCharacter(1, 0, 7L);
+			MyStatus.status.EquipAccessoryToCharacter(1, 1, 8L);
+			Assert.Equal(new[] { 7L }, UserFreeData.freeData.accessories[1]);
+			Assert.Equal(1, MyStatus.status.GetIsEquipedByAccessoryInstanceId(7L));
+			Assert.True(AccessoryMaster.GetIsEquiped(7L));
+			Assert.False(AccessoryMaster.GetIsEquiped(8L));
+
+			MyStatus.status.EquipAccessoryToCharacter(1, 0, -1L);
+			Assert.Equal(-1, MyStatus.status.GetIsEquipedByAccessoryInstanceId(7L));
+			Assert.False(AccessoryMaster.GetIsEquiped(7L));
+
+			Assert.Equal(5, SystemSettings.Parameters.RETRY_PRICE);
+			Hold("totalGem_", 5);
+			Assert.True(SGUtils.GetIsEnoughPrice(2, SystemSettings.Parameters.RETRY_PRICE));
+			Hold("totalGem_", 4);
+			Assert.False(SGUtils.GetIsEnoughPrice(2, SystemSettings.Parameters.RETRY_PRICE));
+		}
+
+		[Fact]
+		public void AnExchangeNeedsItsShellsAndALeftCount()
+		{
+			LoadMasters();
+			UserFreeData.freeData = new UserFreeData.FreeData();
+			Hold("emptyShell_", 10);
+			ItemExchangeMaster.ITEM_EXCHANGE_DATA potion = ItemExchangeMaster.GetItemExchangeDataById(5);
+			ItemExchangeMaster.ITEM_EXCHANGE_DATA accessory = ItemExchangeMaster.GetItemExchangeDataById(6);
+			Assert.Equal(Types.ITEMTYPE_EMPTYSHELL, potion.priceItemType);
+			Assert.True(SGUtils.GetIsEnoughPrice(potion.priceItemType, potion.priceItemCount * 2, potion.priceItemId));
+			Assert.False(SGUtils.GetIsEnoughPrice(potion.priceItemType, potion.priceItemCount * 3, potion.priceItemId));
+			Assert.False(SGUtils.GetIsEnoughPrice(accessory.priceItemType, accessory.priceItemCount, accessory.priceItemId));
+
+			Assert.Equal(10, MyStatus.status.GetEnableItemExchangeCountById(5));
+			MyStatus.status.AddItemExchangedCount(5, 1);
+			MyStatus.status.AddItemExchangedCount(6, 2);
+			MyStatus.status.AddItemExchangedCount(5, 3);
+			Assert.Equal(6, MyStatus.status.GetEnableItemExchangeCountById(5));
+			Assert.Equal(1, MyStatus.status.GetEnableItemExchangeCountById(6));
+			MyStatus.status.AddItemExchangedCount(6, 5);
+			Assert.Equal(0, MyStatus.status.GetEnableItemExchangeCountById(6));
+		}
+	}
+}
