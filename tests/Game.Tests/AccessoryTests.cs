@@ -40,6 +40,7 @@ namespace Game.Tests
 			string[] requests = run.Requests();
 			Assert.DoesNotContain("Exception", output);
 			Assert.Contains("touch: tap ItemPurchaseConfirmDialog.OnPressClose()", output);
+			Assert.Contains("touch: ItemExchangeShimobeInfoScene is live", output);
 			Assert.Equal(2, requests.Count(r => r == "accessory/save"));	// the reinforce, and the refused exchange of an accessory
 
 			JsonElement user = JsonDocument.Parse(run.ServerState()).RootElement.GetProperty("Users").EnumerateArray()
