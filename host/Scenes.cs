@@ -26,6 +26,7 @@ public static class Scenes
 		typeof(SpriteResourceManager),
 		typeof(VoiceManager),
 		typeof(ItemInfoUnit),
+		typeof(DialogFireworks),
 	};
 
 	/// <summary>GameManager and the managers of the battle, under the Loader root too.</summary>
@@ -66,6 +67,18 @@ public static class Scenes
 		}
 		Engine.SetArrayLength(typeof(SpriteResourceManager), "Sprites", 16);
 		Engine.AddPrefabPart("MainScene", typeof(MainBanner));
+		// The item prefabs of the lists (InfiniteScroll.itemBase) and the cells of their rows.
+		Engine.AddFieldPart(typeof(DailyBonusDialog), "itemBase", typeof(DailyBonusLineUnit));
+		Engine.SetArrayLength(typeof(DailyBonusLineUnit), "item", 6);
+		Engine.AddFieldPart(typeof(LimitedLoginBonusDialog), "itemBase", typeof(LimitedBonusUnit));
+		Engine.SetArrayLength(typeof(LimitedBonusUnit), "item", 4);
+		Engine.AddFieldPart(typeof(BeginnerBonusDialog), "itemBase", typeof(BeginnerBonusUnit));
+		Engine.SetArrayLength(typeof(BeginnerBonusUnit), "item", 4);
+		Engine.AddFieldPart(typeof(NewsScene), "itemBase", typeof(NewsUnit));
+		Engine.AddFieldPart(typeof(MissionScene), "itemBase", typeof(MissionUnit));
+		Engine.SetArrayLength(typeof(MissionScene), "badges", 3);
+		Engine.AddFieldPart(typeof(MissionRankRewardScene), "itemBase", typeof(MissionRankRewardUnit));
+		Engine.SetArrayLength(typeof(MissionRankRewardUnit), "Items", 5);
 		Engine.RegisterScene(Loader.SCENE_LOADER, BuildLoader);
 		Engine.RegisterScene(Loader.SCENE_SPLASH, () => Engine.CreatePlaceholder("Splash", typeof(Splash)));
 		Engine.RegisterScene(Loader.SCENE_TITLE, () => Engine.CreatePlaceholder("Title", typeof(Title)));

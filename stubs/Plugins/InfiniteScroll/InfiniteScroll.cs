@@ -91,6 +91,15 @@ public class InfiniteScroll : UIBehaviour
 		}
 	}
 
+	protected override void Awake()
+	{
+		// A template standing in the content is hidden from the start, as the prefab kept it.
+		if (itemBase != null && itemBase.parent == transform)
+		{
+			itemBase.gameObject.SetActive(false);
+		}
+	}
+
 	public void Initialize(OnInitialized onInitialized = null)
 	{
 		initializeGeneration++;

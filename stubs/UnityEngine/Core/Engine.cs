@@ -34,6 +34,7 @@ namespace UnityEngine
 		static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		static readonly Dictionary<string, Type> prefabTypes = new Dictionary<string, Type>();
 		static readonly Dictionary<string, List<Type>> prefabParts = new Dictionary<string, List<Type>>();
+		static readonly Dictionary<string, List<Type>> fieldParts = new Dictionary<string, List<Type>>();
 		static readonly Dictionary<string, Type> typesByName = new Dictionary<string, Type>();
 		static readonly Dictionary<string, int> arrayLengths = new Dictionary<string, int>();
 		static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
@@ -67,6 +68,17 @@ namespace UnityEngine
 			if (!prefabParts.TryGetValue(resourceName, out parts))
 			{
 				prefabParts[resourceName] = parts = new List<Type>();
+			}
+			parts.Add(part);
+		}
+		// The placeholder made for a field of that name anywhere under an object carrying holder also carries the
+		// part (a list's item prefab: AddFieldPart(typeof(DailyBonusDialog), "itemBase", typeof(DailyBonusLineUnit))).
+		public static void AddFieldPart(Type holder, string fieldName, Type part)
+		{
+			List<Type> parts;
+			if (!fieldParts.TryGetValue(holder.FullName + "." + fieldName, out parts))
+			{
+				fieldParts[holder.FullName + "." + fieldName] = parts = new List<Type>();
 			}
 			parts.Add(part);
 		}
@@ -192,6 +204,7 @@ namespace UnityEngine
 			scenes.Clear();
 			prefabTypes.Clear();
 			prefabParts.Clear();
+			fieldParts.Clear();
 			arrayLengths.Clear();
 			resources.Clear();
 			pendingScene = null;
@@ -596,15 +609,57 @@ namespace UnityEngine
 			return null;
 		}
 
+		// The parts that the host's table gives the placeholder of this field under the owner's ancestors.
+		static GameObject WithFieldParts(Component owner, string name, GameObject go)
+		{
+			for (Transform t = owner.transform; !ReferenceEquals(t, null); t = t.parent)
+			{
+				foreach (Component c in t.gameObject.components.ToArray())
+				{
+					List<Type> parts;
+					if (fieldParts.TryGetValue(c.GetType().FullName + "." + name, out parts))
+					{
+						foreach (Type part in parts)
+						{
+							AddPart(go, part);
+						}
+						return go;
+					}
+				}
+			}
+			return go;
+		}
+
+		// The last placeholder child made for a field that holds a component of the game that this type requires.
+		static GameObject RequiredPartner(GameObject parent, Type type)
+		{
+			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
+			{
+				if (req.m_Type0 == null || req.m_Type0.Assembly == typeof(Object).Assembly)
+				{
+					continue;
+				}
+				for (int i = parent.transform.childCount - 1; i >= 0; i--)
+				{
+					GameObject child = parent.transform.GetChild(i).gameObject;
+					if (child.placeholder && HasComponent(child, req.m_Type0) && !HasComponent(child, type))
+					{
+						return child;
+					}
+				}
+			}
+			return null;
+		}
+
 		static object Placeholder(Component owner, Type ft, string name, int depth)
 		{
 			if (ft == typeof(GameObject))
 			{
-				return NewChild(owner.gameObject, name);
+				return WithFieldParts(owner, name, NewChild(owner.gameObject, name));
 			}
 			if (typeof(Transform).IsAssignableFrom(ft))
 			{
-				return NewChild(owner.gameObject, name).transform;
+				return WithFieldParts(owner, name, NewChild(owner.gameObject, name)).transform;
 			}
 			if (typeof(Component).IsAssignableFrom(ft))
 			{
@@ -636,6 +691,12 @@ namespace UnityEngine
 							}
 						}
 					}
+				}
+				// A part that requires a game part (a list's controller its scroll) stands on that field's object.
+				GameObject partner = RequiredPartner(owner.gameObject, ft);
+				if (partner != null)
+				{
+					return AddPart(partner, ft);
 				}
 				return NewChildWith(owner.gameObject, name, ft, depth + 1);
 			}

@@ -170,6 +170,11 @@ namespace UnityEngine
 					}
 				}
 			}
+			if (placeholder && Engine.IsEngineComponent(typeof(T)))
+			{
+				// The missing prefab held the engine part (a list's ScrollRect) on this object or above it.
+				return (T)(object)Engine.AddPart(this, typeof(T));
+			}
 			return default(T);
 		}
 
