@@ -79,6 +79,17 @@ public static class Scenes
 		Engine.SetArrayLength(typeof(MissionScene), "badges", 3);
 		Engine.AddFieldPart(typeof(MissionRankRewardScene), "itemBase", typeof(MissionRankRewardUnit));
 		Engine.SetArrayLength(typeof(MissionRankRewardUnit), "Items", 5);
+		Engine.AddPrefabPart("DungeonMenuScene", typeof(EventInfoBalloons));
+		Engine.AddFieldPart(typeof(DungeonMenuAreaSelectorScene), "itemBase", typeof(AreaUnit));
+		Engine.AddFieldPart(typeof(DungeonMenuDungeonSelectorEvent2Scene), "itemBase", typeof(DungeonUnit));
+		Engine.LeaveFieldEmpty(typeof(EventRankingUnit), "SelectedFrame");
+		Engine.AddFieldPart(typeof(EventRankingScene), "itemBase", typeof(EventRankingUnit));
+		Engine.AddFieldPart(typeof(RankingRewardScene), "itemBase", typeof(RankingRewardUnit));
+		Engine.SetArrayLength(typeof(RankingRewardUnit), "Items", 3);
+		Engine.AddFieldPart(typeof(PointRewardScene), "itemBase", typeof(PointRewardUnit));
+		Engine.SetArrayLength(typeof(PointRewardUnit), "Items", 5);
+		Engine.SetArrayLength(typeof(PointRewardUnit), "Lights", 5);
+		Engine.SetArrayLength(typeof(PointRewardUnit), "Gets", 5);
 		Engine.RegisterScene(Loader.SCENE_LOADER, BuildLoader);
 		Engine.RegisterScene(Loader.SCENE_SPLASH, () => Engine.CreatePlaceholder("Splash", typeof(Splash)));
 		Engine.RegisterScene(Loader.SCENE_TITLE, () => Engine.CreatePlaceholder("Title", typeof(Title)));

@@ -35,6 +35,7 @@ namespace UnityEngine
 		static readonly Dictionary<string, Type> prefabTypes = new Dictionary<string, Type>();
 		static readonly Dictionary<string, List<Type>> prefabParts = new Dictionary<string, List<Type>>();
 		static readonly Dictionary<string, List<Type>> fieldParts = new Dictionary<string, List<Type>>();
+		static readonly HashSet<string> emptyFields = new HashSet<string>();
 		static readonly Dictionary<string, Type> typesByName = new Dictionary<string, Type>();
 		static readonly Dictionary<string, int> arrayLengths = new Dictionary<string, int>();
 		static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
@@ -82,6 +83,9 @@ namespace UnityEngine
 			}
 			parts.Add(part);
 		}
+		// The field of that name anywhere under an object carrying holder stays empty, as that prefab left it
+		// (LeaveFieldEmpty(typeof(EventRankingUnit), "SelectedFrame"): its shimobe icon has no deck frame).
+		public static void LeaveFieldEmpty(Type holder, string fieldName) { emptyFields.Add(holder.FullName + "." + fieldName); }
 		public static void SetArrayLength(Type componentType, string fieldName, int length) { arrayLengths[componentType.FullName + "." + fieldName] = length; }
 
 		public static GameObject CreatePlaceholder(string name, params Type[] components)
@@ -205,6 +209,7 @@ namespace UnityEngine
 			prefabTypes.Clear();
 			prefabParts.Clear();
 			fieldParts.Clear();
+			emptyFields.Clear();
 			arrayLengths.Clear();
 			resources.Clear();
 			pendingScene = null;
@@ -651,8 +656,27 @@ namespace UnityEngine
 			return null;
 		}
 
+		static bool LeftEmpty(Component owner, string name)
+		{
+			for (Transform t = owner.transform; !ReferenceEquals(t, null); t = t.parent)
+			{
+				foreach (Component c in t.gameObject.components)
+				{
+					if (emptyFields.Contains(c.GetType().FullName + "." + name))
+					{
+						return true;
+					}
+				}
+			}
+			return false;
+		}
+
 		static object Placeholder(Component owner, Type ft, string name, int depth)
 		{
+			if (emptyFields.Count > 0 && LeftEmpty(owner, name))
+			{
+				return null;
+			}
 			if (ft == typeof(GameObject))
 			{
 				return WithFieldParts(owner, name, NewChild(owner.gameObject, name));
