@@ -90,6 +90,10 @@ public static class Scenes
 		Engine.SetArrayLength(typeof(PointRewardUnit), "Items", 5);
 		Engine.SetArrayLength(typeof(PointRewardUnit), "Lights", 5);
 		Engine.SetArrayLength(typeof(PointRewardUnit), "Gets", 5);
+		Engine.AddFieldPart(typeof(FriendScene), "itemBase", typeof(FriendUnit));
+		Engine.LeaveFieldEmpty(typeof(FriendUnit), "SelectedFrame");
+		Engine.SetArrayLength(typeof(Tab), "TabItems", 4);
+		Engine.AddFieldPart(typeof(MessageScene), "itemBase", typeof(MessageUnit));
 		Engine.RegisterScene(Loader.SCENE_LOADER, BuildLoader);
 		Engine.RegisterScene(Loader.SCENE_SPLASH, () => Engine.CreatePlaceholder("Splash", typeof(Splash)));
 		Engine.RegisterScene(Loader.SCENE_TITLE, () => Engine.CreatePlaceholder("Title", typeof(Title)));
