@@ -76,6 +76,7 @@ public static class Scenes
 		Engine.SetArrayLength(typeof(BeginnerBonusUnit), "item", 4);
 		Engine.AddFieldPart(typeof(NewsScene), "itemBase", typeof(NewsUnit));
 		Engine.AddFieldPart(typeof(MissionScene), "itemBase", typeof(MissionUnit));
+		Engine.AddFieldPart(typeof(MissionScene), "infiniteScrollForMissionGroups/itemBase", typeof(MissionGroupUnit));
 		Engine.SetArrayLength(typeof(MissionScene), "badges", 3);
 		Engine.AddFieldPart(typeof(MissionRankRewardScene), "itemBase", typeof(MissionRankRewardUnit));
 		Engine.SetArrayLength(typeof(MissionRankRewardUnit), "Items", 5);

@@ -11,10 +11,10 @@ namespace Game.Tests
 		static readonly string[] Taps =
 		{
 			"tap Title.OnMain", "wait MainScene", "frames 600",
-			// missions: the daily login mission, then the login group's mission and the group itself, then rank 2's reward
+			// missions: the daily login mission, then on the special tab the login group's mission and the group itself, then rank 2's reward
 			"tap MainScene.OnPressMission", "wait MissionScene",
 			"tap MissionUnit.OnPressReceivePrizeButton", "wait GotItemDialog", "tap GotItemDialog.OnPressClose",
-			"tap MissionScene.ShowMissionsByGroupId 4", "frames 60",
+			"tap TabItem#2.OnClickTab", "frames 60", "tap MissionGroupUnit#1.OnPressDetailButton", "frames 60",
 			"tap MissionUnit.OnPressReceivePrizeButton", "wait GotItemDialog", "tap GotItemDialog.OnPressClose",
 			"tap CompMissionUnit.OnPressReceivePrizeButton", "wait GotItemDialog", "tap GotItemDialog.OnPressClose",
 			"tap MissionScene.OnPressReceiveMissionRankRewardButton", "wait MissionRankRewardScene", "frames 60",

@@ -622,7 +622,9 @@ namespace UnityEngine
 				foreach (Component c in t.gameObject.components.ToArray())
 				{
 					List<Type> parts;
-					if (fieldParts.TryGetValue(c.GetType().FullName + "." + name, out parts))
+					// "field/itemBase" names the item prefab of one of the holder's lists (the object made for that field).
+					if (fieldParts.TryGetValue(c.GetType().FullName + "." + owner.gameObject.name + "/" + name, out parts)
+						|| fieldParts.TryGetValue(c.GetType().FullName + "." + name, out parts))
 					{
 						foreach (Type part in parts)
 						{
