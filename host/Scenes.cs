@@ -83,6 +83,7 @@ public static class Scenes
 		Engine.AddPrefabPart("DungeonMenuScene", typeof(EventInfoBalloons));
 		Engine.AddFieldPart(typeof(DungeonMenuAreaSelectorScene), "itemBase", typeof(AreaUnit));
 		Engine.AddFieldPart(typeof(DungeonMenuDungeonSelectorEvent2Scene), "itemBase", typeof(DungeonUnit));
+		Engine.SetArrayLength(typeof(RankingEventUnit), "RPBoostButtons", 2);
 		Engine.LeaveFieldEmpty(typeof(EventRankingUnit), "SelectedFrame");
 		Engine.AddFieldPart(typeof(EventRankingScene), "itemBase", typeof(EventRankingUnit));
 		Engine.AddFieldPart(typeof(RankingRewardScene), "itemBase", typeof(RankingRewardUnit));

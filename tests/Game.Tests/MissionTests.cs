@@ -20,9 +20,10 @@ namespace Game.Tests
 			"tap MissionScene.OnPressReceiveMissionRankRewardButton", "wait MissionRankRewardScene", "frames 60",
 			"tap MissionRankRewardItemUnit.OnPressGotReward", "wait GotItemDialog", "tap GotItemDialog.OnPressClose",
 			"tap MissionRankRewardItemUnit.OnPressGotReward", "frames 60",
-			// the event: its ranking, a ranked deck, the ranking rewards and the point rewards
+			// the event: a ranking point booster, its ranking, a ranked deck, the ranking rewards and the point rewards
 			"tap Footer.SelectButton 1", "wait DungeonMenuScene", "tap DungeonMenuScene.OnClickEvent",
 			"wait DungeonMenuAreaSelectorScene", "tap AreaUnit.OnClickArea", "wait DungeonMenuDungeonSelectorEvent2Scene",
+			"tap RPBoostButton#0.OnClickRPBoostButton", "wait QueryDialog", "tap QueryDialog.OnPressOK", "frames 60",
 			"tap RankingEventUnit.OnClickShowRankingButton", "wait EventRankingScene",
 			"tap EventRankingUnit.OnPressDeckButton", "wait DeckInfoDialog", "tap DeckInfoDialog.OnPressClose",
 			"tap EventRankingScene.OnPressPresent", "wait RankingRewardScene", "frames 60",
@@ -38,7 +39,8 @@ namespace Game.Tests
 			string[] requests = run.Requests();
 			Assert.DoesNotContain("Exception", output);
 			string[] afterMenu = requests.SkipWhile(r => r != "mission/status").ToArray();
-			Assert.Equal(4, afterMenu.Count(r => r == "user/save"));
+			// four rewards (the second rank reward tap is refused) and the booster
+			Assert.Equal(5, afterMenu.Count(r => r == "user/save"));
 			int deck = Array.IndexOf(requests, "event/deck");
 			Assert.Equal(new[] { "event/ranking", "event/deck", "user/medal", "event/reward" }, requests.Skip(deck - 1).Take(4));
 			Assert.Contains("touch: PointRewardScene is live", output);
@@ -51,6 +53,7 @@ namespace Game.Tests
 			Assert.Equal(new[] { 2 }, missions["gotRewards"].AsArray().Select(r => (int)r));
 			Assert.Contains(missions["missionDatas"].AsArray(), m => (int)m["missionId"] == 2001 && (bool)m["gotReward"]);
 			Assert.Contains(missions["missionGroupDatas"].AsArray(), g => (int)g["groupId"] == 4 && (bool)g["gotReward"]);
+			Assert.True((long)JsonNode.Parse((string)user["FreeData"])["rpBoostTimes"][0] > 0);
 		}
 
 		static void LoadMasters()
