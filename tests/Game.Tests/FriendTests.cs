@@ -28,18 +28,26 @@ namespace Game.Tests
 			string prefs = Path.Combine(run.DataPath, "PlayerPrefs.json");
 			string taroDevice = File.ReadAllText(prefs);
 
-			// The default player accepts on the requests tab, looks at Taro's deck and sends him energy.
+			// The default player asks a stand-by player (who accepts at once), accepts Taro on the requests tab, looks
+			// at Taro's deck, sends him energy and ends the friendship with the stand-by player.
 			string host = run.AsDefaultPlayer().Play("tap Title.OnMain", "wait MainScene", "frames 600",
-				"tap MainScene.OnPressFriend", "wait FriendScene", "tap TabItem#3.OnClickTab", "wait FriendUnit",
+				"tap MainScene.OnPressFriend", "wait FriendScene",
+				"tap FriendScene.OnPressSeachFriendText", "when InputCanvas.isShow", "type InputCanvas.inputField 900000001", "tap InputCanvas.OnOK",
+				"wait FriendUnit", "tap FriendUnit.OnPressAddFriendButton", "wait QueryDialog", "tap QueryDialog.OnPressOK",
+				"wait MessageReceiveDialog", "tap MessageReceiveDialog.OnPressCloseDialog",
+				"tap TabItem#3.OnClickTab", "frames 30", "wait FriendUnit",
 				"tap FriendUnit.OnPressRequestOKButton", "wait QueryDialog", "tap QueryDialog.OnPressOK",
-				"wait MessageReceiveDialog", "tap MessageReceiveDialog.OnPressCloseDialog", "tap TabItem#0.OnClickTab", "frames 60",
-				"wait FriendUnit", "tap FriendUnit.OnPressDeckButton", "wait DeckInfoDialog", "tap DeckInfoDialog.OnPressClose",
-				"tap FriendUnit.OnPressEnergyButton", "wait GotItemDialog", "tap GotItemDialog.OnPressClose");
+				"wait MessageReceiveDialog", "tap MessageReceiveDialog.OnPressCloseDialog", "tap TabItem#0.OnClickTab", "frames 30",
+				"wait FriendUnit", "tap FriendUnit#0.OnPressDeckButton", "wait DeckInfoDialog", "tap DeckInfoDialog.OnPressClose",
+				"tap FriendUnit#0.OnPressEnergyButton", "wait GotItemDialog", "tap GotItemDialog.OnPressClose", "frames 60",
+				"tap FriendUnit#1.OnPressRemoveFriendButton", "wait QueryDialog", "tap QueryDialog.OnPressOK",
+				"wait MessageReceiveDialog", "tap MessageReceiveDialog.OnPressCloseDialog");
 			string[] friendCalls = run.Requests().Where(r => r.StartsWith("friend/") || r == "user/deck" || r == "energy/send").ToArray();
-			Assert.Equal(new[] { "friend/accept", "friend/list", "user/deck", "energy/send" }, friendCalls.SkipWhile(r => r != "friend/accept"));
+			Assert.Equal(new[] { "friend/request", "friend/list", "friend/accept", "friend/list", "user/deck", "energy/send", "friend/unfriend" },
+				friendCalls.SkipWhile(r => r != "friend/request"));
 			JsonNode[] users = JsonNode.Parse(run.ServerState())["Users"].AsArray().ToArray();
 			JsonNode me = users.First(u => (long)u["Uid"] == 100001), him = users.First(u => (string)u["UserName"] == "Taro");
-			Assert.Contains((long)him["Uid"], me["Friends"].AsArray().Select(f => (long)f));
+			Assert.Equal(new[] { (long)him["Uid"] }, me["Friends"].AsArray().Select(f => (long)f));
 			Assert.Contains(100001L, him["Friends"].AsArray().Select(f => (long)f));
 			Assert.Single(him["Messages"].AsArray(), m => (int)m["messageType"] == 4 && ((string)m["title"]).Contains("テスト"));
 
