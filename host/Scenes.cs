@@ -78,6 +78,8 @@ public static class Scenes
 		Engine.AddFieldPart(typeof(MissionScene), "itemBase", typeof(MissionUnit));
 		Engine.AddFieldPart(typeof(MissionScene), "infiniteScrollForMissionGroups/itemBase", typeof(MissionGroupUnit));
 		Engine.SetArrayLength(typeof(MissionScene), "badges", 3);
+		Engine.SetArrayLength(typeof(MissionUnit), "LimitIcons", 5);
+		Engine.SetArrayLength(typeof(LimitIcon), "TargetObjects", 5);
 		Engine.AddFieldPart(typeof(MissionRankRewardScene), "itemBase", typeof(MissionRankRewardUnit));
 		Engine.SetArrayLength(typeof(MissionRankRewardUnit), "Items", 5);
 		Engine.AddPrefabPart("DungeonMenuScene", typeof(EventInfoBalloons));
