@@ -72,6 +72,14 @@ namespace Game.Tests
 			return File.ReadAllText(Path.Combine(DataPath, "gameserver-state.json"));
 		}
 
+		/// <summary>The default player from the title to the main menu, its pop-ups closed (bonuses, news, pickup).</summary>
+		public static readonly string[] Home =
+		{
+			"tap Title.OnMain", "wait MainScene", "tap DailyBonusDialog.OnPressClose", "tap LimitedLoginBonusDialog.OnPressClose",
+			"tap BeginnerBonusDialog.OnPressClose", "wait NewsScene", "tap NewsScene.OnPressBack", "wait PickupDialog",
+			"tap PickupDialog.OnPressClose",
+		};
+
 		public static readonly string[] NewPlayer =
 		{
 			"tap Title.OnMain", "tap Title.OnPressNew", "tap QueryDialog.OnPressOK",

@@ -35,6 +35,7 @@ namespace UnityEngine
 		static readonly Dictionary<string, Type> prefabTypes = new Dictionary<string, Type>();
 		static readonly Dictionary<string, List<Type>> prefabParts = new Dictionary<string, List<Type>>();
 		static readonly Dictionary<string, List<Type>> fieldParts = new Dictionary<string, List<Type>>();
+		static readonly HashSet<string> emptyFields = new HashSet<string>();
 		static readonly Dictionary<string, Type> typesByName = new Dictionary<string, Type>();
 		static readonly Dictionary<string, int> arrayLengths = new Dictionary<string, int>();
 		static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
@@ -82,6 +83,9 @@ namespace UnityEngine
 			}
 			parts.Add(part);
 		}
+		// The field of that name anywhere under an object carrying holder stays empty, as that prefab left it
+		// (LeaveFieldEmpty(typeof(EventRankingUnit), "SelectedFrame"): its shimobe icon has no deck frame).
+		public static void LeaveFieldEmpty(Type holder, string fieldName) { emptyFields.Add(holder.FullName + "." + fieldName); }
 		public static void SetArrayLength(Type componentType, string fieldName, int length) { arrayLengths[componentType.FullName + "." + fieldName] = length; }
 
 		public static GameObject CreatePlaceholder(string name, params Type[] components)
@@ -205,6 +209,7 @@ namespace UnityEngine
 			prefabTypes.Clear();
 			prefabParts.Clear();
 			fieldParts.Clear();
+			emptyFields.Clear();
 			arrayLengths.Clear();
 			resources.Clear();
 			pendingScene = null;
@@ -633,7 +638,9 @@ namespace UnityEngine
 				foreach (Component c in t.gameObject.components.ToArray())
 				{
 					List<Type> parts;
-					if (fieldParts.TryGetValue(c.GetType().FullName + "." + name, out parts))
+					// "field/itemBase" names the item prefab of one of the holder's lists (the object made for that field).
+					if (fieldParts.TryGetValue(c.GetType().FullName + "." + owner.gameObject.name + "/" + name, out parts)
+						|| fieldParts.TryGetValue(c.GetType().FullName + "." + name, out parts))
 					{
 						foreach (Type part in parts)
 						{
@@ -646,8 +653,27 @@ namespace UnityEngine
 			return go;
 		}
 
+		static bool LeftEmpty(Component owner, string name)
+		{
+			for (Transform t = owner.transform; !ReferenceEquals(t, null); t = t.parent)
+			{
+				foreach (Component c in t.gameObject.components)
+				{
+					if (emptyFields.Contains(c.GetType().FullName + "." + name))
+					{
+						return true;
+					}
+				}
+			}
+			return false;
+		}
+
 		static object Placeholder(Component owner, Type ft, string name, int depth)
 		{
+			if (emptyFields.Count > 0 && LeftEmpty(owner, name))
+			{
+				return null;
+			}
 			if (ft == typeof(GameObject))
 			{
 				return WithFieldParts(owner, name, NewChild(owner.gameObject, name));
@@ -687,20 +713,19 @@ namespace UnityEngine
 						}
 					}
 				}
-				// A component that requires another (a list's controller and the list) shares the object made for it.
-				foreach (Transform child in owner.transform.children.ToArray())
+				// A component that requires another (a list's controller and the list) shares the object made for it: the
+				// last one made that holds no such component yet (a screen may hold several lists).
+				for (int i = owner.transform.childCount - 1; i >= 0; i--)
 				{
-					foreach (Component c in child.gameObject.components.ToArray())
+					GameObject child = owner.transform.GetChild(i).gameObject;
+					if (child.placeholder && !HasComponent(child, ft) && child.components.Exists(c => Requires(ft, c.GetType()) || Requires(c.GetType(), ft)))
 					{
-						if (child.gameObject.placeholder && (Requires(ft, c.GetType()) || Requires(c.GetType(), ft)))
+						Component shared = AddFilled(child, ft, depth + 1, true);
+						if (child.live && child.activeInHierarchy)
 						{
-							Component shared = AddFilled(child.gameObject, ft, depth + 1, true);
-							if (child.gameObject.live && child.gameObject.activeInHierarchy)
-							{
-								Wake(shared);
-							}
-							return shared;
+							Wake(shared);
 						}
+						return shared;
 					}
 				}
 				return NewChildWith(owner.gameObject, name, ft, depth + 1);
