@@ -965,8 +965,9 @@ public partial class Server
 	JsonObject DeviceCode(Ctx c)
 	{
 		User u = c.User;
-		u.TransferId = u.UserId;
-		u.TransferCode = Convert.ToHexString(RandomNumberGenerator.GetBytes(4)).ToLowerInvariant();
+		// The title's transfer dialog takes an id and a code of 10 characters each.
+		u.TransferId = (1000000000L + u.Uid).ToString();
+		u.TransferCode = Convert.ToHexString(RandomNumberGenerator.GetBytes(5)).ToLowerInvariant();
 		u.TransferExpiry = c.Now + 7 * Day;
 		return Part("TransferCodeResponse", new JsonObject { ["privateUserId"] = u.TransferId, ["transferCode"] = u.TransferCode, ["expirationDate"] = u.TransferExpiry });
 	}

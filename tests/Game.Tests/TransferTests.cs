@@ -1,0 +1,90 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using LitJson;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class TransferTests
+	{
+		[Fact]
+		public void NewPlayerClearsTheFirstScenarioIssuesACodeAndTheAccountMovesToAFreshDevice()
+		{
+			var first = new GameRun();
+			string output = first.Play(GameRun.NewPlayer.Concat(new[]
+			{
+				"tap Scenario.OnClickStage", "tap Scenario.OnClickStage", "tap Scenario.OnClickStage", "tap Scenario.OnClickStage",
+				"tap Footer.SelectButton 2", "wait ShimobeMenuScene", "frames 60",
+				"tap Footer.SelectButton 5", "wait MenuScene", "tap MenuScene.OnPressFacebook", "wait LoginFacebookDialog",
+				"tap LoginFacebookDialog.OnLogin", "frames 60",
+				"tap MenuScene.OnPressChangePhone", "tap LongTextQueryDialog.OnPressOK", "wait MessageReceiveDialog",
+				"tap MessageReceiveDialog.OnPressCloseDialog",
+			}).ToArray());
+			string[] requests = first.Requests();
+			Assert.Contains("user/save", requests.SkipWhile(r => r != "user/username/save"));
+			Assert.Contains("touch: ShimobeMenuScene is live", output);
+			Assert.DoesNotContain("friend/verify", requests);
+			Assert.Contains("device/code", requests);
+			Assert.DoesNotContain("Exception", output);
+			string uid = output.Split('\n').Single(l => l.StartsWith("host: logged in as uid")).Split(' ')[5];
+			JsonNode user = JsonNode.Parse(first.ServerState())["Users"].AsArray().Single(u => u["Uid"].ToString() == uid);
+			var freeData = JsonNode.Parse(JsonNode.Parse(user["FreeData"].ToString()).ToString());
+			Assert.Contains(1000, freeData["clearedScenario"].AsArray().Select(n => (int)n));
+			Assert.Equal(10, user["TransferCode"].ToString().Length);
+
+			var second = new GameRun();
+			File.Copy(Path.Combine(first.DataPath, "gameserver-state.json"), Path.Combine(second.DataPath, "gameserver-state.json"));
+			string moved = second.Play("tap Title.OnMain", "tap Title.OnPressTransfer", "wait ChangePhoneIdPwDialog",
+				"tap ChangePhoneIdPwDialog.OnPressEditId", "when InputCanvas.isShow", "type InputCanvas.inputField " + user["TransferId"],
+				"tap InputCanvas.OnOK", "tap ChangePhoneIdPwDialog.OnPressEditPw", "when InputCanvas.isShow",
+				"type InputCanvas.inputField " + user["TransferCode"], "tap InputCanvas.OnOK", "tap ChangePhoneIdPwDialog.OnPressDecideButton",
+				"wait MessageReceiveDialog", "tap MessageReceiveDialog.OnPressCloseDialog", "wait MainScene");
+			string[] after = second.Requests();
+			Assert.Equal(new[] { "device/transfer", "system/version" }, after.SkipWhile(r => r != "device/transfer").Take(2));
+			Assert.DoesNotContain("user/signup", after);
+			Assert.Contains("user/status", after);
+			Assert.Contains("touch: MainScene is live", moved);
+			Assert.Contains("host: logged in as uid " + uid + " \"Taro\"", moved);
+		}
+
+		[Theory]
+		[InlineData(new[] { 1001, 1002, 1000, 1100 }, new[] { 1000 }, true)]
+		[InlineData(new[] { 1001, 1001, 1002 }, new[] { 1000 }, false)]
+		[InlineData(new int[0], new[] { 1100 }, false)]
+		public void ClearedScenariosAreKeptOnceAndAskedByEveryId(int[] cleared, int[] asked, bool expected)
+		{
+			UserFreeData.freeData = new UserFreeData.FreeData { clearedScenario = new List<int>() };
+			MyStatus.status.ClearScenario(cleared);
+			Assert.Equal(cleared.Distinct(), UserFreeData.freeData.clearedScenario);
+			Assert.Equal(expected, MyStatus.status.GetIsAllClearedByScenarioId(asked));
+			Assert.Equal(expected, asked.All(id => MyStatus.status.GetIsCelardByScenarioId(id)));
+		}
+
+		[Fact]
+		public void TheMainScenarioChainEndsAndClearsTheFirstTutorials()
+		{
+			string dir = System.AppContext.BaseDirectory;
+			while (!Directory.Exists(Path.Combine(dir, "data")))
+			{
+				dir = Path.GetDirectoryName(dir);
+			}
+			var master = JsonMapper.ToObject<Scenario.SCENARIO_MASTER>(File.ReadAllText(Path.Combine(dir, "data", "res_json_v2_scenarioData.json")));
+			var clears = new List<int>();
+			var seen = new HashSet<int>();
+			foreach (int start in master.tutorialData.Main)
+			{
+				for (int id = start; id != 0; )
+				{
+					Assert.True(seen.Add(id), "the chain loops at " + id);
+					Scenario.SCENARIO_DATA data = master.scenarioDatas.Single(d => d.ScenarioId == id);
+					clears.AddRange(data.Clear ?? new int[0]);
+					id = data.Next;
+				}
+			}
+			Assert.Contains(master.tutorialData.FirstClearTutorialId, clears);
+			Assert.Contains(master.tutorialData.FirstClearRailedTutorialId, clears);
+		}
+	}
+}
