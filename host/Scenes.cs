@@ -56,6 +56,7 @@ public static class Scenes
 		Engine.SetArrayLength(typeof(Footer), "FooterButtons", 6);
 		Engine.SetArrayLength(typeof(MainScene), "CharacterUnits", 4);
 		Engine.SetArrayLength(typeof(MainScene), "ShimobeUnits", 4);
+		Engine.SetArrayLength(typeof(ResourceLoader), "TextureLoader", 4);
 		// The sprite sheets of the board (blocks by colour, chests, ailments, numbers ...): blank art.
 		foreach (FieldInfo field in typeof(SpriteResourceManager).GetFields())
 		{

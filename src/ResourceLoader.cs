@@ -187,7 +187,7 @@ public class ResourceLoader : MonoBehaviour {
 		TotalLoadCount = 0;
 		FileNames = new List<string> ();
 
-		foreach ( System.Collections.DictionaryEntry item in resourceJsonData) {
+		foreach ( System.Collections.DictionaryEntry item in (System.Collections.IDictionary) resourceJsonData) {
 			string resourceurl = URLs.GetResourceURL(resourceJsonData [item.Key.ToString ()] ["path"].ToString ());
 			string filename = WWWUtils.UrlToFilename (resourceurl);
 

@@ -219,6 +219,15 @@ public partial class Server
 	void LoadContent()
 	{
 		config = ReadContent("config.json");
+		// The setting GAME_SERVER_CONFIG: a JSON object whose keys replace those of config.json (e.g. {"versionCode":1}).
+		string settings = Environment.GetEnvironmentVariable("GAME_SERVER_CONFIG");
+		if (!string.IsNullOrEmpty(settings) && JsonNode.Parse(settings) is JsonObject replaced)
+		{
+			foreach (KeyValuePair<string, JsonNode> pair in replaced.ToList())
+			{
+				config[pair.Key] = pair.Value == null ? null : pair.Value.DeepClone();
+			}
+		}
 		freeDataTemplate = ReadContent("freeData.json");
 		shop = ReadContent("shop.json");
 		events = ReadContent("events.json");

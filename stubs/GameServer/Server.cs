@@ -241,12 +241,19 @@ public partial class Server
 		}
 	}
 
+	readonly HashSet<string> emptyReplied = new HashSet<string>();
+
 	/// <summary>Answers one API request: the reply body (an envelope, or the raw table for system/config).</summary>
 	public byte[] Answer(string path, byte[] body, string signature)
 	{
 		long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 		int code = 0;
 		string text;
+		// The setting's "emptyReplyOnce": the first request to that path gets an empty reply, as from a failing network.
+		if (path == Str(config, "emptyReplyOnce") && emptyReplied.Add(path))
+		{
+			return new byte[0];
+		}
 		try
 		{
 			if (signature == null || signature != Sign(body))

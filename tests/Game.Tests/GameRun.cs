@@ -14,6 +14,9 @@ namespace Game.Tests
 		public string DataPath { get; }
 		public string Output { get; private set; }
 
+		/// <summary>The game server stand-in's setting GAME_SERVER_CONFIG for the runs: keys replacing its config.json.</summary>
+		public string ServerConfig { get; set; }
+
 		public GameRun()
 		{
 			DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
@@ -44,6 +47,7 @@ namespace Game.Tests
 			start.Environment["UNITY_PERSISTENT_DATA_PATH"] = DataPath;
 			start.Environment["GAME_SERVER_URL"] = "";
 			start.Environment["HOST_MAX_FRAMES"] = "20000";
+			start.Environment["GAME_SERVER_CONFIG"] = ServerConfig ?? "";
 			using (Process host = Process.Start(start))
 			{
 				var error = host.StandardError.ReadToEndAsync();

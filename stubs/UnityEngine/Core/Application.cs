@@ -159,7 +159,17 @@ namespace UnityEngine
 		public static Vector3 mousePosition { get { return new Vector3(); } }
 		public static bool GetKey(KeyCode key) { return false; }
 		public static bool GetKey(string name) { return false; }
-		public static bool GetKeyDown(KeyCode key) { return false; }
+		public static bool GetKeyDown(KeyCode key) { return key == pressedKey && Time.frameCount == pressedFrame; }
+
+		static KeyCode pressedKey;
+		static int pressedFrame = -1;
+
+		/// <summary>The device's buttons (the host's back line): the key reads as pressed down during the next frame only.</summary>
+		public static void PressKeyNextFrame(KeyCode key)
+		{
+			pressedKey = key;
+			pressedFrame = Time.frameCount + 1;
+		}
 		public static bool GetMouseButton(int button) { return false; }
 		public static bool GetMouseButtonDown(int button) { return false; }
 		public static bool GetMouseButtonUp(int button) { return false; }
