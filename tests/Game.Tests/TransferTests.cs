@@ -38,11 +38,15 @@ namespace Game.Tests
 			File.Copy(Path.Combine(first.DataPath, "gameserver-state.json"), Path.Combine(second.DataPath, "gameserver-state.json"));
 			string moved = second.Play("tap Title.OnMain", "tap Title.OnPressTransfer", "wait ChangePhoneIdPwDialog",
 				"tap ChangePhoneIdPwDialog.OnPressEditId", "when InputCanvas.isShow", "type InputCanvas.inputField " + user["TransferId"],
-				"tap InputCanvas.OnOK", "tap ChangePhoneIdPwDialog.OnPressEditPw", "when InputCanvas.isShow",
+				"tap InputCanvas.OnOK", "tap ChangePhoneIdPwDialog.OnPressEditPw", "when InputCanvas.isShow", "type InputCanvas.inputField 0000000000",
+				"tap InputCanvas.OnOK", "tap ChangePhoneIdPwDialog.OnPressDecideButton", "wait MessageReceiveDialog",
+				"tap MessageReceiveDialog.OnPressCloseDialog", "frames 60", "tap MessageReceiveDialog.OnPressCloseDialog", "frames 60",
+				"tap ChangePhoneIdPwDialog.OnPressEditPw", "when InputCanvas.isShow",
 				"type InputCanvas.inputField " + user["TransferCode"], "tap InputCanvas.OnOK", "tap ChangePhoneIdPwDialog.OnPressDecideButton",
 				"wait MessageReceiveDialog", "tap MessageReceiveDialog.OnPressCloseDialog", "wait MainScene");
 			string[] after = second.Requests();
-			Assert.Equal(new[] { "device/transfer", "system/version" }, after.SkipWhile(r => r != "device/transfer").Take(2));
+			// A mistyped code is refused with a message (behaviorCode 1) and the dialog stays for another try.
+			Assert.Equal(new[] { "device/transfer", "device/transfer", "system/version" }, after.SkipWhile(r => r != "device/transfer").Take(3));
 			Assert.DoesNotContain("user/signup", after);
 			Assert.Contains("user/status", after);
 			Assert.Contains("touch: MainScene is live", moved);

@@ -1,0 +1,86 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class SystemTests
+	{
+		[Fact]
+		public void UpdateAnswersBulkDownloadBackKeyRemindersRetryAndReviewRewardAreHandled()
+		{
+			var run = new GameRun { ServerConfig = "{\"versionCode\":1,\"downloadMode\":1}" };
+			string first = run.Play("tap Title.OnMain", "wait QueryDialog", "tap QueryDialog.OnPressCancel", "frames 60",
+				"tap Title.OnPressNew", "tap QueryDialog.OnPressOK", "when ResourceLoader.IsShow", "frames 30", "tap ResourceLoader.OnPressExitButton",
+				"when InputCanvas.isShow", "type InputCanvas.inputField Taro", "tap InputCanvas.OnOK", "wait MainScene",
+				"tap Scenario.OnClickStage", "tap Scenario.OnClickStage", "tap Scenario.OnClickStage", "tap Scenario.OnClickStage", "frames 30",
+				"back", "wait QueryDialog", "tap QueryDialog.OnPressCancel", "frames 30",
+				"tap Footer.SelectButton 5", "wait MenuScene", "frames 60", "tap MenuScene.OnPressOption", "wait OptionScene", "frames 60",
+				"tap OptionScene.OnPressPush", "back", "frames 60", "pause", "frames 30", "resume", "frames 30", "back", "frames 300");
+			Assert.Contains("user/signup", run.Requests());
+			Assert.DoesNotContain("[Application.OpenURL]", first);
+			Assert.Contains("\"resver\":[\"int\",\"1\"]", File.ReadAllText(Path.Combine(run.DataPath, "PlayerPrefs.json")));
+			string paused = first.Substring(first.IndexOf("touch: pause"));
+			Assert.Matches(new Regex(@"local notification 300 in 8639\d s"), paused);
+			Assert.Matches(new Regex(@"local notification 301 in 25919\d s"), paused);
+			string resumed = paused.Substring(paused.IndexOf("touch: resume"));
+			Assert.Contains("local notification 300 cancelled", resumed);
+			Assert.Contains("v1/gacha/list", resumed.Substring(resumed.IndexOf("touch: back")));
+			Assert.DoesNotContain("Exception", first);
+
+			// The player had pressed the store review button before the app was last closed.
+			string prefs = Path.Combine(run.DataPath, "PlayerPrefs.json");
+			File.WriteAllText(prefs, File.ReadAllText(prefs).TrimEnd('}') + ",\"pro_reviewPresent\":[\"int\",\"1\"]}");
+			run.ServerConfig = "{\"emptyReplyOnce\":\"message/list\"}";
+			string second = run.Play("tap Title.OnMain", "wait MainScene", "wait QueryDialog", "tap QueryDialog.OnPressOK", "frames 300",
+				"pause", "frames 30", "resume", "wait MessageReceiveDialog", "tap MessageReceiveDialog.OnPressCloseDialog");
+			string[] requests = run.Requests();
+			Assert.Equal(new[] { "message/list", "message/list", "mission/save" }, requests.SkipWhile(r => r != "message/list").Take(3));
+			Assert.Equal("user/save", requests.Last());
+			Assert.Contains("gem 55", second);
+			Assert.Contains("\"pro_reviewPresent\":[\"int\",\"0\"]", File.ReadAllText(prefs));
+			JsonNode user = JsonNode.Parse(run.ServerState())["Users"].AsArray().Single(u => u["UserName"].ToString() == "Taro");
+			Assert.Equal(55, (int)user["TotalGem"]);
+
+			run.ServerConfig = "{\"versionCode\":2}";
+			string third = run.Play("tap Title.OnMain", "wait MessageReceiveDialog", "tap MessageReceiveDialog.OnPressCloseDialog", "frames 60", "wait MessageReceiveDialog");
+			Assert.Contains("[Application.OpenURL]", third);
+			Assert.Equal(new[] { "system/resolver" }, run.Requests());
+			Assert.Equal(2, Regex.Matches(third, "touch: MessageReceiveDialog is live").Count);
+		}
+
+		[Theory]
+		[InlineData(93784500, 93784)]
+		[InlineData(86400000L * 3 + 500, 259200)]
+		[InlineData(59500, 59)]
+		[InlineData(-5000, -5)]
+		public void ReminderDelaysAreWholeSecondsFromNow(long fromNowMs, int seconds)
+		{
+			// The scheduler's own conversion, on a Loader that the engine never started.
+			var loader = (Loader)RuntimeHelpers.GetUninitializedObject(typeof(Loader));
+			MethodInfo convert = typeof(Loader).GetMethod("GetSecondByTime", BindingFlags.NonPublic | BindingFlags.Instance);
+			Assert.InRange((int)convert.Invoke(loader, new object[] { APIBase.GetEpochMills() + fromNowMs }), seconds - 1, seconds);
+		}
+
+		[Theory]
+		[InlineData("http://res.game.example/texture/banner_1_3_0.png", 2)]
+		[InlineData("http://res.game.example/voice/BGM22_1_0.wav", 0)]
+		public void AnUpdatedResourceReplacesTheCachedFilesOfItsEarlierVersions(string url, int earlier)
+		{
+			string current = WWWUtils.UrlToFilename(url);
+			var previous = WWWUtils.UrlToPrevFilenameList(url);
+			Assert.EndsWith("res_game_example_" + url.Substring(url.IndexOf(".example/") + 9).Replace('/', '_').Replace('.', '_'), current);
+			Assert.Equal(earlier, previous.Count(p => p.Length == current.Length));
+			for (int version = 1; version <= earlier; version++)
+			{
+				Assert.Contains(current.Replace("_3_0_png", "_" + version + "_0_png"), previous);
+			}
+			Assert.DoesNotContain(current, previous);
+		}
+	}
+}
