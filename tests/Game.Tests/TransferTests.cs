@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Text.Json.Nodes;
 using LitJson;
 using Xunit;
@@ -51,6 +52,7 @@ namespace Game.Tests
 			Assert.Contains("user/status", after);
 			Assert.Contains("touch: MainScene is live", moved);
 			Assert.Contains("host: logged in as uid " + uid + " \"Taro\"", moved);
+			Assert.Contains("\"pro_friendCode\":[\"string\",\"" + user["UserId"] + "\"]", File.ReadAllText(Path.Combine(second.DataPath, "PlayerPrefs.json")));
 		}
 
 		[Theory]
@@ -67,14 +69,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheMainScenarioChainEndsAndClearsTheFirstTutorials()
+		public void TheMainScenarioChainEndsAndItsClearsOpenTheGatedTabs()
 		{
 			string dir = System.AppContext.BaseDirectory;
 			while (!Directory.Exists(Path.Combine(dir, "data")))
 			{
 				dir = Path.GetDirectoryName(dir);
 			}
-			var master = JsonMapper.ToObject<Scenario.SCENARIO_MASTER>(File.ReadAllText(Path.Combine(dir, "data", "res_json_v2_scenarioData.json")));
+			string json = File.ReadAllText(Path.Combine(dir, "data", "res_json_v2_scenarioData.json"));
+			var master = JsonMapper.ToObject<Scenario.SCENARIO_MASTER>(json);
+			// The gate of the footer tabs, on a Scenario that the engine never started.
+			var scenario = (Scenario)RuntimeHelpers.GetUninitializedObject(typeof(Scenario));
+			scenario.Initialize(json);
+			UserFreeData.freeData = new UserFreeData.FreeData { clearedScenario = new List<int>() };
+			Assert.False(scenario.GetIsClearedFirstTutorial(false));
 			var clears = new List<int>();
 			var seen = new HashSet<int>();
 			foreach (int start in master.tutorialData.Main)
@@ -87,8 +95,9 @@ namespace Game.Tests
 					id = data.Next;
 				}
 			}
-			Assert.Contains(master.tutorialData.FirstClearTutorialId, clears);
-			Assert.Contains(master.tutorialData.FirstClearRailedTutorialId, clears);
+			MyStatus.status.ClearScenario(clears.ToArray());
+			Assert.True(scenario.GetIsClearedFirstTutorial(false));
+			Assert.True(scenario.GetIsClearedFirstRailedTutorial());
 		}
 	}
 }
