@@ -38,10 +38,14 @@ namespace Game.Tests
 			File.WriteAllText(prefs, File.ReadAllText(prefs).TrimEnd('}') + ",\"pro_reviewPresent\":[\"int\",\"1\"]}");
 			run.ServerConfig = "{\"emptyReplyOnce\":\"message/list\"}";
 			string second = run.Play("tap Title.OnMain", "wait MainScene", "wait QueryDialog", "tap QueryDialog.OnPressOK", "frames 300",
-				"pause", "frames 30", "resume", "wait MessageReceiveDialog", "tap MessageReceiveDialog.OnPressCloseDialog");
+				"pause", "frames 30", "resume", "wait MessageReceiveDialog", "tap MessageReceiveDialog.OnPressCloseDialog", "frames 30",
+				"back", "frames 60", "pause", "frames 30", "resume", "frames 300");
 			string[] requests = run.Requests();
 			Assert.Equal(new[] { "message/list", "message/list", "mission/save" }, requests.SkipWhile(r => r != "message/list").Take(3));
-			Assert.Equal("user/save", requests.Last());
+			// The first request after each resume: the review reward's save, then (the news closed with the back key) the home's refresh.
+			string[] firstAfterResume = second.Split("touch: resume").Skip(1).Select(part => part.Split('\n').First(l => l.StartsWith("request: POST"))).ToArray();
+			Assert.EndsWith("/v1/user/save -> HTTP/1.1 200 OK", firstAfterResume[0]);
+			Assert.EndsWith("/v1/system/info -> HTTP/1.1 200 OK", firstAfterResume[1]);
 			Assert.Contains("gem 55", second);
 			Assert.Contains("\"pro_reviewPresent\":[\"int\",\"0\"]", File.ReadAllText(prefs));
 			JsonNode user = JsonNode.Parse(run.ServerState())["Users"].AsArray().Single(u => u["UserName"].ToString() == "Taro");
