@@ -111,29 +111,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static void Frame()
-		{
-			WaitForRequests();
-			ReportRequests();
-			Time.Advance(FrameStep);
-			StartNew();
-			MonoBehaviour[] all = behaviours.ToArray();
-			CallAll(all, "FixedUpdate");
-			CallAll(all, "Update");
-			RunCoroutines(false);
-			RunInvokes();
-			// Behaviours made during Update (a tap, a key) get their Start before the frame ends, as in Unity.
-			StartNew();
-			CallAll(all, "LateUpdate");
-			RunCoroutines(true);
-			FlushDestroys();
-			if (pendingScene != null)
-			{
-				LoadSceneNow(pendingScene);
-			}
-			ReportRequests();
-		}
-
 		static void StartNew()
 		{
 			// Behaviours made during a Start get theirs in the same frame, as in Unity.
@@ -151,6 +128,30 @@ namespace UnityEngine
 					}
 				}
 			}
+		}
+
+		public static void Frame()
+		{
+			WaitForRequests();
+			ReportRequests();
+			Time.Advance(FrameStep);
+			MonoBehaviour[] all;
+			StartNew();
+			all = behaviours.ToArray();
+			CallAll(all, "FixedUpdate");
+			CallAll(all, "Update");
+			RunCoroutines(false);
+			RunInvokes();
+			// Behaviours made during Update (a tap, a key) get their Start before the frame ends, as in Unity.
+			StartNew();
+			CallAll(all, "LateUpdate");
+			RunCoroutines(true);
+			FlushDestroys();
+			if (pendingScene != null)
+			{
+				LoadSceneNow(pendingScene);
+			}
+			ReportRequests();
 		}
 
 		public static void Pause(bool paused)
