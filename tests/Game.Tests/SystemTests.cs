@@ -26,8 +26,9 @@ namespace Game.Tests
 			Assert.DoesNotContain("[Application.OpenURL]", first);
 			Assert.Contains("\"resver\":[\"int\",\"1\"]", File.ReadAllText(Path.Combine(run.DataPath, "PlayerPrefs.json")));
 			string paused = first.Substring(first.IndexOf("touch: pause"));
-			Assert.Matches(new Regex(@"local notification 300 in 8639\d s"), paused);
-			Assert.Matches(new Regex(@"local notification 301 in 25919\d s"), paused);
+			// Minutes after install (type 1, a new player): 1440 and 4320 from the notification table, less the time played.
+			Assert.Matches(new Regex(@"local notification 300 in 86[0-3]\d\d s"), paused);
+			Assert.Matches(new Regex(@"local notification 301 in 259[01]\d\d s"), paused);
 			string resumed = paused.Substring(paused.IndexOf("touch: resume"));
 			Assert.Contains("local notification 300 cancelled", resumed);
 			Assert.Contains("v1/gacha/list", resumed.Substring(resumed.IndexOf("touch: back")));
