@@ -219,6 +219,15 @@ public partial class Server
 	void LoadContent()
 	{
 		config = ReadContent("config.json");
+		// The setting GAME_SERVER_CONFIG: a JSON object whose keys replace those of config.json (e.g. {"versionCode":1}).
+		string settings = Environment.GetEnvironmentVariable("GAME_SERVER_CONFIG");
+		if (!string.IsNullOrEmpty(settings) && JsonNode.Parse(settings) is JsonObject replaced)
+		{
+			foreach (KeyValuePair<string, JsonNode> pair in replaced.ToList())
+			{
+				config[pair.Key] = pair.Value == null ? null : pair.Value.DeepClone();
+			}
+		}
 		freeDataTemplate = ReadContent("freeData.json");
 		shop = ReadContent("shop.json");
 		events = ReadContent("events.json");
@@ -975,8 +984,9 @@ public partial class Server
 	JsonObject DeviceCode(Ctx c)
 	{
 		User u = c.User;
-		u.TransferId = u.UserId;
-		u.TransferCode = Convert.ToHexString(RandomNumberGenerator.GetBytes(4)).ToLowerInvariant();
+		// The title's transfer dialog takes an id and a code of 10 characters each.
+		u.TransferId = (1000000000L + u.Uid).ToString();
+		u.TransferCode = Convert.ToHexString(RandomNumberGenerator.GetBytes(5)).ToLowerInvariant();
 		u.TransferExpiry = c.Now + 7 * Day;
 		return Part("TransferCodeResponse", new JsonObject { ["privateUserId"] = u.TransferId, ["transferCode"] = u.TransferCode, ["expirationDate"] = u.TransferExpiry });
 	}

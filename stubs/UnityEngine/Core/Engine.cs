@@ -127,13 +127,9 @@ namespace UnityEngine
 			}
 		}
 
-		public static void Frame()
+		static void StartNew()
 		{
-			WaitForRequests();
-			ReportRequests();
-			Time.Advance(FrameStep);
 			// Behaviours made during a Start get theirs in the same frame, as in Unity.
-			MonoBehaviour[] all;
 			bool startedAny = true;
 			while (startedAny)
 			{
@@ -148,11 +144,22 @@ namespace UnityEngine
 					}
 				}
 			}
+		}
+
+		public static void Frame()
+		{
+			WaitForRequests();
+			ReportRequests();
+			Time.Advance(FrameStep);
+			MonoBehaviour[] all;
+			StartNew();
 			all = behaviours.ToArray();
 			CallAll(all, "FixedUpdate");
 			CallAll(all, "Update");
 			RunCoroutines(false);
 			RunInvokes();
+			// Behaviours made during Update (a tap, a key) get their Start before the frame ends, as in Unity.
+			StartNew();
 			CallAll(all, "LateUpdate");
 			RunCoroutines(true);
 			FlushDestroys();
