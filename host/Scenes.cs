@@ -56,6 +56,19 @@ public static class Scenes
 		Engine.SetArrayLength(typeof(Footer), "FooterButtons", 6);
 		Engine.SetArrayLength(typeof(MainScene), "CharacterUnits", 4);
 		Engine.SetArrayLength(typeof(MainScene), "ShimobeUnits", 4);
+		Engine.AddFieldPart(typeof(ShimobeListScene), "itemBase", typeof(ShimobeLineUnit));
+		Engine.SetArrayLength(typeof(ShimobeLineUnit), "ShimobeUnits", 5);
+		Engine.LeaveEmpty(typeof(ShimobeListScene), typeof(ShimobeUnit), "SelectedFrame");
+		Engine.SetArrayLength(typeof(ShimobeSortDialog), "FilterTypeButtons", 7);
+		Engine.SetArrayLength(typeof(ShimobeSortDialog), "ShowTypeButtons", 2);
+		Engine.SetArrayLength(typeof(ShimobeSortDialog), "SortTypeButtons", 6);
+		Engine.SetArrayLength(typeof(ShimobeSortDialog), "SortOrderButtons", 2);
+		Engine.SetArrayLength(typeof(ShimobeDetailScene), "RebirthImages", 3);
+		Engine.SetArrayLength(typeof(ShimobeDetailScene), "RebirthArrows", 2);
+		Engine.SetArrayLength(typeof(ShimobeDetailScene), "RebirthFrames", 3);
+		Engine.SetArrayLength(typeof(DappiInfoScene), "ShimobeLabelUnits", 3);
+		Engine.SetArrayLength(typeof(DappiInfoScene), "DappiInfoUnits", 2);
+		Engine.SetArrayLength(typeof(DappiInfoUnit), "DappiItemUnits", 3);
 		// The sprite sheets of the board (blocks by colour, chests, ailments, numbers ...): blank art.
 		foreach (FieldInfo field in typeof(SpriteResourceManager).GetFields())
 		{
@@ -66,6 +79,14 @@ public static class Scenes
 		}
 		Engine.SetArrayLength(typeof(SpriteResourceManager), "Sprites", 16);
 		Engine.AddPrefabPart("MainScene", typeof(MainBanner));
+		// The item prefabs of the lists (InfiniteScroll.itemBase) and the cells of their rows.
+		Engine.AddFieldPart(typeof(DailyBonusDialog), "itemBase", typeof(DailyBonusLineUnit));
+		Engine.SetArrayLength(typeof(DailyBonusLineUnit), "item", 6);
+		Engine.AddFieldPart(typeof(LimitedLoginBonusDialog), "itemBase", typeof(LimitedBonusUnit));
+		Engine.SetArrayLength(typeof(LimitedBonusUnit), "item", 4);
+		Engine.AddFieldPart(typeof(BeginnerBonusDialog), "itemBase", typeof(BeginnerBonusUnit));
+		Engine.SetArrayLength(typeof(BeginnerBonusUnit), "item", 4);
+		Engine.AddFieldPart(typeof(NewsScene), "itemBase", typeof(NewsUnit));
 		Engine.RegisterScene(Loader.SCENE_LOADER, BuildLoader);
 		Engine.RegisterScene(Loader.SCENE_SPLASH, () => Engine.CreatePlaceholder("Splash", typeof(Splash)));
 		Engine.RegisterScene(Loader.SCENE_TITLE, () => Engine.CreatePlaceholder("Title", typeof(Title)));

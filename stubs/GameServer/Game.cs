@@ -243,6 +243,10 @@ public partial class Server
 					}
 					user.FreeData = free.ToJsonString();
 				}
+				foreach (JsonObject i in (d["items"] as JsonArray ?? new JsonArray()).OfType<JsonObject>())
+				{
+					SetItem(user, Int(i, "itemId"), Int(i, "num"));
+				}
 			}
 			if (config["bots"] is JsonArray bots)
 			{

@@ -34,8 +34,10 @@ namespace UnityEngine
 		static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		static readonly Dictionary<string, Type> prefabTypes = new Dictionary<string, Type>();
 		static readonly Dictionary<string, List<Type>> prefabParts = new Dictionary<string, List<Type>>();
+		static readonly Dictionary<string, List<Type>> fieldParts = new Dictionary<string, List<Type>>();
 		static readonly Dictionary<string, Type> typesByName = new Dictionary<string, Type>();
 		static readonly Dictionary<string, int> arrayLengths = new Dictionary<string, int>();
+		static readonly HashSet<string> emptyFields = new HashSet<string>();
 		static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
 		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 		static readonly ConcurrentQueue<string[]> finished = new ConcurrentQueue<string[]>();
@@ -70,7 +72,21 @@ namespace UnityEngine
 			}
 			parts.Add(part);
 		}
+		// The placeholder made for a field of that name anywhere under an object carrying holder also carries the
+		// part (a list's item prefab: AddFieldPart(typeof(DailyBonusDialog), "itemBase", typeof(DailyBonusLineUnit))).
+		public static void AddFieldPart(Type holder, string fieldName, Type part)
+		{
+			List<Type> parts;
+			if (!fieldParts.TryGetValue(holder.FullName + "." + fieldName, out parts))
+			{
+				fieldParts[holder.FullName + "." + fieldName] = parts = new List<Type>();
+			}
+			parts.Add(part);
+		}
 		public static void SetArrayLength(Type componentType, string fieldName, int length) { arrayLengths[componentType.FullName + "." + fieldName] = length; }
+		// Under an object carrying holder, that field of the component stays unset: the missing prefab held none there
+		// (LeaveEmpty(typeof(ShimobeListScene), typeof(ShimobeUnit), "SelectedFrame")).
+		public static void LeaveEmpty(Type holder, Type component, string fieldName) { emptyFields.Add(holder.FullName + ":" + component.FullName + "." + fieldName); }
 
 		public static GameObject CreatePlaceholder(string name, params Type[] components)
 		{
@@ -192,7 +208,9 @@ namespace UnityEngine
 			scenes.Clear();
 			prefabTypes.Clear();
 			prefabParts.Clear();
+			fieldParts.Clear();
 			arrayLengths.Clear();
+			emptyFields.Clear();
 			resources.Clear();
 			pendingScene = null;
 			QuitRequested = false;
@@ -501,7 +519,7 @@ namespace UnityEngine
 				}
 				foreach (FieldInfo f in t.GetFields(AllInstance))
 				{
-					if (!IsSerialized(f) || f.GetValue(target) != null)
+					if (!IsSerialized(f) || f.GetValue(target) != null || (placeholders && LeftEmpty(owner, t, f.Name)))
 					{
 						continue;
 					}
@@ -512,6 +530,25 @@ namespace UnityEngine
 					}
 				}
 			}
+		}
+
+		static bool LeftEmpty(Component owner, Type type, string name)
+		{
+			if (emptyFields.Count == 0)
+			{
+				return false;
+			}
+			for (Transform a = owner.transform; !ReferenceEquals(a, null); a = a.parent)
+			{
+				foreach (Component c in a.gameObject.components)
+				{
+					if (emptyFields.Contains(c.GetType().FullName + ":" + type.FullName + "." + name))
+					{
+						return true;
+					}
+				}
+			}
+			return false;
 		}
 
 		static bool IsSingleton(Type type)
@@ -596,15 +633,51 @@ namespace UnityEngine
 			return null;
 		}
 
+		static bool Requires(Type type, Type other)
+		{
+			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
+			{
+				foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+				{
+					if (t != null && t != typeof(Transform) && t != typeof(RectTransform) && t.IsAssignableFrom(other))
+					{
+						return true;
+					}
+				}
+			}
+			return false;
+		}
+
+		// The parts that the host's table gives the placeholder of this field under the owner's ancestors.
+		static GameObject WithFieldParts(Component owner, string name, GameObject go)
+		{
+			for (Transform t = owner.transform; !ReferenceEquals(t, null); t = t.parent)
+			{
+				foreach (Component c in t.gameObject.components.ToArray())
+				{
+					List<Type> parts;
+					if (fieldParts.TryGetValue(c.GetType().FullName + "." + name, out parts))
+					{
+						foreach (Type part in parts)
+						{
+							AddPart(go, part);
+						}
+						return go;
+					}
+				}
+			}
+			return go;
+		}
+
 		static object Placeholder(Component owner, Type ft, string name, int depth)
 		{
 			if (ft == typeof(GameObject))
 			{
-				return NewChild(owner.gameObject, name);
+				return WithFieldParts(owner, name, NewChild(owner.gameObject, name));
 			}
 			if (typeof(Transform).IsAssignableFrom(ft))
 			{
-				return NewChild(owner.gameObject, name).transform;
+				return WithFieldParts(owner, name, NewChild(owner.gameObject, name)).transform;
 			}
 			if (typeof(Component).IsAssignableFrom(ft))
 			{
@@ -634,6 +707,22 @@ namespace UnityEngine
 							{
 								return c;
 							}
+						}
+					}
+				}
+				// A component that requires another (a list's controller and the list) shares the object made for it.
+				foreach (Transform child in owner.transform.children.ToArray())
+				{
+					foreach (Component c in child.gameObject.components.ToArray())
+					{
+						if (child.gameObject.placeholder && (Requires(ft, c.GetType()) || Requires(c.GetType(), ft)))
+						{
+							Component shared = AddFilled(child.gameObject, ft, depth + 1, true);
+							if (child.gameObject.live && child.gameObject.activeInHierarchy)
+							{
+								Wake(shared);
+							}
+							return shared;
 						}
 					}
 				}

@@ -170,6 +170,11 @@ namespace UnityEngine
 					}
 				}
 			}
+			// The missing prefab held it above this placeholder (a list's scroll view): a blank one stands here.
+			if (placeholder && Engine.IsPlaceholderPart(typeof(T)))
+			{
+				return (T)(object)Engine.AddPart(this, typeof(T));
+			}
 			return default(T);
 		}
 
