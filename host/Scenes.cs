@@ -26,6 +26,7 @@ public static class Scenes
 		typeof(SpriteResourceManager),
 		typeof(VoiceManager),
 		typeof(ItemInfoUnit),
+		typeof(DialogFireworks),
 	};
 
 	/// <summary>GameManager and the managers of the battle, under the Loader root too.</summary>
