@@ -70,6 +70,10 @@ public static class Scenes
 		Engine.SetArrayLength(typeof(DappiInfoScene), "ShimobeLabelUnits", 3);
 		Engine.SetArrayLength(typeof(DappiInfoScene), "DappiInfoUnits", 2);
 		Engine.SetArrayLength(typeof(DappiInfoUnit), "DappiItemUnits", 3);
+		Engine.AddFieldPart(typeof(DeckScene), "infiniteScrollForDeck/itemBase", typeof(DeckUnit));
+		Engine.SetArrayLength(typeof(DeckUnit), "ShimobeDeckUnits", 4);
+		Engine.AddFieldPart(typeof(DeckScene), "infiniteScrollForShimobeList/itemBase", typeof(ShimobeLineUnitForDeck));
+		Engine.SetArrayLength(typeof(ShimobeLineUnitForDeck), "ShimobeUnits", 5);
 		// The sprite sheets of the board (blocks by colour, chests, ailments, numbers ...): blank art.
 		foreach (FieldInfo field in typeof(SpriteResourceManager).GetFields())
 		{

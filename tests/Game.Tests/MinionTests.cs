@@ -12,7 +12,7 @@ namespace Game.Tests
 	public class MinionTests
 	{
 		[Fact]
-		public void PlayerLevelsLimitBreaksAndEvolvesAMinionAndASecondLimitBreakWithoutTheItemIsRefused()
+		public void PlayerLevelsLimitBreaksAndEvolvesAMinionARefusedLimitBreakSpendsNothingAndTheNewDeckIsSaved()
 		{
 			var run = new GameRun().AsDefaultPlayer();
 			string output = run.Play(
@@ -31,15 +31,20 @@ namespace Game.Tests
 				"tap UseLimitBreakDialog.OnClickLimitBreakButton", "wait ItemPurchaseConfirmDialog",
 				"tap ItemPurchaseConfirmDialog.OnPressClose", "frames 30",
 				"tap ShimobeDetailScene.OnClickRebirthButton", "wait DappiInfoScene",
-				"tap DappiInfoUnit.OnClickDappiButton", "wait QueryDialog", "tap QueryDialog.OnPressOK", "frames 300");
+				"tap DappiInfoUnit.OnClickDappiButton", "wait QueryDialog", "tap QueryDialog.OnPressOK", "frames 300",
+				"tap DappiAnimationDialog.OnPressClose", "frames 30", "tap DappiInfoScene.OnPressBack", "frames 30",
+				"tap ShimobeDetailScene.OnPressBack", "frames 30", "tap ShimobeListScene.OnPressBack", "frames 30",
+				"tap ShimobeMenuScene.OnClickShimobeDeckButton", "wait DeckScene",
+				"tap DeckScene.OnClickOmakaseButton", "tap DeckScene.OnPressBack", "frames 100");
 
 			Assert.DoesNotContain("Exception", output);
 			Assert.Contains("touch: ItemPurchaseConfirmDialog is live", output);
 			string[] afterMenu = run.Requests().SkipWhile(r => r != "message/list").ToArray();
-			Assert.True(afterMenu.Count(r => r == "user/save") >= 4, string.Join(",", afterMenu));
+			Assert.True(afterMenu.Count(r => r == "user/save") >= 5, string.Join(",", afterMenu));
 
 			JsonObject user = JsonNode.Parse(run.ServerState())["Users"].AsArray().First(u => (int)u["Uid"] == 100001).AsObject();
-			JsonObject minion = JsonNode.Parse((string)user["FreeData"])["shimobe"].AsArray().First(s => (int)s["id"] == 1001).AsObject();
+			JsonNode free = JsonNode.Parse((string)user["FreeData"]);
+			JsonObject minion = free["shimobe"].AsArray().First(s => (int)s["id"] == 1001).AsObject();
 			Assert.Equal(1, (int)minion["plus"]);
 			Assert.Equal(1, (int)minion["dappi"]);
 			Assert.Equal(0, (long)minion["exp"]);
@@ -48,6 +53,8 @@ namespace Game.Tests
 			Assert.Equal(0, items[314]);
 			Assert.Equal(10 - 4, items[401]);
 			Assert.Equal(1, (int)user["EmptyShell"]);
+			// the deck picked by strength: the evolved minion leads (it was 1001, 1002, 1003, 1004)
+			Assert.Equal(new[] { 1001, 1003, 1004, 1002 }, free["deckArray"][0]["decks"].AsArray().Select(d => (int)d).ToArray());
 		}
 
 		// ---- rules (the masters of data/, the player's minions in MyStatus) ----

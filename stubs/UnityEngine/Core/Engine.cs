@@ -14,7 +14,7 @@ namespace UnityEngine
 {
 	public static class Engine
 	{
-		const int MaxDepth = 4;
+		const int MaxDepth = 5;
 		const BindingFlags AllInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
 		class InvokeEntry
@@ -652,12 +652,15 @@ namespace UnityEngine
 		// The parts that the host's table gives the placeholder of this field under the owner's ancestors.
 		static GameObject WithFieldParts(Component owner, string name, GameObject go)
 		{
+			// A name may also carry the path of objects from the holder ("infiniteScrollForDeck/itemBase"), where
+			// one holder has two lists.
+			string path = name;
 			for (Transform t = owner.transform; !ReferenceEquals(t, null); t = t.parent)
 			{
 				foreach (Component c in t.gameObject.components.ToArray())
 				{
 					List<Type> parts;
-					if (fieldParts.TryGetValue(c.GetType().FullName + "." + name, out parts))
+					if (fieldParts.TryGetValue(c.GetType().FullName + "." + name, out parts) || fieldParts.TryGetValue(c.GetType().FullName + "." + path, out parts))
 					{
 						foreach (Type part in parts)
 						{
@@ -666,6 +669,7 @@ namespace UnityEngine
 						return go;
 					}
 				}
+				path = t.gameObject.name + "/" + path;
 			}
 			return go;
 		}
@@ -711,9 +715,14 @@ namespace UnityEngine
 						}
 					}
 				}
-				// A component that requires another (a list's controller and the list) shares the object made for it.
+				// A component that requires another (a list's controller and the list) shares the object made for it
+				// (the first such object that holds none yet: a scene with two lists has a controller for each).
 				foreach (Transform child in owner.transform.children.ToArray())
 				{
+					if (child.gameObject.components.Exists(x => ft.IsInstanceOfType(x)))
+					{
+						continue;
+					}
 					foreach (Component c in child.gameObject.components.ToArray())
 					{
 						if (child.gameObject.placeholder && (Requires(ft, c.GetType()) || Requires(c.GetType(), ft)))
