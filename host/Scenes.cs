@@ -74,6 +74,7 @@ public static class Scenes
 		Engine.SetArrayLength(typeof(DeckUnit), "ShimobeDeckUnits", 4);
 		Engine.AddFieldPart(typeof(DeckScene), "infiniteScrollForShimobeList/itemBase", typeof(ShimobeLineUnitForDeck));
 		Engine.SetArrayLength(typeof(ShimobeLineUnitForDeck), "ShimobeUnits", 5);
+		Engine.SetArrayLength(typeof(PlusUnits), "units", 3);
 		// The sprite sheets of the board (blocks by colour, chests, ailments, numbers ...): blank art.
 		foreach (FieldInfo field in typeof(SpriteResourceManager).GetFields())
 		{

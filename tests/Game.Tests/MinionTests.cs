@@ -8,11 +8,11 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Minion management: exp stones, limit break and evolution (dappi) as the player does them, and the rules under them.</summary>
+	/// <summary>Minion management: plus items, exp stones, limit break, evolution (dappi) and the deck as the player uses them, and the rules under them.</summary>
 	public class MinionTests
 	{
 		[Fact]
-		public void PlayerLevelsLimitBreaksAndEvolvesAMinionARefusedLimitBreakSpendsNothingAndTheNewDeckIsSaved()
+		public void PlayerRaisesAMinionWithItemsARefusedLimitBreakSpendsNothingAndTheNewDeckIsSaved()
 		{
 			var run = new GameRun().AsDefaultPlayer();
 			string output = run.Play(
@@ -22,6 +22,10 @@ namespace Game.Tests
 				"tap ShimobeListScene.OnClickSortButton", "wait ShimobeSortDialog",
 				"tap ShimobeSortDialog.OnClickShowAllTypeButton 1", "tap ShimobeSortDialog.OnPressCloseDialog", "frames 60",
 				"tap ShimobeUnit.OnPressButton", "wait ShimobeDetailScene",
+				"tap ShimobeDetailScene.OnClickUsePlusButton", "wait UsePlusScene", "tap PlusUnit#0.OnPressPlusButton",
+				"tap PlusUnit#1.OnPressPlusButton", "tap PlusUnit#1.OnPressPlusButton", "tap UsePlusScene.OnClickUseItemButton", "frames 200",
+				"tap UsePlusScene.OnPressBack", "frames 30",
+				"tap ShimobeDetailScene.OnClickOooButton", "wait MessageReceiveDialog", "tap MessageReceiveDialog.OnPressClose", "frames 30",
 				"tap ShimobeDetailScene.OnClickUseExpStoneButton", "wait UseExpStoneScene",
 				"tap UseExpStoneScene.OnPressMaxButton", "tap UseExpStoneScene.OnClickUseItemButton", "frames 200",
 				"tap UseExpStoneScene.OnPressBack", "frames 30",
@@ -40,7 +44,7 @@ namespace Game.Tests
 			Assert.DoesNotContain("Exception", output);
 			Assert.Contains("touch: ItemPurchaseConfirmDialog is live", output);
 			string[] afterMenu = run.Requests().SkipWhile(r => r != "message/list").ToArray();
-			Assert.True(afterMenu.Count(r => r == "user/save") >= 5, string.Join(",", afterMenu));
+			Assert.True(afterMenu.Count(r => r == "user/save") >= 6, string.Join(",", afterMenu));
 
 			JsonObject user = JsonNode.Parse(run.ServerState())["Users"].AsArray().First(u => (int)u["Uid"] == 100001).AsObject();
 			JsonNode free = JsonNode.Parse((string)user["FreeData"]);
@@ -48,10 +52,12 @@ namespace Game.Tests
 			Assert.Equal(1, (int)minion["plus"]);
 			Assert.Equal(1, (int)minion["dappi"]);
 			Assert.Equal(0, (long)minion["exp"]);
+			Assert.Equal(new[] { 1, 2, 0 }, minion["tasu"].AsArray().Select(t => (int)t).ToArray());
 			var items = user["Items"].AsArray().ToDictionary(i => (int)i[0], i => (int)i[1]);
 			Assert.True(items[301] * 500 + items[302] * 3000 <= 10 * 500 + 15 * 3000 - 7980);
 			Assert.Equal(0, items[314]);
 			Assert.Equal(10 - 4, items[401]);
+			Assert.Equal(new[] { 2, 1, 3 }, new[] { items[311], items[312], items[313] });
 			Assert.Equal(1, (int)user["EmptyShell"]);
 			// the deck picked by strength: the evolved minion leads (it was 1001, 1002, 1003, 1004)
 			Assert.Equal(new[] { 1001, 1003, 1004, 1002 }, free["deckArray"][0]["decks"].AsArray().Select(d => (int)d).ToArray());
@@ -107,6 +113,25 @@ namespace Game.Tests
 			Assert.Equal(afterExp, (long)data.exp);
 			Assert.Equal(max, result.isMaxLevel);
 			Assert.Equal(max, data.IsMaxLevel);
+		}
+
+		[Theory]
+		// tasu (life, attack) before, the items' gains, tasu after: each stops at MAX_TASU (99); attack is worth 5 a point
+		[InlineData(0, 0, 1, 2, 1, 2, false)]
+		[InlineData(98, 10, 5, 0, 99, 10, true)]
+		[InlineData(99, 0, 1, 1, 99, 1, true)]
+		public void PlusItemsRaiseTasuUpToTheMaximum(int life, int attack, int addLife, int addAttack, int afterLife, int afterAttack, bool lifeMax)
+		{
+			ShimobeData data = Hold(1001, 0, 0, 1);
+			data.Tasu = new[] { life, attack, 0 };
+			Result preview = data.AddPlus(addLife, addAttack, 0, true);
+			Assert.Equal(life, data.LifePlus);
+			Assert.Equal(lifeMax, preview.isMaxLifePlus);
+
+			data.AddPlus(addLife, addAttack, 0, false);
+			Assert.Equal(new[] { afterLife, afterAttack, 0 }, data.Tasu);
+			Assert.Equal(120 + afterAttack * 5, data.Attack);
+			Assert.Equal(400 + afterLife * 10, data.Life);
 		}
 
 		[Fact]
