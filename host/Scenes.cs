@@ -67,6 +67,9 @@ public static class Scenes
 		Engine.SetArrayLength(typeof(ShimobeDetailScene), "RebirthImages", 3);
 		Engine.SetArrayLength(typeof(ShimobeDetailScene), "RebirthArrows", 2);
 		Engine.SetArrayLength(typeof(ShimobeDetailScene), "RebirthFrames", 3);
+		Engine.SetArrayLength(typeof(ShimobeDetailDialog), "RebirthImages", 3);
+		Engine.SetArrayLength(typeof(ShimobeDetailDialog), "RebirthArrows", 2);
+		Engine.SetArrayLength(typeof(ShimobeDetailDialog), "RebirthFrames", 3);
 		Engine.SetArrayLength(typeof(DappiInfoScene), "ShimobeLabelUnits", 3);
 		Engine.SetArrayLength(typeof(DappiInfoScene), "DappiInfoUnits", 2);
 		Engine.SetArrayLength(typeof(DappiInfoUnit), "DappiItemUnits", 3);
