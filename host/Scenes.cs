@@ -57,6 +57,7 @@ public static class Scenes
 		Engine.SetArrayLength(typeof(Footer), "FooterButtons", 6);
 		Engine.SetArrayLength(typeof(MainScene), "CharacterUnits", 4);
 		Engine.SetArrayLength(typeof(MainScene), "ShimobeUnits", 4);
+		// The minion screens: list rows and their cells, sort buttons, evolution slots, the deck's two lists.
 		Engine.AddFieldPart(typeof(ShimobeListScene), "itemBase", typeof(ShimobeLineUnit));
 		Engine.SetArrayLength(typeof(ShimobeLineUnit), "ShimobeUnits", 5);
 		Engine.LeaveEmpty(typeof(ShimobeListScene), typeof(ShimobeUnit), "SelectedFrame");
