@@ -59,6 +59,28 @@ public static class Scenes
 		Engine.SetArrayLength(typeof(MainScene), "CharacterUnits", 4);
 		Engine.SetArrayLength(typeof(MainScene), "ShimobeUnits", 4);
 		Engine.SetArrayLength(typeof(ResourceLoader), "TextureLoader", 4);
+		// The minion screens: list rows and their cells, sort buttons, evolution slots, the deck's two lists.
+		Engine.AddFieldPart(typeof(ShimobeListScene), "itemBase", typeof(ShimobeLineUnit));
+		Engine.SetArrayLength(typeof(ShimobeLineUnit), "ShimobeUnits", 5);
+		Engine.LeaveEmpty(typeof(ShimobeListScene), typeof(ShimobeUnit), "SelectedFrame");
+		Engine.SetArrayLength(typeof(ShimobeSortDialog), "FilterTypeButtons", 7);
+		Engine.SetArrayLength(typeof(ShimobeSortDialog), "ShowTypeButtons", 2);
+		Engine.SetArrayLength(typeof(ShimobeSortDialog), "SortTypeButtons", 6);
+		Engine.SetArrayLength(typeof(ShimobeSortDialog), "SortOrderButtons", 2);
+		Engine.SetArrayLength(typeof(ShimobeDetailScene), "RebirthImages", 3);
+		Engine.SetArrayLength(typeof(ShimobeDetailScene), "RebirthArrows", 2);
+		Engine.SetArrayLength(typeof(ShimobeDetailScene), "RebirthFrames", 3);
+		Engine.SetArrayLength(typeof(ShimobeDetailDialog), "RebirthImages", 3);
+		Engine.SetArrayLength(typeof(ShimobeDetailDialog), "RebirthArrows", 2);
+		Engine.SetArrayLength(typeof(ShimobeDetailDialog), "RebirthFrames", 3);
+		Engine.SetArrayLength(typeof(DappiInfoScene), "ShimobeLabelUnits", 3);
+		Engine.SetArrayLength(typeof(DappiInfoScene), "DappiInfoUnits", 2);
+		Engine.SetArrayLength(typeof(DappiInfoUnit), "DappiItemUnits", 3);
+		Engine.AddFieldPart(typeof(DeckScene), "infiniteScrollForDeck/itemBase", typeof(DeckUnit));
+		Engine.SetArrayLength(typeof(DeckUnit), "ShimobeDeckUnits", 4);
+		Engine.AddFieldPart(typeof(DeckScene), "infiniteScrollForShimobeList/itemBase", typeof(ShimobeLineUnitForDeck));
+		Engine.SetArrayLength(typeof(ShimobeLineUnitForDeck), "ShimobeUnits", 5);
+		Engine.SetArrayLength(typeof(PlusUnits), "units", 3);
 		// The sprite sheets of the board (blocks by colour, chests, ailments, numbers ...): blank art.
 		foreach (FieldInfo field in typeof(SpriteResourceManager).GetFields())
 		{
@@ -114,7 +136,7 @@ public static class Scenes
 		Engine.AddFieldPart(typeof(DungeonMenuAreaSelectorScene), "itemBase", typeof(AreaUnit));
 		Engine.AddFieldPart(typeof(DungeonMenuDungeonSelectorEvent2Scene), "itemBase", typeof(DungeonUnit));
 		Engine.SetArrayLength(typeof(RankingEventUnit), "RPBoostButtons", 2);
-		Engine.LeaveFieldEmpty(typeof(EventRankingUnit), "SelectedFrame");
+		Engine.LeaveEmpty(typeof(EventRankingUnit), typeof(ShimobeUnit), "SelectedFrame");
 		Engine.AddFieldPart(typeof(EventRankingScene), "itemBase", typeof(EventRankingUnit));
 		Engine.AddFieldPart(typeof(RankingRewardScene), "itemBase", typeof(RankingRewardUnit));
 		Engine.SetArrayLength(typeof(RankingRewardUnit), "Items", 3);
@@ -123,7 +145,7 @@ public static class Scenes
 		Engine.SetArrayLength(typeof(PointRewardUnit), "Lights", 5);
 		Engine.SetArrayLength(typeof(PointRewardUnit), "Gets", 5);
 		Engine.AddFieldPart(typeof(FriendScene), "itemBase", typeof(FriendUnit));
-		Engine.LeaveFieldEmpty(typeof(FriendUnit), "SelectedFrame");
+		Engine.LeaveEmpty(typeof(FriendUnit), typeof(ShimobeUnit), "SelectedFrame");
 		Engine.SetArrayLength(typeof(Tab), "TabItems", 4);
 		Engine.AddFieldPart(typeof(MessageScene), "itemBase", typeof(MessageUnit));
 		Engine.RegisterScene(Loader.SCENE_LOADER, BuildLoader);

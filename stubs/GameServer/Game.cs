@@ -259,7 +259,7 @@ public partial class Server
 				}
 				foreach (JsonObject i in (d["items"] as JsonArray ?? new JsonArray()).OfType<JsonObject>())
 				{
-					user.Items.Add(new[] { Int(i, "itemId"), Int(i, "num") });
+					SetItem(user, Int(i, "itemId"), Int(i, "num"));
 				}
 				user.EmptyShell += Int(d, "emptyShell");
 			}

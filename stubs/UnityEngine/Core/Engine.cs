@@ -14,7 +14,7 @@ namespace UnityEngine
 {
 	public static class Engine
 	{
-		const int MaxDepth = 4;
+		const int MaxDepth = 5;
 		const BindingFlags AllInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
 		class InvokeEntry
@@ -35,9 +35,9 @@ namespace UnityEngine
 		static readonly Dictionary<string, Type> prefabTypes = new Dictionary<string, Type>();
 		static readonly Dictionary<string, List<Type>> prefabParts = new Dictionary<string, List<Type>>();
 		static readonly Dictionary<string, List<Type>> fieldParts = new Dictionary<string, List<Type>>();
-		static readonly HashSet<string> emptyFields = new HashSet<string>();
 		static readonly Dictionary<string, Type> typesByName = new Dictionary<string, Type>();
 		static readonly Dictionary<string, int> arrayLengths = new Dictionary<string, int>();
+		static readonly HashSet<string> emptyFields = new HashSet<string>();
 		static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
 		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 		static readonly ConcurrentQueue<string[]> finished = new ConcurrentQueue<string[]>();
@@ -83,10 +83,10 @@ namespace UnityEngine
 			}
 			parts.Add(part);
 		}
-		// The field of that name anywhere under an object carrying holder stays empty, as that prefab left it
-		// (LeaveFieldEmpty(typeof(EventRankingUnit), "SelectedFrame"): its shimobe icon has no deck frame).
-		public static void LeaveFieldEmpty(Type holder, string fieldName) { emptyFields.Add(holder.FullName + "." + fieldName); }
 		public static void SetArrayLength(Type componentType, string fieldName, int length) { arrayLengths[componentType.FullName + "." + fieldName] = length; }
+		// Under an object carrying holder, that field of the component stays unset: the missing prefab held none there
+		// (LeaveEmpty(typeof(ShimobeListScene), typeof(ShimobeUnit), "SelectedFrame")).
+		public static void LeaveEmpty(Type holder, Type component, string fieldName) { emptyFields.Add(holder.FullName + ":" + component.FullName + "." + fieldName); }
 
 		public static GameObject CreatePlaceholder(string name, params Type[] components)
 		{
@@ -216,8 +216,8 @@ namespace UnityEngine
 			prefabTypes.Clear();
 			prefabParts.Clear();
 			fieldParts.Clear();
-			emptyFields.Clear();
 			arrayLengths.Clear();
+			emptyFields.Clear();
 			resources.Clear();
 			pendingScene = null;
 			QuitRequested = false;
@@ -526,7 +526,7 @@ namespace UnityEngine
 				}
 				foreach (FieldInfo f in t.GetFields(AllInstance))
 				{
-					if (!IsSerialized(f) || f.GetValue(target) != null)
+					if (!IsSerialized(f) || f.GetValue(target) != null || (placeholders && LeftEmpty(owner, t, f.Name)))
 					{
 						continue;
 					}
@@ -537,6 +537,25 @@ namespace UnityEngine
 					}
 				}
 			}
+		}
+
+		static bool LeftEmpty(Component owner, Type type, string name)
+		{
+			if (emptyFields.Count == 0)
+			{
+				return false;
+			}
+			for (Transform a = owner.transform; !ReferenceEquals(a, null); a = a.parent)
+			{
+				foreach (Component c in a.gameObject.components)
+				{
+					if (emptyFields.Contains(c.GetType().FullName + ":" + type.FullName + "." + name))
+					{
+						return true;
+					}
+				}
+			}
+			return false;
 		}
 
 		static bool IsSingleton(Type type)
@@ -640,14 +659,15 @@ namespace UnityEngine
 		// The parts that the host's table gives the placeholder of this field under the owner's ancestors.
 		static GameObject WithFieldParts(Component owner, string name, GameObject go)
 		{
+			// A name may also carry the path of objects from the holder ("infiniteScrollForDeck/itemBase"), where
+			// one holder has two lists.
+			string path = name;
 			for (Transform t = owner.transform; !ReferenceEquals(t, null); t = t.parent)
 			{
 				foreach (Component c in t.gameObject.components.ToArray())
 				{
 					List<Type> parts;
-					// "field/itemBase" names the item prefab of one of the holder's lists (the object made for that field).
-					if (fieldParts.TryGetValue(c.GetType().FullName + "." + owner.gameObject.name + "/" + name, out parts)
-						|| fieldParts.TryGetValue(c.GetType().FullName + "." + name, out parts))
+					if (fieldParts.TryGetValue(c.GetType().FullName + "." + path, out parts) || fieldParts.TryGetValue(c.GetType().FullName + "." + name, out parts))
 					{
 						foreach (Type part in parts)
 						{
@@ -656,31 +676,13 @@ namespace UnityEngine
 						return go;
 					}
 				}
+				path = t.gameObject.name + "/" + path;
 			}
 			return go;
 		}
 
-		static bool LeftEmpty(Component owner, string name)
-		{
-			for (Transform t = owner.transform; !ReferenceEquals(t, null); t = t.parent)
-			{
-				foreach (Component c in t.gameObject.components)
-				{
-					if (emptyFields.Contains(c.GetType().FullName + "." + name))
-					{
-						return true;
-					}
-				}
-			}
-			return false;
-		}
-
 		static object Placeholder(Component owner, Type ft, string name, int depth)
 		{
-			if (emptyFields.Count > 0 && LeftEmpty(owner, name))
-			{
-				return null;
-			}
 			if (ft == typeof(GameObject))
 			{
 				return WithFieldParts(owner, name, NewChild(owner.gameObject, name));
