@@ -56,6 +56,9 @@ public static class Scenes
 		Engine.SetArrayLength(typeof(Footer), "FooterButtons", 6);
 		Engine.SetArrayLength(typeof(MainScene), "CharacterUnits", 4);
 		Engine.SetArrayLength(typeof(MainScene), "ShimobeUnits", 4);
+		// The energy shop's rows (its list's item prefab).
+		Engine.AddFieldPart(typeof(EnergyShopScene), "itemBase", typeof(EnergyShopUnit));
+		Engine.AddPrefabPart("DungeonMenuScene", typeof(EventInfoBalloons));
 		// The sprite sheets of the board (blocks by colour, chests, ailments, numbers ...): blank art.
 		foreach (FieldInfo field in typeof(SpriteResourceManager).GetFields())
 		{

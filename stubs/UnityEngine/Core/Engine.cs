@@ -34,6 +34,7 @@ namespace UnityEngine
 		static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		static readonly Dictionary<string, Type> prefabTypes = new Dictionary<string, Type>();
 		static readonly Dictionary<string, List<Type>> prefabParts = new Dictionary<string, List<Type>>();
+		static readonly Dictionary<string, List<Type>> fieldParts = new Dictionary<string, List<Type>>();
 		static readonly Dictionary<string, Type> typesByName = new Dictionary<string, Type>();
 		static readonly Dictionary<string, int> arrayLengths = new Dictionary<string, int>();
 		static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
@@ -67,6 +68,17 @@ namespace UnityEngine
 			if (!prefabParts.TryGetValue(resourceName, out parts))
 			{
 				prefabParts[resourceName] = parts = new List<Type>();
+			}
+			parts.Add(part);
+		}
+		// The placeholder made for a field of that name anywhere under an object carrying holder also carries the
+		// part (a list's item prefab: AddFieldPart(typeof(DailyBonusDialog), "itemBase", typeof(DailyBonusLineUnit))).
+		public static void AddFieldPart(Type holder, string fieldName, Type part)
+		{
+			List<Type> parts;
+			if (!fieldParts.TryGetValue(holder.FullName + "." + fieldName, out parts))
+			{
+				fieldParts[holder.FullName + "." + fieldName] = parts = new List<Type>();
 			}
 			parts.Add(part);
 		}
@@ -192,6 +204,7 @@ namespace UnityEngine
 			scenes.Clear();
 			prefabTypes.Clear();
 			prefabParts.Clear();
+			fieldParts.Clear();
 			arrayLengths.Clear();
 			resources.Clear();
 			pendingScene = null;
@@ -596,15 +609,36 @@ namespace UnityEngine
 			return null;
 		}
 
+		// The parts that the host's table gives the placeholder of this field under the owner's ancestors.
+		static GameObject WithFieldParts(Component owner, string name, GameObject go)
+		{
+			for (Transform t = owner.transform; !ReferenceEquals(t, null); t = t.parent)
+			{
+				foreach (Component c in t.gameObject.components.ToArray())
+				{
+					List<Type> parts;
+					if (fieldParts.TryGetValue(c.GetType().FullName + "." + name, out parts))
+					{
+						foreach (Type part in parts)
+						{
+							AddPart(go, part);
+						}
+						return go;
+					}
+				}
+			}
+			return go;
+		}
+
 		static object Placeholder(Component owner, Type ft, string name, int depth)
 		{
 			if (ft == typeof(GameObject))
 			{
-				return NewChild(owner.gameObject, name);
+				return WithFieldParts(owner, name, NewChild(owner.gameObject, name));
 			}
 			if (typeof(Transform).IsAssignableFrom(ft))
 			{
-				return NewChild(owner.gameObject, name).transform;
+				return WithFieldParts(owner, name, NewChild(owner.gameObject, name)).transform;
 			}
 			if (typeof(Component).IsAssignableFrom(ft))
 			{
@@ -637,6 +671,20 @@ namespace UnityEngine
 						}
 					}
 				}
+				// A component that requires another (a list's controller and the list) sits on the object made for the
+				// owner's field that holds the other.
+				Component partner = RequiredPartner(owner, ft);
+				if (partner != null)
+				{
+					foreach (Component c in partner.gameObject.components)
+					{
+						if (ft.IsInstanceOfType(c))
+						{
+							return c;
+						}
+					}
+					return AddPart(partner.gameObject, ft);
+				}
 				return NewChildWith(owner.gameObject, name, ft, depth + 1);
 			}
 			if (ft.IsAbstract || ft == typeof(Object))
@@ -653,6 +701,39 @@ namespace UnityEngine
 			{
 				return null;
 			}
+		}
+
+		// The component on a child made for another field of the owner that ft requires or that requires ft.
+		static Component RequiredPartner(Component owner, Type ft)
+		{
+			for (Type t = owner.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(AllInstance))
+				{
+					var c = f.GetValue(owner) as Component;
+					if (!ReferenceEquals(c, null) && !c.destroyed && ReferenceEquals(c.transform.parent, owner.transform)
+						&& (Requires(ft, c.GetType()) || Requires(c.GetType(), ft)))
+					{
+						return c;
+					}
+				}
+			}
+			return null;
+		}
+
+		static bool Requires(Type type, Type required)
+		{
+			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
+			{
+				foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+				{
+					if (t != null && t.IsAssignableFrom(required))
+					{
+						return true;
+					}
+				}
+			}
+			return false;
 		}
 
 		// ---- destruction ----

@@ -170,6 +170,11 @@ namespace UnityEngine
 					}
 				}
 			}
+			// The missing prefab held it somewhere above (a list's scroll view): a placeholder makes one on itself.
+			if (placeholder && Engine.IsPlaceholderPart(typeof(T)))
+			{
+				return (T)(object)Engine.AddPart(this, typeof(T));
+			}
 			return default(T);
 		}
 
