@@ -26,6 +26,7 @@ public static class Scenes
 		typeof(SpriteResourceManager),
 		typeof(VoiceManager),
 		typeof(ItemInfoUnit),
+		typeof(DialogFireworks),
 	};
 
 	/// <summary>GameManager and the managers of the battle, under the Loader root too.</summary>
@@ -59,6 +60,7 @@ public static class Scenes
 		// The energy shop's rows (its list's item prefab).
 		Engine.AddFieldPart(typeof(EnergyShopScene), "itemBase", typeof(EnergyShopUnit));
 		Engine.AddPrefabPart("DungeonMenuScene", typeof(EventInfoBalloons));
+		Engine.SetArrayLength(typeof(OmikujiScene), "Treasures", 4);
 		// The sprite sheets of the board (blocks by colour, chests, ailments, numbers ...): blank art.
 		foreach (FieldInfo field in typeof(SpriteResourceManager).GetFields())
 		{

@@ -271,11 +271,13 @@ public class OmikujiScene : BaseScene
                             UserFreeData.freeData.treasureBoxes[i].healingTime += chestData.time * SystemSettings.Parameters.TREASURE_INTERVAL;
                             index++;
 
-                            rewards.Add(chestContents.reward);
+                            // A copy: GotItemDialog sums equal rewards into the first one.
+                            rewards.Add(new Reward(chestContents.reward.type, chestContents.reward.id, chestContents.reward.value));
                             Disabler.Instance.Show(false, true);
-                            AddStatus(chestContents.reward, OnAddedStatus);
                         
                         }
+                        // One save chain for all the stock opened, so OnAddedStatus runs once.
+                        MyStatus.status.AddItem(rewards, true, OnAddedStatus);
 
 
                     }
