@@ -60,6 +60,8 @@ public static class Scenes
 		// The energy shop's rows (its list's item prefab).
 		Engine.AddFieldPart(typeof(EnergyShopScene), "itemBase", typeof(EnergyShopUnit));
 		Engine.AddPrefabPart("DungeonMenuScene", typeof(EventInfoBalloons));
+		Engine.SetArrayLength(typeof(EventInfoBalloons), "Balloons", 3);
+		Engine.SetArrayLength(typeof(EventInfoBalloons), "AttachImages", 3);
 		Engine.SetArrayLength(typeof(OmikujiScene), "Treasures", 4);
 		// The sprite sheets of the board (blocks by colour, chests, ailments, numbers ...): blank art.
 		foreach (FieldInfo field in typeof(SpriteResourceManager).GetFields())

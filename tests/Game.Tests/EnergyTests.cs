@@ -47,7 +47,7 @@ namespace Game.Tests
 			player["HealingTime"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - 600000;
 			File.WriteAllText(Path.Combine(run.DataPath, "gameserver-state.json"), state.ToJsonString());
 
-			string output = run.Play("tap Title.OnMain", "wait MainScene", "frames 30",
+			string output = run.Play("tap Title.OnMain", "tap NewsScene.OnPressBack", "wait MainScene",
 				"tap Header.OnPressEnergyShop", "wait EnergyShopScene",
 				"tap EnergyShopUnit#3.OnPressButtonForMovie", "tap MessageReceiveDialog.OnPressCloseDialog",
 				"tap EnergyShopUnit#2.OnPressButton", "tap QueryDialog.OnPressOK", "tap MessageReceiveDialog.OnPressCloseDialog",
