@@ -152,6 +152,7 @@ public static class Scenes
 		Engine.SetArrayLength(typeof(PointRewardUnit), "Gets", 5);
 		Engine.AddFieldPart(typeof(FriendScene), "itemBase", typeof(FriendUnit));
 		Engine.LeaveEmpty(typeof(FriendUnit), typeof(ShimobeUnit), "SelectedFrame");
+		Engine.LeaveEmpty(typeof(DeckInfoDialog), typeof(ShimobeUnit), "SelectedFrame");
 		Engine.SetArrayLength(typeof(Tab), "TabItems", 4);
 		Engine.AddFieldPart(typeof(MessageScene), "itemBase", typeof(MessageUnit));
 		Engine.RegisterScene(Loader.SCENE_LOADER, BuildLoader);

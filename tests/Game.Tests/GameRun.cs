@@ -59,6 +59,7 @@ namespace Game.Tests
 				Output = host.StandardOutput.ReadToEnd() + error.Result;
 				host.WaitForExit();
 			}
+			File.AppendAllText(Path.Combine(DataPath, "runs.log"), Output);	// what the runs printed, to read when a test fails
 			return Output;
 		}
 
