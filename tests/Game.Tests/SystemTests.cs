@@ -25,6 +25,8 @@ namespace Game.Tests
 			Assert.Contains("user/signup", run.Requests());
 			Assert.DoesNotContain("[Application.OpenURL]", first);
 			Assert.Contains("\"resver\":[\"int\",\"1\"]", File.ReadAllText(Path.Combine(run.DataPath, "PlayerPrefs.json")));
+			// the bulk download stored the index's files that it takes (no "_" in their address)
+			Assert.True(File.Exists(Path.Combine(run.DataPath, "cache", "res_game_example_texture_1_download1_png")));
 			string paused = first.Substring(first.IndexOf("touch: pause"));
 			// Minutes after install (type 1, a new player): 1440 and 4320 from the notification table, less the time played.
 			Assert.Matches(new Regex(@"local notification 300 in 86[0-3]\d\d s"), paused);
