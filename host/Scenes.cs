@@ -75,6 +75,18 @@ public static class Scenes
 		Engine.AddFieldPart(typeof(BeginnerBonusDialog), "itemBase", typeof(BeginnerBonusUnit));
 		Engine.SetArrayLength(typeof(BeginnerBonusUnit), "item", 4);
 		Engine.AddFieldPart(typeof(NewsScene), "itemBase", typeof(NewsUnit));
+		Engine.SetNotSingleton(typeof(ImageSwitcher));
+		Engine.AddPrefabPart("DungeonMenuScene", typeof(EventInfoBalloons));
+		Engine.AddFieldPart(typeof(DungeonMenuAreaSelectorScene), "itemBase", typeof(AreaUnit));
+		Engine.AddFieldPart(typeof(DungeonMenuDungeonSelectorScene), "itemBase", typeof(DungeonUnit));
+		Engine.AddFieldPart(typeof(DungeonMenuDungeonSelectorEvent1Scene), "itemBase", typeof(DungeonUnit));
+		Engine.AddFieldPart(typeof(DungeonMenuDungeonSelectorEvent2Scene), "itemBase", typeof(DungeonUnit));
+		Engine.AddFieldPart(typeof(DungeonMenuDungeonSelectorEvent3Scene), "itemBase", typeof(DungeonUnit));
+		Engine.AddFieldPart(typeof(SupporterScene), "itemBase", typeof(SupporterUnit));
+		Engine.AddPrefabPart("DungeonConfirmScene", typeof(BoosterItems));
+		Engine.AddFieldPart(typeof(DungeonMenuChallengeDungeonSelectorScene), "itemBase", typeof(ChallengeUnit));
+		Engine.AddPrefabPart("DungeonMenuChallengeDungeonSelectorScene", typeof(ChallengeInfoUnit));
+		Engine.AddPrefabPart("DungeonMenuChallengeDungeonSelectorScene", typeof(ChallengeChestUnit));
 		Engine.RegisterScene(Loader.SCENE_LOADER, BuildLoader);
 		Engine.RegisterScene(Loader.SCENE_SPLASH, () => Engine.CreatePlaceholder("Splash", typeof(Splash)));
 		Engine.RegisterScene(Loader.SCENE_TITLE, () => Engine.CreatePlaceholder("Title", typeof(Title)));

@@ -263,6 +263,15 @@ public class InfiniteScroll : UIBehaviour
 		return Mathf.FloorToInt(ScrollPosition / scale);
 	}
 
+	protected override void Awake()
+	{
+		// A template standing in the content is not itself an item: it stays hidden from the start, as in the scene data.
+		if (itemBase != null && itemBase.parent == transform)
+		{
+			itemBase.gameObject.SetActive(false);
+		}
+	}
+
 	private void MakeItems()
 	{
 		if (itemBase == null)

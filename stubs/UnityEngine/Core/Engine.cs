@@ -37,6 +37,7 @@ namespace UnityEngine
 		static readonly Dictionary<string, List<Type>> fieldParts = new Dictionary<string, List<Type>>();
 		static readonly Dictionary<string, Type> typesByName = new Dictionary<string, Type>();
 		static readonly Dictionary<string, int> arrayLengths = new Dictionary<string, int>();
+		static readonly HashSet<Type> notSingletons = new HashSet<Type>();
 		static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
 		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 		static readonly ConcurrentQueue<string[]> finished = new ConcurrentQueue<string[]>();
@@ -82,6 +83,8 @@ namespace UnityEngine
 			}
 			parts.Add(part);
 		}
+		// A class with a static Instance that many objects carry (the last one woken sets it): its fields get their own.
+		public static void SetNotSingleton(Type type) { notSingletons.Add(type); }
 		public static void SetArrayLength(Type componentType, string fieldName, int length) { arrayLengths[componentType.FullName + "." + fieldName] = length; }
 
 		public static GameObject CreatePlaceholder(string name, params Type[] components)
@@ -529,6 +532,10 @@ namespace UnityEngine
 
 		static bool IsSingleton(Type type)
 		{
+			if (notSingletons.Contains(type))
+			{
+				return false;
+			}
 			const BindingFlags statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 			for (Type t = type; t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
 			{
