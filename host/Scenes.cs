@@ -52,6 +52,29 @@ public static class Scenes
 		typeof(ResultScreen),
 	};
 
+	/// <summary>The battle screen's own singletons (GameScreen/...), each on its own object under GameManager.</summary>
+	static readonly Type[] GameScreenSingletons =
+	{
+		typeof(GameUI),
+		typeof(GameFooter),
+		typeof(GameStage),
+		typeof(BGandWall),
+		typeof(BuffIcons),
+		typeof(UFOAndIxsavel),
+		typeof(DarkEffectBase),
+		typeof(ShimobeBalloon),
+		typeof(EnemyInfoBalloon),
+		typeof(GameClearAnimation),
+		typeof(FeverCountDown),
+		typeof(BossBalloonManager),
+		typeof(WarningAnimation),
+		typeof(SplitSplitter),
+		typeof(SPEffect),
+		typeof(GameHelp),
+		typeof(DamageRankingWaveResult),
+		typeof(MyHP),
+	};
+
 	public static void Register()
 	{
 		Engine.SetArrayLength(typeof(Footer), "FooterButtons", 6);
@@ -76,6 +99,17 @@ public static class Scenes
 		Engine.SetArrayLength(typeof(BeginnerBonusUnit), "item", 4);
 		Engine.AddFieldPart(typeof(NewsScene), "itemBase", typeof(NewsUnit));
 		Engine.SetNotSingleton(typeof(ImageSwitcher));
+		// The battle screen: a minion icon per deck slot, the heroines on the UFO, buff icons, the result pages.
+		Engine.SetArrayLength(typeof(ShimobeManager), "ShimobeIcons", 4);
+		Engine.SetArrayLength(typeof(UFOAndIxsavel), "CharactersGameObjects", 4);
+		Engine.SetArrayLength(typeof(UFOAndIxsavel), "Characters", 4);
+		Engine.SetArrayLength(typeof(BuffIcons), "Buffs", 6);
+		Engine.SetArrayLength(typeof(SPEffect), "BaseSprites", 5);
+		Engine.SetArrayLength(typeof(ResultScreen), "ResultShimobeUnits", 5);
+		Engine.SetArrayLength(typeof(ResultScreen), "ResultPages", 3);
+		Engine.SetArrayLength(typeof(ResultScreen), "ClearPointBaseImages", 2);
+		Engine.AddAnimationEvent(typeof(GameFooter), "Show", "OnShownAnimation");
+		Engine.AddAnimationEvent(typeof(GameFooter), "Hide", "OnHiddenAnimation");
 		Engine.AddPrefabPart("DungeonMenuScene", typeof(EventInfoBalloons));
 		Engine.AddFieldPart(typeof(DungeonMenuAreaSelectorScene), "itemBase", typeof(AreaUnit));
 		Engine.AddFieldPart(typeof(DungeonMenuDungeonSelectorScene), "itemBase", typeof(DungeonUnit));
@@ -102,6 +136,11 @@ public static class Scenes
 		{
 			Engine.CreatePlaceholder(type.Name, type).transform.SetParent(root.transform);
 		}
-		Engine.CreatePlaceholder("GameManager", GameManagers).transform.SetParent(root.transform);
+		GameObject gameManager = Engine.CreatePlaceholder("GameManager", GameManagers);
+		gameManager.transform.SetParent(root.transform);
+		foreach (Type type in GameScreenSingletons)
+		{
+			Engine.CreatePlaceholder(type.Name, type).transform.SetParent(gameManager.transform);
+		}
 	}
 }

@@ -38,6 +38,7 @@ namespace UnityEngine
 		static readonly Dictionary<string, Type> typesByName = new Dictionary<string, Type>();
 		static readonly Dictionary<string, int> arrayLengths = new Dictionary<string, int>();
 		static readonly HashSet<Type> notSingletons = new HashSet<Type>();
+		static readonly List<KeyValuePair<Type, string[]>> animationEvents = new List<KeyValuePair<Type, string[]>>();
 		static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
 		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 		static readonly ConcurrentQueue<string[]> finished = new ConcurrentQueue<string[]>();
@@ -85,6 +86,20 @@ namespace UnityEngine
 		}
 		// A class with a static Instance that many objects carry (the last one woken sets it): its fields get their own.
 		public static void SetNotSingleton(Type type) { notSingletons.Add(type); }
+		// The animation event that the clip of a state raises at its end: a trigger or Play of that state on an Animator
+		// beside the component calls the component's method in the next frame (AddAnimationEvent(typeof(GameFooter), "Show", "OnShownAnimation")).
+		public static void AddAnimationEvent(Type component, string state, string method) { animationEvents.Add(new KeyValuePair<Type, string[]>(component, new[] { state, method })); }
+		internal static void RaiseAnimationEvents(GameObject go, string state)
+		{
+			foreach (KeyValuePair<Type, string[]> e in animationEvents)
+			{
+				MonoBehaviour target = e.Value[0] == state ? go.GetComponent(e.Key) as MonoBehaviour : null;
+				if (target != null)
+				{
+					AddInvoke(target, e.Value[1], 0f, -1f);
+				}
+			}
+		}
 		public static void SetArrayLength(Type componentType, string fieldName, int length) { arrayLengths[componentType.FullName + "." + fieldName] = length; }
 
 		public static GameObject CreatePlaceholder(string name, params Type[] components)
