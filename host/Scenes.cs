@@ -52,7 +52,7 @@ public static class Scenes
 		typeof(ResultScreen),
 	};
 
-	/// <summary>The battle screen's own singletons (GameScreen/...), each on its own object under GameManager.</summary>
+	/// <summary>The battle screen's own singletons (GameScreen/...), each on its own object under the battle UI.</summary>
 	static readonly Type[] GameScreenSingletons =
 	{
 		typeof(GameUI),
@@ -99,17 +99,24 @@ public static class Scenes
 		Engine.SetArrayLength(typeof(BeginnerBonusUnit), "item", 4);
 		Engine.AddFieldPart(typeof(NewsScene), "itemBase", typeof(NewsUnit));
 		Engine.SetNotSingleton(typeof(ImageSwitcher));
+		Engine.SetNotSingleton(typeof(AttackPtnBalloon));
 		// The battle screen: a minion icon per deck slot, the heroines on the UFO, buff icons, the result pages.
 		Engine.SetArrayLength(typeof(ShimobeManager), "ShimobeIcons", 4);
 		Engine.SetArrayLength(typeof(UFOAndIxsavel), "CharactersGameObjects", 4);
 		Engine.SetArrayLength(typeof(UFOAndIxsavel), "Characters", 4);
-		Engine.SetArrayLength(typeof(BuffIcons), "Buffs", 6);
+		Engine.SetArrayLength(typeof(BuffIcons), "Buffs", 9);
 		Engine.SetArrayLength(typeof(SPEffect), "BaseSprites", 5);
 		Engine.SetArrayLength(typeof(ResultScreen), "ResultShimobeUnits", 5);
 		Engine.SetArrayLength(typeof(ResultScreen), "ResultPages", 3);
 		Engine.SetArrayLength(typeof(ResultScreen), "ClearPointBaseImages", 2);
+		Engine.SetArrayLength(typeof(AttackPtnBalloon), "AttackPtnSprites", 64);
+		Engine.SetArrayLength(typeof(ShimobeIcon), "SickEffects", 6);
 		Engine.AddAnimationEvent(typeof(GameFooter), "Show", "OnShownAnimation");
 		Engine.AddAnimationEvent(typeof(GameFooter), "Hide", "OnHiddenAnimation");
+		Engine.AddAnimationEvent(typeof(UFOAndIxsavel), "Show", "OnShown");
+		Engine.AddAnimationEvent(typeof(UFOAndIxsavel), "WaveNormalShow", "OnShownWave");
+		Engine.AddAnimationEvent(typeof(UFOAndIxsavel), "WaveNormalHide", "OnHiddenWave");
+		Engine.AddAnimationEvent(typeof(UFOAndIxsavel), "Retry", "OnEndRertyAnimation");
 		Engine.AddPrefabPart("DungeonMenuScene", typeof(EventInfoBalloons));
 		Engine.AddFieldPart(typeof(DungeonMenuAreaSelectorScene), "itemBase", typeof(AreaUnit));
 		Engine.AddFieldPart(typeof(DungeonMenuDungeonSelectorScene), "itemBase", typeof(DungeonUnit));
@@ -138,9 +145,12 @@ public static class Scenes
 		}
 		GameObject gameManager = Engine.CreatePlaceholder("GameManager", GameManagers);
 		gameManager.transform.SetParent(root.transform);
+		// The battle UI is off until the battle (Loader.SwitchMainMode turns it on), so its parts wake then.
+		GameObject gameUI = root.GetComponent<Loader>().GameUICanvas;
+		gameUI.SetActive(false);
 		foreach (Type type in GameScreenSingletons)
 		{
-			Engine.CreatePlaceholder(type.Name, type).transform.SetParent(gameManager.transform);
+			Engine.CreatePlaceholder(type.Name, part => part.transform.SetParent(gameUI.transform), type);
 		}
 	}
 }

@@ -87,16 +87,21 @@ namespace UnityEngine
 		// A class with a static Instance that many objects carry (the last one woken sets it): its fields get their own.
 		public static void SetNotSingleton(Type type) { notSingletons.Add(type); }
 		// The animation event that the clip of a state raises at its end: a trigger or Play of that state on an Animator
-		// beside the component calls the component's method in the next frame (AddAnimationEvent(typeof(GameFooter), "Show", "OnShownAnimation")).
+		// on or under the component's object calls the component's method in the next frame (AddAnimationEvent(typeof(GameFooter), "Show", "OnShownAnimation")).
 		public static void AddAnimationEvent(Type component, string state, string method) { animationEvents.Add(new KeyValuePair<Type, string[]>(component, new[] { state, method })); }
 		internal static void RaiseAnimationEvents(GameObject go, string state)
 		{
 			foreach (KeyValuePair<Type, string[]> e in animationEvents)
 			{
-				MonoBehaviour target = e.Value[0] == state ? go.GetComponent(e.Key) as MonoBehaviour : null;
-				if (target != null)
+				// The component stands on the Animator's object, or above it where the Animator is a placeholder's child.
+				for (Transform t = go.transform; e.Value[0] == state && !ReferenceEquals(t, null); t = t.parent)
 				{
-					AddInvoke(target, e.Value[1], 0f, -1f);
+					var target = t.gameObject.GetComponent(e.Key) as MonoBehaviour;
+					if (target != null)
+					{
+						AddInvoke(target, e.Value[1], 0f, -1f);
+						break;
+					}
 				}
 			}
 		}
