@@ -89,21 +89,36 @@ namespace UnityEngine
 		// The animation event that the clip of a state raises at its end: a trigger or Play of that state on an Animator
 		// on or under the component's object calls the component's method in the next frame (AddAnimationEvent(typeof(GameFooter), "Show", "OnShownAnimation")).
 		public static void AddAnimationEvent(Type component, string state, string method) { animationEvents.Add(new KeyValuePair<Type, string[]>(component, new[] { state, method })); }
-		internal static void RaiseAnimationEvents(GameObject go, string state)
+		internal static void RaiseAnimationEvents(Animator animator, string state)
 		{
 			foreach (KeyValuePair<Type, string[]> e in animationEvents)
 			{
-				// The component stands on the Animator's object, or above it where the Animator is a placeholder's child.
-				for (Transform t = go.transform; e.Value[0] == state && !ReferenceEquals(t, null); t = t.parent)
+				// The component stands on the Animator's object, or above it holding the Animator in a field.
+				for (Transform t = animator.transform; e.Value[0] == state && !ReferenceEquals(t, null); t = t.parent)
 				{
 					var target = t.gameObject.GetComponent(e.Key) as MonoBehaviour;
-					if (target != null)
+					if (target != null && (t == animator.transform || Holds(target, animator)))
 					{
 						AddInvoke(target, e.Value[1], 0f, -1f);
 						break;
 					}
 				}
 			}
+		}
+
+		static bool Holds(object owner, object value)
+		{
+			for (Type t = owner.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (ReferenceEquals(f.GetValue(owner), value))
+					{
+						return true;
+					}
+				}
+			}
+			return false;
 		}
 		public static void SetArrayLength(Type componentType, string fieldName, int length) { arrayLengths[componentType.FullName + "." + fieldName] = length; }
 
@@ -493,7 +508,8 @@ namespace UnityEngine
 		{
 			int before = go.components.Count;
 			Component c = AddFilled(go, type, 1, true);
-			for (int i = before; i < go.components.Count && go.live && go.activeInHierarchy; i++)
+			// The prefab's part woke when the prefab loaded, even where its object is hidden now (OnEnable only if shown).
+			for (int i = before; i < go.components.Count && go.live; i++)
 			{
 				Wake(go.components[i]);
 			}

@@ -51,7 +51,7 @@ namespace UnityEngine
 			if (!triggers_.Contains(name))
 				triggers_.Add(name);
 			state_ = name;
-			Engine.RaiseAnimationEvents(gameObject, name);
+			Engine.RaiseAnimationEvents(this, name);
 		}
 
 		public void ResetTrigger(string name)
@@ -62,7 +62,7 @@ namespace UnityEngine
 		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
 		{
 			state_ = stateName;
-			Engine.RaiseAnimationEvents(gameObject, stateName);
+			Engine.RaiseAnimationEvents(this, stateName);
 		}
 
 		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
