@@ -1,0 +1,62 @@
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class BattleTests
+	{
+		[Fact]
+		public void TheBattleStartsAndThePlayersDragsAreAnswered()
+		{
+			var run = new GameRun().AsDefaultPlayer();
+			string output = run.Play(DungeonTests.ToBattle.Concat(new[]
+			{
+				"tap EnemyInfoBalloon.HideBalloon", "drag 3", "frames 200", "drag 3", "frames 200",
+			}).ToArray());
+			string[] requests = run.Requests();
+			int ping = System.Array.IndexOf(requests, "system/ping");
+			Assert.True(ping > 0);
+			Assert.Equal("user/save", requests[ping + 1]);
+			Assert.Equal(2, output.Split('\n').Count(l => l.StartsWith("touch: drag over 3 blocks")));
+			Assert.DoesNotContain("failed:", output);
+		}
+
+		[Fact]
+		public void AResumedBattleDrawsTheSameRandomNumbersFromItsSavedSeedAndCounter()
+		{
+			RandomManager.InitializeSeedAndCounter(1234, 0);
+			int[] first = Enumerable.Range(0, 6).Select(_ => RandomManager.Range(0, 100)).ToArray();
+			Assert.Equal(6, RandomManager.Counter);
+
+			// Saved after two draws, the resumed game goes on with the third.
+			DungeonPlayData.DungeonPlayDatas = new DungeonPlayData.DUNGEON_PLAY_DATA { randomSeed = 1234, randomCounter = 2 };
+			DungeonPlayDataManager.InitializeRandomManager(true);
+			Assert.Equal(first.Skip(2).Take(4), Enumerable.Range(0, 4).Select(_ => RandomManager.Range(0, 100)));
+			DungeonPlayDataManager.InitializeRandomManager(false);
+			Assert.Equal(first[0], RandomManager.Range(0, 100));
+		}
+
+		[Fact]
+		public void TheResumeDataCountsCombosCrushedBlocksAndEnemiesShownOnce()
+		{
+			DungeonPlayData.DungeonPlayDatas = new DungeonPlayData.DUNGEON_PLAY_DATA { missionData = new DungeonPlayData.MISSION_DATA() };
+			DungeonPlayDataManager.SetCombo(1);
+			DungeonPlayDataManager.SetCombo(3);
+			DungeonPlayDataManager.SetCombo(2);
+			Assert.Equal((3, 5), (DungeonPlayData.DungeonPlayDatas.missionData.maxCombo, DungeonPlayData.DungeonPlayDatas.missionData.totalCombo));
+
+			DungeonPlayDataManager.CrushBlock(2, 3);
+			DungeonPlayDataManager.CrushBlock(0, 1);
+			DungeonPlayDataManager.CrushBlock(2, 4);
+			Assert.Equal(new List<int> { 1, 0, 7 }, DungeonPlayData.DungeonPlayDatas.missionData.blockCrushCounts);
+
+			Assert.False(DungeonPlayDataManager.GetIsShownByEnemyId(11));
+			DungeonPlayDataManager.AddShownEnemyId(11);
+			DungeonPlayDataManager.AddShownEnemyId(12);
+			DungeonPlayDataManager.AddShownEnemyId(11);
+			Assert.Equal(new[] { 11, 12 }, DungeonPlayData.DungeonPlayDatas.shownEnemyId);
+			Assert.True(DungeonPlayDataManager.GetIsShownByEnemyId(12));
+		}
+	}
+}
