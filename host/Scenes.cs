@@ -113,10 +113,10 @@ public static class Scenes
 		Engine.SetArrayLength(typeof(ShimobeIcon), "SickEffects", 6);
 		Engine.AddAnimationEvent(typeof(GameFooter), "Show", "OnShownAnimation");
 		Engine.AddAnimationEvent(typeof(GameFooter), "Hide", "OnHiddenAnimation");
-		Engine.AddAnimationEvent(typeof(UFOAndIxsavel), "Show", "OnShown");
-		Engine.AddAnimationEvent(typeof(UFOAndIxsavel), "WaveNormalShow", "OnShownWave");
-		Engine.AddAnimationEvent(typeof(UFOAndIxsavel), "WaveNormalHide", "OnHiddenWave");
-		Engine.AddAnimationEvent(typeof(UFOAndIxsavel), "Retry", "OnEndRertyAnimation");
+		Engine.AddAnimationEvent(typeof(UFOAndIxsavel), "Show", "OnShown", "MyAnimator");
+		Engine.AddAnimationEvent(typeof(UFOAndIxsavel), "WaveNormalShow", "OnShownWave", "MyAnimator");
+		Engine.AddAnimationEvent(typeof(UFOAndIxsavel), "WaveNormalHide", "OnHiddenWave", "MyAnimator");
+		Engine.AddAnimationEvent(typeof(UFOAndIxsavel), "Retry", "OnEndRertyAnimation", "MyAnimator");
 		Engine.AddPrefabPart("DungeonMenuScene", typeof(EventInfoBalloons));
 		Engine.AddFieldPart(typeof(DungeonMenuAreaSelectorScene), "itemBase", typeof(AreaUnit));
 		Engine.AddFieldPart(typeof(DungeonMenuDungeonSelectorScene), "itemBase", typeof(DungeonUnit));

@@ -88,16 +88,16 @@ namespace UnityEngine
 		public static void SetNotSingleton(Type type) { notSingletons.Add(type); }
 		// The animation event that the clip of a state raises at its end: a trigger or Play of that state on an Animator
 		// on or under the component's object calls the component's method in the next frame (AddAnimationEvent(typeof(GameFooter), "Show", "OnShownAnimation")).
-		public static void AddAnimationEvent(Type component, string state, string method) { animationEvents.Add(new KeyValuePair<Type, string[]>(component, new[] { state, method })); }
+		public static void AddAnimationEvent(Type component, string state, string method, string animatorField = null) { animationEvents.Add(new KeyValuePair<Type, string[]>(component, new[] { state, method, animatorField })); }
 		internal static void RaiseAnimationEvents(Animator animator, string state)
 		{
 			foreach (KeyValuePair<Type, string[]> e in animationEvents)
 			{
-				// The component stands on the Animator's object, or above it holding the Animator in a field.
+				// The component stands on the Animator's object, or above it holding the Animator in the field named.
 				for (Transform t = animator.transform; e.Value[0] == state && !ReferenceEquals(t, null); t = t.parent)
 				{
 					var target = t.gameObject.GetComponent(e.Key) as MonoBehaviour;
-					if (target != null && (t == animator.transform || Holds(target, animator)))
+					if (target != null && (e.Value[2] == null ? t == animator.transform : Holds(target, e.Value[2], animator)))
 					{
 						AddInvoke(target, e.Value[1], 0f, -1f);
 						break;
@@ -106,19 +106,10 @@ namespace UnityEngine
 			}
 		}
 
-		static bool Holds(object owner, object value)
+		static bool Holds(object owner, string fieldName, object value)
 		{
-			for (Type t = owner.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-			{
-				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				{
-					if (ReferenceEquals(f.GetValue(owner), value))
-					{
-						return true;
-					}
-				}
-			}
-			return false;
+			FieldInfo f = owner.GetType().GetField(fieldName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			return f != null && ReferenceEquals(f.GetValue(owner), value);
 		}
 		public static void SetArrayLength(Type componentType, string fieldName, int length) { arrayLengths[componentType.FullName + "." + fieldName] = length; }
 
