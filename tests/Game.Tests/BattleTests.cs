@@ -7,19 +7,23 @@ namespace Game.Tests
 	public class BattleTests
 	{
 		[Fact]
-		public void TheBattleStartsAndThePlayersDragsAreAnswered()
+		public void ABattleIsWonByThePlayersMovesAndItsResumeDataSaysCleared()
 		{
 			var run = new GameRun().AsDefaultPlayer();
-			string output = run.Play(DungeonTests.ToBattle.Concat(new[]
-			{
-				"tap EnemyInfoBalloon.HideBalloon", "drag 3", "frames 200", "drag 3", "frames 200",
-			}).ToArray());
+			var moves = new List<string>(DungeonTests.ToBattle) { "tap EnemyInfoBalloon.HideBalloon" };
+			moves.AddRange(Enumerable.Repeat(new[] { "drag 3", "frames 100" }, 6).SelectMany(m => m));
+			moves.AddRange(new[] { "when EnemyInfoBalloon.IsShow", "tap EnemyInfoBalloon.HideBalloon" });	// the second wave's enemy
+			moves.AddRange(Enumerable.Repeat(new[] { "drag 3", "frames 100" }, 4).SelectMany(m => m));
+			string output = run.Play(moves.ToArray());
 			string[] requests = run.Requests();
 			int ping = System.Array.IndexOf(requests, "system/ping");
 			Assert.True(ping > 0);
 			Assert.Equal("user/save", requests[ping + 1]);
-			Assert.Equal(2, output.Split('\n').Count(l => l.StartsWith("touch: drag over 3 blocks")));
+			Assert.Equal(10, output.Split('\n').Count(l => l.StartsWith("touch: drag over 3 blocks")));
 			Assert.DoesNotContain("failed:", output);
+			// The battle saved for resuming (BigPrefs dungeonPlayData21) records the clear.
+			string saved = System.IO.File.ReadAllText(System.IO.Path.Combine(run.DataPath, "_big_prefs.dat"));
+			Assert.Contains("\"IsGameClear\":true,\"IsGameOver\":false", saved);
 		}
 
 		[Fact]
