@@ -117,6 +117,8 @@ public static class Scenes
 		Engine.AddAnimationEvent(typeof(UFOAndIxsavel), "WaveNormalShow", "OnShownWave", "MyAnimator");
 		Engine.AddAnimationEvent(typeof(UFOAndIxsavel), "WaveNormalHide", "OnHiddenWave", "MyAnimator");
 		Engine.AddAnimationEvent(typeof(UFOAndIxsavel), "Retry", "OnEndRertyAnimation", "MyAnimator");
+		Engine.AddAnimationEvent(typeof(NormalAnimation), "Show", "OnStopAnimation", "YouWin");
+		Engine.AddAnimationEvent(typeof(NormalAnimation), "Show", "OnStopAnimation", "YouLose");
 		Engine.AddPrefabPart("DungeonMenuScene", typeof(EventInfoBalloons));
 		Engine.AddFieldPart(typeof(DungeonMenuAreaSelectorScene), "itemBase", typeof(AreaUnit));
 		Engine.AddFieldPart(typeof(DungeonMenuDungeonSelectorScene), "itemBase", typeof(DungeonUnit));

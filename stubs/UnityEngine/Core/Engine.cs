@@ -96,8 +96,17 @@ namespace UnityEngine
 				// The component stands on the Animator's object, or above it holding the Animator in the field named.
 				for (Transform t = animator.transform; e.Value[0] == state && !ReferenceEquals(t, null); t = t.parent)
 				{
-					var target = t.gameObject.GetComponent(e.Key) as MonoBehaviour;
-					if (target != null && (e.Value[2] == null ? t == animator.transform : Holds(target, e.Value[2], animator)))
+					// Only a component already there (GetComponent would make one on a placeholder).
+					MonoBehaviour target = null;
+					foreach (Component c in t.gameObject.components)
+					{
+						if (target == null && e.Key.IsInstanceOfType(c) && !c.destroyed)
+						{
+							target = c as MonoBehaviour;
+						}
+					}
+					if (target != null && (e.Value[2] == null ? t == animator.transform
+						: Holds(target, e.Value[2], animator) || (t == animator.transform && animator.gameObject.name == e.Value[2])))
 					{
 						AddInvoke(target, e.Value[1], 0f, -1f);
 						break;
