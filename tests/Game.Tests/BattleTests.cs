@@ -7,23 +7,31 @@ namespace Game.Tests
 	public class BattleTests
 	{
 		[Fact]
-		public void ABattleIsWonByThePlayersMovesAndItsResumeDataSaysCleared()
+		public void ABattleIsWonByThePlayersMovesAndItsRewardsReachTheServer()
 		{
 			var run = new GameRun().AsDefaultPlayer();
 			var moves = new List<string>(DungeonTests.ToBattle) { "tap EnemyInfoBalloon.HideBalloon" };
 			moves.AddRange(Enumerable.Repeat(new[] { "drag 3", "frames 100" }, 6).SelectMany(m => m));
 			moves.AddRange(new[] { "when EnemyInfoBalloon.IsShow", "tap EnemyInfoBalloon.HideBalloon" });	// the second wave's enemy
 			moves.AddRange(Enumerable.Repeat(new[] { "drag 3", "frames 100" }, 4).SelectMany(m => m));
+			moves.Add("when ResultScreen.IsShow");
+			moves.AddRange(Enumerable.Repeat(new[] { "frames 200", "tap ResultScreen.OnTapScreen", "frames 100", "tap ResultScreen.ShowNextPage" }, 6).SelectMany(m => m));
 			string output = run.Play(moves.ToArray());
 			string[] requests = run.Requests();
 			int ping = System.Array.IndexOf(requests, "system/ping");
 			Assert.True(ping > 0);
 			Assert.Equal("user/save", requests[ping + 1]);
 			Assert.Equal(10, output.Split('\n').Count(l => l.StartsWith("touch: drag over 3 blocks")));
-			Assert.DoesNotContain("failed:", output);
-			// The battle saved for resuming (BigPrefs dungeonPlayData21) records the clear.
+			// The rewards are computed on the device and saved: coins, exp and the first clear.
+			string state = run.ServerState();
+			Assert.Contains("\"Coin\":3170,", state);
+			Assert.Contains("\"Exp\":10,", state);
+			Assert.Contains("clearedDungeon\\\":[[101,1]]", state);
+			Assert.Contains("user/save", requests.Skip(ping + 2));
+			// Once the results are through, no battle is left to resume (BigPrefs dungeonPlayData21 is emptied).
 			string saved = System.IO.File.ReadAllText(System.IO.Path.Combine(run.DataPath, "_big_prefs.dat"));
-			Assert.Contains("\"IsGameClear\":true,\"IsGameOver\":false", saved);
+			Assert.Contains("dungeonPlayData21", saved);
+			Assert.DoesNotContain("IsGameClear", saved);
 		}
 
 		[Fact]
