@@ -111,6 +111,9 @@ public static class Scenes
 		Engine.SetArrayLength(typeof(ResultScreen), "ClearPointBaseImages", 2);
 		Engine.SetArrayLength(typeof(AttackPtnBalloon), "AttackPtnSprites", 64);
 		Engine.SetArrayLength(typeof(ShimobeIcon), "SickEffects", 6);
+		Engine.SetArrayLength(typeof(ShimobeDetailDialog), "RebirthImages", 3);
+		Engine.SetArrayLength(typeof(ShimobeDetailDialog), "RebirthArrows", 2);
+		Engine.SetArrayLength(typeof(ShimobeDetailDialog), "RebirthFrames", 3);
 		Engine.AddAnimationEvent(typeof(GameFooter), "Show", "OnShownAnimation");
 		Engine.AddAnimationEvent(typeof(GameFooter), "Hide", "OnHiddenAnimation");
 		Engine.AddAnimationEvent(typeof(UFOAndIxsavel), "Show", "OnShown", "MyAnimator");
