@@ -53,6 +53,29 @@ public static class Scenes
 		typeof(ResultScreen),
 	};
 
+	/// <summary>The battle screen's own singletons (GameScreen/...), each on its own object under the battle UI.</summary>
+	static readonly Type[] GameScreenSingletons =
+	{
+		typeof(GameUI),
+		typeof(GameFooter),
+		typeof(GameStage),
+		typeof(BGandWall),
+		typeof(BuffIcons),
+		typeof(UFOAndIxsavel),
+		typeof(DarkEffectBase),
+		typeof(ShimobeBalloon),
+		typeof(EnemyInfoBalloon),
+		typeof(GameClearAnimation),
+		typeof(FeverCountDown),
+		typeof(BossBalloonManager),
+		typeof(WarningAnimation),
+		typeof(SplitSplitter),
+		typeof(SPEffect),
+		typeof(GameHelp),
+		typeof(DamageRankingWaveResult),
+		typeof(MyHP),
+	};
+
 	public static void Register()
 	{
 		Engine.SetArrayLength(typeof(Footer), "FooterButtons", 6);
@@ -153,8 +176,49 @@ public static class Scenes
 		Engine.AddFieldPart(typeof(FriendScene), "itemBase", typeof(FriendUnit));
 		Engine.LeaveEmpty(typeof(FriendUnit), typeof(ShimobeUnit), "SelectedFrame");
 		Engine.LeaveEmpty(typeof(DeckInfoDialog), typeof(ShimobeUnit), "SelectedFrame");
+		Engine.LeaveEmpty(typeof(SupporterUnit), typeof(ShimobeUnit), "SelectedFrame");
+		Engine.LeaveEmpty(typeof(ExpBonusEventUnit), typeof(ShimobeUnit), "SelectedFrame");
+		Engine.LeaveEmpty(typeof(GachaContentLineUnit), typeof(ShimobeUnit), "SelectedFrame");
+		Engine.LeaveEmpty(typeof(ResultScreen), typeof(ShimobeUnit), "SelectedFrame");
 		Engine.SetArrayLength(typeof(Tab), "TabItems", 4);
 		Engine.AddFieldPart(typeof(MessageScene), "itemBase", typeof(MessageUnit));
+		Engine.SetNotSingleton(typeof(ImageSwitcher));
+		Engine.SetNotSingleton(typeof(AttackPtnBalloon));
+		// The battle screen: a minion icon per deck slot, the heroines on the UFO, buff icons, the result pages.
+		Engine.SetArrayLength(typeof(ShimobeManager), "ShimobeIcons", 4);
+		Engine.SetArrayLength(typeof(UFOAndIxsavel), "CharactersGameObjects", 4);
+		Engine.SetArrayLength(typeof(UFOAndIxsavel), "Characters", 4);
+		Engine.SetArrayLength(typeof(BuffIcons), "Buffs", 9);
+		Engine.SetArrayLength(typeof(SPEffect), "BaseSprites", 5);
+		Engine.SetArrayLength(typeof(ResultScreen), "ResultShimobeUnits", 5);
+		Engine.SetArrayLength(typeof(ResultScreen), "ResultPages", 3);
+		Engine.SetArrayLength(typeof(ResultScreen), "ClearPointBaseImages", 2);
+		Engine.SetArrayLength(typeof(AttackPtnBalloon), "AttackPtnSprites", 64);
+		Engine.SetArrayLength(typeof(ShimobeIcon), "SickEffects", 6);
+		Engine.SetArrayLength(typeof(ShimobeDetailDialog), "RebirthImages", 3);
+		Engine.SetArrayLength(typeof(ShimobeDetailDialog), "RebirthArrows", 2);
+		Engine.SetArrayLength(typeof(ShimobeDetailDialog), "RebirthFrames", 3);
+		Engine.AddAnimationEvent(typeof(GameFooter), "Show", "OnShownAnimation");
+		Engine.AddAnimationEvent(typeof(GameFooter), "Hide", "OnHiddenAnimation");
+		Engine.AddAnimationEvent(typeof(UFOAndIxsavel), "Show", "OnShown", "MyAnimator");
+		Engine.AddAnimationEvent(typeof(UFOAndIxsavel), "WaveNormalShow", "OnShownWave", "MyAnimator");
+		Engine.AddAnimationEvent(typeof(UFOAndIxsavel), "WaveNormalHide", "OnHiddenWave", "MyAnimator");
+		Engine.AddAnimationEvent(typeof(UFOAndIxsavel), "Retry", "OnEndRertyAnimation", "MyAnimator");
+		Engine.AddAnimationEvent(typeof(NormalAnimation), "Show", "OnStopAnimation", "YouWin");
+		Engine.AddAnimationEvent(typeof(NormalAnimation), "Show", "OnStopAnimation", "YouLose");
+		Engine.AddPrefabPart("DungeonMenuScene", typeof(EventInfoBalloons));
+		Engine.AddFieldPart(typeof(DungeonMenuAreaSelectorScene), "itemBase", typeof(AreaUnit));
+		Engine.AddFieldPart(typeof(DungeonMenuDungeonSelectorScene), "itemBase", typeof(DungeonUnit));
+		Engine.AddFieldPart(typeof(DungeonMenuDungeonSelectorEvent1Scene), "itemBase", typeof(DungeonUnit));
+		Engine.AddFieldPart(typeof(DungeonMenuDungeonSelectorEvent2Scene), "itemBase", typeof(DungeonUnit));
+		Engine.AddFieldPart(typeof(DungeonMenuDungeonSelectorEvent3Scene), "itemBase", typeof(DungeonUnit));
+		Engine.AddFieldPart(typeof(SupporterScene), "itemBase", typeof(SupporterUnit));
+		Engine.AddPrefabPart("DungeonConfirmScene", typeof(BoosterItems));
+		Engine.AddFieldPart(typeof(DungeonConfirmScene), "itemBase", typeof(DeckUnit));
+		Engine.LeaveEmpty(typeof(DungeonConfirmScene), typeof(ShimobeUnit), "SelectedFrame");
+		Engine.AddFieldPart(typeof(DungeonMenuChallengeDungeonSelectorScene), "itemBase", typeof(ChallengeUnit));
+		Engine.AddPrefabPart("DungeonMenuChallengeDungeonSelectorScene", typeof(ChallengeInfoUnit));
+		Engine.AddPrefabPart("DungeonMenuChallengeDungeonSelectorScene", typeof(ChallengeChestUnit));
 		Engine.RegisterScene(Loader.SCENE_LOADER, BuildLoader);
 		Engine.RegisterScene(Loader.SCENE_SPLASH, () => Engine.CreatePlaceholder("Splash", typeof(Splash)));
 		Engine.RegisterScene(Loader.SCENE_TITLE, () => Engine.CreatePlaceholder("Title", typeof(Title)));
@@ -170,6 +234,14 @@ public static class Scenes
 		{
 			Engine.CreatePlaceholder(type.Name, type).transform.SetParent(root.transform);
 		}
-		Engine.CreatePlaceholder("GameManager", GameManagers).transform.SetParent(root.transform);
+		GameObject gameManager = Engine.CreatePlaceholder("GameManager", GameManagers);
+		gameManager.transform.SetParent(root.transform);
+		// The battle UI is off until the battle (Loader.SwitchMainMode turns it on), so its parts wake then.
+		GameObject gameUI = root.GetComponent<Loader>().GameUICanvas;
+		gameUI.SetActive(false);
+		foreach (Type type in GameScreenSingletons)
+		{
+			Engine.CreatePlaceholder(type.Name, part => part.transform.SetParent(gameUI.transform), type);
+		}
 	}
 }

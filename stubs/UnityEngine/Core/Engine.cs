@@ -38,6 +38,8 @@ namespace UnityEngine
 		static readonly Dictionary<string, Type> typesByName = new Dictionary<string, Type>();
 		static readonly Dictionary<string, int> arrayLengths = new Dictionary<string, int>();
 		static readonly HashSet<string> emptyFields = new HashSet<string>();
+		static readonly HashSet<Type> notSingletons = new HashSet<Type>();
+		static readonly List<KeyValuePair<Type, string[]>> animationEvents = new List<KeyValuePair<Type, string[]>>();
 		static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
 		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 		static readonly ConcurrentQueue<string[]> finished = new ConcurrentQueue<string[]>();
@@ -82,6 +84,42 @@ namespace UnityEngine
 				fieldParts[holder.FullName + "." + fieldName] = parts = new List<Type>();
 			}
 			parts.Add(part);
+		}
+		// A class with a static Instance that many objects carry (the last one woken sets it): its fields get their own.
+		public static void SetNotSingleton(Type type) { notSingletons.Add(type); }
+		// The animation event that the clip of a state raises at its end: a trigger or Play of that state on an Animator
+		// on or under the component's object calls the component's method in the next frame (AddAnimationEvent(typeof(GameFooter), "Show", "OnShownAnimation")).
+		public static void AddAnimationEvent(Type component, string state, string method, string animatorField = null) { animationEvents.Add(new KeyValuePair<Type, string[]>(component, new[] { state, method, animatorField })); }
+		internal static void RaiseAnimationEvents(Animator animator, string state)
+		{
+			foreach (KeyValuePair<Type, string[]> e in animationEvents)
+			{
+				// The component stands on the Animator's object, or above it holding the Animator in the field named.
+				for (Transform t = animator.transform; e.Value[0] == state && !ReferenceEquals(t, null); t = t.parent)
+				{
+					// Only a component already there (GetComponent would make one on a placeholder).
+					MonoBehaviour target = null;
+					foreach (Component c in t.gameObject.components)
+					{
+						if (target == null && e.Key.IsInstanceOfType(c) && !c.destroyed)
+						{
+							target = c as MonoBehaviour;
+						}
+					}
+					if (target != null && (e.Value[2] == null ? t == animator.transform
+						: Holds(target, e.Value[2], animator) || (t == animator.transform && animator.gameObject.name == e.Value[2])))
+					{
+						AddInvoke(target, e.Value[1], 0f, -1f);
+						break;
+					}
+				}
+			}
+		}
+
+		static bool Holds(object owner, string fieldName, object value)
+		{
+			FieldInfo f = owner.GetType().GetField(fieldName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			return f != null && ReferenceEquals(f.GetValue(owner), value);
 		}
 		public static void SetArrayLength(Type componentType, string fieldName, int length) { arrayLengths[componentType.FullName + "." + fieldName] = length; }
 		// Under an object carrying holder, that field of the component stays unset: the missing prefab held none there
@@ -482,7 +520,8 @@ namespace UnityEngine
 		{
 			int before = go.components.Count;
 			Component c = AddFilled(go, type, 1, true);
-			for (int i = before; i < go.components.Count && go.live && go.activeInHierarchy; i++)
+			// The prefab's part woke when the prefab loaded, even where its object is hidden now (OnEnable only if shown).
+			for (int i = before; i < go.components.Count && go.live; i++)
 			{
 				Wake(go.components[i]);
 			}
@@ -560,6 +599,10 @@ namespace UnityEngine
 
 		static bool IsSingleton(Type type)
 		{
+			if (notSingletons.Contains(type))
+			{
+				return false;
+			}
 			const BindingFlags statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 			for (Type t = type; t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
 			{

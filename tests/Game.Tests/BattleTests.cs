@@ -1,0 +1,74 @@
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class BattleTests
+	{
+		[Fact]
+		public void ABattleIsWonByThePlayersMovesAndItsRewardsReachTheServer()
+		{
+			var run = new GameRun().AsDefaultPlayer();
+			var moves = new List<string>(DungeonTests.ToBattle) { "tap EnemyInfoBalloon.HideBalloon" };
+			moves.AddRange(Enumerable.Repeat(new[] { "drag 3", "frames 100" }, 6).SelectMany(m => m));
+			moves.AddRange(new[] { "when EnemyInfoBalloon.IsShow", "tap EnemyInfoBalloon.HideBalloon" });	// the second wave's enemy
+			moves.AddRange(Enumerable.Repeat(new[] { "drag 3", "frames 100" }, 4).SelectMany(m => m));
+			moves.Add("when ResultScreen.IsShow");
+			moves.AddRange(Enumerable.Repeat(new[] { "frames 200", "tap ResultScreen.OnTapScreen", "frames 100", "tap ResultScreen.ShowNextPage" }, 6).SelectMany(m => m));
+			string output = run.Play(moves.ToArray());
+			string[] requests = run.Requests();
+			int ping = System.Array.IndexOf(requests, "system/ping");
+			Assert.True(ping > 0);
+			Assert.Equal("user/save", requests[ping + 1]);
+			Assert.Equal(10, output.Split('\n').Count(l => l.StartsWith("touch: drag over 3 blocks")));
+			// The rewards are computed on the device and saved: coins, exp and the first clear.
+			string state = run.ServerState();
+			Assert.Contains("\"Coin\":3170,", state);
+			Assert.Contains("\"Exp\":10,", state);
+			Assert.Contains("clearedDungeon\\\":[[101,1]]", state);
+			Assert.Contains("user/save", requests.Skip(ping + 2));
+			// Once the results are through, no battle is left to resume (BigPrefs dungeonPlayData21 is emptied).
+			string saved = System.IO.File.ReadAllText(System.IO.Path.Combine(run.DataPath, "_big_prefs.dat"));
+			Assert.Contains("dungeonPlayData21", saved);
+			Assert.DoesNotContain("IsGameClear", saved);
+		}
+
+		[Fact]
+		public void AResumedBattleDrawsTheSameRandomNumbersFromItsSavedSeedAndCounter()
+		{
+			RandomManager.InitializeSeedAndCounter(1234, 0);
+			int[] first = Enumerable.Range(0, 6).Select(_ => RandomManager.Range(0, 100)).ToArray();
+			Assert.Equal(6, RandomManager.Counter);
+
+			// Saved after two draws, the resumed game goes on with the third.
+			DungeonPlayData.DungeonPlayDatas = new DungeonPlayData.DUNGEON_PLAY_DATA { randomSeed = 1234, randomCounter = 2 };
+			DungeonPlayDataManager.InitializeRandomManager(true);
+			Assert.Equal(first.Skip(2).Take(4), Enumerable.Range(0, 4).Select(_ => RandomManager.Range(0, 100)));
+			DungeonPlayDataManager.InitializeRandomManager(false);
+			Assert.Equal(first[0], RandomManager.Range(0, 100));
+		}
+
+		[Fact]
+		public void TheResumeDataCountsCombosCrushedBlocksAndEnemiesShownOnce()
+		{
+			DungeonPlayData.DungeonPlayDatas = new DungeonPlayData.DUNGEON_PLAY_DATA { missionData = new DungeonPlayData.MISSION_DATA() };
+			DungeonPlayDataManager.SetCombo(1);
+			DungeonPlayDataManager.SetCombo(3);
+			DungeonPlayDataManager.SetCombo(2);
+			Assert.Equal((3, 5), (DungeonPlayData.DungeonPlayDatas.missionData.maxCombo, DungeonPlayData.DungeonPlayDatas.missionData.totalCombo));
+
+			DungeonPlayDataManager.CrushBlock(2, 3);
+			DungeonPlayDataManager.CrushBlock(0, 1);
+			DungeonPlayDataManager.CrushBlock(2, 4);
+			Assert.Equal(new List<int> { 1, 0, 7 }, DungeonPlayData.DungeonPlayDatas.missionData.blockCrushCounts);
+
+			Assert.False(DungeonPlayDataManager.GetIsShownByEnemyId(11));
+			DungeonPlayDataManager.AddShownEnemyId(11);
+			DungeonPlayDataManager.AddShownEnemyId(12);
+			DungeonPlayDataManager.AddShownEnemyId(11);
+			Assert.Equal(new[] { 11, 12 }, DungeonPlayData.DungeonPlayDatas.shownEnemyId);
+			Assert.True(DungeonPlayDataManager.GetIsShownByEnemyId(12));
+		}
+	}
+}
