@@ -254,11 +254,22 @@ public partial class Server
 		{
 			return new byte[0];
 		}
+		// "stallOnce": the first request to that path is answered only after 20 s: the engine stand-in holds the game clock
+		// 5 s for it, then the client's own timeout (10 s) fires first.
+		if (path == Str(config, "stallOnce") && emptyReplied.Add("stall " + path))
+		{
+			Thread.Sleep(20000);
+		}
 		try
 		{
 			if (signature == null || signature != Sign(body))
 			{
 				throw new ServerError(ErrorBadSignature, BehaviorDialog, "署名が正しくありません。");
+			}
+			// "errorOnce": {"path", "errorCode", "behaviorCode", "clientMessage"}: the first request to that path gets that error.
+			if (config["errorOnce"] is JsonObject error && path == Str(error, "path") && emptyReplied.Add("error " + path))
+			{
+				throw new ServerError(Int(error, "errorCode"), Int(error, "behaviorCode"), Str(error, "clientMessage"));
 			}
 			JsonObject request;
 			try

@@ -59,6 +59,16 @@ namespace Game.Tests
 			Assert.Contains("[Application.OpenURL]", third);
 			Assert.Equal(new[] { "system/resolver" }, run.Requests());
 			Assert.Equal(2, Regex.Matches(third, "touch: MessageReceiveDialog is live").Count);
+
+			// gacha/list answers past the client's timeout: the retry dialog shows before that late reply, its retry re-sends;
+			// message/list answers behaviorCode 2: the message, then back to the title.
+			run.ServerConfig = "{\"stallOnce\":\"gacha/list\",\"errorOnce\":{\"path\":\"message/list\",\"errorCode\":10100,\"behaviorCode\":2,\"clientMessage\":\"メンテナンス中です。\"}}";
+			string fourth = run.Play("tap Title.OnMain", "wait MainScene", "wait QueryDialog", "tap QueryDialog.OnPressOK",
+				"wait MessageReceiveDialog", "tap MessageReceiveDialog.OnPressCloseDialog", "frames 60");
+			Assert.Matches(new Regex(@"QueryDialog is live\nrequest: POST \S+/gacha/list -> HTTP/1.1 200 OK\ntouch: tap QueryDialog.OnPressOK\(\)\nrequest: POST \S+/gacha/list "), fourth);
+			Assert.Equal("message/list", run.Requests().Last());
+			Assert.Contains("scene: Title", fourth.Substring(fourth.IndexOf("tap MessageReceiveDialog")));
+			Assert.DoesNotContain("Exception", fourth);
 		}
 
 		[Theory]

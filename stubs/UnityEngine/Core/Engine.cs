@@ -44,6 +44,7 @@ namespace UnityEngine
 		static readonly Stopwatch clock = Stopwatch.StartNew();
 		static string pendingScene;
 		static int pending;
+		static long holdUntil;
 
 		public static float FrameStep { get; set; } = 1f / 30f;
 		public static int PendingRequests { get { return Volatile.Read(ref pending); } }
@@ -1252,6 +1253,7 @@ namespace UnityEngine
 		internal static void RequestStarted()
 		{
 			Interlocked.Increment(ref pending);
+			holdUntil = clock.ElapsedMilliseconds + 5000;
 		}
 
 		internal static void RequestDone(string request, string status, string error)
@@ -1260,12 +1262,17 @@ namespace UnityEngine
 			Interlocked.Decrement(ref pending);
 		}
 
+		// Requests in flight hold the game clock up to 5 s real time from the newest one's start (WWW gives up at 30 s);
+		// past that the game clock runs with real time, as on a slow network, so the game's own timeouts can fire.
 		static void WaitForRequests()
 		{
-			long until = clock.ElapsedMilliseconds + 30000;
-			while (PendingRequests > 0 && clock.ElapsedMilliseconds < until)
+			while (PendingRequests > 0 && clock.ElapsedMilliseconds < holdUntil)
 			{
 				Thread.Sleep(1);
+			}
+			if (PendingRequests > 0)
+			{
+				Thread.Sleep((int)(FrameStep * 1000));
 			}
 		}
 
