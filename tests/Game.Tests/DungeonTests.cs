@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -31,6 +32,30 @@ namespace Game.Tests
 			string state = run.ServerState();
 			Assert.Contains("\"FriendPoint\":5,", state);		// the supporter's friend points
 			Assert.Contains("playedDungeon\\\":[101]", state);
+		}
+
+		[Fact]
+		public void APaidDungeonStopsAPlayerWithTooLittleEnergyAndSpendsTheEnergyOtherwise()
+		{
+			// The default player with the first dungeon cleared and 2 energy: the second (3 energy) comes first in the list.
+			var run = new GameRun().AsDefaultPlayer();
+			run.ServerConfig = "{\"defaultUser\":{\"uuid\":\"00000000-0000-4000-8000-000000000001\",\"userId\":\"100000001\",\"userName\":\"テスト\","
+				+ "\"freeData\":{\"clearedScenario\":[1000,1100],\"clearedDungeon\":[[101,1]]}},"
+				+ "\"newUser\":{\"energy\":2,\"shimobe\":[1001,1002,1003,1004],\"deckName\":\"デッキ1\"}}";
+			string[] toStart = ToBattle.Take(System.Array.IndexOf(ToBattle, "when Scenario.IsShow")).ToArray();
+			string output = run.Play(toStart.Append("wait ItemPurchaseConfirmDialog").ToArray());
+			Assert.Contains("ItemPurchaseConfirmDialog is live", output);		// the energy purchase is offered
+			Assert.DoesNotContain("custom dungeon", output);
+			Assert.Contains("\"FriendPoint\":0,", run.ServerState());
+			Assert.Contains("\"Energy\":2,", run.ServerState());
+
+			// With 20 energy the start goes on: 3 are spent and saved.
+			File.WriteAllText(Path.Combine(run.DataPath, "gameserver-state.json"), run.ServerState().Replace("\"Energy\":2,", "\"Energy\":20,"));
+			output = run.Play(new[] { "tap Title.OnMain", "wait MainScene" }.Concat(toStart.Skip(GameRun.Home.Length))
+				.Append("when EnemyInfoBalloon.IsShow").ToArray());	// the same day: no bonuses, news or pickup
+			Assert.Contains("custom dungeon {\"id\":\"102_0\"}", output);
+			Assert.DoesNotContain("Exception", output);
+			Assert.Contains("\"Energy\":17,", run.ServerState());
 		}
 
 		[Fact]
