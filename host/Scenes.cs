@@ -217,8 +217,12 @@ public static class Scenes
 		Engine.AddFieldPart(typeof(DungeonConfirmScene), "itemBase", typeof(DeckUnit));
 		Engine.LeaveEmpty(typeof(DungeonConfirmScene), typeof(ShimobeUnit), "SelectedFrame");
 		Engine.AddFieldPart(typeof(DungeonMenuChallengeDungeonSelectorScene), "itemBase", typeof(ChallengeUnit));
-		Engine.AddPrefabPart("DungeonMenuChallengeDungeonSelectorScene", typeof(ChallengeInfoUnit));
-		Engine.AddPrefabPart("DungeonMenuChallengeDungeonSelectorScene", typeof(ChallengeChestUnit));
+		foreach (string layout in new[] { "V", "H" })	// the selector's vertical and horizontal (DUNGEON_INDEX) prefabs
+		{
+			Engine.MapPrefab("DungeonMenuChallengeDungeonSelectorScene" + layout, typeof(DungeonMenuChallengeDungeonSelectorScene));
+			Engine.AddPrefabPart("DungeonMenuChallengeDungeonSelectorScene" + layout, typeof(ChallengeInfoUnit));
+			Engine.AddPrefabPart("DungeonMenuChallengeDungeonSelectorScene" + layout, typeof(ChallengeChestUnit));
+		}
 		Engine.RegisterScene(Loader.SCENE_LOADER, BuildLoader);
 		Engine.RegisterScene(Loader.SCENE_SPLASH, () => Engine.CreatePlaceholder("Splash", typeof(Splash)));
 		Engine.RegisterScene(Loader.SCENE_TITLE, () => Engine.CreatePlaceholder("Title", typeof(Title)));

@@ -59,6 +59,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheTowerOpensFromRankFiveAndListsItsChallengers()
+		{
+			var run = new GameRun().AsDefaultPlayer();
+			string[] toTower = { "tap Footer.SelectButton 1", "wait DungeonMenuScene", "tap DungeonMenuScene.OnClickTower" };
+			string output = run.Play(GameRun.Home.Concat(toTower).Append("wait MessageReceiveDialog").ToArray());
+			Assert.Contains("MessageReceiveDialog is live", output);		// rank 1: locked
+			Assert.DoesNotContain("DungeonMenuChallengeScene", output);
+
+			// 230 exp make rank 5 (the user rank master).
+			File.WriteAllText(Path.Combine(run.DataPath, "gameserver-state.json"), run.ServerState().Replace("\"Exp\":0,", "\"Exp\":230,"));
+			output = run.Play(new[] { "tap Title.OnMain", "wait MainScene" }.Concat(toTower).Concat(new[] { "wait DungeonMenuChallengeScene",
+				"tap DungeonMenuChallengeScene.OnPressTower 0", "wait DungeonMenuChallengeDungeonSelectorScene", "frames 100" }).ToArray());
+			Assert.DoesNotContain("Exception", output);
+			Assert.Contains("rank 5,", output);
+			Assert.Contains("challenge/users", run.Requests());
+		}
+
+		[Fact]
 		public void TheEntryCostIsPaidOnlyWhenEnoughIsHeld()
 		{
 			UserFreeData.freeData = new UserFreeData.FreeData { energyKeys = new List<UserFreeData.ENERGY_KEY>() };
