@@ -59,7 +59,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheTowerOpensFromRankFiveAndListsItsChallengers()
+		public void TheTowerOpensFromRankFiveAndItsFloorTakesATowerKey()
 		{
 			var run = new GameRun().AsDefaultPlayer();
 			string[] toTower = { "tap Footer.SelectButton 1", "wait DungeonMenuScene", "tap DungeonMenuScene.OnClickTower" };
@@ -70,10 +70,14 @@ namespace Game.Tests
 			// 230 exp make rank 5 (the user rank master).
 			File.WriteAllText(Path.Combine(run.DataPath, "gameserver-state.json"), run.ServerState().Replace("\"Exp\":0,", "\"Exp\":230,"));
 			output = run.Play(new[] { "tap Title.OnMain", "wait MainScene" }.Concat(toTower).Concat(new[] { "wait DungeonMenuChallengeScene",
-				"tap DungeonMenuChallengeScene.OnPressTower 0", "wait DungeonMenuChallengeDungeonSelectorScene", "frames 100" }).ToArray());
+				"tap DungeonMenuChallengeScene.OnPressTower 0", "wait DungeonMenuChallengeDungeonSelectorScene",
+				"tap ChallengeUnit#7.OnSelectDungeon", "tap ChallengeInfoUnit.OnPressEnter", "wait DungeonConfirmScene",	// floor 1 (the list runs top-down)
+				"tap DungeonConfirmScene.OnClickGameStartButton", "when EnemyInfoBalloon.IsShow" }).ToArray());
 			Assert.DoesNotContain("Exception", output);
 			Assert.Contains("rank 5,", output);
 			Assert.Contains("challenge/users", run.Requests());
+			Assert.Contains("custom dungeon {\"id\":\"300201_0\"}", output);
+			Assert.Contains("{\\\"keyType\\\":1,\\\"energy\\\":2,", run.ServerState());	// one of the 3 tower keys spent
 		}
 
 		[Fact]
