@@ -35,6 +35,27 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ThePauseDialogResumesShowsHelpAndGivesUpWithNoBattleLeftToResume()
+		{
+			var run = new GameRun().AsDefaultPlayer();
+			var taps = new List<string>(DungeonTests.ToBattle)
+			{
+				"tap EnemyInfoBalloon.HideBalloon", "drag 3", "frames 100", "back", "wait GameOptionDialog",
+				"tap GameOptionDialog.OnClickResume", "frames 30", "tap GameManager.ShowHelp", "wait PickupDialog",
+				"tap PickupDialog.OnPressClose", "frames 30", "back", "wait GameOptionDialog",
+				"tap GameOptionDialog.OnClickGiveupButton", "wait QueryDialog", "tap QueryDialog.OnPressOK", "frames 300",
+			};
+			string output = run.Play(taps.ToArray());
+			Assert.DoesNotContain("Exception", output);
+			Assert.Equal(2, output.Split('\n').Count(l => l.StartsWith("touch: GameOptionDialog is live")));
+			string afterGiveup = output.Substring(output.IndexOf("tap QueryDialog.OnPressOK"));
+			Assert.Contains("v1/user/save", afterGiveup);
+			Assert.Contains("clearedDungeon\\\":[]", run.ServerState());
+			string saved = System.IO.File.ReadAllText(System.IO.Path.Combine(run.DataPath, "_big_prefs.dat"));
+			Assert.DoesNotContain("IsGameOver", saved);
+		}
+
+		[Fact]
 		public void AResumedBattleDrawsTheSameRandomNumbersFromItsSavedSeedAndCounter()
 		{
 			RandomManager.InitializeSeedAndCounter(1234, 0);
