@@ -204,6 +204,7 @@ public static class Scenes
 		Engine.AddAnimationEvent(typeof(UFOAndIxsavel), "WaveNormalShow", "OnShownWave", "MyAnimator");
 		Engine.AddAnimationEvent(typeof(UFOAndIxsavel), "WaveNormalHide", "OnHiddenWave", "MyAnimator");
 		Engine.AddAnimationEvent(typeof(UFOAndIxsavel), "Retry", "OnEndRertyAnimation", "MyAnimator");
+		Engine.AddAnimationEvent(typeof(WarningAnimation), "Warning", "OnEndAnimation", "WarningAnimator");
 		Engine.AddAnimationEvent(typeof(NormalAnimation), "Show", "OnStopAnimation", "YouWin");
 		Engine.AddAnimationEvent(typeof(NormalAnimation), "Show", "OnStopAnimation", "YouLose");
 		Engine.AddPrefabPart("DungeonMenuScene", typeof(EventInfoBalloons));
