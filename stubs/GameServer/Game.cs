@@ -252,6 +252,17 @@ public partial class Server
 					}
 					user.FreeData = free.ToJsonString();
 				}
+				// ... owns the minions given besides the starting ones (the first tutorial's team) ...
+				foreach (long id in Longs(d, "shimobe"))
+				{
+					JsonObject free = JsonNode.Parse(user.FreeData) as JsonObject;
+					(free["shimobe"] as JsonArray).Add(new JsonObject
+					{
+						["id"] = id, ["exp"] = 0, ["plus"] = 0, ["hurdle"] = 0, ["dappi"] = 0, ["getDate"] = user.Created,
+						["acce"] = new JsonArray(), ["tasu"] = new JsonArray(0, 0, 0),
+					});
+					user.FreeData = free.ToJsonString(Plain);
+				}
 				// ... and holds the accessories, items and empty shells given.
 				foreach (long id in Longs(d, "accessories"))
 				{

@@ -56,6 +56,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ABattleLeftWhenTheAppStopsIsResumedAtTheNextStart()
+		{
+			var run = new GameRun().AsDefaultPlayer();
+			run.Play(new List<string>(DungeonTests.ToBattle) { "tap EnemyInfoBalloon.HideBalloon", "drag 3", "frames 100" }.ToArray());
+			Assert.Contains("IsGameOver", System.IO.File.ReadAllText(System.IO.Path.Combine(run.DataPath, "_big_prefs.dat")));
+			// The next start asks to go on with it; yes brings the board back on the player's turn.
+			string output = run.Play("tap Title.OnMain", "wait MainScene", "wait QueryDialog", "tap QueryDialog.OnPressOK", "drag 3", "frames 100");
+			Assert.DoesNotContain("Exception", output);
+			Assert.Contains("touch: drag over 3 blocks", output.Substring(output.IndexOf("tap QueryDialog.OnPressOK")));
+		}
+
+		[Fact]
 		public void AResumedBattleDrawsTheSameRandomNumbersFromItsSavedSeedAndCounter()
 		{
 			RandomManager.InitializeSeedAndCounter(1234, 0);

@@ -36,8 +36,8 @@ namespace Game.Tests
 			Assert.Equal(1, user.GetProperty("GachaDrawn").GetProperty("1").GetInt32());
 			JsonElement box = JsonDocument.Parse(user.GetProperty("FreeData").GetString()).RootElement.GetProperty("shimobe");
 			int[] ids = box.EnumerateArray().Select(s => s.GetProperty("id").GetInt32()).ToArray();
-			Assert.Equal(5, ids.Length);
-			Assert.Contains(ids[4], new[] { 2003, 2002, 2001, 1005, 1006, 3001 });
+			Assert.Equal(8 + 1, ids.Length);	// the default player's eight and the drawn one
+			Assert.Contains(ids[8], new[] { 2003, 2002, 2001, 1005, 1006, 3001 });
 		}
 
 		static readonly object masters = LoadMasters();

@@ -60,7 +60,7 @@ namespace Game.Tests
 			Assert.Equal(new[] { 2, 1, 3 }, new[] { items[311], items[312], items[313] });
 			Assert.Equal(15 + 1, (int)user["EmptyShell"]);
 			// the deck picked by strength: the evolved minion leads (it was 1001, 1002, 1003, 1004)
-			Assert.Equal(new[] { 1001, 1003, 1004, 1002 }, free["deckArray"][0]["decks"].AsArray().Select(d => (int)d).ToArray());
+			Assert.Equal(new[] { 1001, 1003, 101003, 1004 }, free["deckArray"][0]["decks"].AsArray().Select(d => (int)d).ToArray());
 		}
 
 		// ---- rules (the masters of data/, the player's minions in MyStatus) ----
