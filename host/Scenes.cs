@@ -85,7 +85,8 @@ public static class Scenes
 		// The minion screens: list rows and their cells, sort buttons, evolution slots, the deck's two lists.
 		Engine.AddFieldPart(typeof(ShimobeListScene), "itemBase", typeof(ShimobeLineUnit));
 		Engine.SetArrayLength(typeof(ShimobeLineUnit), "ShimobeUnits", 5);
-		Engine.LeaveEmpty(typeof(ShimobeListScene), typeof(ShimobeUnit), "SelectedFrame");
+		// The deck frame of a minion icon is in the deck screen's prefabs only (ShimobeUnit's own comment).
+		Engine.HoldOnlyUnder(typeof(DeckScene), typeof(ShimobeUnit), "SelectedFrame");
 		Engine.SetArrayLength(typeof(ShimobeSortDialog), "FilterTypeButtons", 7);
 		Engine.SetArrayLength(typeof(ShimobeSortDialog), "ShowTypeButtons", 2);
 		Engine.SetArrayLength(typeof(ShimobeSortDialog), "SortTypeButtons", 6);
@@ -165,7 +166,6 @@ public static class Scenes
 		Engine.AddFieldPart(typeof(DungeonMenuAreaSelectorScene), "itemBase", typeof(AreaUnit));
 		Engine.AddFieldPart(typeof(DungeonMenuDungeonSelectorEvent2Scene), "itemBase", typeof(DungeonUnit));
 		Engine.SetArrayLength(typeof(RankingEventUnit), "RPBoostButtons", 2);
-		Engine.LeaveEmpty(typeof(EventRankingUnit), typeof(ShimobeUnit), "SelectedFrame");
 		Engine.AddFieldPart(typeof(EventRankingScene), "itemBase", typeof(EventRankingUnit));
 		Engine.AddFieldPart(typeof(RankingRewardScene), "itemBase", typeof(RankingRewardUnit));
 		Engine.SetArrayLength(typeof(RankingRewardUnit), "Items", 3);
@@ -174,12 +174,6 @@ public static class Scenes
 		Engine.SetArrayLength(typeof(PointRewardUnit), "Lights", 5);
 		Engine.SetArrayLength(typeof(PointRewardUnit), "Gets", 5);
 		Engine.AddFieldPart(typeof(FriendScene), "itemBase", typeof(FriendUnit));
-		Engine.LeaveEmpty(typeof(FriendUnit), typeof(ShimobeUnit), "SelectedFrame");
-		Engine.LeaveEmpty(typeof(DeckInfoDialog), typeof(ShimobeUnit), "SelectedFrame");
-		Engine.LeaveEmpty(typeof(SupporterUnit), typeof(ShimobeUnit), "SelectedFrame");
-		Engine.LeaveEmpty(typeof(ExpBonusEventUnit), typeof(ShimobeUnit), "SelectedFrame");
-		Engine.LeaveEmpty(typeof(GachaContentLineUnit), typeof(ShimobeUnit), "SelectedFrame");
-		Engine.LeaveEmpty(typeof(ResultScreen), typeof(ShimobeUnit), "SelectedFrame");
 		Engine.SetArrayLength(typeof(Tab), "TabItems", 4);
 		Engine.AddFieldPart(typeof(MessageScene), "itemBase", typeof(MessageUnit));
 		Engine.SetNotSingleton(typeof(ImageSwitcher));
@@ -216,7 +210,6 @@ public static class Scenes
 		Engine.AddFieldPart(typeof(SupporterScene), "itemBase", typeof(SupporterUnit));
 		Engine.AddPrefabPart("DungeonConfirmScene", typeof(BoosterItems));
 		Engine.AddFieldPart(typeof(DungeonConfirmScene), "itemBase", typeof(DeckUnit));
-		Engine.LeaveEmpty(typeof(DungeonConfirmScene), typeof(ShimobeUnit), "SelectedFrame");
 		Engine.AddFieldPart(typeof(DungeonMenuChallengeDungeonSelectorScene), "itemBase", typeof(ChallengeUnit));
 		foreach (string layout in new[] { "V", "H" })	// the selector's vertical and horizontal (DUNGEON_INDEX) prefabs
 		{

@@ -37,7 +37,7 @@ namespace UnityEngine
 		static readonly Dictionary<string, List<Type>> fieldParts = new Dictionary<string, List<Type>>();
 		static readonly Dictionary<string, Type> typesByName = new Dictionary<string, Type>();
 		static readonly Dictionary<string, int> arrayLengths = new Dictionary<string, int>();
-		static readonly HashSet<string> emptyFields = new HashSet<string>();
+		static readonly Dictionary<string, Type> heldOnlyUnder = new Dictionary<string, Type>();
 		static readonly HashSet<Type> notSingletons = new HashSet<Type>();
 		static readonly List<KeyValuePair<Type, string[]>> animationEvents = new List<KeyValuePair<Type, string[]>>();
 		static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
@@ -123,9 +123,9 @@ namespace UnityEngine
 			return f != null && ReferenceEquals(f.GetValue(owner), value);
 		}
 		public static void SetArrayLength(Type componentType, string fieldName, int length) { arrayLengths[componentType.FullName + "." + fieldName] = length; }
-		// Under an object carrying holder, that field of the component stays unset: the missing prefab held none there
-		// (LeaveEmpty(typeof(ShimobeListScene), typeof(ShimobeUnit), "SelectedFrame")).
-		public static void LeaveEmpty(Type holder, Type component, string fieldName) { emptyFields.Add(holder.FullName + ":" + component.FullName + "." + fieldName); }
+		// That field of the component is held only under an object carrying holder; elsewhere it stays unset, as the
+		// missing prefabs left it (HoldOnlyUnder(typeof(DeckScene), typeof(ShimobeUnit), "SelectedFrame")).
+		public static void HoldOnlyUnder(Type holder, Type component, string fieldName) { heldOnlyUnder[component.FullName + "." + fieldName] = holder; }
 
 		public static GameObject CreatePlaceholder(string name, params Type[] components)
 		{
@@ -256,7 +256,7 @@ namespace UnityEngine
 			prefabParts.Clear();
 			fieldParts.Clear();
 			arrayLengths.Clear();
-			emptyFields.Clear();
+			heldOnlyUnder.Clear();
 			resources.Clear();
 			pendingScene = null;
 			QuitRequested = false;
@@ -581,7 +581,8 @@ namespace UnityEngine
 
 		static bool LeftEmpty(Component owner, Type type, string name)
 		{
-			if (emptyFields.Count == 0)
+			Type holder;
+			if (!heldOnlyUnder.TryGetValue(type.FullName + "." + name, out holder))
 			{
 				return false;
 			}
@@ -589,13 +590,13 @@ namespace UnityEngine
 			{
 				foreach (Component c in a.gameObject.components)
 				{
-					if (emptyFields.Contains(c.GetType().FullName + ":" + type.FullName + "." + name))
+					if (holder.IsInstanceOfType(c))
 					{
-						return true;
+						return false;
 					}
 				}
 			}
-			return false;
+			return true;
 		}
 
 		static bool IsSingleton(Type type)
