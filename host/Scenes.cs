@@ -187,6 +187,7 @@ public static class Scenes
 		Engine.SetArrayLength(typeof(ResultScreen), "ResultShimobeUnits", 5);
 		Engine.SetArrayLength(typeof(ResultScreen), "ResultPages", 3);
 		Engine.SetArrayLength(typeof(ResultScreen), "ClearPointBaseImages", 2);
+		Engine.SetArrayLength(typeof(ResultChestUnit), "TreasureImages", 3);
 		Engine.SetArrayLength(typeof(AttackPtnBalloon), "AttackPtnSprites", 64);
 		Engine.SetArrayLength(typeof(ShimobeIcon), "SickEffects", 6);
 		Engine.SetArrayLength(typeof(ShimobeDetailDialog), "RebirthImages", 3);
@@ -200,7 +201,7 @@ public static class Scenes
 		Engine.AddAnimationEvent(typeof(UFOAndIxsavel), "Retry", "OnEndRertyAnimation", "MyAnimator");
 		Engine.AddAnimationEvent(typeof(WarningAnimation), "Warning", "OnEndAnimation", "WarningAnimator");
 		Engine.AddAnimationEvent(typeof(NormalAnimation), "Show", "OnStopAnimation", "YouWin");
-		Engine.AddAnimationEvent(typeof(NormalAnimation), "Show", "OnStopAnimation", "YouLose");
+		Engine.AddAnimationEvent(typeof(NormalAnimation), "", "OnStopAnimation", "YouLose");
 		Engine.AddPrefabPart("DungeonMenuScene", typeof(EventInfoBalloons));
 		Engine.AddFieldPart(typeof(DungeonMenuAreaSelectorScene), "itemBase", typeof(AreaUnit));
 		Engine.AddFieldPart(typeof(DungeonMenuDungeonSelectorScene), "itemBase", typeof(DungeonUnit));

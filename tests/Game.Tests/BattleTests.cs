@@ -34,6 +34,67 @@ namespace Game.Tests
 			Assert.DoesNotContain("IsGameClear", saved);
 		}
 
+		static string[] Drags(int count)
+		{
+			return Enumerable.Repeat(new[] { "drag 3", "frames 50" }, count).SelectMany(m => m).ToArray();
+		}
+
+		static readonly string[] ThroughResults =
+			Enumerable.Repeat(new[] { "frames 200", "tap ResultScreen.OnTapScreen", "frames 100", "tap ResultScreen.ShowNextPage" }, 6).SelectMany(m => m).ToArray();
+
+		[Fact]
+		public void AnEventBattleWonSimulatesAndSendsItsEventPoints()
+		{
+			var run = new GameRun().AsDefaultPlayer();
+			var taps = new List<string>(GameRun.Home)
+			{
+				"tap Footer.SelectButton 1", "wait DungeonMenuScene", "tap DungeonMenuScene.OnClickEvent",
+				"wait DungeonMenuAreaSelectorScene", "tap AreaUnit.OnClickArea", "wait DungeonMenuDungeonSelectorEvent2Scene",
+				"tap DungeonUnit#0.OnSelectDungeon", "wait SupporterScene", "tap SupporterUnit#1.OnPressSupporterUnit",
+				"wait DungeonConfirmScene", "tap DungeonConfirmScene.OnClickGameStartButton",
+			};
+			taps.AddRange(Drags(24));	// two waves, the second a boss; what the battle no longer needs is left out
+			taps.Add("when ResultScreen.IsShow");
+			taps.AddRange(ThroughResults);
+			string output = run.Play(taps.ToArray());
+			Assert.DoesNotContain("Exception", output);
+			Assert.Contains("custom gameclear {\"id\":\"100101\"}", output);
+			string[] requests = run.Requests();
+			int simulate = System.Array.IndexOf(requests, "event/simulate");
+			Assert.True(simulate > 0);
+			Assert.Equal("event/reward", requests[simulate + 1]);
+			Assert.Contains("user/save", requests.Skip(simulate + 2));
+			Assert.Contains("\"EventPoints\":{\"100001\":20}", run.ServerState());
+		}
+
+		[Fact]
+		public void ALostBattleOffersAPaidAndAnAdContinueThenEndsUncleared()
+		{
+			var run = new GameRun().AsDefaultPlayer();
+			// Dungeons 101 and 102 cleared: 103 comes first, its boss hits hard enough to end the battle.
+			run.ServerConfig = "{\"defaultUser\":{\"uuid\":\"00000000-0000-4000-8000-000000000001\",\"userId\":\"100000001\",\"userName\":\"テスト\","
+				+ "\"freeData\":{\"clearedScenario\":[1000,1100],\"clearedDungeon\":[[101,1],[102,1]]},\"shimobe\":[101001,101002,101003,101004]}}";
+			var taps = new List<string>(DungeonTests.ToBattle.TakeWhile(t => t != "when Scenario.IsShow"));
+			taps.AddRange(Drags(12));
+			taps.AddRange(new[] { "wait GameRetryDialog", "tap GameRetryDialog.OnPressOK" });				// gems: full HP
+			taps.AddRange(Drags(12));
+			taps.AddRange(new[] { "wait GameRetryDialog", "tap GameRetryDialog.OnPressOKForMovie" });		// an ad: half HP
+			taps.AddRange(Drags(12));
+			taps.AddRange(new[] { "wait GameRetryDialog", "tap GameRetryDialog.OnPressCancel", "when ResultScreen.IsShow" });
+			taps.AddRange(ThroughResults);
+			string output = run.Play(taps.ToArray());
+			Assert.DoesNotContain("Exception", output);
+			Assert.Equal(3, output.Split('\n').Count(l => l.Contains("custom gameover {\"id\":\"103\"}")));
+			Assert.Contains("[Advertisement] shown", output);
+			string state = run.ServerState();
+			Assert.Contains("\"FreeGem\":45,", state);		// the continue's price
+			Assert.Contains("clearedDungeon\\\":[[101,1],[102,1]]", state);
+			Assert.Contains("playedDungeon\\\":[103]", state);
+			Assert.Contains("losecount\\\":1,", state);
+			string saved = System.IO.File.ReadAllText(System.IO.Path.Combine(run.DataPath, "_big_prefs.dat"));
+			Assert.DoesNotContain("IsGameOver", saved);
+		}
+
 		[Fact]
 		public void ThePauseDialogResumesShowsHelpAndGivesUpWithNoBattleLeftToResume()
 		{

@@ -90,6 +90,7 @@ namespace UnityEngine
 		public static void SetNotSingleton(Type type) { notSingletons.Add(type); }
 		// The animation event that the clip of a state raises at its end: a trigger or Play of that state on an Animator
 		// on or under the component's object calls the component's method in the next frame (AddAnimationEvent(typeof(GameFooter), "Show", "OnShownAnimation")).
+		// The state "" is the default state, entered when the Animator is enabled or made active again.
 		public static void AddAnimationEvent(Type component, string state, string method, string animatorField = null) { animationEvents.Add(new KeyValuePair<Type, string[]>(component, new[] { state, method, animatorField })); }
 		internal static void RaiseAnimationEvents(Animator animator, string state)
 		{
@@ -386,6 +387,12 @@ namespace UnityEngine
 				if (!c.destroyed && go.activeInHierarchy)
 				{
 					Wake(c);
+					// An Animator made active again starts over in its default state (named "" in AddAnimationEvent).
+					Animator animator = c as Animator;
+					if (animator != null && animator.enabled)
+					{
+						RaiseAnimationEvents(animator, "");
+					}
 				}
 			}
 			foreach (Transform child in go.transform.children.ToArray())
@@ -445,6 +452,12 @@ namespace UnityEngine
 
 		internal static void EnabledChanged(Behaviour behaviour)
 		{
+			// An Animator enabled again starts over in its default state, as one made active again (Activate).
+			Animator animator = behaviour as Animator;
+			if (animator != null && animator.enabled && animator.gameObject.activeInHierarchy)
+			{
+				RaiseAnimationEvents(animator, "");
+			}
 			MonoBehaviour b = behaviour as MonoBehaviour;
 			if (b == null || !b.awoken || b.destroyed || !b.gameObject.live || !b.gameObject.activeInHierarchy)
 			{

@@ -150,6 +150,11 @@ namespace UnityEngine
 			if (includeInactive || activeInHierarchy)
 			{
 				Collect(this, includeInactive, false, list);
+				// The missing prefab held one: a placeholder with none under it answers with one made on itself.
+				if (list.Count == 0 && placeholder && Engine.IsEngineComponent(typeof(T)))
+				{
+					list.Add((T)(object)Engine.AddPart(this, typeof(T)));
+				}
 			}
 			return list.ToArray();
 		}

@@ -109,7 +109,21 @@ namespace UnityEngine.UI
 			Clamped = 2
 		}
 
-		public RectTransform content { get; set; }
+		RectTransform contentValue;
+
+		// The missing prefab's scroll view held its content; a placeholder's is its child "Content".
+		public RectTransform content
+		{
+			get
+			{
+				if (contentValue == null && gameObject.placeholder)
+				{
+					contentValue = transform.FindChild("Content") as RectTransform;
+				}
+				return contentValue;
+			}
+			set { contentValue = value; }
+		}
 		public bool horizontal { get; set; } = true;
 		public bool vertical { get; set; } = true;
 		public MovementType movementType { get; set; } = MovementType.Elastic;
