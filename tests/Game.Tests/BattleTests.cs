@@ -15,7 +15,10 @@ namespace Game.Tests
 			moves.AddRange(new[] { "when EnemyInfoBalloon.IsShow", "tap EnemyInfoBalloon.HideBalloon" });	// the second wave's enemy
 			moves.AddRange(Enumerable.Repeat(new[] { "drag 3", "frames 100" }, 4).SelectMany(m => m));
 			moves.Add("when ResultScreen.IsShow");
-			moves.AddRange(Enumerable.Repeat(new[] { "frames 200", "tap ResultScreen.OnTapScreen", "frames 100", "tap ResultScreen.ShowNextPage" }, 6).SelectMany(m => m));
+			moves.AddRange(ThroughResults.Take(12));
+			// the first clear's minion, then a friend request to the supporter
+			moves.AddRange(new[] { "wait ShimobeDetailDialog", "tap ShimobeDetailDialog.OnPressClose", "frames 100", "tap ResultScreen.ShowNextPage",
+				"wait QueryDialog", "tap QueryDialog.OnPressOK", "wait MessageReceiveDialog", "tap MessageReceiveDialog.OnPressClose", "frames 300" });
 			string output = run.Play(moves.ToArray());
 			string[] requests = run.Requests();
 			int ping = System.Array.IndexOf(requests, "system/ping");
@@ -27,7 +30,10 @@ namespace Game.Tests
 			Assert.Contains("\"Coin\":3170,", state);
 			Assert.Contains("\"Exp\":10,", state);
 			Assert.Contains("clearedDungeon\\\":[[101,1]]", state);
-			Assert.Contains("user/save", requests.Skip(ping + 2));
+			Assert.Contains("{\\\"id\\\":1005,", state);
+			Assert.Contains("{\\\"id\\\":101001,\\\"exp\\\":85,", state);		// the minions' exp
+			Assert.Contains("\"Friends\":[900001]", state);
+			Assert.Equal(new[] { "friend/request", "mission/save", "user/save" }, requests.SkipWhile(r => r != "friend/request").Take(3));
 			// Once the results are through, no battle is left to resume (BigPrefs dungeonPlayData21 is emptied).
 			string saved = System.IO.File.ReadAllText(System.IO.Path.Combine(run.DataPath, "_big_prefs.dat"));
 			Assert.Contains("dungeonPlayData21", saved);
