@@ -11,7 +11,7 @@ namespace Game.Tests
 {
 	public class AccessoryTests
 	{
-		static string Root()
+		internal static string Root()
 		{
 			string dir = AppContext.BaseDirectory;
 			while (!File.Exists(Path.Combine(dir, "host", "taps-accessories.txt")))

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -169,6 +170,66 @@ namespace Game.Tests
 			DungeonPlayDataManager.AddShownEnemyId(11);
 			Assert.Equal(new[] { 11, 12 }, DungeonPlayData.DungeonPlayDatas.shownEnemyId);
 			Assert.True(DungeonPlayDataManager.GetIsShownByEnemyId(12));
+		}
+
+		[Theory]
+		// A chain as the board hands it on (sorted, moved to the origin): its shape picks the skill, its length the level.
+		[InlineData(new[] { 0, 1, 1, 0, 1, 1, 1, 2, 2, 1 }, AttackData.TYPE_METEO, 1)]				// a cross
+		[InlineData(new[] { 0, 0, 0, 1, 1, 0, 1, 1 }, AttackData.TYPE_BIG_EXPLOSION, 1)]			// a square of four
+		[InlineData(new[] { 0, 0, 0, 1, 0, 2, 1, 0, 1, 1, 1, 2 }, AttackData.TYPE_BIG_EXPLOSION, 2)]	// a rectangle of six
+		[InlineData(new[] { 0, 0, 0, 1, 0, 2, 0, 3, 0, 4 }, AttackData.TYPE_LASOR_VER, 2)]			// a straight line of five
+		[InlineData(new[] { 0, 3, 1, 2, 2, 1, 3, 0 }, AttackData.TYPE_LASOR_TIL, 1)]				// a diagonal of four
+		[InlineData(new[] { 0, 0, 1, 0, 2, 0, 2, 1, 2, 2, 2, 3, 2, 4 }, AttackData.TYPE_DARK_EXPLOSION, 3)]	// any other shape of seven
+		[InlineData(new[] { 0, 0, 0, 1, 0, 2 }, -1, 0)]													// three in a row: none
+		public void AChainsShapeAndLengthPickTheSkillAndItsLevel(int[] yx, int skill, int level)
+		{
+			GameSettings.Initialize(File.ReadAllText(Path.Combine(AccessoryTests.Root(), "data", "res_json_v2_gameSettings.json")));
+			try
+			{
+				AttackData.InitializeSkillData();
+			}
+			catch (System.NullReferenceException)
+			{
+				// its last step tells the battle's start to go on (GameManager), after every skill is set
+			}
+			var chain = new int[yx.Length / 2, 2];
+			for (int i = 0; i < chain.GetLength(0); i++)
+			{
+				chain[i, 0] = yx[2 * i];
+				chain[i, 1] = yx[2 * i + 1];
+			}
+			AttackData.SKILL_DATA found = AttackData.CheckSkill(chain);
+			Assert.Equal((skill, level), found == null ? (-1, 0) : (found.SkillID, found.SkillLevel));
+		}
+
+		[Fact]
+		public void AnEnemysAttackCyclesComeInTurnEachPickingAPatternByWeight()
+		{
+			System.Func<int, EnemyData.ENEMY_ATTACK_PATTERN> pattern = weight => new EnemyData.ENEMY_ATTACK_PATTERN { weight = weight };
+			EnemyData.ENEMY_ATTACK_PATTERN never = pattern(0), weighed = pattern(1), alone = pattern(3), firstOfNone = pattern(0);
+			EnemyData.EnemyDatas = new[] { new EnemyData.ENEMY_DATA { enemyId = 7, enemyWaveData = new[] { new EnemyData.ENEMY_WAVE_DATA
+			{
+				attackptn = new[] { new[] { never, weighed }, new[] { alone }, new[] { firstOfNone, pattern(0) } },
+			} } } };
+			var enemy = new Wave.WAVE_ENEMY_DATA { enemyId = 7 };
+			RandomManager.InitializeSeedAndCounter(5, 0);
+			var expected = new[] { weighed, alone, firstOfNone };
+			for (int cycle = 0; cycle < 7; cycle++)
+			{
+				Assert.Same(expected[cycle % 3], enemy.GetAttackPtnByAttackCycle(0, cycle));
+			}
+		}
+
+		[Fact]
+		public void AResistanceScalesTheDamageOfItsAttackTypeButLeavesAtLeastOne()
+		{
+			var resistance = new[] { new EnemyData.RESISTANCE_DATA { type = "fire", resist = 0.5f }, new EnemyData.RESISTANCE_DATA { type = "ice", resist = 0f } };
+			Assert.Equal(50, EnemyData.GetDamageByResistance(resistance, "fire", 101));
+			Assert.Equal(1, EnemyData.GetDamageByResistance(resistance, "ice", 300));
+			Assert.Equal(300, EnemyData.GetDamageByResistance(resistance, "magic", 300));
+			// an enemy's strength multiplies its attack, the fraction dropped
+			var enemy = new EnemyData.ENEMY_DATA { enemyWaveData = new[] { new EnemyData.ENEMY_WAVE_DATA { attack = 105 } } };
+			Assert.Equal(157, EnemyData.GetAttackByStrong(enemy, 0, 1.5f));
 		}
 	}
 }
