@@ -50,7 +50,7 @@ namespace Game.Tests
 			Enumerable.Repeat(new[] { "frames 200", "tap ResultScreen.OnTapScreen", "frames 100", "tap ResultScreen.ShowNextPage" }, 6).SelectMany(m => m).ToArray();
 
 		[Fact]
-		public void AnEventBattleWonSimulatesAndSendsItsEventPoints()
+		public void AnEventBattleWonSimulatesAndSendsItsEventPointsAndSavesItsAccessory()
 		{
 			var run = new GameRun().AsDefaultPlayer();
 			var taps = new List<string>(GameRun.Home)
@@ -71,7 +71,11 @@ namespace Game.Tests
 			Assert.True(simulate > 0);
 			Assert.Equal("event/reward", requests[simulate + 1]);
 			Assert.Contains("user/save", requests.Skip(simulate + 2));
-			Assert.Contains("\"EventPoints\":{\"100001\":20}", run.ServerState());
+			string state = run.ServerState();
+			Assert.Contains("\"EventPoints\":{\"100001\":20}", state);
+			// the first clear's accessory is saved on the way out
+			Assert.Equal("accessory/save", requests[System.Array.LastIndexOf(requests, "event/ranking") + 1]);
+			Assert.Contains("\\\"id\\\":5201,", state);
 		}
 
 		[Fact]
