@@ -235,5 +235,29 @@ namespace Game.Tests
 			var enemy = new EnemyData.ENEMY_DATA { enemyWaveData = new[] { new EnemyData.ENEMY_WAVE_DATA { attack = 105 } } };
 			Assert.Equal(157, EnemyData.GetAttackByStrong(enemy, 0, 1.5f));
 		}
+
+		[Fact]
+		public void AClearsGemsAndEventPointsAddChestsOnlyAsBattleRewardsAndTheFirstRewardByClearCount()
+		{
+			SystemSettings.Initialize(File.ReadAllText(Path.Combine(AccessoryTests.Root(), "data", "res_json_v2_systemSettings.json")));
+			MyStatus.status.DungeonManager.SetSelectedDungeonData(new DungeonData.DUNGEON_DATA
+			{
+				reward = new DungeonData.STAGEREWARD { clearPoint = 20 },
+				firstReward = new DungeonData.FIRSTREWARD { type = 2, id = 2, value = 5 },
+			});
+			var got = new GameManager.GOT_DATA { ClearPoint = 7, Chests = new List<EnemyData.ENEMY_CHEST>
+			{
+				new EnemyData.ENEMY_CHEST { type = 2, value = 3 }, new EnemyData.ENEMY_CHEST { type = 6, value = 4 }, new EnemyData.ENEMY_CHEST { type = 1, value = 50 },
+			} };
+			Assert.Equal(5 + 3, got.GetSumGem(true, true, 1));		// the dungeon's first reward and the gem chest
+			Assert.Equal(5, got.GetSumGem(false, false, 1));
+			Assert.Equal(2 + 3, got.GetSumGem(true, true, 2));		// a second clear: the difficulty bonus's
+			Assert.Equal(3, got.GetSumGem(true, true, 0));
+			Assert.Equal(7 + 4 + 20, got.GetSumEventPoint(true, true, 1));
+			Assert.Equal(7, got.GetSumEventPoint(false, false, 1));
+			// a first reward without an id gives none
+			MyStatus.status.DungeonManager.GetSelectedDungeonData().firstReward = new DungeonData.FIRSTREWARD { type = 2, id = 0, value = 5 };
+			Assert.Equal(3, got.GetSumGem(true, true, 1));
+		}
 	}
 }
