@@ -387,12 +387,7 @@ namespace UnityEngine
 				if (!c.destroyed && go.activeInHierarchy)
 				{
 					Wake(c);
-					// An Animator made active again starts over in its default state (named "" in AddAnimationEvent).
-					Animator animator = c as Animator;
-					if (animator != null && animator.enabled)
-					{
-						RaiseAnimationEvents(animator, "");
-					}
+					EnterDefaultState(c as Behaviour);
 				}
 			}
 			foreach (Transform child in go.transform.children.ToArray())
@@ -450,14 +445,19 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void EnabledChanged(Behaviour behaviour)
+		// An Animator enabled or made active again starts over in its default state (named "" in AddAnimationEvent).
+		static void EnterDefaultState(Behaviour behaviour)
 		{
-			// An Animator enabled again starts over in its default state, as one made active again (Activate).
 			Animator animator = behaviour as Animator;
 			if (animator != null && animator.enabled && animator.gameObject.activeInHierarchy)
 			{
 				RaiseAnimationEvents(animator, "");
 			}
+		}
+
+		internal static void EnabledChanged(Behaviour behaviour)
+		{
+			EnterDefaultState(behaviour);
 			MonoBehaviour b = behaviour as MonoBehaviour;
 			if (b == null || !b.awoken || b.destroyed || !b.gameObject.live || !b.gameObject.activeInHierarchy)
 			{
