@@ -201,13 +201,13 @@ public class EventRankingScene : BaseScene, APIBase.IAPIBaseEventHandler
         EventRankingData.AddRankingDic(i + PageIndex * PAGESIZE, EventRankingData.EventRankingResponse.rankers.content[i]);
       }
 
-      // Only page 0 sets the list length, so the list size equals the first page's count. Later
+      // Only page 0 sets the list length, to the whole ranking's count (totalElements). Later
       // pages only fill in entries.
       if(PageIndex == 0)
       {
         MyRankingUnit.InitializeSelfData();
         //ランキング数の表記
-        MaxRankingCount = EventRankingData.EventRankingResponse.rankers.content.Length;
+        MaxRankingCount = EventRankingData.EventRankingResponse.rankers.totalElements;
         if(MaxRankingCount <= 0)
         {
           NotExistRankingText.text = SystemSettings.Words.Descriptions.NOT_EXIST_RANKING;
@@ -252,8 +252,7 @@ public class EventRankingScene : BaseScene, APIBase.IAPIBaseEventHandler
   /// <param name="index"> インデックス </param>
   public void CallEventRankingAPI(int index = 0)
   {
-    // Indices beyond the loaded count are ignored, so paging never asks for more than the first
-    // page's length.
+    // Indices beyond the ranking's count are ignored.
     if(index >= MaxRankingCount)
       return;
     PageIndex = index / PAGESIZE;

@@ -70,7 +70,7 @@ public class MenuScene : BaseScene ,APIBase.IAPIBaseEventHandler {
 		Disabler.Instance.Hide();
 		if (iSender is APIDeviceCode) {
 			if (iSuccess) {
-				MessageReceiveDialog.Show( SystemSettings.Words.Descriptions.CHANGEPHONE_ISSUED, null, true);
+				MessageReceiveDialog.Show( SystemSettings.Words.Descriptions.CHANGEPHONE_ISSUED + "\n\nID:" + DeviceCodeData.TransferCodeResponse.privateUserId + "\nコード:" + DeviceCodeData.TransferCodeResponse.transferCode, null, true);
 			}
 		}else if (iSender is APIUserNameSave) {
 			if (iSuccess) {

@@ -104,7 +104,7 @@ public class PlanetUnit : MonoBehaviour
                     int iDungeonCount_nokey = DungeonData.GetDungeonCountByAreaIdWithKeyDungeonId(iAreaData.areaId, true, 0, false, true);
 
                     //クリア数
-                    int iClearCount = MyStatus.status.GetClearedCountByAreaId(iAreaData.areaId, true, 0, false, true);
+                    int iClearCount = MyStatus.status.GetClearedCountByAreaId(iAreaData.areaId, true, 0, false, false);
                     //クリア数（ボスダンジョン以外）
                     int iClearCount_nokey = MyStatus.status.GetClearedCountByAreaId(iAreaData.areaId, true, 0, false, true);
 

@@ -63,7 +63,7 @@ public class SupporterScene : BaseScene, APIBase.IAPIBaseEventHandler
 		// PreInitialize is not released.
 		if(iSuccess == true && iSender is APIFriendList)
 		{
-			ItemController.SetMax(FriendList.GetFriendListByFriendListType(FriendScene.FriendListType.supporter).Count);
+			ItemController.SetMax(FriendList.GetFriendListByFriendListType(FriendScene.FriendListType.supporter).Count + 1);
 			InfiniteScroll.Initialize(OnInitializedInfiniteScroll);
 		}
 	}

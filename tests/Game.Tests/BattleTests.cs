@@ -33,7 +33,7 @@ namespace Game.Tests
 			Assert.Contains("clearedDungeon\\\":[[101,1]]", state);
 			Assert.Contains("{\\\"id\\\":1005,", state);
 			Assert.Contains("{\\\"id\\\":101001,\\\"exp\\\":85,", state);		// the minions' exp
-			Assert.Contains("\"Friends\":[900001]", state);
+			Assert.Contains("\"Friends\":[900003]", state);		// the last supporter of the list
 			Assert.Equal(new[] { "friend/request", "mission/save", "user/save" }, requests.SkipWhile(r => r != "friend/request").Take(3));
 			// Once the results are through, no battle is left to resume (BigPrefs dungeonPlayData21 is emptied).
 			string saved = System.IO.File.ReadAllText(System.IO.Path.Combine(run.DataPath, "_big_prefs.dat"));

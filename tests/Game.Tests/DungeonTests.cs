@@ -12,7 +12,7 @@ namespace Game.Tests
 		{
 			"tap Footer.SelectButton 1", "wait DungeonMenuScene", "tap DungeonMenuScene.OnClickNormal",
 			"wait DungeonMenuAreaSelectorScene", "tap AreaUnit#0.OnClickArea", "wait DungeonMenuDungeonSelectorScene",
-			"tap DungeonUnit#0.OnSelectDungeon", "wait SupporterScene", "tap SupporterUnit#1.OnPressSupporterUnit",
+			"tap DungeonUnit#0.OnSelectDungeon", "wait SupporterScene", "tap SupporterUnit#3.OnPressSupporterUnit",
 			"wait DungeonConfirmScene", "tap DungeonConfirmScene.OnClickGameStartButton",
 			"when Scenario.IsShow", "tap Scenario.OnClickStage", "tap Scenario.OnClickStage",
 			"when EnemyInfoBalloon.IsShow",

@@ -55,6 +55,25 @@ namespace Game.Tests
 			Assert.True((long)JsonNode.Parse((string)user["FreeData"])["rpBoostTimes"][0] > 0);
 		}
 
+		[Fact]
+		public void TheEventRankingLoadsItsPagesUpToTheWholeRankingsCount()
+		{
+			// 25 rankers: the first page holds 20; rank 21 is on the second page and rank 41 past the ranking's end.
+			var run = new GameRun().AsDefaultPlayer();
+			run.ServerConfig = "{\"bots\":[" + string.Join(",", Enumerable.Range(0, 25).Select(i => "{\"uid\":" + (900001 + i)
+				+ ",\"userName\":\"Bot" + i + "\",\"deck\":[{\"id\":1001}],\"eventPoints\":{\"100001\":" + (1000 + i) + "}}")) + "]}";
+			int rank = Array.IndexOf(Taps, "wait EventRankingScene") + 1;
+			string output = run.Play(Taps.Take(rank).Concat(new[]
+			{
+				"frames 30", "tap EventRankingScene.CallEventRankingAPI 20", "frames 30", "tap EventRankingScene.CallEventRankingAPI 40", "frames 30",
+			}).ToArray());
+			Assert.DoesNotContain("Exception", output);
+			string[] after = output.Substring(output.IndexOf("CallEventRankingAPI(20)")).Split('\n');
+			Assert.Equal("request: POST https://api.game.example/v1/event/ranking -> HTTP/1.1 200 OK", after[1]);
+			Assert.StartsWith("touch: tap EventRankingScene.CallEventRankingAPI(40)", after[2]);
+			Assert.StartsWith("host: stopped", after[3]);
+		}
+
 		static void LoadMasters()
 		{
 			SystemSettings.Initialize(Master("systemSettings"));

@@ -21,7 +21,7 @@ namespace Game.Tests
 				"tap Footer.SelectButton 5", "wait MenuScene", "tap MenuScene.OnPressFacebook", "wait LoginFacebookDialog",
 				"tap LoginFacebookDialog.OnLogin", "frames 60",
 				"tap MenuScene.OnPressChangePhone", "tap LongTextQueryDialog.OnPressOK", "wait MessageReceiveDialog",
-				"tap MessageReceiveDialog.OnPressCloseDialog",
+				"read MessageReceiveDialog.messageText", "tap MessageReceiveDialog.OnPressCloseDialog",
 			}).ToArray());
 			string[] requests = first.Requests();
 			Assert.Contains("user/save", requests.SkipWhile(r => r != "user/username/save"));
@@ -33,17 +33,21 @@ namespace Game.Tests
 			JsonNode user = JsonNode.Parse(first.ServerState())["Users"].AsArray().Single(u => u["Uid"].ToString() == uid);
 			var freeData = JsonNode.Parse(JsonNode.Parse(user["FreeData"].ToString()).ToString());
 			Assert.Contains(1000, freeData["clearedScenario"].AsArray().Select(n => (int)n));
-			Assert.Equal(10, user["TransferCode"].ToString().Length);
+			// The ID and code as the game shows them to the player.
+			string[] shown = output.Split('\n').Single(l => l.StartsWith("touch: MessageReceiveDialog.messageText reads")).TrimEnd('"').Split("\\n");
+			string transferId = shown.Single(l => l.StartsWith("ID:")).Substring(3);
+			string transferCode = shown.Single(l => l.StartsWith("コード:")).Substring(4);
+			Assert.Equal(10, transferCode.Length);
 
 			var second = new GameRun();
 			File.Copy(Path.Combine(first.DataPath, "gameserver-state.json"), Path.Combine(second.DataPath, "gameserver-state.json"));
 			string moved = second.Play("tap Title.OnMain", "tap Title.OnPressTransfer", "wait ChangePhoneIdPwDialog",
-				"tap ChangePhoneIdPwDialog.OnPressEditId", "when InputCanvas.isShow", "type InputCanvas.inputField " + user["TransferId"],
+				"tap ChangePhoneIdPwDialog.OnPressEditId", "when InputCanvas.isShow", "type InputCanvas.inputField " + transferId,
 				"tap InputCanvas.OnOK", "tap ChangePhoneIdPwDialog.OnPressEditPw", "when InputCanvas.isShow", "type InputCanvas.inputField 0000000000",
 				"tap InputCanvas.OnOK", "tap ChangePhoneIdPwDialog.OnPressDecideButton", "wait MessageReceiveDialog",
 				"tap MessageReceiveDialog.OnPressCloseDialog", "frames 60", "tap MessageReceiveDialog.OnPressCloseDialog", "frames 60",
 				"tap ChangePhoneIdPwDialog.OnPressEditPw", "when InputCanvas.isShow",
-				"type InputCanvas.inputField " + user["TransferCode"], "tap InputCanvas.OnOK", "tap ChangePhoneIdPwDialog.OnPressDecideButton",
+				"type InputCanvas.inputField " + transferCode, "tap InputCanvas.OnOK", "tap ChangePhoneIdPwDialog.OnPressDecideButton",
 				"wait MessageReceiveDialog", "tap MessageReceiveDialog.OnPressCloseDialog", "wait MainScene");
 			string[] after = second.Requests();
 			// A mistyped code is refused with a message (behaviorCode 1) and the dialog stays for another try.
