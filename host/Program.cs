@@ -52,7 +52,7 @@ public static class Program
 				break;
 			}
 		}
-		Console.WriteLine("host: stopped after " + frame + " frames" + (touch.Ended ? "" : " (frame limit)") + "; scene " + Application.loadedLevelName);
+		Console.WriteLine("host: stopped after " + frame + " frames" + (frame < maxFrames ? "" : " (frame limit)") + "; scene " + Application.loadedLevelName);
 		if (Loader.Instance != null && Loader.Instance.IsLogin)
 		{
 			MyStatus status = MyStatus.status;

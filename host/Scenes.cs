@@ -94,6 +94,7 @@ public static class Scenes
 		Engine.SetArrayLength(typeof(ShimobeDetailScene), "RebirthImages", 3);
 		Engine.SetArrayLength(typeof(ShimobeDetailScene), "RebirthArrows", 2);
 		Engine.SetArrayLength(typeof(ShimobeDetailScene), "RebirthFrames", 3);
+		Engine.SetArrayLength(typeof(ShimobeDetailScene), "AccessoryUnits", 3);	// a minion's most slots (SHIMOBE_ACCESSORY_COUNT)
 		Engine.SetArrayLength(typeof(ShimobeDetailDialog), "RebirthImages", 3);
 		Engine.SetArrayLength(typeof(ShimobeDetailDialog), "RebirthArrows", 2);
 		Engine.SetArrayLength(typeof(ShimobeDetailDialog), "RebirthFrames", 3);
@@ -155,6 +156,7 @@ public static class Scenes
 		Engine.AddFieldPart(typeof(ItemListScene), "itemBase", typeof(ItemLineUnit));
 		Engine.SetArrayLength(typeof(ItemLineUnit), "itemUnits", 5);
 		Engine.AddFieldPart(typeof(ItemExchangeScene), "itemBase", typeof(ItemExchangeUnit));
+		Engine.AddFieldPart(typeof(ItemExchangeShimobeInfoScene), "itemBase", typeof(ItemExchangeUnit));
 		Engine.AddFieldPart(typeof(MissionScene), "itemBase", typeof(MissionUnit));
 		Engine.AddFieldPart(typeof(MissionScene), "infiniteScrollForMissionGroups/itemBase", typeof(MissionGroupUnit));
 		Engine.SetArrayLength(typeof(MissionScene), "badges", 3);
@@ -162,9 +164,6 @@ public static class Scenes
 		Engine.SetArrayLength(typeof(LimitIcon), "TargetObjects", 5);
 		Engine.AddFieldPart(typeof(MissionRankRewardScene), "itemBase", typeof(MissionRankRewardUnit));
 		Engine.SetArrayLength(typeof(MissionRankRewardUnit), "Items", 5);
-		Engine.AddPrefabPart("DungeonMenuScene", typeof(EventInfoBalloons));
-		Engine.AddFieldPart(typeof(DungeonMenuAreaSelectorScene), "itemBase", typeof(AreaUnit));
-		Engine.AddFieldPart(typeof(DungeonMenuDungeonSelectorEvent2Scene), "itemBase", typeof(DungeonUnit));
 		Engine.SetArrayLength(typeof(RankingEventUnit), "RPBoostButtons", 2);
 		Engine.AddFieldPart(typeof(EventRankingScene), "itemBase", typeof(EventRankingUnit));
 		Engine.AddFieldPart(typeof(RankingRewardScene), "itemBase", typeof(RankingRewardUnit));
@@ -190,9 +189,6 @@ public static class Scenes
 		Engine.SetArrayLength(typeof(ResultChestUnit), "TreasureImages", 3);
 		Engine.SetArrayLength(typeof(AttackPtnBalloon), "AttackPtnSprites", 64);
 		Engine.SetArrayLength(typeof(ShimobeIcon), "SickEffects", 6);
-		Engine.SetArrayLength(typeof(ShimobeDetailDialog), "RebirthImages", 3);
-		Engine.SetArrayLength(typeof(ShimobeDetailDialog), "RebirthArrows", 2);
-		Engine.SetArrayLength(typeof(ShimobeDetailDialog), "RebirthFrames", 3);
 		Engine.AddAnimationEvent(typeof(GameFooter), "Show", "OnShownAnimation");
 		Engine.AddAnimationEvent(typeof(GameFooter), "Hide", "OnHiddenAnimation");
 		Engine.AddAnimationEvent(typeof(UFOAndIxsavel), "Show", "OnShown", "MyAnimator");
@@ -202,7 +198,6 @@ public static class Scenes
 		Engine.AddAnimationEvent(typeof(WarningAnimation), "Warning", "OnEndAnimation", "WarningAnimator");
 		Engine.AddAnimationEvent(typeof(NormalAnimation), "Show", "OnStopAnimation", "YouWin");
 		Engine.AddAnimationEvent(typeof(NormalAnimation), "", "OnStopAnimation", "YouLose");
-		Engine.AddPrefabPart("DungeonMenuScene", typeof(EventInfoBalloons));
 		Engine.AddFieldPart(typeof(DungeonMenuAreaSelectorScene), "itemBase", typeof(AreaUnit));
 		Engine.AddFieldPart(typeof(DungeonMenuDungeonSelectorScene), "itemBase", typeof(DungeonUnit));
 		Engine.AddFieldPart(typeof(DungeonMenuDungeonSelectorEvent1Scene), "itemBase", typeof(DungeonUnit));
@@ -220,8 +215,19 @@ public static class Scenes
 		}
 		Engine.RegisterScene(Loader.SCENE_LOADER, BuildLoader);
 		Engine.RegisterScene(Loader.SCENE_SPLASH, () => Engine.CreatePlaceholder("Splash", typeof(Splash)));
-		Engine.RegisterScene(Loader.SCENE_TITLE, () => Engine.CreatePlaceholder("Title", typeof(Title)));
+		Engine.RegisterScene(Loader.SCENE_TITLE, () => Engine.CreatePlaceholder("Title", HoldPortraits, typeof(Title)));
 		Engine.RegisterScene(Loader.SCENE_SCENEMANAGER, () => Engine.CreatePlaceholder("SceneManager", typeof(SceneManager)));
+	}
+
+	// The download screen's (ResourceLoader's) Character and Shadow switchers held one portrait per heroine that it
+	// names (its NAMES): blank art.
+	static void HoldPortraits(GameObject title)
+	{
+		Transform loader = title.GetComponentsInChildren<ResourceLoader>(true)[0].transform;
+		foreach (string switcher in new[] { "Character", "Shadow" })
+		{
+			loader.Find(switcher).GetComponent<ImageSwitcher>().Sprites = new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite() };
+		}
 	}
 
 	static void BuildLoader()

@@ -33,7 +33,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void EquipReinforceExtendTheBoxAndExchangeShellsAsAPlayerDoes()
+		public void EquipReinforceExtendTheBoxExchangeShellsAndMedalsForAMinionAsAPlayerDoes()
 		{
 			var run = new GameRun().AsDefaultPlayer();
 			string output = run.Play(File.ReadAllLines(Path.Combine(Root(), "host", "taps-accessories.txt")));
@@ -41,6 +41,8 @@ namespace Game.Tests
 			Assert.DoesNotContain("Exception", output);
 			Assert.Contains("touch: tap ItemPurchaseConfirmDialog.OnPressClose()", output);
 			Assert.Contains("touch: ItemExchangeShimobeInfoScene is live", output);
+			Assert.Contains("touch: ShimobeDetailScene is live", output);	// the minion got, on its detail screen
+			Assert.DoesNotContain("(frame limit)", output);
 			Assert.Equal(2, requests.Count(r => r == "accessory/save"));	// the reinforce, and the refused exchange of an accessory
 
 			JsonElement user = JsonDocument.Parse(run.ServerState()).RootElement.GetProperty("Users").EnumerateArray()
@@ -59,7 +61,10 @@ namespace Game.Tests
 			// 5 of the 15 shells bought an energy potion; the accessory for 30 was refused with 10 left.
 			Assert.Equal(10, user.GetProperty("EmptyShell").GetInt32());
 			Assert.StartsWith("[[101,2],[201,3],[301,10],", user.GetProperty("Items").ToString());
-			Assert.Equal("[[5,1]]", free.GetProperty("itemExchangeCount").ToString());
+			// 50 medals bought the minion 3001 (exchange 1), saved with the player's minions.
+			Assert.Contains("[701,0]", user.GetProperty("Items").ToString());
+			Assert.Contains(free.GetProperty("shimobe").EnumerateArray(), s => s.GetProperty("id").GetInt32() == 3001);
+			Assert.Equal("[[5,1],[1,1]]", free.GetProperty("itemExchangeCount").ToString());
 			Assert.DoesNotContain("5103", accessories);
 		}
 

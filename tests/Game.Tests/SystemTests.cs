@@ -16,7 +16,7 @@ namespace Game.Tests
 		{
 			var run = new GameRun { ServerConfig = "{\"versionCode\":1,\"downloadMode\":1}" };
 			string first = run.Play("tap Title.OnMain", "wait QueryDialog", "tap QueryDialog.OnPressCancel", "frames 60",
-				"tap Title.OnPressNew", "tap QueryDialog.OnPressOK", "when ResourceLoader.IsShow", "frames 30", "tap ResourceLoader.OnPressExitButton",
+				"tap Title.OnPressNew", "tap QueryDialog.OnPressOK", "when ResourceLoader.IsShow", "frames 30", "tap ResourceLoader.OnPressCharacterLeft", "tap ResourceLoader.OnPressExitButton",
 				"when InputCanvas.isShow", "type InputCanvas.inputField Taro", "tap InputCanvas.OnOK", "wait MainScene",
 				"tap Scenario.OnClickStage", "tap Scenario.OnClickStage", "tap Scenario.OnClickStage", "tap Scenario.OnClickStage", "frames 30",
 				"back", "wait QueryDialog", "tap QueryDialog.OnPressCancel", "frames 30",
