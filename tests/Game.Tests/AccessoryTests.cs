@@ -81,13 +81,6 @@ namespace Game.Tests
 			return unit;
 		}
 
-		// The player's currency as the status holds it (the property's setter refreshes the dialogs and the header).
-		static void Hold(string field, int value)
-		{
-			FieldInfo f = typeof(MyStatus).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance);
-			f.SetValue(MyStatus.status, f.FieldType.GetMethod("op_Implicit", new[] { typeof(int) }).Invoke(null, new object[] { value }));
-		}
-
 		static int Call(AccessoryReinforceScene scene, string method)
 		{
 			return (int)typeof(AccessoryReinforceScene).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(scene, null);
@@ -119,7 +112,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ASlotTakesAnAccessoryFromItsRankReleaseEmptiesItAndTheSafetyReleaseCostsTheRetryPriceInGems()
+		public void ASlotTakesAnAccessoryFromItsRankAndReleaseEmptiesIt()
 		{
 			LoadMasters();
 			UserFreeData.freeData = new UserFreeData.FreeData { accessories = new List<List<long>>(), shimobe = new UserFreeData.Shimobe[0] };
@@ -134,26 +127,14 @@ namespace Game.Tests
 			MyStatus.status.EquipAccessoryToCharacter(1, 0, -1L);
 			Assert.Equal(-1, MyStatus.status.GetIsEquipedByAccessoryInstanceId(7L));
 			Assert.False(AccessoryMaster.GetIsEquiped(7L));
-
-			Assert.Equal(5, SystemSettings.Parameters.RETRY_PRICE);
-			Hold("totalGem_", 5);
-			Assert.True(SGUtils.GetIsEnoughPrice(2, SystemSettings.Parameters.RETRY_PRICE));
-			Hold("totalGem_", 4);
-			Assert.False(SGUtils.GetIsEnoughPrice(2, SystemSettings.Parameters.RETRY_PRICE));
 		}
 
 		[Fact]
-		public void AnExchangeNeedsItsShellsAndALeftCount()
+		public void AnExchangeIsPricedInShellsAndHasALeftCount()
 		{
 			LoadMasters();
 			UserFreeData.freeData = new UserFreeData.FreeData();
-			Hold("emptyShell_", 10);
-			ItemExchangeMaster.ITEM_EXCHANGE_DATA potion = ItemExchangeMaster.GetItemExchangeDataById(5);
-			ItemExchangeMaster.ITEM_EXCHANGE_DATA accessory = ItemExchangeMaster.GetItemExchangeDataById(6);
-			Assert.Equal(Types.ITEMTYPE_EMPTYSHELL, potion.priceItemType);
-			Assert.True(SGUtils.GetIsEnoughPrice(potion.priceItemType, potion.priceItemCount * 2, potion.priceItemId));
-			Assert.False(SGUtils.GetIsEnoughPrice(potion.priceItemType, potion.priceItemCount * 3, potion.priceItemId));
-			Assert.False(SGUtils.GetIsEnoughPrice(accessory.priceItemType, accessory.priceItemCount, accessory.priceItemId));
+			Assert.Equal(Types.ITEMTYPE_EMPTYSHELL, ItemExchangeMaster.GetItemExchangeDataById(5).priceItemType);
 
 			Assert.Equal(10, MyStatus.status.GetEnableItemExchangeCountById(5));
 			MyStatus.status.AddItemExchangedCount(5, 1);

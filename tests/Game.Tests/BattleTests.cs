@@ -188,14 +188,9 @@ namespace Game.Tests
 		public void AChainsShapeAndLengthPickTheSkillAndItsLevel(int[] yx, int skill, int level)
 		{
 			GameSettings.Initialize(File.ReadAllText(Path.Combine(AccessoryTests.Root(), "data", "res_json_v2_gameSettings.json")));
-			try
-			{
-				AttackData.InitializeSkillData();
-			}
-			catch (System.NullReferenceException)
-			{
-				// its last step tells the battle's start to go on (GameManager), after every skill is set
-			}
+			// its last step tells the battle's start (GameManager) to go on
+			typeof(GameManager).GetProperty("Instance").SetValue(null, System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(GameManager)));
+			AttackData.InitializeSkillData();
 			var chain = new int[yx.Length / 2, 2];
 			for (int i = 0; i < chain.GetLength(0); i++)
 			{

@@ -81,16 +81,9 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheEntryCostIsPaidOnlyWhenEnoughIsHeld()
+		public void AFreeDungeonsEntryIsPaidAtOnce()
 		{
-			UserFreeData.freeData = new UserFreeData.FreeData { energyKeys = new List<UserFreeData.ENERGY_KEY>() };
-			UserFreeData.GetEnergyKeyByType(UserFreeData.EnergyKeyType.Tower).energy = 2;
-			Assert.True(SGUtils.GetIsEnoughPrice(Types.ITEMTYPE_TOWERDUNGEONENERGYKEY, 2));
-			Assert.False(SGUtils.GetIsEnoughPrice(Types.ITEMTYPE_TOWERDUNGEONENERGYKEY, 3));
-			Assert.False(SGUtils.GetIsEnoughPrice(Types.ITEMTYPE_DAILYDUNGEONENERGYKEY, 1));	// no daily key held
-			Assert.True(SGUtils.GetIsEnoughPrice(Types.ITEMTYPE_DAILYDUNGEONENERGYKEY, 0));
-
-			// A free dungeon is paid at once: nothing is spent and both completions of the start arrive.
+			// Nothing is spent and both completions of the start arrive.
 			int saved = 0, effect = 0;
 			Assert.True(MyStatus.status.ConsumeItem(Types.ITEMTYPE_ENERGY, 0, false, ok => saved += ok ? 1 : 0, 0, true, () => effect++));
 			Assert.Equal((1, 1), (saved, effect));

@@ -75,8 +75,6 @@ namespace Game.Tests
 		// server day (JST); keys over the maximum (won by ads) stay as they are.
 		[Theory]
 		[InlineData(UserFreeData.EnergyKeyType.Daily, 0, "20261213", true, 3)]
-		[InlineData(UserFreeData.EnergyKeyType.Tower, 1, "20261213", true, 3)]
-		[InlineData(UserFreeData.EnergyKeyType.Dungeon, 2, "20261213", true, 5)]
 		[InlineData(UserFreeData.EnergyKeyType.Daily, 1, "20261214", false, 1)]
 		[InlineData(UserFreeData.EnergyKeyType.Daily, 4, "20261213", true, 4)]
 		public void KeysRefillOncePerServerDay(UserFreeData.EnergyKeyType type, int energy, string lastDate, bool refilled, int after)

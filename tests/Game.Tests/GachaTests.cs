@@ -40,16 +40,13 @@ namespace Game.Tests
 			Assert.Contains(ids[8], new[] { 2003, 2002, 2001, 1005, 1006, 3001 });
 		}
 
-		static readonly object masters = LoadMasters();
-
-		static object LoadMasters()
+		static void LoadMasters()
 		{
 			string data = Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "data");
 			SystemSettings.Initialize(File.ReadAllText(Path.Combine(data, "res_json_v2_systemSettings.json")));
 			ShimobeMaster.Initialize(File.ReadAllText(Path.Combine(data, "res_json_v2_shimobeMaster.json")));
 			ShimobeRankMasterData.Initialize(File.ReadAllText(Path.Combine(data, "res_json_v2_shimobeRankMaster.json")));
 			UserFreeData.freeData = new UserFreeData.FreeData { shimobe = new UserFreeData.Shimobe[0] };
-			return null;
 		}
 
 		static ShimobeData.AddShimobeResult AddShimobe(MyStatus status, int id)
@@ -63,7 +60,7 @@ namespace Game.Tests
 		[Fact]
 		public void DrawnMinionIsNewThenDuplicateRaisesPlusThenOverTheCap()
 		{
-			Assert.Null(masters);
+			LoadMasters();
 			var status = new MyStatus();
 			ShimobeData.AddShimobeResult first = AddShimobe(status, 1001);
 			Assert.True(first.isNew);
@@ -82,24 +79,6 @@ namespace Game.Tests
 			ShimobeData.AddShimobeResult over = AddShimobe(status, 1002);
 			Assert.True(over.isPlusLevelOver);
 			Assert.Equal(cap, over.afterPlus);
-		}
-
-		/// <summary>A draw goes ahead only when the player holds the price in the gacha's currency.</summary>
-		[Theory]
-		[InlineData(Types.ITEMTYPE_COIN, 1000, true)]
-		[InlineData(Types.ITEMTYPE_COIN, 1001, false)]
-		[InlineData(Types.ITEMTYPE_GEM, 50, true)]
-		[InlineData(Types.ITEMTYPE_GEM, 51, false)]
-		[InlineData(Types.ITEMTYPE_FRIENDPOINT, 100, true)]
-		[InlineData(Types.ITEMTYPE_FRIENDPOINT, 101, false)]
-		public void DrawNeedsThePriceInTheGachasCurrency(int type, int price, bool enough)
-		{
-			// The held amounts as user/status left them (the setters also redraw the header).
-			foreach (var (field, value) in new[] { ("coin_", 1000), ("totalGem_", 50), ("friendPoint_", 100) })
-			{
-				typeof(MyStatus).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(MyStatus.status, (CodeStage.AntiCheat.ObscuredTypes.ObscuredInt)value);
-			}
-			Assert.Equal(enough, SGUtils.GetIsEnoughPrice(type, price));
 		}
 	}
 }

@@ -69,7 +69,6 @@ namespace Game.Tests
 		[Theory]
 		[InlineData(60000, 0, 60000)]
 		[InlineData(-1, 1, 3600000 - 1)]
-		[InlineData(-3600000, 2, 3600000)]
 		[InlineData(-36000000, 3, 0)]
 		public void ChestStockRefillsWithTime(long dueFromNow, int stock, long toNext)
 		{

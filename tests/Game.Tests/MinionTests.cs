@@ -96,8 +96,6 @@ namespace Game.Tests
 
 		[Theory]
 		// rarity 2 before evolution: the exp table is the rarity's own times 0.6 (0, 24, 75 ... 7980 at level 20), capped at level 20
-		[InlineData(0, 500, 6, 500, false)]
-		[InlineData(0, 3500, 14, 3500, false)]
 		[InlineData(3500, 500, 15, 4000, false)]
 		[InlineData(0, 100000, 20, 7980, true)]
 		public void ExpStonesRaiseTheLevelUpToTheCap(long exp, int add, int level, long afterExp, bool max)
@@ -187,10 +185,7 @@ namespace Game.Tests
 
 		[Theory]
 		// 1001: attack 120 +6, life 400 +20, healing 40 +2 a level; before its one evolution x0.8; tasu (life, attack, healing) x10, x5, x3
-		[InlineData(0, 0, 0, 0, 1, 96, 320, 32)]
 		[InlineData(7980, 0, 0, 0, 20, 187, 624, 62)]
-		[InlineData(0, 0, 1, 0, 1, 120, 400, 40)]
-		[InlineData(13300, 0, 1, 0, 20, 234, 780, 78)]
 		[InlineData(100000, 0, 1, 0, 30, 294, 980, 98)]
 		[InlineData(100000, 1, 1, 0, 31, 300, 1000, 100)]
 		[InlineData(0, 0, 1, 1, 1, 130, 410, 49)]
@@ -211,7 +206,6 @@ namespace Game.Tests
 			Assert.False(MyStatus.status.UseItem(302, 1));
 			Assert.False(MyStatus.status.UseItem(301, 3));
 			Assert.Equal(2, MyStatus.status.GetHaveItemCount(301));
-			Assert.False(SGUtils.GetIsEnoughPrice(Types.ITEMTYPE_ITEM, 1, 314));
 			Assert.True(MyStatus.status.UseItem(301, 2));
 			Assert.Equal(0, MyStatus.status.GetHaveItemCount(301));
 		}

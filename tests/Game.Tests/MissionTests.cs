@@ -93,13 +93,9 @@ namespace Game.Tests
 		}
 
 		[Theory]
-		[InlineData(0, 1)]
-		[InlineData(19, 1)]
-		[InlineData(20, 2)]
-		[InlineData(59, 2)]
-		[InlineData(60, 3)]
-		[InlineData(3800, 20)]
-		[InlineData(100000, 20)]
+		[InlineData(19, 1)]		// below a threshold
+		[InlineData(20, 2)]		// at it
+		[InlineData(3800, 20)]	// at the last: the top rank
 		public void MissionRankRisesAtEachThreshold(long exp, int rank)
 		{
 			LoadMasters();

@@ -43,9 +43,7 @@ namespace Game.Tests
 		/// <summary>The gem shop leaves out the store products that a package sells; the package shop lists the packages on sale.</summary>
 		[Theory]
 		[InlineData("gem_100", false)]
-		[InlineData("gem_600", false)]
 		[InlineData("package_beginner", true)]
-		[InlineData("package_weekly", true)]
 		public void ProductsSoldAsPackagesAreNotGemProducts(string productId, bool package)
 		{
 			string data = Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "data");

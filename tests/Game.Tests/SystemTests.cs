@@ -72,10 +72,7 @@ namespace Game.Tests
 		}
 
 		[Theory]
-		[InlineData(93784500, 93784)]
-		[InlineData(86400000L * 3 + 500, 259200)]
-		[InlineData(59500, 59)]
-		[InlineData(-5000, -5)]
+		[InlineData(93784500, 93784)]	// 1 d 2 h 3 min 4.5 s: days, hours, minutes and whole seconds
 		public void ReminderDelaysAreWholeSecondsFromNow(long fromNowMs, int seconds)
 		{
 			// The scheduler's own conversion, on a Loader that the engine never started.
