@@ -20,6 +20,10 @@ namespace Game.Tests
 			// the first clear's minion, then a friend request to the supporter
 			moves.AddRange(new[] { "wait ShimobeDetailDialog", "tap ShimobeDetailDialog.OnPressClose", "frames 100", "tap ResultScreen.ShowNextPage",
 				"wait QueryDialog", "tap QueryDialog.OnPressOK", "wait MessageReceiveDialog", "tap MessageReceiveDialog.OnPressClose", "frames 300" });
+			// the missions' normal tab: the dungeon's mission is cleared and its reward taken (its row: after the daily
+			// tab's three and the first login's)
+			moves.AddRange(new[] { "tap Footer.SelectButton 0", "wait MainScene", "tap MainScene.OnPressMission", "wait MissionScene", "frames 60",
+				"tap TabItem#1.OnClickTab", "frames 60", "tap MissionUnit#4.OnPressReceivePrizeButton", "wait GotItemDialog", "tap GotItemDialog.OnPressClose" });
 			string output = run.Play(moves.ToArray());
 			string[] requests = run.Requests();
 			int ping = System.Array.IndexOf(requests, "system/ping");
@@ -35,6 +39,7 @@ namespace Game.Tests
 			Assert.Contains("{\\\"id\\\":101001,\\\"exp\\\":85,", state);		// the minions' exp
 			Assert.Contains("\"Friends\":[900001]", state);
 			Assert.Equal(new[] { "friend/request", "mission/save", "user/save" }, requests.SkipWhile(r => r != "friend/request").Take(3));
+			Assert.Contains("missionId\\\":1002,\\\"val\\\":1,\\\"clear\\\":true,\\\"gotReward\\\":true", state);
 			// Once the results are through, no battle is left to resume (BigPrefs dungeonPlayData21 is emptied).
 			string saved = System.IO.File.ReadAllText(System.IO.Path.Combine(run.DataPath, "_big_prefs.dat"));
 			Assert.Contains("dungeonPlayData21", saved);
