@@ -263,7 +263,7 @@ public partial class Server
 					});
 					user.FreeData = free.ToJsonString(Plain);
 				}
-				// ... and holds the accessories, items and empty shells given.
+				// ... and holds the accessories, items, empty shells and paid gems given.
 				foreach (long id in Longs(d, "accessories"))
 				{
 					AddAccessory(user, (int)id, 1, user.Created);
@@ -273,6 +273,7 @@ public partial class Server
 					SetItem(user, Int(i, "itemId"), Int(i, "num"));
 				}
 				user.EmptyShell += Int(d, "emptyShell");
+				user.PaidGem += Int(d, "paidGem");
 			}
 			if (config["bots"] is JsonArray bots)
 			{
@@ -1275,7 +1276,7 @@ public partial class Server
 		return g;
 	}
 
-	/// <summary>gacha/draw: takes the price (limited gachas are paid through gem/spend), draws by weight.</summary>
+	/// <summary>gacha/draw: takes the price (limited gachas are paid through gem/spend), draws consecutiveNum times by weight.</summary>
 	JsonObject Draw(Ctx c)
 	{
 		User u = c.User;
@@ -1311,7 +1312,7 @@ public partial class Server
 		List<JsonObject> contents = Contents(g);
 		int total = contents.Sum(i => Math.Max(1, Int(i, "weight")));
 		JsonArray results = new JsonArray();
-		for (int n = 0; n < Math.Max(1, Int(g, "contents")); n++)
+		for (int n = 0; n < Math.Max(1, Int(g, "consecutiveNum")); n++)
 		{
 			int roll = random.Next(total);
 			JsonObject pick = contents[contents.Count - 1];
@@ -1356,12 +1357,21 @@ public partial class Server
 
 	JsonObject GemSpend(Ctx c)
 	{
+		// gemType 1: paid gems only (a limited gacha's price); otherwise free gems first
 		int gems = Int(c.Body, "consumptionGem");
-		if (gems < 0 || gems > c.User.TotalGem)
+		bool paid = Int(c.Body, "gemType") == 1;
+		if (gems < 0 || gems > (paid ? c.User.PaidGem : c.User.TotalGem))
 		{
 			throw new ServerError(ErrorNotEnough, BehaviorDialog, "ジェムが足りません。");
 		}
-		SpendGem(c.User, gems);
+		if (paid)
+		{
+			c.User.PaidGem -= gems;
+		}
+		else
+		{
+			SpendGem(c.User, gems);
+		}
 		return Part("GemSpendResponse", new JsonObject { ["afterFreeGem"] = c.User.FreeGem, ["afterPaidGem"] = c.User.PaidGem });
 	}
 

@@ -9,7 +9,8 @@ namespace Game.Tests
 {
 	public class GachaTests
 	{
-		/// <summary>The gem gacha as a player draws it: the footer's gacha tab, a draw, the reveal, then a draw without gems.</summary>
+		/// <summary>The gem gacha as a player draws it: the footer's gacha tab, a draw, the reveal, then a draw without gems;
+		/// then the coin gacha's multi draw (its group's second button).</summary>
 		public static readonly string[] DrawTaps =
 		{
 			"tap Title.OnMain", "wait MainScene", "frames 600", "tap DailyBonusDialog.OnPressClose",
@@ -17,17 +18,19 @@ namespace Game.Tests
 			// The reveal's animation events (no animation clip exists) and the player's taps on it.
 			"tap GachaEffect.OnEndStartAnimation", "tap GachaEffect.OnPressScene", "tap GachaEffect.OnPressSkipButton",
 			"tap GachaEffect.OnPressScene", "tap GachaEffect.OnEndHideAnimation",
-			"tap GachaUnit.OnPressTurnGacha 0", "wait ItemPurchaseConfirmDialog",
+			"tap GachaUnit.OnPressTurnGacha 0", "wait ItemPurchaseConfirmDialog", "tap ItemPurchaseConfirmDialog.OnPressClose",
+			"tap GachaUnit#1.OnPressTurnGacha 1", "tap GachaEffect.OnEndStartAnimation", "tap GachaEffect.OnPressScene",
+			"tap GachaEffect.OnPressSkipButton", "tap GachaEffect.OnPressScene", "tap GachaEffect.OnEndHideAnimation", "frames 60",
 		};
 
 		[Fact]
-		public void DrawAddsTheDrawnMinionAndSavesItAndADrawWithoutGemsIsRefused()
+		public void DrawAddsTheDrawnMinionAndSavesItADrawWithoutGemsIsRefusedAndAMultiDrawGivesItsCount()
 		{
 			var run = new GameRun().AsDefaultPlayer();
 			string output = run.Play(DrawTaps);
 			string[] requests = run.Requests().SkipWhile(r => r != "gacha/draw").ToArray();
 			Assert.DoesNotContain("Exception", output);
-			Assert.Equal(1, requests.Count(r => r == "gacha/draw"));
+			Assert.Equal(2, requests.Count(r => r == "gacha/draw"));
 			Assert.Contains("user/save", requests);
 			Assert.Contains("touch: ItemPurchaseConfirmDialog is live", output);
 
@@ -38,6 +41,10 @@ namespace Game.Tests
 			int[] ids = box.EnumerateArray().Select(s => s.GetProperty("id").GetInt32()).ToArray();
 			Assert.Equal(8 + 1, ids.Length);	// the default player's eight and the drawn one
 			Assert.Contains(ids[8], new[] { 2003, 2002, 2001, 1005, 1006, 3001 });
+			// the multi draw: 3 of the coin gacha's minions (1001-1004, owned already: each raises a plus level) for 3000 coins
+			Assert.Equal(1, user.GetProperty("GachaDrawn").GetProperty("5").GetInt32());
+			Assert.Equal(0, user.GetProperty("Coin").GetInt32());
+			Assert.Equal(3, box.EnumerateArray().Where(s => s.GetProperty("id").GetInt32() < 1005).Sum(s => s.GetProperty("plus").GetInt32()));
 		}
 
 		static readonly object masters = LoadMasters();
