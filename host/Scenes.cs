@@ -208,6 +208,7 @@ public static class Scenes
 		Engine.AddFieldPart(typeof(DungeonMenuDungeonSelectorEvent1Scene), "itemBase", typeof(DungeonUnit));
 		Engine.AddFieldPart(typeof(DungeonMenuDungeonSelectorEvent2Scene), "itemBase", typeof(DungeonUnit));
 		Engine.AddFieldPart(typeof(DungeonMenuDungeonSelectorEvent3Scene), "itemBase", typeof(DungeonUnit));
+		Engine.AddFieldPart(typeof(DungeonMenuDungeonSelectorEvent3Scene), "infiniteScrollForDays/itemBase", typeof(DamageRankingDayUnit));
 		Engine.AddFieldPart(typeof(SupporterScene), "itemBase", typeof(SupporterUnit));
 		Engine.AddPrefabPart("DungeonConfirmScene", typeof(BoosterItems));
 		Engine.AddFieldPart(typeof(DungeonConfirmScene), "itemBase", typeof(DeckUnit));

@@ -835,8 +835,10 @@ public partial class Server
 						SaveDeck(u, Str(v, "eventId"), v);
 						break;
 					case "damagePoint":
+						// the day's points, and the event's total (its overall ranking)
 						string key = Str(v, "eventId") + ":" + Int(v, "day");
 						u.DamagePoints[key] = (u.DamagePoints.TryGetValue(key, out long had) ? had : 0) + Long(v, "acquiredPoint");
+						u.EventPoints[Str(v, "eventId")] = Points(u, Str(v, "eventId"), 0) + Long(v, "acquiredPoint");
 						SaveDeck(u, Str(v, "eventId"), v);
 						SaveDeck(u, key, v);
 						break;
@@ -1501,16 +1503,19 @@ public partial class Server
 
 	// ---- events and rankings ----
 
+	/// <summary>The events' schedules. The client plays one event at a time (the first running), so the setting
+	/// eventDays moves them all (-7: a week on, the damage-ranking event runs).</summary>
 	JsonArray Schedules()
 	{
 		JsonArray list = new JsonArray();
+		long start = contentDay + Cfg("eventDays", 0) * Day;
 		foreach (JsonObject s in (events["schedules"] as JsonArray ?? new JsonArray()).OfType<JsonObject>())
 		{
 			list.Add(new JsonObject
 			{
 				["eventId"] = Str(s, "eventId"), ["eventType"] = Int(s, "eventType"), ["summary"] = Str(s, "summary"),
 				["rewardId"] = Int(s, "rewardId"),
-				["startDate"] = contentDay + Long(s, "startDays") * Day, ["endDate"] = contentDay + Long(s, "endDays") * Day,
+				["startDate"] = start + Long(s, "startDays") * Day, ["endDate"] = start + Long(s, "endDays") * Day,
 			});
 		}
 		return list;
