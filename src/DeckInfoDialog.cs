@@ -58,12 +58,12 @@ public class DeckInfoDialog : BaseDialog
         // ShimobeDeck build
         List<ShimobeData> list = new List<ShimobeData>();
         // Each entry becomes a full ShimobeData so DeckUnit can render it like the player's own
-        // deck.
+        // deck; an empty slot (id 0) stays null, as in the player's own decks.
         for (int i = 0; i < this.DeckData.Length; ++i)
         {
             ShimobeData d = new ShimobeData();            
             d.Init( DeckData[i].id, DeckData[i].exp, DeckData[i].plus, DeckData[i].dappi, DeckData[i].tasu );
-            list.Add( d );
+            list.Add( DeckData[i].id != 0 ? d : null );
         }
 
         MyStatus.DeckData deckData = new MyStatus.DeckData();

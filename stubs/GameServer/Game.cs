@@ -589,7 +589,8 @@ public partial class Server
 		}
 	}
 
-	/// <summary>The user's current deck as [{id, exp, plus, dappi, tasu}] (event deck if saved for the event).</summary>
+	/// <summary>The user's current deck as [{id, exp, plus, dappi, tasu}] (event deck if saved for the event), one
+	/// entry per slot as the client saves it (GameSettings.MAX_SHIMOBE_COUNT), an empty slot with id 0.</summary>
 	JsonArray DeckOf(User u, string eventKey)
 	{
 		JsonArray saved;
@@ -607,48 +608,50 @@ public partial class Server
 		int deckId = Int(fd, "deckId");
 		if (decks == null || decks.Count == 0)
 		{
-			return result;
+			return Clean(result);
 		}
 		JsonObject deck = decks[deckId >= 0 && deckId < decks.Count ? deckId : 0] as JsonObject;
 		List<JsonObject> owned = (fd["shimobe"] as JsonArray ?? new JsonArray()).OfType<JsonObject>().ToList();
 		foreach (long id in deck == null ? new List<long>() : Longs(deck, "decks"))
 		{
-			JsonObject s = owned.FirstOrDefault(o => Long(o, "id") == id);
-			if (s != null)
-			{
-				result.Add(new JsonObject
-				{
-					["id"] = (int)id, ["exp"] = Int(s, "exp"), ["plus"] = Int(s, "plus"), ["dappi"] = Int(s, "dappi"),
-					["tasu"] = s["tasu"] is JsonArray t ? t.DeepClone() : new JsonArray(0, 0, 0),
-				});
-			}
+			result.Add(owned.FirstOrDefault(o => Long(o, "id") == id && id != 0)?.DeepClone() ?? new JsonObject());
 		}
-		return result;
+		return Clean(result);
 	}
 
-	/// <summary>A saved deck with empty slots dropped and the fields the client's ShimobeData reads.</summary>
+	const int DeckSlots = 4;
+
+	/// <summary>A saved deck with the fields the client's ShimobeData reads, in its slots (an empty slot has id 0;
+	/// a shorter deck, as the content's stand-by players have, is filled up with empty slots).</summary>
 	static JsonArray Clean(JsonArray deck)
 	{
 		JsonArray result = new JsonArray();
-		foreach (JsonObject s in deck.OfType<JsonObject>())
+		foreach (JsonNode n in deck)
 		{
-			if (Int(s, "id") == 0)
-			{
-				continue;
-			}
+			JsonObject s = n as JsonObject ?? new JsonObject();
 			result.Add(new JsonObject
 			{
 				["id"] = Int(s, "id"), ["exp"] = Int(s, "exp"), ["plus"] = Int(s, "plus"), ["dappi"] = Int(s, "dappi"),
 				["tasu"] = s["tasu"] is JsonArray t ? t.DeepClone() : new JsonArray(0, 0, 0),
 			});
 		}
+		while (result.Count < DeckSlots)
+		{
+			result.Add(new JsonObject { ["id"] = 0, ["exp"] = 0, ["plus"] = 0, ["dappi"] = 0, ["tasu"] = new JsonArray(0, 0, 0) });
+		}
 		return result;
+	}
+
+	/// <summary>The deck's first minion (its leader), or an empty slot.</summary>
+	JsonObject Leader(User u, string eventKey)
+	{
+		JsonArray deck = DeckOf(u, eventKey);
+		return (JsonObject)(deck.OfType<JsonObject>().FirstOrDefault(s => Int(s, "id") != 0) ?? deck[0]).DeepClone();
 	}
 
 	JsonObject Lead(User u)
 	{
-		JsonArray deck = DeckOf(u, null);
-		JsonObject s = deck.Count > 0 ? (JsonObject)deck[0].DeepClone() : new JsonObject { ["id"] = 0, ["exp"] = 0, ["plus"] = 0, ["dappi"] = 0, ["tasu"] = new JsonArray(0, 0, 0) };
+		JsonObject s = Leader(u, null);
 		s["thumbnail"] = Int(s, "id") + "-" + (Int(s, "dappi") + 1);
 		return s;
 	}
@@ -1106,7 +1109,7 @@ public partial class Server
 			case 5: list = others.Where(u => me.RequestsIn.Contains(u.Uid)); break;
 			case 6:
 				list = others.Where(u => me.Friends.Contains(u.Uid))
-					.Concat(others.Where(u => !me.Friends.Contains(u.Uid) && u.UserName.Length > 0 && DeckOf(u, null).Count > 0).Take(Cfg("supporterNum", 5)));
+					.Concat(others.Where(u => !me.Friends.Contains(u.Uid) && u.UserName.Length > 0 && Int(Lead(u), "id") != 0).Take(Cfg("supporterNum", 5)));
 				break;
 			default: throw new ServerError(ErrorBadRequest, BehaviorDialog, "リストの種類が正しくありません。");
 		}
@@ -1568,14 +1571,13 @@ public partial class Server
 
 	JsonObject RankRow(User u, long score, int rank, string eventId)
 	{
-		JsonArray deck = DeckOf(u, eventId);
-		JsonObject lead = deck.Count > 0 ? (JsonObject)deck[0] : new JsonObject();
+		JsonObject lead = Leader(u, eventId);
 		return new JsonObject
 		{
 			["uid"] = u.Uid, ["userName"] = u.UserName, ["userRank"] = u.Rank,
 			["thumbnail"] = Int(lead, "id") + "-" + (Int(lead, "dappi") + 1), ["exp"] = Int(lead, "exp"), ["plus"] = Int(lead, "plus"),
 			["star"] = 0, ["rank"] = rank, ["score"] = score, ["rankingPoint"] = (int)Math.Min(int.MaxValue, score),
-			["hasDeck"] = deck.Count > 0, ["tasu"] = lead["tasu"] is JsonArray t ? t.DeepClone() : new JsonArray(0, 0, 0),
+			["hasDeck"] = Int(lead, "id") != 0, ["tasu"] = lead["tasu"] is JsonArray t ? t.DeepClone() : new JsonArray(0, 0, 0),
 		};
 	}
 

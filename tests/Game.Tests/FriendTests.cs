@@ -39,11 +39,12 @@ namespace Game.Tests
 				"tap FriendUnit.OnPressRequestOKButton", "wait QueryDialog", "tap QueryDialog.OnPressOK",
 				"wait MessageReceiveDialog", "tap MessageReceiveDialog.OnPressCloseDialog", "tap TabItem#0.OnClickTab", "frames 30",
 				"wait FriendUnit", "tap FriendUnit#0.OnPressDeckButton", "wait DeckInfoDialog", "tap DeckInfoDialog.OnPressClose",
+				"tap FriendUnit#1.OnPressDeckButton", "wait DeckInfoDialog", "tap DeckInfoDialog.OnPressClose",	// two minions, two empty slots
 				"tap FriendUnit#0.OnPressEnergyButton", "wait GotItemDialog", "tap GotItemDialog.OnPressClose", "frames 60",
 				"tap FriendUnit#1.OnPressRemoveFriendButton", "wait QueryDialog", "tap QueryDialog.OnPressOK",
 				"wait MessageReceiveDialog", "tap MessageReceiveDialog.OnPressCloseDialog");
 			string[] friendCalls = run.Requests().Where(r => r.StartsWith("friend/") || r == "user/deck" || r == "energy/send").ToArray();
-			Assert.Equal(new[] { "friend/request", "friend/list", "friend/accept", "friend/list", "user/deck", "energy/send", "friend/unfriend" },
+			Assert.Equal(new[] { "friend/request", "friend/list", "friend/accept", "friend/list", "user/deck", "user/deck", "energy/send", "friend/unfriend" },
 				friendCalls.SkipWhile(r => r != "friend/request"));
 			JsonNode[] users = JsonNode.Parse(run.ServerState())["Users"].AsArray().ToArray();
 			JsonNode me = users.First(u => (long)u["Uid"] == 100001), him = users.First(u => (string)u["UserName"] == "Taro");
