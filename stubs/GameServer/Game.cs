@@ -252,10 +252,14 @@ public partial class Server
 					}
 					user.FreeData = free.ToJsonString();
 				}
-				// ... owns the minions given besides the starting ones (the first tutorial's team) ...
+				// ... owns the minions given besides the starting ones ...
 				foreach (long id in Longs(d, "shimobe"))
 				{
 					JsonObject free = JsonNode.Parse(user.FreeData) as JsonObject;
+					if ((free["shimobe"] as JsonArray).OfType<JsonObject>().Any(s => Long(s, "id") == id))
+					{
+						continue;
+					}
 					(free["shimobe"] as JsonArray).Add(new JsonObject
 					{
 						["id"] = id, ["exp"] = 0, ["plus"] = 0, ["hurdle"] = 0, ["dappi"] = 0, ["getDate"] = user.Created,
@@ -422,7 +426,7 @@ public partial class Server
 		return user;
 	}
 
-	/// <summary>The new user's freeData: the template with the starting minions (known to the master) in deck 0.</summary>
+	/// <summary>The new user's freeData: the template with the starting minions (known to the master), the first four in deck 0.</summary>
 	string NewFreeData(JsonObject n, long now)
 	{
 		List<int> master = MasterIds(8);

@@ -46,6 +46,22 @@ namespace Game.Tests
 			Assert.DoesNotContain("IsGameClear", saved);
 		}
 
+		[Fact]
+		public void ANewPlayersFirstBattleIsFoughtByTheFirstTutorialsTeamAndItsResultsRunClean()
+		{
+			// After sign-up the main menu's first scenario clears the first tutorial; dungeon 101 puts its team in the deck.
+			var run = new GameRun();
+			var taps = new List<string>(GameRun.NewPlayer) { "tap Scenario.OnClickStage", "tap Scenario.OnClickStage", "tap Scenario.OnClickStage", "tap Scenario.OnClickStage", "frames 300" };
+			taps.AddRange(DungeonTests.ToBattle.Skip(GameRun.Home.Length));
+			taps.AddRange(Drags(16));
+			taps.Add("when ResultScreen.IsShow");
+			taps.AddRange(ThroughResults);
+			string output = run.Play(taps.ToArray());
+			Assert.DoesNotContain("Exception", output);
+			Assert.Contains("custom gameclear {\"id\":\"101\"}", output);
+			Assert.Contains("{\\\"id\\\":101001,\\\"exp\\\":85,", run.ServerState());	// the team's exp
+		}
+
 		static string[] Drags(int count)
 		{
 			return Enumerable.Repeat(new[] { "drag 3", "frames 50" }, count).SelectMany(m => m).ToArray();
