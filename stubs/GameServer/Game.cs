@@ -252,10 +252,14 @@ public partial class Server
 					}
 					user.FreeData = free.ToJsonString();
 				}
-				// ... owns the minions given besides the starting ones (the first tutorial's team) ...
+				// ... owns the minions given besides the starting ones ...
 				foreach (long id in Longs(d, "shimobe"))
 				{
 					JsonObject free = JsonNode.Parse(user.FreeData) as JsonObject;
+					if ((free["shimobe"] as JsonArray).OfType<JsonObject>().Any(s => Long(s, "id") == id))
+					{
+						continue;
+					}
 					(free["shimobe"] as JsonArray).Add(new JsonObject
 					{
 						["id"] = id, ["exp"] = 0, ["plus"] = 0, ["hurdle"] = 0, ["dappi"] = 0, ["getDate"] = user.Created,
@@ -263,7 +267,7 @@ public partial class Server
 					});
 					user.FreeData = free.ToJsonString(Plain);
 				}
-				// ... and holds the accessories, items and empty shells given.
+				// ... and holds the accessories, items, empty shells and paid gems given.
 				foreach (long id in Longs(d, "accessories"))
 				{
 					AddAccessory(user, (int)id, 1, user.Created);
@@ -273,6 +277,7 @@ public partial class Server
 					SetItem(user, Int(i, "itemId"), Int(i, "num"));
 				}
 				user.EmptyShell += Int(d, "emptyShell");
+				user.PaidGem += Int(d, "paidGem");
 			}
 			if (config["bots"] is JsonArray bots)
 			{
@@ -421,7 +426,7 @@ public partial class Server
 		return user;
 	}
 
-	/// <summary>The new user's freeData: the template with the starting minions (known to the master) in deck 0.</summary>
+	/// <summary>The new user's freeData: the template with the starting minions (known to the master), the first four in deck 0.</summary>
 	string NewFreeData(JsonObject n, long now)
 	{
 		List<int> master = MasterIds(8);
@@ -588,7 +593,8 @@ public partial class Server
 		}
 	}
 
-	/// <summary>The user's current deck as [{id, exp, plus, dappi, tasu}] (event deck if saved for the event).</summary>
+	/// <summary>The user's current deck as [{id, exp, plus, dappi, tasu}] (event deck if saved for the event), one
+	/// entry per slot as the client saves it (GameSettings.MAX_SHIMOBE_COUNT), an empty slot with id 0.</summary>
 	JsonArray DeckOf(User u, string eventKey)
 	{
 		JsonArray saved;
@@ -606,48 +612,50 @@ public partial class Server
 		int deckId = Int(fd, "deckId");
 		if (decks == null || decks.Count == 0)
 		{
-			return result;
+			return Clean(result);
 		}
 		JsonObject deck = decks[deckId >= 0 && deckId < decks.Count ? deckId : 0] as JsonObject;
 		List<JsonObject> owned = (fd["shimobe"] as JsonArray ?? new JsonArray()).OfType<JsonObject>().ToList();
 		foreach (long id in deck == null ? new List<long>() : Longs(deck, "decks"))
 		{
-			JsonObject s = owned.FirstOrDefault(o => Long(o, "id") == id);
-			if (s != null)
-			{
-				result.Add(new JsonObject
-				{
-					["id"] = (int)id, ["exp"] = Int(s, "exp"), ["plus"] = Int(s, "plus"), ["dappi"] = Int(s, "dappi"),
-					["tasu"] = s["tasu"] is JsonArray t ? t.DeepClone() : new JsonArray(0, 0, 0),
-				});
-			}
+			result.Add(owned.FirstOrDefault(o => Long(o, "id") == id && id != 0)?.DeepClone() ?? new JsonObject());
 		}
-		return result;
+		return Clean(result);
 	}
 
-	/// <summary>A saved deck with empty slots dropped and the fields the client's ShimobeData reads.</summary>
+	const int DeckSlots = 4;
+
+	/// <summary>A saved deck with the fields the client's ShimobeData reads, in its slots (an empty slot has id 0;
+	/// a shorter deck, as the content's stand-by players have, is filled up with empty slots).</summary>
 	static JsonArray Clean(JsonArray deck)
 	{
 		JsonArray result = new JsonArray();
-		foreach (JsonObject s in deck.OfType<JsonObject>())
+		foreach (JsonNode n in deck)
 		{
-			if (Int(s, "id") == 0)
-			{
-				continue;
-			}
+			JsonObject s = n as JsonObject ?? new JsonObject();
 			result.Add(new JsonObject
 			{
 				["id"] = Int(s, "id"), ["exp"] = Int(s, "exp"), ["plus"] = Int(s, "plus"), ["dappi"] = Int(s, "dappi"),
 				["tasu"] = s["tasu"] is JsonArray t ? t.DeepClone() : new JsonArray(0, 0, 0),
 			});
 		}
+		while (result.Count < DeckSlots)
+		{
+			result.Add(new JsonObject { ["id"] = 0, ["exp"] = 0, ["plus"] = 0, ["dappi"] = 0, ["tasu"] = new JsonArray(0, 0, 0) });
+		}
 		return result;
+	}
+
+	/// <summary>The deck's first minion (its leader), or an empty slot.</summary>
+	JsonObject Leader(User u, string eventKey)
+	{
+		JsonArray deck = DeckOf(u, eventKey);
+		return (JsonObject)(deck.OfType<JsonObject>().FirstOrDefault(s => Int(s, "id") != 0) ?? deck[0]).DeepClone();
 	}
 
 	JsonObject Lead(User u)
 	{
-		JsonArray deck = DeckOf(u, null);
-		JsonObject s = deck.Count > 0 ? (JsonObject)deck[0].DeepClone() : new JsonObject { ["id"] = 0, ["exp"] = 0, ["plus"] = 0, ["dappi"] = 0, ["tasu"] = new JsonArray(0, 0, 0) };
+		JsonObject s = Leader(u, null);
 		s["thumbnail"] = Int(s, "id") + "-" + (Int(s, "dappi") + 1);
 		return s;
 	}
@@ -834,8 +842,10 @@ public partial class Server
 						SaveDeck(u, Str(v, "eventId"), v);
 						break;
 					case "damagePoint":
+						// the day's points, and the event's total (its overall ranking)
 						string key = Str(v, "eventId") + ":" + Int(v, "day");
 						u.DamagePoints[key] = (u.DamagePoints.TryGetValue(key, out long had) ? had : 0) + Long(v, "acquiredPoint");
+						u.EventPoints[Str(v, "eventId")] = Points(u, Str(v, "eventId"), 0) + Long(v, "acquiredPoint");
 						SaveDeck(u, Str(v, "eventId"), v);
 						SaveDeck(u, key, v);
 						break;
@@ -1103,7 +1113,7 @@ public partial class Server
 			case 5: list = others.Where(u => me.RequestsIn.Contains(u.Uid)); break;
 			case 6:
 				list = others.Where(u => me.Friends.Contains(u.Uid))
-					.Concat(others.Where(u => !me.Friends.Contains(u.Uid) && u.UserName.Length > 0 && DeckOf(u, null).Count > 0).Take(Cfg("supporterNum", 5)));
+					.Concat(others.Where(u => !me.Friends.Contains(u.Uid) && u.UserName.Length > 0 && Int(Lead(u), "id") != 0).Take(Cfg("supporterNum", 5)));
 				break;
 			default: throw new ServerError(ErrorBadRequest, BehaviorDialog, "リストの種類が正しくありません。");
 		}
@@ -1275,7 +1285,7 @@ public partial class Server
 		return g;
 	}
 
-	/// <summary>gacha/draw: takes the price (limited gachas are paid through gem/spend), draws by weight.</summary>
+	/// <summary>gacha/draw: takes the price (limited gachas are paid through gem/spend), draws consecutiveNum times by weight.</summary>
 	JsonObject Draw(Ctx c)
 	{
 		User u = c.User;
@@ -1311,7 +1321,7 @@ public partial class Server
 		List<JsonObject> contents = Contents(g);
 		int total = contents.Sum(i => Math.Max(1, Int(i, "weight")));
 		JsonArray results = new JsonArray();
-		for (int n = 0; n < Math.Max(1, Int(g, "contents")); n++)
+		for (int n = 0; n < Math.Max(1, Int(g, "consecutiveNum")); n++)
 		{
 			int roll = random.Next(total);
 			JsonObject pick = contents[contents.Count - 1];
@@ -1356,12 +1366,21 @@ public partial class Server
 
 	JsonObject GemSpend(Ctx c)
 	{
+		// gemType 1: paid gems only (a limited gacha's price); otherwise free gems first
 		int gems = Int(c.Body, "consumptionGem");
-		if (gems < 0 || gems > c.User.TotalGem)
+		bool paid = Int(c.Body, "gemType") == 1;
+		if (gems < 0 || gems > (paid ? c.User.PaidGem : c.User.TotalGem))
 		{
 			throw new ServerError(ErrorNotEnough, BehaviorDialog, "ジェムが足りません。");
 		}
-		SpendGem(c.User, gems);
+		if (paid)
+		{
+			c.User.PaidGem -= gems;
+		}
+		else
+		{
+			SpendGem(c.User, gems);
+		}
 		return Part("GemSpendResponse", new JsonObject { ["afterFreeGem"] = c.User.FreeGem, ["afterPaidGem"] = c.User.PaidGem });
 	}
 
@@ -1491,16 +1510,19 @@ public partial class Server
 
 	// ---- events and rankings ----
 
+	/// <summary>The events' schedules. The client plays one event at a time (the first running), so the setting
+	/// eventDays moves them all (-7: a week on, the damage-ranking event runs).</summary>
 	JsonArray Schedules()
 	{
 		JsonArray list = new JsonArray();
+		long start = contentDay + Cfg("eventDays", 0) * Day;
 		foreach (JsonObject s in (events["schedules"] as JsonArray ?? new JsonArray()).OfType<JsonObject>())
 		{
 			list.Add(new JsonObject
 			{
 				["eventId"] = Str(s, "eventId"), ["eventType"] = Int(s, "eventType"), ["summary"] = Str(s, "summary"),
 				["rewardId"] = Int(s, "rewardId"),
-				["startDate"] = contentDay + Long(s, "startDays") * Day, ["endDate"] = contentDay + Long(s, "endDays") * Day,
+				["startDate"] = start + Long(s, "startDays") * Day, ["endDate"] = start + Long(s, "endDays") * Day,
 			});
 		}
 		return list;
@@ -1553,14 +1575,13 @@ public partial class Server
 
 	JsonObject RankRow(User u, long score, int rank, string eventId)
 	{
-		JsonArray deck = DeckOf(u, eventId);
-		JsonObject lead = deck.Count > 0 ? (JsonObject)deck[0] : new JsonObject();
+		JsonObject lead = Leader(u, eventId);
 		return new JsonObject
 		{
 			["uid"] = u.Uid, ["userName"] = u.UserName, ["userRank"] = u.Rank,
 			["thumbnail"] = Int(lead, "id") + "-" + (Int(lead, "dappi") + 1), ["exp"] = Int(lead, "exp"), ["plus"] = Int(lead, "plus"),
 			["star"] = 0, ["rank"] = rank, ["score"] = score, ["rankingPoint"] = (int)Math.Min(int.MaxValue, score),
-			["hasDeck"] = deck.Count > 0, ["tasu"] = lead["tasu"] is JsonArray t ? t.DeepClone() : new JsonArray(0, 0, 0),
+			["hasDeck"] = Int(lead, "id") != 0, ["tasu"] = lead["tasu"] is JsonArray t ? t.DeepClone() : new JsonArray(0, 0, 0),
 		};
 	}
 

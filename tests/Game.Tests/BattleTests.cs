@@ -20,6 +20,10 @@ namespace Game.Tests
 			// the first clear's minion, then a friend request to the supporter
 			moves.AddRange(new[] { "wait ShimobeDetailDialog", "tap ShimobeDetailDialog.OnPressClose", "frames 100", "tap ResultScreen.ShowNextPage",
 				"wait QueryDialog", "tap QueryDialog.OnPressOK", "wait MessageReceiveDialog", "tap MessageReceiveDialog.OnPressClose", "frames 300" });
+			// the missions' normal tab: the dungeon's mission is cleared and its reward taken (its row: after the daily
+			// tab's three and the first login's)
+			moves.AddRange(new[] { "tap Footer.SelectButton 0", "wait MainScene", "tap MainScene.OnPressMission", "wait MissionScene", "frames 60",
+				"tap TabItem#1.OnClickTab", "frames 60", "tap MissionUnit#4.OnPressReceivePrizeButton", "wait GotItemDialog", "tap GotItemDialog.OnPressClose" });
 			string output = run.Play(moves.ToArray());
 			string[] requests = run.Requests();
 			int ping = System.Array.IndexOf(requests, "system/ping");
@@ -35,10 +39,27 @@ namespace Game.Tests
 			Assert.Contains("{\\\"id\\\":101001,\\\"exp\\\":85,", state);		// the minions' exp
 			Assert.Contains("\"Friends\":[900003]", state);		// the last supporter of the list
 			Assert.Equal(new[] { "friend/request", "mission/save", "user/save" }, requests.SkipWhile(r => r != "friend/request").Take(3));
+			Assert.Contains("missionId\\\":1002,\\\"val\\\":1,\\\"clear\\\":true,\\\"gotReward\\\":true", state);
 			// Once the results are through, no battle is left to resume (BigPrefs dungeonPlayData21 is emptied).
 			string saved = System.IO.File.ReadAllText(System.IO.Path.Combine(run.DataPath, "_big_prefs.dat"));
 			Assert.Contains("dungeonPlayData21", saved);
 			Assert.DoesNotContain("IsGameClear", saved);
+		}
+
+		[Fact]
+		public void ANewPlayersFirstBattleIsFoughtByTheFirstTutorialsTeamAndItsResultsRunClean()
+		{
+			// After sign-up the main menu's first scenario clears the first tutorial; dungeon 101 puts its team in the deck.
+			var run = new GameRun();
+			var taps = new List<string>(GameRun.NewPlayer) { "tap Scenario.OnClickStage", "tap Scenario.OnClickStage", "tap Scenario.OnClickStage", "tap Scenario.OnClickStage", "frames 300" };
+			taps.AddRange(DungeonTests.ToBattle.Skip(GameRun.Home.Length));
+			taps.AddRange(Drags(16));
+			taps.Add("when ResultScreen.IsShow");
+			taps.AddRange(ThroughResults);
+			string output = run.Play(taps.ToArray());
+			Assert.DoesNotContain("Exception", output);
+			Assert.Contains("custom gameclear {\"id\":\"101\"}", output);
+			Assert.Contains("{\\\"id\\\":101001,\\\"exp\\\":85,", run.ServerState());	// the team's exp
 		}
 
 		static string[] Drags(int count)
