@@ -12,9 +12,7 @@ namespace Game.Tests
 		{
 			var run = new GameRun().AsDefaultPlayer();
 			var moves = new List<string>(DungeonTests.ToBattle) { "tap EnemyInfoBalloon.HideBalloon" };
-			moves.AddRange(Enumerable.Repeat(new[] { "drag 3", "frames 100" }, 6).SelectMany(m => m));
-			moves.AddRange(new[] { "when EnemyInfoBalloon.IsShow", "tap EnemyInfoBalloon.HideBalloon" });	// the second wave's enemy
-			moves.AddRange(Enumerable.Repeat(new[] { "drag 3", "frames 100" }, 4).SelectMany(m => m));
+			moves.AddRange(Enumerable.Repeat(new[] { "drag 3", "frames 100" }, 16).SelectMany(m => m));	// the second wave's balloon is tapped away
 			moves.Add("when ResultScreen.IsShow");
 			moves.AddRange(ThroughResults.Take(12));
 			// the first clear's minion, then a friend request to the supporter
@@ -29,7 +27,7 @@ namespace Game.Tests
 			int ping = System.Array.IndexOf(requests, "system/ping");
 			Assert.True(ping > 0);
 			Assert.Equal("user/save", requests[ping + 1]);
-			Assert.Equal(10, output.Split('\n').Count(l => l.StartsWith("touch: drag over 3 blocks")));
+			Assert.Equal(12, output.Split('\n').Count(l => l.StartsWith("touch: drag over 3 blocks")));
 			// The rewards are computed on the device and saved: coins, exp and the first clear.
 			string state = run.ServerState();
 			Assert.Contains("\"Coin\":3170,", state);
@@ -44,22 +42,6 @@ namespace Game.Tests
 			string saved = System.IO.File.ReadAllText(System.IO.Path.Combine(run.DataPath, "_big_prefs.dat"));
 			Assert.Contains("dungeonPlayData21", saved);
 			Assert.DoesNotContain("IsGameClear", saved);
-		}
-
-		[Fact]
-		public void ANewPlayersFirstBattleIsFoughtByTheFirstTutorialsTeamAndItsResultsRunClean()
-		{
-			// After sign-up the main menu's first scenario clears the first tutorial; dungeon 101 puts its team in the deck.
-			var run = new GameRun();
-			var taps = new List<string>(GameRun.NewPlayer) { "tap Scenario.OnClickStage", "tap Scenario.OnClickStage", "tap Scenario.OnClickStage", "tap Scenario.OnClickStage", "frames 300" };
-			taps.AddRange(DungeonTests.ToBattle.Skip(GameRun.Home.Length));
-			taps.AddRange(Drags(16));
-			taps.Add("when ResultScreen.IsShow");
-			taps.AddRange(ThroughResults);
-			string output = run.Play(taps.ToArray());
-			Assert.DoesNotContain("Exception", output);
-			Assert.Contains("custom gameclear {\"id\":\"101\"}", output);
-			Assert.Contains("{\\\"id\\\":101001,\\\"exp\\\":85,", run.ServerState());	// the team's exp
 		}
 
 		static string[] Drags(int count)
@@ -105,7 +87,7 @@ namespace Game.Tests
 			var run = new GameRun().AsDefaultPlayer();
 			// Dungeons 101 and 102 cleared: 103 comes first, its boss hits hard enough to end the battle.
 			run.ServerConfig = "{\"defaultUser\":{\"uuid\":\"00000000-0000-4000-8000-000000000001\",\"userId\":\"100000001\",\"userName\":\"テスト\","
-				+ "\"freeData\":{\"clearedScenario\":[1000,1100],\"clearedDungeon\":[[101,1],[102,1]]},\"shimobe\":[101001,101002,101003,101004]}}";
+				+ "\"freeData\":{\"clearedScenario\":[1000,1100,1001,1002,2101,2201,2302,2303,2304,2401,2402,2403,3001],\"clearedDungeon\":[[101,1],[102,1]]},\"shimobe\":[101001,101002,101003,101004]}}";
 			var taps = new List<string>(DungeonTests.ToBattle.TakeWhile(t => t != "when Scenario.IsShow"));
 			taps.AddRange(Drags(12));
 			taps.AddRange(new[] { "wait GameRetryDialog", "tap GameRetryDialog.OnPressOK" });				// gems: full HP

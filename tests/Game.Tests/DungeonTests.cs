@@ -40,7 +40,7 @@ namespace Game.Tests
 			// The default player with the first dungeon cleared and 2 energy: the second (3 energy) comes first in the list.
 			var run = new GameRun().AsDefaultPlayer();
 			run.ServerConfig = "{\"defaultUser\":{\"uuid\":\"00000000-0000-4000-8000-000000000001\",\"userId\":\"100000001\",\"userName\":\"テスト\","
-				+ "\"freeData\":{\"clearedScenario\":[1000,1100],\"clearedDungeon\":[[101,1]]}},"
+				+ "\"freeData\":{\"clearedScenario\":[1000,1100,1001,1002,2101,2201,2302,2303,2304,2401,2402,2403,3001],\"clearedDungeon\":[[101,1]]}},"
 				+ "\"newUser\":{\"energy\":2,\"shimobe\":[1001,1002,1003,1004],\"deckName\":\"デッキ1\"}}";
 			string[] toStart = ToBattle.Take(System.Array.IndexOf(ToBattle, "when Scenario.IsShow")).ToArray();
 			string output = run.Play(toStart.Append("wait ItemPurchaseConfirmDialog").ToArray());

@@ -13,9 +13,8 @@ namespace Game.Tests
 			// A second user on the same server: a new player (Taro) signs up on this device, searches an unknown
 			// code and asks the default player for friendship.
 			var run = new GameRun();
-			string taro = run.Play(GameRun.NewPlayer.Concat(new[]
+			string taro = run.Play(GameRun.NewPlayer.Concat(GameRun.Tutorial).Append("tap Footer.SelectButton 0").Concat(GameRun.Home.Skip(1)).Concat(new[]
 			{
-				"tap Scenario.OnClickStage", "tap Scenario.OnClickStage", "tap Scenario.OnClickStage", "tap Scenario.OnClickStage", "frames 300",
 				"tap MainScene.OnPressFriend", "wait FriendScene",
 				"tap FriendScene.OnPressSeachFriendText", "when InputCanvas.isShow", "type InputCanvas.inputField 123456789", "tap InputCanvas.OnOK",
 				"wait MessageReceiveDialog", "tap MessageReceiveDialog.OnPressCloseDialog",

@@ -90,5 +90,35 @@ namespace Game.Tests
 			"tap Title.OnMain", "tap Title.OnPressNew", "tap QueryDialog.OnPressOK",
 			"when InputCanvas.isShow", "type InputCanvas.inputField Taro", "tap InputCanvas.OnOK", "wait MainScene",
 		};
+
+		/// <summary>A page of a scenario (the navigator's talk): waits for it, reads it, lets its text run out and taps on.</summary>
+		public static readonly string[] ScenarioPage = { "when Scenario.IsShow", "read Scenario.BalloonLMessage", "frames 60", "tap Scenario.OnClickStage" };
+
+		/// <summary>
+		/// A new player's first tutorial after the name entry: the main menu's pages, the first dungeon with a supporter,
+		/// the battle (each hook's page), its results and a friend request to the supporter; it ends on the dungeon menu.
+		/// </summary>
+		public static readonly string[] Tutorial = ScenarioPage.Concat(ScenarioPage).Concat(new[]
+		{
+			"tap Footer.SelectButton 1", "wait DungeonMenuScene", "tap DungeonMenuScene.OnClickNormal",
+			"wait DungeonMenuAreaSelectorScene", "tap AreaUnit#0.OnClickArea", "wait DungeonMenuDungeonSelectorScene",
+		}).Concat(ScenarioPage).Concat(new[]
+		{
+			"tap DungeonUnit#0.OnSelectDungeon", "wait SupporterScene", "tap SupporterUnit#1.OnPressSupporterUnit", "wait DungeonConfirmScene",
+		}).Concat(ScenarioPage).Append("tap DungeonConfirmScene.OnClickGameStartButton").Concat(ScenarioPage)
+			.Append("when EnemyInfoBalloon.IsShow").Concat(ScenarioPage).Append("tap EnemyInfoBalloon.HideBalloon").Concat(ScenarioPage)
+			.Concat(Enumerable.Repeat(new[] { "drag 3", "frames 100" }, 30).SelectMany(m => m)).Concat(ScenarioPage)
+			.Concat(new[] { "when ResultScreen.IsShow", "frames 200", "tap ResultScreen.OnTapScreen" }).Concat(ScenarioPage)
+			.Concat(new[] { "tap ResultScreen.ShowNextPage", "frames 200", "tap ResultScreen.OnTapScreen" }).Concat(ScenarioPage)
+			.Concat(new[]
+			{
+				"tap ResultScreen.ShowNextPage", "wait ShimobeDetailDialog", "tap ShimobeDetailDialog.OnPressClose", "frames 100",
+				"tap ResultScreen.ShowNextPage", "frames 200", "tap ResultScreen.OnTapScreen",
+			}).Concat(ScenarioPage).Concat(new[]
+			{
+				"tap ResultScreen.ShowNextPage", "frames 200", "tap ResultScreen.OnTapScreen", "frames 100", "tap ResultScreen.ShowNextPage",
+				"frames 200", "tap ResultScreen.OnTapScreen", "frames 100", "tap ResultScreen.ShowNextPage",
+				"wait QueryDialog", "tap QueryDialog.OnPressOK", "wait MessageReceiveDialog", "tap MessageReceiveDialog.OnPressClose",
+			}).ToArray();
 	}
 }

@@ -15,14 +15,19 @@ namespace Game.Tests
 		public void UpdateAnswersBulkDownloadBackKeyRemindersRetryAndReviewRewardAreHandled()
 		{
 			var run = new GameRun { ServerConfig = "{\"versionCode\":1,\"downloadMode\":1}" };
-			string first = run.Play("tap Title.OnMain", "wait QueryDialog", "tap QueryDialog.OnPressCancel", "frames 60",
+			string first = run.Play(new[] { "tap Title.OnMain", "wait QueryDialog", "tap QueryDialog.OnPressCancel", "frames 60",
 				"tap Title.OnPressNew", "tap QueryDialog.OnPressOK", "when ResourceLoader.IsShow", "frames 30", "tap ResourceLoader.OnPressCharacterLeft", "tap ResourceLoader.OnPressExitButton",
 				"when InputCanvas.isShow", "type InputCanvas.inputField Taro", "tap InputCanvas.OnOK", "wait MainScene",
-				"tap Scenario.OnClickStage", "tap Scenario.OnClickStage", "tap Scenario.OnClickStage", "tap Scenario.OnClickStage", "frames 30",
-				"back", "wait QueryDialog", "tap QueryDialog.OnPressCancel", "frames 30",
+			}.Concat(GameRun.Tutorial).Append("tap Footer.SelectButton 0")
+				.Concat(GameRun.Home.Skip(1).SelectMany(t => t == "tap NewsScene.OnPressBack" ? new[] { "frames 60", "back" } : new[] { t })).Concat(new[]
+			{
+				"frames 30", "back", "wait QueryDialog", "tap QueryDialog.OnPressCancel", "frames 30",
 				"tap Footer.SelectButton 5", "wait MenuScene", "frames 60", "tap MenuScene.OnPressOption", "wait OptionScene", "frames 60",
-				"tap OptionScene.OnPressPush", "back", "frames 60", "pause", "frames 30", "resume", "frames 30", "back", "frames 300");
+				"tap OptionScene.OnPressPush", "back", "frames 60", "pause", "frames 30", "resume", "frames 30", "back", "frames 300",
+			}).ToArray());
 			Assert.Contains("user/signup", run.Requests());
+			// The back key closes the news, which brings the rest of the home's refresh.
+			Assert.EndsWith("/v1/gacha/list -> HTTP/1.1 200 OK", first.Substring(first.IndexOf("touch: back")).Split('\n')[1]);
 			Assert.DoesNotContain("[Application.OpenURL]", first);
 			Assert.Contains("\"resver\":[\"int\",\"1\"]", File.ReadAllText(Path.Combine(run.DataPath, "PlayerPrefs.json")));
 			// the bulk download stored the index's files that it takes (no "_" in their address)
@@ -45,10 +50,9 @@ namespace Game.Tests
 				"back", "frames 60", "pause", "frames 30", "resume", "frames 300");
 			string[] requests = run.Requests();
 			Assert.Equal(new[] { "message/list", "message/list", "mission/save" }, requests.SkipWhile(r => r != "message/list").Take(3));
-			// The first request after the resume is the review reward's save; the back key (the news closed) brings the home's refresh.
+			// The first request after the resume is the review reward's save.
 			string afterResume = second.Substring(second.IndexOf("touch: resume"));
 			Assert.EndsWith("/v1/user/save -> HTTP/1.1 200 OK", afterResume.Split('\n').First(l => l.StartsWith("request: POST")));
-			Assert.Contains("/v1/system/info -> HTTP/1.1 200 OK", afterResume.Substring(afterResume.IndexOf("touch: back")));
 			Assert.Contains("gem 55", second);
 			Assert.Contains("\"pro_reviewPresent\":[\"int\",\"0\"]", File.ReadAllText(prefs));
 			JsonNode user = JsonNode.Parse(run.ServerState())["Users"].AsArray().Single(u => u["UserName"].ToString() == "Taro");

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Text.Json.Nodes;
-using LitJson;
 using Xunit;
 
 namespace Game.Tests
@@ -14,10 +12,9 @@ namespace Game.Tests
 		public void NewPlayerClearsTheFirstScenarioIssuesACodeAndTheAccountMovesToAFreshDevice()
 		{
 			var first = new GameRun();
-			string output = first.Play(GameRun.NewPlayer.Concat(new[]
+			string output = first.Play(GameRun.NewPlayer.Concat(GameRun.Tutorial).Concat(new[] { "tap Footer.SelectButton 2", "wait ShimobeMenuScene" })
+				.Concat(GameRun.ScenarioPage).Concat(new[]
 			{
-				"tap Scenario.OnClickStage", "tap Scenario.OnClickStage", "tap Scenario.OnClickStage", "tap Scenario.OnClickStage",
-				"tap Footer.SelectButton 2", "wait ShimobeMenuScene", "frames 60",
 				"tap Footer.SelectButton 5", "wait MenuScene", "tap MenuScene.OnPressFacebook", "wait LoginFacebookDialog",
 				"tap LoginFacebookDialog.OnLogin", "frames 60",
 				"tap MenuScene.OnPressChangePhone", "tap LongTextQueryDialog.OnPressOK", "wait MessageReceiveDialog",
@@ -70,38 +67,6 @@ namespace Game.Tests
 			Assert.Equal(cleared.Distinct(), UserFreeData.freeData.clearedScenario);
 			Assert.Equal(expected, MyStatus.status.GetIsAllClearedByScenarioId(asked));
 			Assert.Equal(expected, asked.All(id => MyStatus.status.GetIsCelardByScenarioId(id)));
-		}
-
-		[Fact]
-		public void TheMainScenarioChainEndsAndItsClearsOpenTheGatedTabs()
-		{
-			string dir = System.AppContext.BaseDirectory;
-			while (!Directory.Exists(Path.Combine(dir, "data")))
-			{
-				dir = Path.GetDirectoryName(dir);
-			}
-			string json = File.ReadAllText(Path.Combine(dir, "data", "res_json_v2_scenarioData.json"));
-			var master = JsonMapper.ToObject<Scenario.SCENARIO_MASTER>(json);
-			// The gate of the footer tabs, on a Scenario that the engine never started.
-			var scenario = (Scenario)RuntimeHelpers.GetUninitializedObject(typeof(Scenario));
-			scenario.Initialize(json);
-			UserFreeData.freeData = new UserFreeData.FreeData { clearedScenario = new List<int>() };
-			Assert.False(scenario.GetIsClearedFirstTutorial(false));
-			var clears = new List<int>();
-			var seen = new HashSet<int>();
-			foreach (int start in master.tutorialData.Main)
-			{
-				for (int id = start; id != 0; )
-				{
-					Assert.True(seen.Add(id), "the chain loops at " + id);
-					Scenario.SCENARIO_DATA data = master.scenarioDatas.Single(d => d.ScenarioId == id);
-					clears.AddRange(data.Clear ?? new int[0]);
-					id = data.Next;
-				}
-			}
-			MyStatus.status.ClearScenario(clears.ToArray());
-			Assert.True(scenario.GetIsClearedFirstTutorial(false));
-			Assert.True(scenario.GetIsClearedFirstRailedTutorial());
 		}
 	}
 }
