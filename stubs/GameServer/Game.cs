@@ -267,7 +267,7 @@ public partial class Server
 					});
 					user.FreeData = free.ToJsonString(Plain);
 				}
-				// ... and holds the accessories, items, empty shells and paid gems given.
+				// ... and holds the accessories, items and empty shells given.
 				foreach (long id in Longs(d, "accessories"))
 				{
 					AddAccessory(user, (int)id, 1, user.Created);
@@ -277,7 +277,6 @@ public partial class Server
 					SetItem(user, Int(i, "itemId"), Int(i, "num"));
 				}
 				user.EmptyShell += Int(d, "emptyShell");
-				user.PaidGem += Int(d, "paidGem");
 			}
 			if (config["bots"] is JsonArray bots)
 			{
