@@ -261,8 +261,7 @@ public class EventRankingScene : BaseScene, APIBase.IAPIBaseEventHandler
     // Scrolls to 5 rows before the page start, so the requested page appears slightly below the
     // top.
     InfiniteScroll.AdjustPositionY(PageIndex * PAGESIZE - 5);//一時的な誤差
-    // Paged requests always pass day 0, whatever Day is set to.
-    APIEventRanking.Exec(this, PageIndex, 0);
+    APIEventRanking.Exec(this, PageIndex, Day);
     Disabler.Instance.Show(false, true);
   }
 

@@ -159,8 +159,7 @@ public class EventRankingUnit : InfiniteScrollBaseItem
 
     public void OnTapLeaderShimobeIcon()
     {
-        ShimobeData shimobeDetailData = new ShimobeData();
-        ShimobeDetailDialog.Show(shimobeDetailData, null, ShimobeDetailDialog.ShowType.PickupShimobe);
+        ShimobeDetailDialog.Show(shimobeData, null, ShimobeDetailDialog.ShowType.PickupShimobe);
     }
 
     public void OnPressDeckButton()

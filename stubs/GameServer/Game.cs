@@ -1108,7 +1108,7 @@ public partial class Server
 				list = others.Where(u => u.Fuid.Length > 0 && fb.Contains(u.Fuid));
 				break;
 			case 3: list = others.Where(u => FriendStatus(me, u) == 0 && u.UserName.Length > 0).OrderBy(u => Math.Abs(u.Rank - me.Rank)).Take(Cfg("recommendNum", 10)); break;
-			case 4: list = others.Where(u => u.UserId == Str(c.Body, "friendCode")); break;
+			case 4: list = others.Where(u => FriendStatus(me, u) == 0 && u.UserId == Str(c.Body, "friendCode")); break;
 			case 5: list = others.Where(u => me.RequestsIn.Contains(u.Uid)); break;
 			case 6:
 				list = others.Where(u => me.Friends.Contains(u.Uid))

@@ -68,6 +68,7 @@ namespace Game.Tests
 			int[] cleared = JsonNode.Parse((string)user["FreeData"])["clearedScenario"].AsArray().Select(n => (int)n).ToArray();
 			Assert.Contains(hooks.FirstClearTutorialId, cleared);
 			Assert.Contains(hooks.FirstClearRailedTutorialId, cleared);
+			Assert.Contains(hooks.SceneScenarios.Single(s => s.SceneName == "ShimobeMenuScene").Scenario[0], cleared);
 			// The battle was fought by the first tutorial's team (dungeons 101-104 put it in the deck), whose results run clean.
 			Assert.Contains("{\"id\":101001,\"exp\":85,", (string)user["FreeData"]);
 		}

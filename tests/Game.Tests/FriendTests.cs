@@ -10,19 +10,16 @@ namespace Game.Tests
 		[Fact]
 		public void ARequestAcceptedMakesFriendsAndEnergySentArrivesAsAMessageReceivedOnce()
 		{
-			// A second user on the same server: a new player (Taro) signs up on this device, searches an unknown
-			// code and asks the default player for friendship.
+			// A second user on the same server: a new player (Taro) signs up on this device; the tutorial's results ask
+			// its supporter, the default player, for friendship, so a search of that player finds none.
 			var run = new GameRun();
 			string taro = run.Play(GameRun.NewPlayer.Concat(GameRun.Tutorial).Append("tap Footer.SelectButton 0").Concat(GameRun.Home.Skip(1)).Concat(new[]
 			{
 				"tap MainScene.OnPressFriend", "wait FriendScene",
-				"tap FriendScene.OnPressSeachFriendText", "when InputCanvas.isShow", "type InputCanvas.inputField 123456789", "tap InputCanvas.OnOK",
-				"wait MessageReceiveDialog", "tap MessageReceiveDialog.OnPressCloseDialog",
 				"tap FriendScene.OnPressSeachFriendText", "when InputCanvas.isShow", "type InputCanvas.inputField 100000001", "tap InputCanvas.OnOK",
-				"wait FriendUnit", "tap FriendUnit.OnPressAddFriendButton", "wait QueryDialog", "tap QueryDialog.OnPressOK",
-				"wait MessageReceiveDialog", "tap MessageReceiveDialog.OnPressCloseDialog",
+				"wait MessageReceiveDialog", "read MessageReceiveDialog.messageText", "tap MessageReceiveDialog.OnPressCloseDialog",
 			}).ToArray());
-			Assert.Contains("touch: typed \"123456789\"", taro);
+			Assert.Contains("touch: MessageReceiveDialog.messageText reads \"ユーザーが見つかりませんでした。", taro);
 			Assert.Contains("friend/request", run.Requests());
 			string prefs = Path.Combine(run.DataPath, "PlayerPrefs.json");
 			string taroDevice = File.ReadAllText(prefs);

@@ -116,9 +116,7 @@ namespace Game.Tests
 				"tap ResultScreen.ShowNextPage", "frames 200", "tap ResultScreen.OnTapScreen",
 			}).Concat(ScenarioPage).Concat(new[]
 			{
-				"tap ResultScreen.ShowNextPage", "frames 200", "tap ResultScreen.OnTapScreen", "frames 100", "tap ResultScreen.ShowNextPage",
-				"frames 200", "tap ResultScreen.OnTapScreen", "frames 100", "tap ResultScreen.ShowNextPage",
-				"wait QueryDialog", "tap QueryDialog.OnPressOK", "wait MessageReceiveDialog", "tap MessageReceiveDialog.OnPressClose",
+				"tap ResultScreen.ShowNextPage", "wait QueryDialog", "tap QueryDialog.OnPressOK", "wait MessageReceiveDialog", "tap MessageReceiveDialog.OnPressClose",
 			}).ToArray();
 	}
 }

@@ -25,6 +25,8 @@ namespace Game.Tests
 			"tap RPBoostButton#0.OnClickRPBoostButton", "wait QueryDialog", "tap QueryDialog.OnPressOK", "frames 60",
 			"tap RankingEventUnit.OnClickShowRankingButton", "wait EventRankingScene",
 			"tap EventRankingUnit.OnPressDeckButton", "wait DeckInfoDialog", "tap DeckInfoDialog.OnPressClose",
+			"tap EventRankingUnit.OnTapLeaderShimobeIcon", "wait ShimobeDetailDialog", "read ShimobeDetailDialog.ShimobeName",
+			"tap ShimobeDetailDialog.OnPressClose",
 			"tap EventRankingScene.OnPressPresent", "wait RankingRewardScene", "frames 60",
 			"tap RankingRewardScene.OnPressBack", "frames 120", "tap EventRankingScene.OnPressBack", "frames 120",
 			"tap RankingEventUnit.OnClickEventPointRewardButton", "wait PointRewardScene",
@@ -43,6 +45,8 @@ namespace Game.Tests
 			int deck = Array.IndexOf(requests, "event/deck");
 			Assert.Equal(new[] { "event/ranking", "event/deck", "user/medal", "event/reward" }, requests.Skip(deck - 1).Take(4));
 			Assert.Contains("touch: PointRewardScene is live", output);
+			// the ranker's leader, as the row draws it
+			Assert.Matches("touch: ShimobeDetailDialog.ShimobeName reads \"[^\"]+\"", output);
 
 			JsonNode user = JsonNode.Parse(run.ServerState())["Users"].AsArray().First(u => (long)u["Uid"] == 100001);
 			Assert.Equal(3000 + 500 + 1000, (int)user["Coin"]);
