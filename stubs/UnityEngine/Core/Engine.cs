@@ -43,6 +43,7 @@ namespace UnityEngine
 		static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
 		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 		static readonly ConcurrentQueue<string[]> finished = new ConcurrentQueue<string[]>();
+		static readonly MainThreadContext mainThread = new MainThreadContext();
 		static readonly Stopwatch clock = Stopwatch.StartNew();
 		static string pendingScene;
 		static int pending;
@@ -154,8 +155,37 @@ namespace UnityEngine
 			return go;
 		}
 
+		/// <summary>As Unity's own: what another thread posts to the main thread (the runtime's WebClient
+		/// completions) runs there once a frame, after Update.</summary>
+		class MainThreadContext : SynchronizationContext
+		{
+			readonly ConcurrentQueue<KeyValuePair<SendOrPostCallback, object>> posted = new ConcurrentQueue<KeyValuePair<SendOrPostCallback, object>>();
+
+			public override void Post(SendOrPostCallback d, object state)
+			{
+				posted.Enqueue(new KeyValuePair<SendOrPostCallback, object>(d, state));
+			}
+
+			public void Run()
+			{
+				KeyValuePair<SendOrPostCallback, object> p;
+				while (posted.TryDequeue(out p))
+				{
+					try
+					{
+						p.Key(p.Value);
+					}
+					catch (Exception e)
+					{
+						Debug.LogException(e);
+					}
+				}
+			}
+		}
+
 		public static void LoadFirstScene(string name)
 		{
+			SynchronizationContext.SetSynchronizationContext(mainThread);
 			RuntimeProxy.Install();
 			LoadSceneNow(name);
 			foreach (MonoBehaviour b in behaviours.ToArray())
@@ -196,6 +226,7 @@ namespace UnityEngine
 			all = behaviours.ToArray();
 			CallAll(all, "FixedUpdate");
 			CallAll(all, "Update");
+			mainThread.Run();
 			RunCoroutines(false);
 			RunInvokes();
 			// Behaviours made during Update (a tap, a key) get their Start before the frame ends, as in Unity.
