@@ -63,9 +63,9 @@ public class APIMessageReceive : APIBase
 				MyStatus.status.itemDataList.Add(new MyStatus.ItemData());
 			}
 		}
-		// This indexes the server array with the local count. If there are more local items than
-		// server items, it runs past the end and throws.
-		for (int i = 0; i < MyStatus.status.itemDataList.Count; i++)
+		// Only the entries the server returned are updated; any extra local items are left as they
+		// are.
+		for (int i = 0; i < MessageReceiveData.ReceiveResponse.afterItemList.Length; i++)
 		{
 			MyStatus.status.itemDataList[i].id = MessageReceiveData.ReceiveResponse.afterItemList[i].itemId;
 			MyStatus.status.itemDataList[i].num = MessageReceiveData.ReceiveResponse.afterItemList[i].num;
