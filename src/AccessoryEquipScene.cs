@@ -179,11 +179,11 @@ public class AccessoryEquipScene : BaseScene
         //クリアしてから新規に表示する
         infiniteScroll.Clear();
 
-        if (UserAccessoryData.userAccessories.Count > 0)
+        if (AccessoryDatas.Count > 0)
         {
-            // The row count is based on all owned accessories, not the filtered list, rounded up
+            // The row count is based on the filtered list, rounded up
             // per line. For example, 7 items with 3 per line gives (7 - 1) / 3 + 1 = 3.
-            itemController.SetMax((UserAccessoryData.userAccessories.Count - 1) / AccessoryLineUnit.ITEM_COUNT + 1);
+            itemController.SetMax((AccessoryDatas.Count - 1) / AccessoryLineUnit.ITEM_COUNT + 1);
 
             infiniteScroll.Initialize(iOnInitialized);
             infiniteScroll.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
@@ -192,7 +192,10 @@ public class AccessoryEquipScene : BaseScene
         {
             // With no accessories the scroll is never initialized, so the pending wait is released
             // directly.
-            this.OnInitialized();
+            if (iOnInitialized != null)
+            {
+                iOnInitialized();
+            }
         }
     }
 
