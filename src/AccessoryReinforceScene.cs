@@ -408,14 +408,14 @@ public class AccessoryReinforceScene : BaseScene
 
 		// 無限スクロール初期化
 		infiniteScroll.Clear();
-		if( UserAccessoryData.userAccessories.Count > 0 ) {
-			// The row count is found by ceiling division over all owned accessories, not the
-			// filtered list. If ITEM_COUNT were 4, then 9 items would give (8 / 4) + 1 = 3 rows.
-			itemController.SetMax( (int)(UserAccessoryData.userAccessories.Count - 1 ) / AccessoryLineUnit.ITEM_COUNT + 1 );
+		if( AccessoryDatas.Count > 0 ) {
+			// The row count is found by ceiling division over the filtered list. If ITEM_COUNT
+			// were 4, then 9 items would give (8 / 4) + 1 = 3 rows.
+			itemController.SetMax( (int)(AccessoryDatas.Count - 1 ) / AccessoryLineUnit.ITEM_COUNT + 1 );
 			infiniteScroll.Initialize( iOnInitialized );
 			(infiniteScroll.GetComponent<RectTransform>() as RectTransform ).anchoredPosition = Vector2.zero;
 		} else {
-			// When nothing is owned, the callback is invoked directly, so the initialize count and
+			// When the list is empty, the callback is invoked directly, so the initialize count and
 			// the reinforce sequence still advance.
 			if( iOnInitialized != null ) {
 				iOnInitialized();
