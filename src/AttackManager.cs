@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class AttackManager : MonoBehaviour
 {
@@ -322,9 +323,9 @@ public class AttackManager : MonoBehaviour
 					// Builds "range,include" for OnShownAroundGas, with the range widened by 10%.
 					// For example, "2" becomes "2.2," followed by iOpt0. An empty option means
 					// range 1.
-					iAttackOpt = ((float.Parse(iAttackOpt) * 1.1f).ToString() + "," + iOpt0);
+					iAttackOpt = ((float.Parse(iAttackOpt) * 1.1f).ToString(CultureInfo.InvariantCulture) + "," + iOpt0);
 					data.opt = iAttackOpt;
-					effectActionData = new EffectActionData(iTargetBlock.IdX, iTargetBlock.IdY, new AttackData.EFFECT_DATA(), 0, 0);
+					effectActionData = new EffectActionData(tb.IdX, tb.IdY, new AttackData.EFFECT_DATA(), 0, 0);
 					TimerController.Instance.AddTimer(0.3f, OnShownAroundGas, effectActionData, data);
 					break;
 
@@ -486,7 +487,7 @@ public class AttackManager : MonoBehaviour
 		}
 
 
-		return lo.HP > 0;
+		return lo != null && lo.HP > 0;
 	}
 
 	private void OnPoisoned(LayerObject iLayerObject)
@@ -1057,7 +1058,7 @@ public class AttackManager : MonoBehaviour
 		// Without a "range,include" pair, nothing is afflicted, but the hit is still reported.
 		if (vss.Length > 1)
 		{
-			float range = float.Parse(vss[0]);
+			float range = float.Parse(vss[0], CultureInfo.InvariantCulture);
 			bool include = bool.Parse(vss[1]);
 			List<int> aroundBlockIds = new List<int>();
 			// When include is set, distances are measured from a 2x2 origin at (X..X+1, Y..Y+1),
@@ -1242,7 +1243,7 @@ public class AttackManager : MonoBehaviour
 				else
 				{
 					// right down
-					for( int i = -size; i < size + 1; i++ )
+					for( int i = -size; i < size + 1 && size > 0; i++ )
 					{
 						for( int j = 0; j < GameSettings.BLOCKCOUNT_X; j++ )
 						{
