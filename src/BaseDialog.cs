@@ -207,6 +207,10 @@ public class BaseDialog : MonoBehaviour {
         {
             // Waiting one frame lets layout settle before OnPreInitialized and the move on screen.
             yield return new WaitForEndOfFrame();
+            if (IsPreInitialized)
+            {
+                yield break;
+            }
             OnPreInitialized();
 
             IsPreInitialized = true;
