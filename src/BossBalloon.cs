@@ -25,6 +25,7 @@ public class BossBalloon : MonoBehaviour
 	ImageSwitcher BalloonImage;
 
     bool IsShow;
+    bool IsHiding;
 
     float StartShowTime;
 
@@ -50,12 +51,13 @@ public class BossBalloon : MonoBehaviour
     public void InitializeGame()
     {
         IsShow = false;
+        IsHiding = false;
         BalloonTarget.SetActive(false);
     }
 
     public bool GetIsExistBalloon()
     {
-        return IsShow;
+        return IsShow || IsHiding;
     }
 
 
@@ -69,9 +71,9 @@ public class BossBalloon : MonoBehaviour
     public
     void ShowBalloon(BossBalloonType iBossBalloonType, string iMessage, Vector3 iPos, OnShownBossBalloon iOnShownBossBalloon)
     {
-        // Only one message is shown at a time; a call made while the balloon is visible is dropped
-        // and its callback is never called.
-        if (!IsShow)
+        // Only one message is shown at a time; a call made while the balloon is visible or hiding
+        // is dropped and its callback is never called.
+        if (!IsShow && !IsHiding)
         {
             IsShow = true;
             StartShowTime = Time.time;
@@ -148,6 +150,7 @@ public class BossBalloon : MonoBehaviour
         if (IsShow)
         {
             IsShow = false;
+            IsHiding = true;
 
             // ボスバルーンの消すアニメーションを追加
             LeanTween.cancel(this.gameObject);
@@ -161,6 +164,7 @@ public class BossBalloon : MonoBehaviour
     private void OnHided()
     {
         BalloonTarget.SetActive(false);
+        IsHiding = false;
 
         if (OnShownBossBalloonDelegate != null)
         {
