@@ -112,6 +112,7 @@ public class ChallengeInfoUnit : MonoBehaviour
 
 		if (iDungeonData == null)
 		{
+			Disabler.Instance.Hide();
 			Hide();
 			return;
 		}

@@ -71,6 +71,7 @@ namespace Game.Tests
 			File.WriteAllText(Path.Combine(run.DataPath, "gameserver-state.json"), run.ServerState().Replace("\"Exp\":0,", "\"Exp\":230,"));
 			output = run.Play(new[] { "tap Title.OnMain", "wait MainScene" }.Concat(toTower).Concat(new[] { "wait DungeonMenuChallengeScene",
 				"tap DungeonMenuChallengeScene.OnPressTower 0", "wait DungeonMenuChallengeDungeonSelectorScene",
+				"tap ChallengeUnit#0.OnSelectDungeon", "frames 30",	// a row above the top floor: no floor, the list stays usable
 				"tap ChallengeUnit#7.OnSelectDungeon", "tap ChallengeInfoUnit.OnPressEnter", "wait DungeonConfirmScene",	// floor 1 (the list runs top-down)
 				"tap DungeonConfirmScene.OnClickGameStartButton", "when EnemyInfoBalloon.IsShow" }).ToArray());
 			Assert.DoesNotContain("Exception", output);
