@@ -1633,6 +1633,7 @@ public class ColorBlockManager : MonoBehaviour {
 		AttackData.SKILL_DATA skillData = new AttackData.SKILL_DATA();
 		// Skill IDs are 0 to 3; half of all 3 rolls become 4.
 		skillData.SkillID = RandomManager.Range(0, 4);
+		skillData.SkillLevel = iSkillLevel;
 		skillData.ShimobeIndex = -2;
 		skillData.lvupSIndex = new List<int>();
 		if( skillData.SkillID == 3 && RandomManager.Value <= 0.5f ) {
