@@ -85,6 +85,8 @@ public class DappiInfoUnit : MonoBehaviour
 		}
 		
 		ArrowColor = new Color(1, 1, 1, 1);
+
+		if(items.Count == 0 && OnInitializedDelegate != null) OnInitializedDelegate();
 	}
 
 	void OnDestroy()
