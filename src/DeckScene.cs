@@ -82,7 +82,7 @@ public class DeckScene : BaseScene, APIBase.IAPIBaseEventHandler
 		infiniteScrollForDeck.GetComponent<RectTransform>( ).anchoredPosition = Vector2.zero;
 		// Each pending initialization adds one to the wait count. The deck scroll, the creature
 		// list and WaitOneFrame each remove one when they finish.
-		IncWaitInitializeCount( 1 );
+		IncWaitInitializeCount( 2 );
 
 		RadrawShimobeList( new InfiniteScroll.OnInitialized( OnInitialized ) );
 
