@@ -73,8 +73,8 @@ public class DialogManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Exceptions are swallowed so the lists are always cleared. dialogList and isShow are left as
-	/// they are.
+	/// Exceptions are swallowed so the lists are always cleared. Apart from the current dialog,
+	/// dialogList and isShow are left as they are.
 	/// </summary>
 	public void Clear()
 	{
@@ -106,7 +106,9 @@ public class DialogManager : MonoBehaviour
 
 			if (current_ != null)
 			{
+				dialogList.Remove(current_);
 				GameObject.Destroy(current_);
+				current_ = null;
 			}
 		}
 		catch
