@@ -750,7 +750,8 @@ public class DungeonConfirmScene : BaseScene, APIBase.IAPIBaseEventHandler
 
 	/// <summary>
 	/// The sender type decides the branch: a finished user save goes back to the previous screen,
-	/// and a finished friend select continues the start sequence. Failures only lift the blocker.
+	/// and a finished friend select continues the start sequence. Failures lift the blocker, and a
+	/// failed friend select also clears the start guard.
 	/// </summary>
 	public void APIEventHandler(APIBase iSender, bool iSuccess)
 	{
@@ -777,6 +778,10 @@ public class DungeonConfirmScene : BaseScene, APIBase.IAPIBaseEventHandler
 				this.ConsumeDungeonItem();
 				return;
 			}
+		}
+		else if (iSender is APIFriendSelect)
+		{
+			this.IsStarted = false;
 		}
 	}
 
