@@ -319,7 +319,7 @@ public class DungeonData
 		public List<DungeonData.ENEMY_DATA> GetBossEnemies(int iMaxCount)
 		{
 			List<DungeonData.ENEMY_DATA> retVal = new List<DungeonData.ENEMY_DATA>();
-			// Once the list reaches iMaxCount the oldest entry is dropped, so the last bosses in
+			// Once the list exceeds iMaxCount the oldest entry is dropped, so the last bosses in
 			// wave order are kept; with iMaxCount 0 or less every add is removed again.
 			for (int i = 0; i < this.waves.Length; i++)
 			{
@@ -332,7 +332,7 @@ public class DungeonData
 					{
 						retVal.Add(enemyData);
 					}
-					if (retVal.Count >= iMaxCount)
+					if (retVal.Count > iMaxCount)
 					{
 						retVal.RemoveAt(0);
 					}
