@@ -250,9 +250,8 @@ public class DungeonInfoUnit : MonoBehaviour
 	private	void	DecWaitInitializeCount()
 	{
 		WaitInitializeCount--;
-		// The callback fires on the first decrement and is then cleared, so it runs once whatever
-		// the count is.
-		if(OnInitializedDelegate != null)
+		// The callback fires once both waits have finished and is then cleared, so it runs once.
+		if(WaitInitializeCount <= 0 && OnInitializedDelegate != null)
 		{
 			OnInitializedDelegate();
 			OnInitializedDelegate = null;
