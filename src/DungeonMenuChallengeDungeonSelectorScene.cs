@@ -163,9 +163,10 @@ public class DungeonMenuChallengeDungeonSelectorScene : BaseScene, APIBase.IAPIB
 
 	public override void PreInitialize(){
 		NetLog.Log.d(new object[]{this.SceneName + ".PreInitialize [" + this.AreaId + "]"});
-		// Two waits: one cleared in APIEventHandler, one in the list callbacks (OnInitializedList
-		// and its coroutine each decrement, matched by the extra one from InitializeGachaList only
-		// when that returns true).
+		// Three waits: one cleared in APIEventHandler, two in the list callbacks (OnInitializedList
+		// and its coroutine each decrement); InitializeGachaList adds its own wait, cleared by the
+		// chest callback, only when that returns true.
+		IncWaitInitializeCount();
 		IncWaitInitializeCount();
 		IncWaitInitializeCount();
 		MyGachaList = null;
