@@ -97,8 +97,8 @@ public class DungeonMenuDungeonSelectorEvent3Scene : BaseScene, APIBase.IAPIBase
   public override void Active()
   {
     BGMManager.Instance.Play("BGM22");
-    //2
-    IncWaitInitializeCountForActive(2);
+    //3
+    IncWaitInitializeCountForActive(3);
     // False routes every completion callback to the Active counter rather than the initialize
     // counter.
     IsWaitForInitialize = false; //True というよりは、初期化初期にこの処理が呼ばれ『初期化モードかどうか』を判定するパラメータであり、ここではモードの解釈の為 False としている。
@@ -122,9 +122,9 @@ public class DungeonMenuDungeonSelectorEvent3Scene : BaseScene, APIBase.IAPIBase
   public override void PreInitialize()
   {
     NetLog.Log.d(SceneName + ".PreInitialize [" + AreaId + "]");
-    // Two initialize waits: the dungeon scroll and the ranking info. The status API reply adds one
-    // more for the days scroll only on damage-ranking events.
-    IncWaitInitializeCount(2);
+    // Three initialize waits: the status API reply, the dungeon scroll and the ranking info. The reply
+    // adds one more for the days scroll only on damage-ranking events.
+    IncWaitInitializeCount(3);
     // Must be set before the API call, because the reply handler picks its counter from this flag.
     IsWaitForInitialize = true; //初期化モードフラグ(初期メソッドを起動)
     //APIの呼び出し
@@ -146,7 +146,14 @@ public class DungeonMenuDungeonSelectorEvent3Scene : BaseScene, APIBase.IAPIBase
     if(damageRankingEventData != null) //ダメージランキング対象イベントの場合
     {
       //上部の日々の数
-      IncWaitInitializeCount(1);
+      if (IsWaitForInitialize)
+      {
+        IncWaitInitializeCount(1);
+      }
+      else
+      {
+        IncWaitInitializeCountForActive(1);
+      }
       infiniteScrollForDays.Clear();
       itemControllerForDays.SetMax(damageRankingEventData.EventDayDatas.Count);
       infiniteScrollForDays.Initialize(OnInitializeInfiniteScrollForDays);
@@ -175,8 +182,7 @@ public class DungeonMenuDungeonSelectorEvent3Scene : BaseScene, APIBase.IAPIBase
     if(iSender is APIEventStatus)
     {
       NextPreInitialize();
-      // This releases no count that was added for the API call itself, so it must be balanced by
-      // one of the counts added earlier.
+      // This releases the count that was added for the API call itself.
       DecWaitInitializeCountOrActive();
     }
     
