@@ -88,6 +88,7 @@ public class DungeonPlayData
             // "DungeonPlayDatas" key to match the static property that JsonMapper fills.
             savedData = "{\"DungeonPlayDatas\":" + savedData + "}";
 
+            try {
             JsonData jd = JsonMapper.ToObject(savedData);
 
 			// Data is restored only when the saved "exist" flag parses as true; a missing key or a
@@ -95,6 +96,9 @@ public class DungeonPlayData
 			if (jd["DungeonPlayDatas"] != null && jd["DungeonPlayDatas"]["exist"] != null && bool.Parse(jd["DungeonPlayDatas"]["exist"].ToString()))
 			{
 				hasGameData = true;
+			}
+			} catch {
+				hasGameData = false;
 			}
 		}
 
