@@ -826,8 +826,8 @@ public class Enemy {
 		Log.d( "Enemy.Heal...", iHP, iMaxHP );
 		// A heal arriving while another heal is animating completes the earlier caller's callback
 		// at once before it is replaced. Without this, that caller would never be notified.
-		if( IsHealAnimation && iOnHealed != null ) {
-			iOnHealed();
+		if( IsHealAnimation && OnHealedDelegate != null ) {
+			OnHealedDelegate();
 		}
 		IsHealAnimation					= true;
 		DamageAnimationWaitCount		= 2;
@@ -945,6 +945,7 @@ public class Enemy {
 			GameManager.Instance.AddSumCoin( GetLayerObject().GetEnemyData().coin );
 
 			// 自分自身のドロップ
+			bool IsDropped = false;
 			if( WaveEnemyData.selfDropShimobeData != null && WaveEnemyData.selfDropShimobeData.shimobeId != 0 && RandomManager.Value <= WaveEnemyData.selfdropRatio ) {
 				EnemyData.ENEMY_CHEST SelfDropChest	= new EnemyData.ENEMY_CHEST();
 				// Rarity 1 to 3 gives chest type 0, 4 to 5 gives 1, higher gives 2.
@@ -960,18 +961,17 @@ public class Enemy {
 				SelfDropChest.value				= 1;
 				GotChestManager.Instance.ShowGotChest( GetPos(), SelfDropChest, OnHitGotChest );
 				GameManager.Instance.AddChest( SelfDropChest, false );
-				// This return, and the one below, mean at most one chest drops per kill. The steps
-				// after the chest loop run only when nothing drops.
-				return;
+				// This flag, set here and below, means at most one chest drops per kill.
+				IsDropped = true;
 			}
 
-			for( int intIdx = 0; intIdx < WaveEnemyData.chests.Length; intIdx++ ) {
+			for( int intIdx = 0; !IsDropped && intIdx < WaveEnemyData.chests.Length; intIdx++ ) {
 				EnemyData.ENEMY_CHEST Chest		= WaveEnemyData.chests[ intIdx ];
 				// Each chest rolls independently in array order; the first successful roll wins.
 				if( RandomManager.Value <= Chest.ratio ) {
 					GotChestManager.Instance.ShowGotChest( GetPos(), Chest, OnHitGotChest );
 					GameManager.Instance.AddChest( Chest, false );
-					return;
+					IsDropped = true;
 				}
 			}
 
@@ -1075,6 +1075,8 @@ public class Enemy {
 		if( intTurn == -1 && NextAttackData.turn.Length > 1 ) {
 			intTurn		= RandomManager.Range( NextAttackData.turn[ 0 ], NextAttackData.turn[ 1 ] + 1 );
 			IsHitScreamTurn = false;
+		} else if( intTurn == -1 ) {
+			intTurn		= NextAttackData.turn[ 0 ];
 		}
 		SetEnemyAttackCountDown( intTurn );
 	}
@@ -1496,13 +1498,13 @@ public class Enemy {
 		BarrierImage.SetActive( BarrierType != -1 );
 		Babarrier.SetActive( BarrierType == 2 );
 		
-		BarrierMarkImage.SetActive( BarrierAttackType != string.Empty && BarrierAttackType != "bubble" && BarrierType >= 1 && BarrierAttackType != "laser" );
-		BarrierMarkImageLasor.SetActive( BarrierAttackType != string.Empty && BarrierAttackType != "bubble" && BarrierType >= 1 && BarrierAttackType == "laser" );
 		// A "random" attack type is resolved once and stored, so later checks see the concrete
-		// type. Mark visibility above is decided before this resolution.
+		// type. Mark visibility below is decided after this resolution.
 		if( BarrierAttackType == BARRIERTYPE_RANDOM ) {
 			SetBarrierAttackType( AttackData.GetRandomBarrierType() );
 		}
+		BarrierMarkImage.SetActive( BarrierAttackType != string.Empty && BarrierAttackType != "bubble" && BarrierType >= 1 && BarrierAttackType != "laser" );
+		BarrierMarkImageLasor.SetActive( BarrierAttackType != string.Empty && BarrierAttackType != "bubble" && BarrierType >= 1 && BarrierAttackType == "laser" );
 		if( BarrierAttackType != string.Empty && BarrierAttackType != "bubble" && BarrierType >= 1  ) {
 			if( BarrierAttackType != "laser" ) {
 				// BarrierMarkImages is indexed by attack type; a type with no entry throws.
