@@ -77,6 +77,12 @@ public class EventInfoBalloons : MonoBehaviour
             scale = 1.0f;
         }
         this.gameObject.transform.localScale = new Vector3(scale, scale, 1.0f);
+
+		// ロード対象が無い場合はすぐに初期化のコールバックを呼ぶ
+		if( iCount <= 0 && OnInitializedBalloonsDelegate != null )
+		{
+			OnInitializedBalloonsDelegate();
+		}
 	}
 
 	// 画像のロードが終わった時に呼ばれる
