@@ -49,7 +49,7 @@ public class ItemInfoUnit : MonoBehaviour {
 		// With auto-hide on, any click or touch anywhere closes the pop-up, including the one on
 		// the use button.
 		if(AutoHide && isShow) {
-			if(Input.GetMouseButtonDown(0) || Input.touchCount > 0) {		
+			if(Input.GetMouseButtonDown(0) || (Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Began)) {		
 				Hide(true);
 			}
 		}

@@ -173,7 +173,15 @@ namespace UnityEngine
 		public static bool GetMouseButton(int button) { return false; }
 		public static bool GetMouseButtonDown(int button) { return false; }
 		public static bool GetMouseButtonUp(int button) { return false; }
+		public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
 	}
+
+	public struct Touch
+	{
+		public TouchPhase phase;
+	}
+
+	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
 	public static class Screen
 	{
