@@ -28,7 +28,7 @@ public class ItemListScript : MonoBehaviour {
 		ItemMaster.ItemData masterData = ItemMaster.GetItemMasterDataById (itemData.id);
 		// An itemId of 0 means the master has no entry, so the name is left unchanged.
 		if (masterData.itemId != 0) {
-			string itemNameColorCode = !masterData.usable ? "<color=ffffff>" : "<color=" + SystemSettings.Parameters.USABLE_ITEMNAME_COLOR + ">";
+			string itemNameColorCode = !masterData.usable ? "<color=#ffffff>" : "<color=" + SystemSettings.Parameters.USABLE_ITEMNAME_COLOR + ">";
 			this.itemName.text = itemNameColorCode + masterData.itemName + "</color>";
 		}
 		this.itemCount.text = itemData.num.ToString();
