@@ -51,7 +51,8 @@ public class ItemUnit : MonoBehaviour {
 		} else {
 			this.Count.text = "<color=#FF0000>" + iHaveCount + "/" + iCount + "</color>";
 		}
-		// This path never sets MasterData, so the rarity below uses whatever was set last.
+		// The rarity below is taken from the given master data.
+		MasterData = iItemData;
 		Useable = false;
 		Initialize (iItemData.itemCategory, iItemData.itemId, iOnInitialized);
 	}
