@@ -129,7 +129,7 @@ public class Laser : MonoBehaviour {
 		if (IsActive && IsLaserAnimation) {
 			CurTime += iDeltaTime;
 			CurLength += AddLengthRate * iDeltaTime;
-			if (CurLength > DestLength) {
+			if (CurLength >= DestLength) {
 				// A through beam keeps growing past the target, capped at MAX_LENGTH; otherwise it
 				// stops at the target.
 				if (!IsThrough) {
