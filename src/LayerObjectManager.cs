@@ -506,6 +506,7 @@ public class LayerObjectManager : MonoBehaviour {
 				for( int yy = 0; yy < iSelected.Count; yy++ ) {
 					if( checkedDatas[xx].layerObject.IdX == iSelected[yy].IdX &&
 					   checkedDatas[xx].layerObject.IdY == iSelected[yy].IdY ) {
+						if( checkedDatas[xx].score > 0f ) { haveScoreCount --; }
 						checkedDatas.RemoveAt(xx);
 						break;
 					}
