@@ -511,13 +511,15 @@ public class Loader : MonoBehaviour, APIBase.IAPIBaseEventHandler
                         //指定オブジェクトの設定がない
 						deckData.shimobeList.Add (null);
 						deckData.charList.Add (null);
+						continue;
 					}
 					deckData.charList.Add (new CharacterData (deckArrange.chars [j]));
 				}
 			}
 			//何もしてなかったら通常モードのデッキを読ませてしまう
 			if (isEmptyDeck) {
-                for (int j = 0; j < MyStatus.status.deckDataList[0].shimobeList.Count; j++) {
+                int defaultCount = (MyStatus.status.deckDataList.Count > 0) ? MyStatus.status.deckDataList[0].shimobeList.Count : 4;
+                for (int j = 0; j < defaultCount && j < MyStatus.status.userShimobeData.Count; j++) {
                     deckData.shimobeList.Add (MyStatus.status.userShimobeData[j]);
                     deckData.charList.Add (new CharacterData (j));
                 }
