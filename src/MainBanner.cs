@@ -93,6 +93,9 @@ public class MainBanner : MonoBehaviour {
 			BannerUnits.Add (BannerUnit.Initialize (TargetDraggableContentLoop.gameObject, i, OnInitializedBannerUnit));
 		}
 		UpdateBannerPositions ();
+		if (BannerData.bannerDataList.Count == 0) {
+			DecWaitInitializeCount (0);
+		}
 	}
 
 	private void OnCompleteMove() {
