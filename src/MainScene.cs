@@ -638,18 +638,20 @@ public class MainScene : BaseScene, APIBase.IAPIBaseEventHandler
     /// <param name="iSuccess">成功したかどうか</param>
     public void APIEventHandler(APIBase iSender, bool iSuccess)
     {
-        // On success the state machine advances first. For APIEventStatus the saved battle is then
-        // resumed, and Continue moves refreshState back to none.
+        // On success the state machine advances. For APIEventStatus the saved battle is resumed
+        // instead, and Continue moves refreshState back to none.
         if (iSuccess) {
-            NextRefreshState();
             if (iSender is APIEventStatus) {
                 Continue();
+            } else {
+                NextRefreshState();
             }
         } else {
             // On failure the refresh stops where it is and never reaches FinalizeRefresh.
-            // EndRefresh is not called, so a caller waiting for its delegate gets no callback.
+            // EndRefresh is still called, so a caller waiting for its delegate gets its callback.
             APIDisabler.Instance.Hide();
             FinishRefreshState();
+            EndRefresh();
         }
     }
 
@@ -686,6 +688,7 @@ public class MainScene : BaseScene, APIBase.IAPIBaseEventHandler
             APIDisabler.Instance.Hide();
             Scenario.Instance.PlayScenario("Main", null);
             FinishRefreshState();
+            EndRefresh();
         }
     }
 
@@ -910,7 +913,7 @@ public class MainScene : BaseScene, APIBase.IAPIBaseEventHandler
         loadSubIndex = 0;
         // Active sets up a different counter here than PreInitialize does, and IsWaitForInitialize
         // is cleared above so that the load callbacks decrement this one.
-        IncWaitInitializeCountForActive(8);
+        IncWaitInitializeCountForActive(16);
         LoadCharacterAndShimobe();
 
         IncWaitInitializeCountForActive(1);
