@@ -75,6 +75,9 @@ public class MessageScene : BaseScene , APIBase.IAPIBaseEventHandler {
 		// Only APIMessageReceive clears the blocker; other senders leave it showing.
 		if (iSender is APIMessageReceive) {
 			Disabler.Instance.Hide();
+			if (!iSuccess) {
+				return;
+			}
 			List<Reward> lRewards = new List<Reward>();
 			// Rewards are matched from messageIdList, the ids sent in the request. Each id is
 			// marked -1 once, so a repeated id does not add a second reward.
@@ -84,6 +87,10 @@ public class MessageScene : BaseScene , APIBase.IAPIBaseEventHandler {
 					if( lId == MessageList.messageDataList[j].id) {
 						MessageList.messageDataList[j].id = -1;
 						lRewards.Add(new Reward( MessageList.messageDataList[j]));
+						if (MessageList.messageDataList[j].messageType == Types.ITEMTYPE_ENERGY) {
+							MyStatus.status.AddEnergy(MessageList.messageDataList[j].num);
+							IsGotEnergyAtReceiveAll = true;
+						}
 						break;
 					}
 				}
@@ -97,7 +104,7 @@ public class MessageScene : BaseScene , APIBase.IAPIBaseEventHandler {
 			this.ResetButtonAndMessageCount();
 			this.InitNoMessageObj();
 
-			// Energy was added locally in OnPressReceiveAll, so the user status is saved
+			// Energy was added locally in the loop above, so the user status is saved
 			// separately here.
 			if (IsGotEnergyAtReceiveAll) {
 				Disabler.Instance.Show(false,true);
@@ -148,12 +155,6 @@ public class MessageScene : BaseScene , APIBase.IAPIBaseEventHandler {
 				if (MessageList.messageDataList[i].id != -1) {
 						this.messageIdList.Add(MessageList.messageDataList[i].id);
 						++lCount;
-						// Energy is added to the local status before the API replies, and is not
-						// rolled back if the call fails.
-						if (MessageList.messageDataList[i].messageType == Types.ITEMTYPE_ENERGY) {
-						 	MyStatus.status.AddEnergy(MessageList.messageDataList[i].num);
-							IsGotEnergyAtReceiveAll = true;
-						}
 					}
 				}
 				// Stops at the server's per-request limit. For example, a limit of 100 with 150
