@@ -260,9 +260,9 @@ public class MyStatus :
 	public int GetDeckShimobeCount()
 	{
 		int shimobeCount = 0;
-		// This counts two decks, the one before deckId and deckId itself, clamped to the list. For
-		// example, deckId 0 gives only index 0, and deckId 3 with 5 decks gives indexes 2 and 3.
-		int deckStart = UserFreeData.freeData.deckId - 1;
+		// This counts only the deck at deckId, clamped to the list. For example, deckId 3 with 5
+		// decks gives index 3.
+		int deckStart = UserFreeData.freeData.deckId;
 		if (deckStart < 0)
 		{
 			deckStart = 0;
@@ -400,8 +400,7 @@ public class MyStatus :
 			if (deckData.shimobeList[i] != null)
 			{
 				shimobeCount++;
-				// The loop stops at the first filled slot, so this returns only 0 or 1.
-				break;
+				// Every filled slot is counted.
 			}
 		}
 		return shimobeCount;
