@@ -37,13 +37,16 @@ namespace NetLog
 				LogSender.SendWithStack(LogSender.LogLevel.Verborse, str);
 				break;
 				case LogSender.LogLevel.Debug:
+				LogSender.SendWithStack(LogSender.LogLevel.Debug, str);
 				break;
 				case LogSender.LogLevel.Info:
 				LogSender.SendWithStack(LogSender.LogLevel.Info, str);
 				break;
 				case LogSender.LogLevel.Warn:
+				LogSender.SendWithStack(LogSender.LogLevel.Warn, str);
 				break;
 				case LogSender.LogLevel.Error:
+				LogSender.SendWithStack(LogSender.LogLevel.Error, str);
 				break;
 				case LogSender.LogLevel.Fatal:
 				LogSender.SendWithStack(LogSender.LogLevel.Fatal, str);
