@@ -100,8 +100,12 @@ public class BannerData
 
     private static bool IsOKOS(Banner iBannerData)
     {
-        // Only the Android flag is checked. hideAtIOS has no effect here.
+        // The iOS build checks hideAtIOS; every other build checks hideAtAndroid.
+#if UNITY_IOS || UNITY_IPHONE
+        return !(iBannerData.hideAtIOS);
+#else
         return !(iBannerData.hideAtAndroid);
+#endif
     }
 
     private static bool IsOKCycle(Banner iBannerData)

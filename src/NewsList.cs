@@ -81,7 +81,11 @@ public class NewsList
 	
 	private static bool IsOKOS(NewsList.News iNewsData)
 	{
-        // Only hideAtAndroid is checked; hideAtIOS has no effect here.
+        // The iOS build checks hideAtIOS; every other build checks hideAtAndroid.
+#if UNITY_IOS || UNITY_IPHONE
+        return ! iNewsData.hideAtIOS;
+#else
         return ! iNewsData.hideAtAndroid;
+#endif
 	}
 }
