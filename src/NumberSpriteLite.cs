@@ -241,9 +241,9 @@ public class NumberSpriteLite : MonoBehaviour
         }
 		if( HideAtZero )
 		{
-			// Only the last slot is toggled, so with ShowZero set a zero value can still hide that
+			// Only the units slot is toggled, so with ShowZero set a zero value can still hide that
 			// one slot.
-			TargetGameObjects[NumberSpritesCount-1].SetActive( iNumber != 0 );
+			TargetGameObjects[0].SetActive( iNumber != 0 );
 		}
 
         // 力技だが、SetActive直後に位置がずれない場合があるため、得意計算する。
