@@ -41,13 +41,17 @@ public class OpenedKeyDungeonInfoDialog : BaseDialog
 
 		string area_name = string.Empty;
 		DungeonData.AREA_DATA area_data = DungeonData.GetAreaDataByAreaId(iDungeonData.areaId);
-		// Without area data the area image is never requested, so one of the two waits set in
-		// PreInitialize is never released.
+		// Without area data the area image is never requested, so its wait set in
+		// PreInitialize is released directly.
 		if (area_data != null)
 		{
 			area_name = area_data.areaName;
 			GameObject attach_area_image = gameObject.transform.FindChild("AttachAreaImage").gameObject;
 			SGTextureLoader.LoadImage(attach_area_image, URLs.GetDungeonPlanetTextureURL(area_data.areaId), OnLoadedAreaImage);
+		}
+		else
+		{
+			DecWaitInitializeCount(1);
 		}
 
 		Text attach_area_text = gameObject.transform.FindChild("AreaName").GetComponent<Text>();
