@@ -29,7 +29,7 @@ public class Particle : MonoBehaviour {
 
 		if (IsParticle) {
 			MyParticleSystem.Stop();
-			MyChildren = MyParticleSystem.transform.GetComponentsInChildren<ParticleSystem>();
+			MyChildren = MyParticleSystem.transform.GetComponentsInChildren<ParticleSystem>(true);
 		} else {
 			MyAnimator = GetComponent<Animator>();
 			if (MyAnimator == null) {
