@@ -67,7 +67,7 @@ public class ParticleScaling : MonoBehaviour
 		NetLog.Log.d("SetScale.....", iScale);
 		// Z is kept at 1 so only the 2D size changes.
 		transform.localScale = new Vector3(iScale, iScale, 1);
-		for(int i=0; i < Children.Length; i++)
+		for(int i=0; Children != null && i < Children.Length; i++)
 		{
 			Children[i].SetScale(iScale);
 		}
