@@ -40,7 +40,7 @@ public class Pauser : MonoBehaviour {
 				   || behav.GetComponent<Pauser>() != null)continue;
 
 				//アニメーターはスピード0にすればＯＫ
-				if( behav.GetComponent<Animator>() != null){
+				if( behav is Animator ){
 					behav.GetComponent<Animator>().speed = 0;
 					// Animators and particle systems are frozen through their speed instead of
 					// being disabled.
@@ -74,7 +74,7 @@ public class Pauser : MonoBehaviour {
 					continue;
 
 				//アニメーターはスピードを戻す
-				if (behav.GetComponent<Animator> () != null) {
+				if (behav is Animator) {
 					// The speed is restored to the current game speed, not to 1.
 					behav.GetComponent<Animator> ().speed = GameManager.Instance.GetGameSpeed ();
 					onlyTimeControll = true;
