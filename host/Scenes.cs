@@ -169,6 +169,7 @@ public static class Scenes
 		Engine.AddFieldPart(typeof(RankingRewardScene), "itemBase", typeof(RankingRewardUnit));
 		Engine.SetArrayLength(typeof(RankingRewardUnit), "Items", 3);
 		Engine.AddFieldPart(typeof(PointRewardScene), "itemBase", typeof(PointRewardUnit));
+		Engine.AddFieldPart(typeof(PointRewardDialog), "itemBase", typeof(PointRewardUnit));
 		Engine.SetArrayLength(typeof(PointRewardUnit), "Items", 5);
 		Engine.SetArrayLength(typeof(PointRewardUnit), "Lights", 5);
 		Engine.SetArrayLength(typeof(PointRewardUnit), "Gets", 5);

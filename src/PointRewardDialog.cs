@@ -62,12 +62,12 @@ public class PointRewardDialog : BaseDialog
         DungeonData.AREA_DATA area_data = DungeonData.GetCurrentRankingArea();
         if (area_data != null)
         {
-            IncWaitInitializeCount();
+            IncWaitInitializeCount(2);
 
             PointRewardMaster.POINT_REWARD pointRewardData = PointRewardMaster.GetPointRewardByAreaId(area_data.areaId);
             // Rewards are shown five per row, rounded up: 12 rewards make 3 rows.
-            int itemCount = pointRewardData.pointRewardData.Length / 5;
-            if (pointRewardData.pointRewardData.Length % 5 != 0) itemCount++;
+            int itemCount = pointRewardData != null ? pointRewardData.pointRewardData.Length / 5 : 0;
+            if (pointRewardData != null && pointRewardData.pointRewardData.Length % 5 != 0) itemCount++;
 
             itemController.SetMax(itemCount);
             infiniteScroll.Initialize(OnInitializedInfiniteScroll);
@@ -94,7 +94,7 @@ public class PointRewardDialog : BaseDialog
             }
 
 
-            // This check runs after the reward data has already been dereferenced above.
+            // This check skips scrolling when the area has no reward data.
             if (pointRewardData != null)
             {
                 long point = EventSimulateData.EventSimulateResponse.beforePoint;
