@@ -56,15 +56,15 @@ public class PointRewardScene : BaseScene
 		// in.
 		if(areaData != null)
 		{
-			IncWaitInitializeCount(1);
+			IncWaitInitializeCount(2);
 
 			PointRewardMaster.POINT_REWARD pointReward = PointRewardMaster.GetPointRewardByAreaId(areaData.areaId);
 			
 			// Each scroll row holds five rewards, so the row count is the data length divided by
 			// five, rounded up. For example, 12 rewards give 2 rows plus 1 for the remainder, so 3
 			// rows.
-			int itemMaxCount = pointReward.pointRewardData.Length / 5;
-			if(pointReward.pointRewardData.Length % 5 != 0)
+			int itemMaxCount = pointReward != null ? pointReward.pointRewardData.Length / 5 : 0;
+			if(pointReward != null && pointReward.pointRewardData.Length % 5 != 0)
 			{
 				itemMaxCount++;
 			}
@@ -101,7 +101,7 @@ public class PointRewardScene : BaseScene
 	}
 
 	/// <summary>
-	/// Releases the wait taken in PreInitialize once the scroll has built its rows.
+	/// Releases one of the waits taken in PreInitialize once the scroll has built its rows.
 	/// </summary>
 	private void OnInitializedInfiniteScroll()
 	{
