@@ -139,7 +139,7 @@ public class RandomManager {
 		for(int i=0; i<list.Count; i++) {
 			T temp = list[i];
 			
-			int randomIndex = RandomManager.Range (0, list.Count);
+			int randomIndex = RandomManager.Range (i, list.Count);
 			list[i] = list[randomIndex];
 			list[randomIndex] = temp;
 		}
