@@ -68,11 +68,15 @@ public class RankingRewardScene : BaseScene
 		DayBalloon.gameObject.SetActive(Day > 0);
 		DayBalloonText.text = Day.ToString();
 
-		// This wait is released by the banner load callback. That callback is reached only when a
-		// current ranking area exists.
+		// This wait is released by the banner load callback, or at once when no current ranking
+		// area exists.
 		IncWaitInitializeCount(1);
 		// 現在のエリアを取得
 		DungeonData.AREA_DATA areaData = DungeonData.GetCurrentRankingArea();
+		if(areaData == null)
+		{
+			DecWaitInitializeCount(1);
+		}
 		if(areaData != null)
 		{
 			string imageUrl = URLs.GetDungeonEventBannerTextureURL(areaData.areaId);
