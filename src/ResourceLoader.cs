@@ -71,6 +71,7 @@ public class ResourceLoader : MonoBehaviour {
 	private List<bool> FreeTextureLoaders;
 	private int CurCharacterIndex = 0;
 	private float NextChangeTime;
+	private int ActiveVoiceLoads = 0;
 
 	private bool IsShow = false;
 	
@@ -269,7 +270,7 @@ public class ResourceLoader : MonoBehaviour {
 			}
 
 		}
-		else
+		else if (!FreeTextureLoaders.Contains(false) && ActiveVoiceLoads <= 0)
 		{
 			ShowExitButton();
 		}
@@ -283,6 +284,7 @@ public class ResourceLoader : MonoBehaviour {
 	public IEnumerator LoadVoiceFile(string url)
 	{
 		var isSuccece = true;
+		ActiveVoiceLoads++;
 		// isSuccece is always true, so the loop breaks after the first pass. The success value
 		// read from WWWUtils is not checked.
 		for(var i = 0; i < 2; i++)
@@ -307,6 +309,7 @@ public class ResourceLoader : MonoBehaviour {
 			}
 		}
 
+		ActiveVoiceLoads--;
 		LoadNext();
 	}
 
