@@ -304,9 +304,9 @@ public class ResultScreen : MonoBehaviour, APIBase.IAPIBaseEventHandler
 								ShowGotShimobeDetailDialog(FirstReward.id, FirstReward.addShimobeResult);
 								return ;
 							}
-						}else if(GameManager.Instance.GotData.ClearCount >= 2)
+						}else if(GameManager.Instance.GotData.ClearCount == 2)
 						{
-							// From the second clear on, the reward comes from the difficulty
+							// On the second clear, the reward comes from the difficulty
 							// table, indexed by ClearCount - 1; for example ClearCount 2 reads the
 							// entry at 1.
 							DungeonData.FIRSTREWARD FirstReward = SystemSettings.GetFirstRewardByDificulty(GameManager.Instance.GotData.ClearCount-1) ;
@@ -355,6 +355,8 @@ public class ResultScreen : MonoBehaviour, APIBase.IAPIBaseEventHandler
 								if(GameManager.Instance.KilledHermitCount <= 0)
 								{
 									IsShownForceGotShimobeDetailDialog = true ;
+								}else{
+									ForceGotShimobeIndex = 0 ;
 								}
 							}
 							CurrentResultID -- ;
