@@ -326,8 +326,7 @@ public class SGTextureLoader : MonoBehaviour
 	}
 
 	/// <summary>
-	/// On any read error this calls itself again straight away and keeps retrying until the read
-	/// succeeds.
+	/// On any read error this returns null.
 	/// </summary>
 	private byte[] ReadPngFile(string path) 
 	{
@@ -337,7 +336,7 @@ public class SGTextureLoader : MonoBehaviour
 			b = System.IO.File.ReadAllBytes(path);
 		}catch(System.Exception)
 		{
-			b = ReadPngFile(path);
+			b = null;
 		}
 		return b;
 	}	
@@ -350,6 +349,17 @@ public class SGTextureLoader : MonoBehaviour
 		}
 		isSuccess = true;
 		byte[] readBinary = ReadPngFile(filename);
+		if(readBinary == null)
+		{
+			// An unreadable file is retried by the timer, as a failed download is.
+			isSuccess = false;
+			timerId = UITimerController.Instance.AddTimer(retryInterval, OnRetry, gameObject);
+			if(WWWUtils.LoadingUrlList.Contains(url_) == true)
+			{
+				WWWUtils.LoadingUrlList.Remove(url_);
+			}
+			yield break;
+		}
 		
 		// The 0x0 size is a placeholder, because LoadImage resizes the texture to the decoded
 		// image.
