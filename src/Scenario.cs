@@ -1040,7 +1040,7 @@ public class Scenario : MonoBehaviour {
                 // this method.
                 WaitLoaindTextureForStartScenario++;
                 CurrentStage.LoadImages(CurrentScenarioData.BG, CurrentScenarioData.Images, OnLoadedTexture,aIsFadePanel);
-            } else if (CurrentScenarioData.Buttons.Length == 0) {
+            } else if (CurrentScenarioData.Buttons == null || CurrentScenarioData.Buttons.Length == 0) {
                 Disabler.Instance.Show();
                 IsFading = true;
                 LeanTween.alphaCanvas(ScenarioCanvasGroup, 0f, 0.5f).setOnComplete(OnEndScenarioAnimation);
@@ -1342,7 +1342,7 @@ public class Scenario : MonoBehaviour {
         // DoneSpSkill of 0 is a real trigger.
         if (CurrentScenarioData.NextTrigger.ButtonName == null &&
             CurrentScenarioData.NextTrigger.DeletedBlock == 0 &&
-            CurrentScenarioData.NextTrigger.ShownShimobeInfo == 0 &&
+            CurrentScenarioData.NextTrigger.ShownShimobeInfo == -1 &&
             CurrentScenarioData.NextTrigger.DoneSpSkill == -1 &&  // 0がスキルバトルの開始
             CurrentScenarioData.NextTrigger.StartFever == false
             ) {
