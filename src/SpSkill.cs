@@ -413,7 +413,7 @@ public class SpSkill
 
         // WaitCounter is set after the loop, but the spawn timers last 0.4 s, so it is already
         // correct before any of them fires.
-        WaitCounter = aSpawnCount;
+        WaitCounter = aSpawnCount + 1;
 
         if (iIsRemake == true)
         {
@@ -426,9 +426,9 @@ public class SpSkill
             }
         }
 
-        // This timer also calls EndSpSkill, separately from the spawn timers that end through
-        // WaitCounter.
-        TimerController.Instance.AddTimer(0.5f, OnWaitedBreakSkillBlock);
+        // This timer is counted in WaitCounter together with the spawn timers, so EndSpSkill
+        // runs once.
+        TimerController.Instance.AddTimer(0.5f, OnWaitedRemakeSkill);
     }
 
     private void RemakeHeal(int iSubType, int iCount)
@@ -459,7 +459,7 @@ public class SpSkill
             }
         }
 
-        WaitCounter = aSpawnCount;
+        WaitCounter += aSpawnCount + 1;
 
         if (aSpawnCount < iCount)
         {
@@ -467,7 +467,18 @@ public class SpSkill
             AttackManager.Instance.DoBreakSickBlock(-1, aBreakCount);
         }
 
-        TimerController.Instance.AddTimer(0.5f, OnWaitedBreakSkillBlock);
+        TimerController.Instance.AddTimer(0.5f, OnWaitedRemakeSkill);
+    }
+
+    private void OnWaitedRemakeSkill(TimerController.TIMER iTimer)
+    {
+        ColorBlockManager.Instance.FallBlocksForSpSkill();
+
+        WaitCounter--;
+        if (WaitCounter <= 0)
+        {
+            EndSpSkill();
+        }
     }
 
     private void OnFinishSkillSpawnEffect(TimerController.TIMER iTimer)
