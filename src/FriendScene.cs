@@ -129,6 +129,8 @@ public class FriendScene : BaseScene, APIBase.IAPIBaseEventHandler
 					this.InfiniteScroll.m_itemList[i].GetComponent<FriendUnit>().RedrawDisabledCover();
 				}
 			}
+		} else if (iSender is APIFriendList) {
+			this.DecWaitInitializeCount();
 		}
 	}
 

@@ -59,12 +59,16 @@ public class SupporterScene : BaseScene, APIBase.IAPIBaseEventHandler
 	{
 		Disabler.Instance.Hide();
 		
-		// On failure, or for any other API, the overlay is hidden but the wait count added in
-		// PreInitialize is not released.
+		// On failure, or for any other API, the overlay is hidden and the wait count added in
+		// PreInitialize is released.
 		if(iSuccess == true && iSender is APIFriendList)
 		{
 			ItemController.SetMax(FriendList.GetFriendListByFriendListType(FriendScene.FriendListType.supporter).Count + 1);
 			InfiniteScroll.Initialize(OnInitializedInfiniteScroll);
+		}
+		else
+		{
+			DecWaitInitializeCount(1);
 		}
 	}
 
