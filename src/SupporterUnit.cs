@@ -57,10 +57,13 @@ public class SupporterUnit : InfiniteScrollBaseItem {
 		ShimobeData shimobeDataSp = new ShimobeData();
 		shimobeDataSp.Init(UserData.leadShimobe.id, UserData.leadShimobe.exp, UserData.leadShimobe.plus, UserData.leadShimobe.dappi, null);
 		SpMaster.SP_DATA spData = SpMaster.GetSpDataBySpId(shimobeDataSp.SpId);
-		// The skill text is only updated when the leader has a skill id above zero that exists in
-		// the master; otherwise the text from a reused row stays in place.
+		// The skill text is only filled when the leader has a skill id above zero that exists in
+		// the master; otherwise it is cleared.
 		if ((shimobeDataSp.SpId > 0) && (spData != null)) {
 			SpText.text = spData.descript.Replace("\\n", "\n") + "\n(" + SystemSettings.Words.SPTURN + ":" + shimobeDataSp.SpTurn + ")";
+		}
+		else {
+			SpText.text = string.Empty;
 		}
 		
 		FpText.text = UserData.friendPoint.ToString() + "FP";
