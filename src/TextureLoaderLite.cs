@@ -74,6 +74,7 @@ public class TextureLoaderLite : MonoBehaviour
 
 		WWW www = new WWW(url_);
 		yield return www;
+		isSuccess = false;
 		// A texture of width or height 8 is taken as a failed download and not written to disk.
 		if (string.IsNullOrEmpty(www.error) && www.isDone && www.texture.width != 8 && www.texture.height != 8)
 		{
