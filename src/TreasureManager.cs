@@ -27,7 +27,8 @@ public class TreasureManager : MonoBehaviour
 			//まず解放時間を過ぎているか
 			while (resultTimeData <= APIBase.GetEpochMills() &&
 			//開けられるストック数を超えていないか
-			stockCount < OmikujiMaster.ChestMaster.chestData[iType].stock)
+			stockCount < OmikujiMaster.ChestMaster.chestData[iType].stock &&
+			UserFreeData.freeData.treasureBoxes[iType].healingTime != 0)
 			{
 				//ストック数を増やす
 				stockCount++;
@@ -234,8 +235,8 @@ public class TreasureManager : MonoBehaviour
 			if (OmikujiMaster.ChestMaster.chestData.Length != UserFreeData.freeData.treasureBoxes.Count)
 			{
 				List<UserFreeData.TREASURE_BOX> addTreasureBoxes = new List<UserFreeData.TREASURE_BOX>();
-				// Adds only boxes missing from the end of the list; the first locked one still
-				// leaves later ones added, which shifts indexes away from chestData.
+				// Adds only boxes missing from the end of the list; adding stops at the first
+				// locked one so indexes stay matched to chestData.
 				for (int i = UserFreeData.freeData.treasureBoxes.Count; i < OmikujiMaster.ChestMaster.chestData.Length; i++)
 				{
 					if(OmikujiMaster.ChestMaster.chestData[i].lockLevel <= MyStatus.status.userRank)
@@ -243,6 +244,10 @@ public class TreasureManager : MonoBehaviour
 						// The first refill is due time minutes from now; time 30 gives 1,800,000
 						// ms.
 						addTreasureBoxes.Add(InitTreasure(i, 0, APIBase.GetEpochMills() + OmikujiMaster.ChestMaster.chestData[i].time * 60 * 1000));
+					}
+					else
+					{
+						break;
 					}
 				}
 				if (addTreasureBoxes.Count > 0)
