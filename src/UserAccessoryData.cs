@@ -234,6 +234,7 @@ public class UserAccessoryData : APIBase.IAPIBaseEventHandler
             // The scan only reaches levels below this cap; when exp passes every checked threshold
             // the result keeps the top defaults set below.
             int aMaxLevel = maxLevel + plusLevel;
+            int aAfterMaxLevel = maxLevel + AccessoryRankMasterData.GetPlusToAddLevel(Math.Min(plus + iAddPlus, AccessoryRankMasterData.plusToLevel.Length));
 
             aResult.beforeExp = exp;
             aResult.beforeBaseExp = aExpArray[aExpArray.Length - 1];
@@ -261,10 +262,10 @@ public class UserAccessoryData : APIBase.IAPIBaseEventHandler
 
             aResult.afterExp = add_exp;
             aResult.afterBaseExp = aExpArray[aExpArray.Length - 1];
-            aResult.afterLevel = aMaxLevel;
+            aResult.afterLevel = aAfterMaxLevel;
             aResult.afterNextExp = aExpArray[aExpArray.Length - 1];
 
-            for (int i = 1; i < aMaxLevel; i++)
+            for (int i = 1; i < aAfterMaxLevel; i++)
             {
                 if (aExpArray[i] > add_exp)
                 {
@@ -346,6 +347,10 @@ public class UserAccessoryData : APIBase.IAPIBaseEventHandler
                 json = json.Substring(1, json.Length - 2);
                 json = json.Replace("\\\"", "\"");
                 accessories = JsonMapper.ToObject<Accessories>(json);
+                if (accessories.accessories == null)
+                {
+                    accessories.accessories = new List<Accessory>();
+                }
 
                 for (int i = 0; i < accessories.accessories.Count; i++)
                 {
@@ -540,8 +545,9 @@ public class UserAccessoryData : APIBase.IAPIBaseEventHandler
         {
             if (OnSaveCompleteDelegate != null)
             {
-                OnSaveCompleteDelegate();
+                OnSaveComplete aOnSaveComplete = OnSaveCompleteDelegate;
                 OnSaveCompleteDelegate = null;
+                aOnSaveComplete();
             }
         }
     }

@@ -107,6 +107,7 @@ namespace Game.Tests
 			Result preview = baseAccessory.AddExp(Call(scene, "GetSumReinforceExp"), Call(scene, "GetSumReinforcePlus"), true);
 			Assert.Equal(baseExp, baseAccessory.exp);
 			Assert.Equal(exp, preview.afterExp);
+			Assert.Equal(level, preview.afterLevel);
 			baseAccessory.AddExp(Call(scene, "GetSumReinforceExp"), Call(scene, "GetSumReinforcePlus"));
 			Assert.Equal(new long[] { exp, plus, level, attack }, new long[] { baseAccessory.exp, baseAccessory.plus, baseAccessory.level, baseAccessory.attack });
 		}
