@@ -1481,7 +1481,7 @@ public class UserMissionData : APIBase.IAPIBaseEventHandler {
 			}
 			else {
 				for(int j = 0 ; j < iMissionData.blockCrushCounts.Count ; j++) {
-					AddUserMissionVal(target4[i], sumCrushCount);
+					AddUserMissionVal(target4[i], iMissionData.blockCrushCounts[j]);
 				}
 			}
 
