@@ -173,11 +173,14 @@ public partial class WWWUtils
     public static bool GetSuccess(string iId, bool iNeedRemove = true)
     {
         bool success = false;
-        if (successes.TryGetValue(iId, out success))
+        lock (successes)
         {
-            if (iNeedRemove)
+            if (successes.TryGetValue(iId, out success))
             {
-                successes.Remove(iId);
+                if (iNeedRemove)
+                {
+                    successes.Remove(iId);
+                }
             }
         }
 
@@ -218,8 +221,7 @@ public partial class WWWUtils
                 }
             }
 
-            // Decremented again just before CreateCache. An early yield break skips that, so the
-            // count stays raised.
+            // Decremented again just before CreateCache, or just before an early yield break.
             processing++;
 
             // ファイルがあるかチェック
@@ -250,7 +252,7 @@ public partial class WWWUtils
                     // limitTime is 0 when no stored name carries a parsable expiry, so that case
                     // always counts as expired. A newer stored expiry is reused by switching to
                     // the stored file name.
-                    if (expires == limitTime || limitTime < APIBase.GetEpochMills())
+                    if (limitTime < APIBase.GetEpochMills())
                     {
                         isExpired = true;
                         if (expires != limitTime)
@@ -274,6 +276,7 @@ public partial class WWWUtils
                 {
                     // A valid cached file exists; successes[iId] is left unset, so GetSuccess
                     // returns false for this id.
+                    processing--;
                     yield break;
                 }
             }
@@ -299,17 +302,20 @@ public partial class WWWUtils
             // URLをキャッシュする
             bool res = CreateCache(url, delegate(string __, bool __success, string __error)
             {
-                success = __success;
-                successes[iId] = __success;
-                if (__error != null)
+                lock (successes)
                 {
-                    result = __error;
+                    success = __success;
+                    successes[iId] = __success;
+                    if (__error != null)
+                    {
+                        result = __error;
+                    }
                 }
             });
             if (res == false)
             {
                 // キャッシュ処理が終わるまで待つ
-                long limit = DateTime.Now.Ticks + 3000000;
+                long limit = DateTime.Now.Ticks + MAX_WAIT_TIME * TimeSpan.TicksPerMillisecond;
                 while (!success && result == "timeout")
                 {
                     if (DateTime.Now.Ticks > limit)
@@ -321,13 +327,16 @@ public partial class WWWUtils
             }
 
             Debug.Log("WWWUtils.WaitLoad(), successed. url = " + iUrl);
-            if (!success)
+            lock (successes)
             {
-                Debug.LogError("WWWUtils.WaitLoad(), cache failed... url = " + iUrl + ", error = " + result);
-            }
-            else
-            {
-                successes[iId] = true;
+                if (!success)
+                {
+                    Debug.LogError("WWWUtils.WaitLoad(), cache failed... url = " + iUrl + ", error = " + result);
+                }
+                else
+                {
+                    successes[iId] = true;
+                }
             }
         }
         finally

@@ -100,5 +100,18 @@ namespace Game.Tests
 			}
 			Assert.DoesNotContain(current, previous);
 		}
+
+		[Fact]
+		public void ACachedSoundLoadsAtOnceHoweverOftenItIsPlayed()
+		{
+			// BGM and voices go through WaitLoad on each play; a cached file takes no loading slot (16 at once).
+			WWWUtils.Initialize();
+			string url = "http://res.game.example/voice/BGM21_1_0.wav";
+			File.WriteAllBytes(WWWUtils.UrlToFilename(url), new byte[] { 1 });
+			for (int play = 1; play <= 20; play++)
+			{
+				Assert.False(WWWUtils.WaitLoad(url, WWWUtils.GetWaitId()).MoveNext(), "play " + play + " waits for a loading slot");
+			}
+		}
 	}
 }
