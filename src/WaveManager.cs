@@ -351,10 +351,11 @@ public class WaveManager : MonoBehaviour
             {
                 selected.Add(layerObject);
                 int type = oneWaveData.Type;
-                // Entries whose type is not 0 take a cell but never start a fall and never take
+                // Entries whose type is not 0 take a cell but never start a fall, so they take
                 // themselves off StartWaitFallCount.
                 if (type != 0)
                 {
+                    this.StartWaitFallCount--;
                 }
                 else
                 {
@@ -527,10 +528,10 @@ public class WaveManager : MonoBehaviour
             // The save comes before the turn state changes below, so a resumed game replays this
             // turn start.
             DungeonPlayDataManager.SaveDungeonPlayData();
-            // Checked before the turn is set. Moving to a wave here sets the turn to initialize,
-            // and SetTurn then overwrites it with the player's turn.
-            bool flag = CheckKilledAll();
+            // Checked after the turn is set. Moving to a wave here sets the turn to initialize,
+            // and it stays there.
             SetTurn(WaveManager.TURN_ME, "StartMyTurn");
+            bool flag = CheckKilledAll();
             MyTurnController.Instance.DecDisturb();
             ShimobeManager.Instance.StartMyTurn();
             ColorBlockManager.Instance.StartMyTurn();
