@@ -193,7 +193,7 @@ public class AccessoryReinforceScene : BaseScene
 	private int GetReinforcePrice() {
 		int rarity = BaseAccessory.GetAccessoryData().masterData.rarity;
 		int level = BaseAccessory.GetAccessoryData().level;
-		int rate = SystemSettings.Parameters.REINFORCE_PRICE_RATE[ (int)( rarity - 1 ) ];
+		int rate = SystemSettings.Parameters.REINFORCE_PRICE_RATE[ rarity - 1 ];
 		int materialCount = GetSelectedMaterialCount();
 		int price = level * rate * materialCount;
 		return price;
@@ -411,9 +411,9 @@ public class AccessoryReinforceScene : BaseScene
 		if( AccessoryDatas.Count > 0 ) {
 			// The row count is found by ceiling division over the filtered list. If ITEM_COUNT
 			// were 4, then 9 items would give (8 / 4) + 1 = 3 rows.
-			itemController.SetMax( (int)(AccessoryDatas.Count - 1 ) / AccessoryLineUnit.ITEM_COUNT + 1 );
+			itemController.SetMax( (AccessoryDatas.Count - 1 ) / AccessoryLineUnit.ITEM_COUNT + 1 );
 			infiniteScroll.Initialize( iOnInitialized );
-			(infiniteScroll.GetComponent<RectTransform>() as RectTransform ).anchoredPosition = Vector2.zero;
+			infiniteScroll.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
 		} else {
 			// When the list is empty, the callback is invoked directly, so the initialize count and
 			// the reinforce sequence still advance.

@@ -108,7 +108,7 @@ public class AccessoryScene : BaseScene
             }
             else
             {
-                bool isPickup = UserFreeData.freeData.aSortData.filter[0] || UserFreeData.freeData.aSortData.filter[(int)(userAccessory.masterData.limitType)];
+                bool isPickup = UserFreeData.freeData.aSortData.filter[0] || UserFreeData.freeData.aSortData.filter[userAccessory.masterData.limitType];
                 if (isPickup)
                 {
                     AccessoryDatas.Add(userAccessory);

@@ -176,7 +176,7 @@ public class AttackManager : MonoBehaviour
 			}
 
 			Vector2 to;
-			switch ((int)iTargetType)
+			switch (iTargetType)
 			{
 				case AttackManager.TARGETTYPE_SHIMOBE_ONE:
 					to = ShimobeManager.Instance.GetShimobeIconPosByPosIndex(ts.PosIndex);
@@ -820,7 +820,7 @@ public class AttackManager : MonoBehaviour
 			}
 		}
 
-		ParticleManager.Instance.Play("MeteoExplosion", ((Transform)iMeteo.transform).localPosition);
+		ParticleManager.Instance.Play("MeteoExplosion", iMeteo.transform.localPosition);
 		AttackData.EFFECT_DATA effectToHit = AttackData.GetEffectDataBySkillData(6);
 		GameStage.Instance.Shake(effectToHit.ShakeSize);
 		SoundManager.Instance.PlaySe("SE_BOMB");

@@ -24,7 +24,7 @@ public class ChangePhoneDialog : BaseDialog {
         if (success == true)
         {
             GameObject go = obj as GameObject;
-            (go.GetComponent<RectTransform>() as RectTransform).pivot = new Vector2(0.5f, 1.0f);
+            go.GetComponent<RectTransform>().pivot = new Vector2(0.5f, 1.0f);
         }
 
     }

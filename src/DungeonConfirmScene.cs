@@ -362,7 +362,7 @@ public class DungeonConfirmScene : BaseScene, APIBase.IAPIBaseEventHandler
 		{
 			// endDate is compared in seconds, so the epoch milliseconds are divided by 1000 first.
 			// A remaining time of zero or less counts as ended.
-			long lastTime = (long)(MyStatus.status.DungeonManager.GetSelectedDungeonData().endDate - APIBase.GetEpochMills()/1000);
+			long lastTime = MyStatus.status.DungeonManager.GetSelectedDungeonData().endDate - APIBase.GetEpochMills()/1000;
 			if( lastTime <= 0){
 				MessageReceiveDialog.Show(SystemSettings.Words.END_DUNGEON1);
 				return ;

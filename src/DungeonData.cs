@@ -2098,9 +2098,9 @@ public class DungeonData
 				float rndurgency = GameManager.Instance.GetUrgencyClearCountRatio( urgencyDatas[i].Ratios );
 
 				// スタミナ率に応じて、出現率を増やす
-				if ( energyRatio != null && ( energyRatio.Length > ( int )MyStatus.status.energy ) )
+				if ( energyRatio != null && ( energyRatio.Length > MyStatus.status.energy ) )
 				{
-					rndurgency += energyRatio[( int )MyStatus.status.energy];
+					rndurgency += energyRatio[MyStatus.status.energy];
 				}
 
 				NetLog.Log.d("緊急抽選...", rndurgency, energyRatio);

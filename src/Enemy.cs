@@ -1118,7 +1118,7 @@ public class Enemy {
 	//	激昂
 	private float GetAngryAttackRate() {
 		if( IsAngry ) {
-			return (float)WaveEnemyData.weveEnemyWaveData[ WaveIndex ].angryBoostRate * 0.01f;
+			return WaveEnemyData.weveEnemyWaveData[ WaveIndex ].angryBoostRate * 0.01f;
 		}
 		return 1.0f;
 	}

@@ -38,7 +38,7 @@ public class LimitBreakAnimationDialog : BaseDialog
 
 		GameObject obj = Instantiate(Resources.Load("Prefabs/UI/Dialog/LimitBreakAnimationDialog")) as GameObject;
 		obj.GetComponent<BaseDialog>().OnClose = iOnClose;
-		LimitBreakAnimationDialog limitBreakAnimationDialog = obj.GetComponent<LimitBreakAnimationDialog>() as LimitBreakAnimationDialog;
+		LimitBreakAnimationDialog limitBreakAnimationDialog = obj.GetComponent<LimitBreakAnimationDialog>();
 		// The resource name comes from the owned creature with the same id, at the given break
 		// count.
 		for (int j = 0; j < MyStatus.status.userShimobeData.Count; j++)

@@ -46,7 +46,7 @@ public class LoginFacebookDialog : BaseDialog
 		
 		if(success)
 		{
-			GameObject o = (GameObject)obj as GameObject;
+			GameObject o = (GameObject)obj;
 			ImageObj.transform.localPosition = new Vector3(ImageObj.transform.localPosition.x
 			                                              		, (-(o.GetComponent<RectTransform>().sizeDelta.y) / 2)
 			                                              		, ImageObj.transform.localPosition.z);

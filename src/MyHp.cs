@@ -79,7 +79,7 @@ public class MyHP : MonoBehaviour {
 				{
 					AnimationHP = HP;
 				}
-				float per = (float)AnimationHP / this.MaxHP;
+				float per = AnimationHP / this.MaxHP;
 				MyHPBar.SetScale(per);
 			}
 			else
@@ -154,7 +154,7 @@ public class MyHP : MonoBehaviour {
 			// 表示用数値が実際の数値と異なるうちは個別に座標を指定してゴリ押し。
 			if(AnimationHP == _HP)
 			{
-				percent = (float)AnimationHP / this.MaxHP;
+				percent = AnimationHP / this.MaxHP;
 				MyHPBar.SetScale (percent);
 				NumberSpriteMyHP.SetNumber((int)AnimationHP);
 			}

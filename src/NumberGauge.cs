@@ -137,7 +137,7 @@ public class NumberGauge : MonoBehaviour {
 			VRaito = 0f;
 		}
 
-		MyVector2.x = (float)MaxSize * VRaito;
+		MyVector2.x = MaxSize * VRaito;
 		Gauge.rectTransform.sizeDelta = MyVector2;
 
 		if(IsAutoMax && MaxObject != null) {
@@ -247,7 +247,7 @@ public class NumberGauge : MonoBehaviour {
 			long VOldExp = ExpArray[AnimationLevel - 1];
 			long VNewExp = ExpArray[AnimationLevel];
 
-			VNextExp = (long)((long)(VNewExp - VOldExp) * (1 - iValue));
+			VNextExp = (long)((VNewExp - VOldExp) * (1 - iValue));
 		}
 
 		// The first update is skipped so the gauge keeps the "before" values set just above.

@@ -232,10 +232,10 @@ public class OmikujiExpDialog : BaseDialog
 
         float left_leftBorder = (float)(beforeNextExp - beforeBaseExp);
         // A zero-width level treats the bar as full to avoid dividing by zero.
-        float left_rate = (left_leftBorder == 0) ? 1 : (float)(beforeExp - beforeBaseExp) / (float)left_leftBorder;
+        float left_rate = (left_leftBorder == 0) ? 1 : (float)(beforeExp - beforeBaseExp) / left_leftBorder;
 
         float right_leftBorder = (float)(afterNextExp - afterBaseExp);
-        float right_rate = (right_leftBorder == 0) ? 1 : (float)(afterExp - afterBaseExp) / (float)right_leftBorder;
+        float right_rate = (right_leftBorder == 0) ? 1 : (float)(afterExp - afterBaseExp) / right_leftBorder;
 
         //時間調整
         float left_delay = 0;

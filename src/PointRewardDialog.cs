@@ -76,7 +76,7 @@ public class PointRewardDialog : BaseDialog
             AttachArea.LoadImage(url, OnLoadedBanner);
 
             long beforeEP = SGUtils.GetEventPointByAreaId(area_data.areaId);
-            long afterEP = (long)EventSimulateData.EventSimulateResponse.afterPoint;
+            long afterEP = EventSimulateData.EventSimulateResponse.afterPoint;
             string epText = SystemSettings.Words.Descriptions.EPREWARD_DESC_G.Replace("{BEP}", beforeEP.ToString());
             epText = epText.Replace("{AEP}", afterEP.ToString());
             EpText.text = epText;

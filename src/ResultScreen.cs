@@ -410,7 +410,7 @@ public class ResultScreen : MonoBehaviour, APIBase.IAPIBaseEventHandler
 							// Chest rewards of type 8 are granted once, when page 0 opens. The
 							// stored result is read again on page 1 to decide which chests get a
 							// detail dialog.
-							GameManager.Instance.GotData.Chests[ii].addShimobeResult = MyStatus.status.AddItem(new Reward(8, (int)(GameManager.Instance.GotData.Chests[ii].id), 1), false, null) ;
+							GameManager.Instance.GotData.Chests[ii].addShimobeResult = MyStatus.status.AddItem(new Reward(8, GameManager.Instance.GotData.Chests[ii].id, 1), false, null) ;
 						}
 					}
 				}
@@ -503,7 +503,7 @@ public class ResultScreen : MonoBehaviour, APIBase.IAPIBaseEventHandler
     private void ShowNextGotShimobeResult() {
         if(addShimobeResults != null && addShimobeResults.Count > 0) {
             ShimobeData addShimobeData = new ShimobeData();
-            addShimobeData.Init((int)(addShimobeResults[0].shimobeId));
+            addShimobeData.Init(addShimobeResults[0].shimobeId);
             
             ShimobeDetailDialog.Show(
                 addShimobeData,
@@ -756,7 +756,7 @@ public class ResultScreen : MonoBehaviour, APIBase.IAPIBaseEventHandler
 					{
 						// A type-8 first reward is granted here, when page 1 opens. Page 2 then
 						// reads this stored result for its detail dialog.
-						FirstReward.addShimobeResult = MyStatus.status.AddItem(new Reward(8, (int)(FirstReward.id), 1), false, null) ;
+						FirstReward.addShimobeResult = MyStatus.status.AddItem(new Reward(8, FirstReward.id, 1), false, null) ;
 					}
 				}
 			}else{

@@ -180,7 +180,7 @@ public class ShimobeIcon : MonoBehaviour
 	/// </summary>
 	public void HideSickEffect( Health.Sick iSick, bool iIsShowRecoverEffect )
 	{
-		HideSickEffect( (int)iSick.Type, iIsShowRecoverEffect );
+		HideSickEffect( iSick.Type, iIsShowRecoverEffect );
 	}
 
 	/// <summary>

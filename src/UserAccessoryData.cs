@@ -169,7 +169,7 @@ public class UserAccessoryData : APIBase.IAPIBaseEventHandler
                 sellPrice = CalcGrowthParam(masterData.initialPrice, masterData.addPrice, level);
                 reinforceExp = CalcGrowthParam(masterData.initialExp, masterData.addExp, level);
 
-                if ((int)masterData.parameterType == 0)
+                if (masterData.parameterType == 0)
                 {
                     lifeScore = life;
                     attackScore = attack;

@@ -41,13 +41,13 @@ public class UserStatusData
         // The deserialized object is discarded. The fields below depend on UserStatusResponse
         // already being set.
         JsonMapper.ToObject<UserStatusData>(json);
-        MyStatus.status.uid = (long)UserStatusResponse.uid;
+        MyStatus.status.uid = UserStatusResponse.uid;
         MyStatus.status.exp = UserStatusResponse.exp;
         MyStatus.status.clearPoint = UserStatusResponse.clearPoint;
         MyStatus.status.coin = UserStatusResponse.coin;
         MyStatus.status.emptyShell = UserStatusResponse.emptyShell;
         MyStatus.status.energy = UserStatusResponse.energy;
-        MyStatus.status.healingTime = (long)UserStatusResponse.healingTime;
+        MyStatus.status.healingTime = UserStatusResponse.healingTime;
         MyStatus.status.totalGem = UserStatusResponse.totalGem;
         MyStatus.status.selfIntro = UserStatusResponse.selfIntro;
         MyStatus.status.currentAreaId = UserStatusResponse.currentAreaId;

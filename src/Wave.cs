@@ -773,8 +773,8 @@ public class Wave
 
 			// Exp and coin always use a multiplier of 1, whatever the strong values are.
 			float _usingSp = 1f;
-			_result.exp		= (int)EnemyData.GetExpByStrong(_data, _usingSp);
-			_result.coin	= (int)EnemyData.GetCoinByStrong(_data, _usingSp);
+			_result.exp		= EnemyData.GetExpByStrong(_data, _usingSp);
+			_result.coin	= EnemyData.GetCoinByStrong(_data, _usingSp);
 
 			_result.isBoss				= _data.isBoss;
 			_result.isExistWeakPoint	= _data.isExistWeakPoint;
