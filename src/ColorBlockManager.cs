@@ -1731,14 +1731,14 @@ public class ColorBlockManager : MonoBehaviour {
 		if( iIsDark ) {
 			for( int xx = 0; xx < GameSettings.BLOCKCOUNT_X; xx++ ) {
 				for( int yy = 0; yy < GameSettings.BLOCKCOUNT_Y; yy++ ) {
-					bool flag = false;
+					bool isInChain = false;
 					for( int i = 0; i < SameColorBlocksCount; i++ ) {
 						if( SamecolorBlocks[i] == Blocks[yy, xx] ) {
-							flag = true;
+							isInChain = true;
 							break;
 						}
 					}
-					if( ! flag && ! Blocks[yy, xx].GetIsDark() ) {
+					if( ! isInChain && ! Blocks[yy, xx].GetIsDark() ) {
 						Blocks[yy, xx].ToDark();
 					}
 				}

@@ -736,8 +736,8 @@ public class DungeonConfirmScene : BaseScene, APIBase.IAPIBaseEventHandler
 	{
 		for (int i = 0; i < this.PageMarks.Length; i++)
 		{
-			int num = (this.scrollSnap.hIndex != i) ? 0 : 1;
-			this.PageMarks[i].ChangeImage(num);
+			int imageIndex = (this.scrollSnap.hIndex != i) ? 0 : 1;
+			this.PageMarks[i].ChangeImage(imageIndex);
 		}
 	}
 

@@ -29,9 +29,9 @@ public class EnergyManager : MonoBehaviour {
 				if (MyStatus.status.healingTime != 0) {
 					// Example: interval 300000, healingTime 1000, now 700000 gives 699000/300000 =
 					// 2, plus 1 = 3 points; healingTime becomes 901000.
-					int num = (int) ((APIBase.GetEpochMills() - MyStatus.status.healingTime) / SystemSettings.Parameters.ENERGY_TIME_M_SEC) + 1;
-					MyStatus.status.AddEnergy(num, true);
-					MyStatus.status.healingTime += SystemSettings.Parameters.ENERGY_TIME_M_SEC * num;
+					int recoveredEnergy = (int) ((APIBase.GetEpochMills() - MyStatus.status.healingTime) / SystemSettings.Parameters.ENERGY_TIME_M_SEC) + 1;
+					MyStatus.status.AddEnergy(recoveredEnergy, true);
+					MyStatus.status.healingTime += SystemSettings.Parameters.ENERGY_TIME_M_SEC * recoveredEnergy;
 					HeaderAndFooter.Instance.Header.RedrawEnergy ();
 					HeaderAndFooter.Instance.Header.RedrawEnergyLeftTime ();
 					// Reaching max stops the timer.

@@ -141,12 +141,12 @@ public class GachaChestManager : MonoBehaviour
 
 	public bool GetIsMoveToCenter()
 	{
-		bool flag = false;
+		bool isMoving = false;
 		for (int i = 0; i < GachaChests.Count; i++)
 		{
-			flag = flag || GachaChests[i].GetIsMoveToCenter();
+			isMoving = isMoving || GachaChests[i].GetIsMoveToCenter();
 		}
-		return flag;
+		return isMoving;
 	}
 
 	public void StartBackToTop()

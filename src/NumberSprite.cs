@@ -88,18 +88,18 @@ public class NumberSprite : MonoBehaviour
 	{
 		if (IsAnimation)
 		{
-			float num = Time.time - AnimationStartTime;
-			float num2 = num / AnimationTargetTime;
-			if (num2 >= 1f)
+			float time = Time.time - AnimationStartTime;
+			float rate = time / AnimationTargetTime;
+			if (rate >= 1f)
 			{
-				num2 = 1f;
+				rate = 1f;
 				EndAnimation();
 			}
 			else
 			{
 				// Linear interpolation truncated toward zero. For example, going from 10 to 20 at
 				// 45% of the time shows 14.
-				int iNumber = (int)((float)AnimationBaseNumber + (float)(AnimationTargetNumber - AnimationBaseNumber) * num2);
+				int iNumber = (int)((float)AnimationBaseNumber + (float)(AnimationTargetNumber - AnimationBaseNumber) * rate);
 				SetNumberView(iNumber);
 			}
 		}
@@ -171,16 +171,16 @@ public class NumberSprite : MonoBehaviour
 	private void InitializeBase()
 	{
 		NumberSpritesCount = 0;
-		int num = 0;
+		int childIndex = 0;
 		while (true)
 		{
-			Transform transform = base.transform.FindChild("num" + num);
-			if (transform == null)
+			Transform child = base.transform.FindChild("num" + childIndex);
+			if (child == null)
 			{
 				break;
 			}
 			NumberSpritesCount++;
-			num++;
+			childIndex++;
 		}
 		NumberSprites = new GameObject[NumberSpritesCount];
 		NumberSpriteSpriterenderers = new SpriteRenderer[NumberSpritesCount];
@@ -195,30 +195,30 @@ public class NumberSprite : MonoBehaviour
 			BaseYs = new float[NumberSpritesCount];
 			for (int i = 0; i < NumberSpritesCount; i++)
 			{
-				GameObject gameObject = base.transform.FindChild("num" + i).gameObject;
-				BaseXs[i] = gameObject.transform.localPosition.x;
-				BaseYs[i] = gameObject.transform.localPosition.y;
+				GameObject digitObject = base.transform.FindChild("num" + i).gameObject;
+				BaseXs[i] = digitObject.transform.localPosition.x;
+				BaseYs[i] = digitObject.transform.localPosition.y;
 			}
 		}
 		for (int j = 0; j < NumberSpritesCount; j++)
 		{
-			GameObject gameObject2 = base.transform.FindChild("num" + j).gameObject;
-			NumberSprites[j] = gameObject2;
-			NumberSpriteSpriterenderers[j] = gameObject2.GetComponent<SpriteRenderer>();
-			NumberSpriteImages[j] = gameObject2.GetComponent<UnityEngine.UI.Image>();
-			NumberSpriteRectTransforms[j] = gameObject2.GetComponent<RectTransform>();
+			GameObject digitObject = base.transform.FindChild("num" + j).gameObject;
+			NumberSprites[j] = digitObject;
+			NumberSpriteSpriterenderers[j] = digitObject.GetComponent<SpriteRenderer>();
+			NumberSpriteImages[j] = digitObject.GetComponent<UnityEngine.UI.Image>();
+			NumberSpriteRectTransforms[j] = digitObject.GetComponent<RectTransform>();
 		}
 		// Three digits give a maximum of 999.
 		MaxNum = (int)Mathf.Pow(10f, NumberSpritesCount) - 1;
 		MinNum = 0;
-		string empty = string.Empty;
+		string spriteName = string.Empty;
 		if (NumberSpriteSpriterenderers[0] != null)
 		{
-			empty = NumberSpriteSpriterenderers[0].sprite.name;
+			spriteName = NumberSpriteSpriterenderers[0].sprite.name;
 		}
 		else if (NumberSpriteImages[0] != null)
 		{
-			empty = NumberSpriteImages[0].sprite.name;
+			spriteName = NumberSpriteImages[0].sprite.name;
 		}
 		LastLength = NumberSpritesCount;
 		OffsetXh2 = 0f;
@@ -293,19 +293,19 @@ public class NumberSprite : MonoBehaviour
 	{
 		// The value is non-negative at this point, so its string length is its digit count. Only 0
 		// gives length 1.
-		int num = iNumber.ToString().Length;
+		int length = iNumber.ToString().Length;
 		if (iIsMinus)
 		{
-			num++;
+			length++;
 		}
-		if (num != LastLength)
+		if (length != LastLength)
 		{
-			LastLength = num;
-			for (int i = 0; i < num; i++)
+			LastLength = length;
+			for (int i = 0; i < length; i++)
 			{
 				NumberSprites[i].SetActive(true);
 			}
-			for (int j = num; j < NumberSpritesCount; j++)
+			for (int j = length; j < NumberSpritesCount; j++)
 			{
 				NumberSprites[j].SetActive(false);
 			}

@@ -39,14 +39,14 @@ public class NumberSpriteCombo : MonoBehaviour
 		// animation stops.
 		Sprites.GetComponent<StopAnimationObserver>().OnStop = OnShown;
 		SpritesAnimator = Sprites.GetComponent<Animator>();
-		GameObject gameObject = Sprites.transform.FindChild("NumberSprite").gameObject;
-		NumberSprite = gameObject.GetComponent<NumberSprite>();
+		GameObject numberSpriteObject = Sprites.transform.FindChild("NumberSprite").gameObject;
+		NumberSprite = numberSpriteObject.GetComponent<NumberSprite>();
 		NumberSprite.Initialize(SpriteResourceManager.Instance.NumbersSpriteGP0OW);
 		NumberSprite.index = iIndex;
 		base.gameObject.SetActive(false);
 		ComboSR = Sprites.transform.FindChild("combo").GetComponent<SpriteRenderer>();
-		Num0SR = gameObject.transform.FindChild("num0").GetComponent<SpriteRenderer>();
-		Num1SR = gameObject.transform.FindChild("num1").GetComponent<SpriteRenderer>();
+		Num0SR = numberSpriteObject.transform.FindChild("num0").GetComponent<SpriteRenderer>();
+		Num1SR = numberSpriteObject.transform.FindChild("num1").GetComponent<SpriteRenderer>();
 		OrgOrderInLayerCombo = ComboSR.sortingOrder;
 		OrgOrderInLayerNum = Num0SR.sortingOrder;
 	}

@@ -61,10 +61,10 @@ public class NumberSpriteComboManager : MonoBehaviour
 
 	private void InitializeNumberSpriteCombo(int iIndex)
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Game/NumberSpriteCombo")) as GameObject;
-		gameObject.transform.parent = base.gameObject.transform;
-		NumberSpriteCombo component = gameObject.GetComponent<NumberSpriteCombo>();
-		component.Initialize(iIndex);
-		NumberSpriteCombos[iIndex] = component;
+		GameObject comboObject = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Game/NumberSpriteCombo")) as GameObject;
+		comboObject.transform.parent = base.gameObject.transform;
+		NumberSpriteCombo combo = comboObject.GetComponent<NumberSpriteCombo>();
+		combo.Initialize(iIndex);
+		NumberSpriteCombos[iIndex] = combo;
 	}
 }

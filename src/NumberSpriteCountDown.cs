@@ -26,11 +26,9 @@ public class NumberSpriteCountDown : MonoBehaviour
 	public void SetNumber(int iValue)
 	{
 		NumberSprite.SetNumber(iValue);
-		int num = 0;
 		// Values 1 and below map to "red2", 2 to 3 map to "red1", and 4 and above map to "normal".
 		// The trigger is set on every call, even when the level is unchanged.
-		num = ((iValue > 1) ? ((iValue <= 3) ? 1 : 0) : 2);
-		RedLevel = num;
+		RedLevel = ((iValue > 1) ? ((iValue <= 3) ? 1 : 0) : 2);
 		Animator.SetTrigger(TRIGGERS[RedLevel]);
 	}
 

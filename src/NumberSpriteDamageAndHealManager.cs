@@ -41,21 +41,21 @@ public class NumberSpriteDamageAndHealManager : MonoBehaviour
 
 	public void ShowDamage(AttackManager.HIT_TYPE iHitType, LayerObject iLayerObject, float iX, float iY, int iDamage, bool iIsOverKill)
 	{
-		int num = 0;
-		int num2 = 0;
-		for (num2 = 0; num2 < GameSettings.NUMBERSPRITEDAMAGE_MAX_COUNT; num2++)
+		int stackCount = 0;
+		int j = 0;
+		for (j = 0; j < GameSettings.NUMBERSPRITEDAMAGE_MAX_COUNT; j++)
 		{
 			// Counts popups of the same kind, damage or heal, that are already active on this
 			// target, to stack the new one above them.
-			if (NumberSpriteDamageAndHeals[num2] != null && NumberSpriteDamageAndHeals[num2].GetIsActive(iDamage > 0) && NumberSpriteDamageAndHeals[num2].TargetLayerObject == iLayerObject)
+			if (NumberSpriteDamageAndHeals[j] != null && NumberSpriteDamageAndHeals[j].GetIsActive(iDamage > 0) && NumberSpriteDamageAndHeals[j].TargetLayerObject == iLayerObject)
 			{
-				num++;
+				stackCount++;
 			}
 		}
 		// Each popup stacked on the target is drawn one order higher and 30 units higher. For
 		// example, the third popup gets order 22 and +60 Y.
-		int iOrderInLayer = 20 + num;
-		float iY2 = iY + (float)(num * 30);
+		int iOrderInLayer = 20 + stackCount;
+		float iY2 = iY + (float)(stackCount * 30);
 		for (int i = 0; i < GameSettings.NUMBERSPRITEDAMAGE_MAX_COUNT; i++)
 		{
 			if (NumberSpriteDamageAndHeals[i] != null)
@@ -77,11 +77,11 @@ public class NumberSpriteDamageAndHealManager : MonoBehaviour
 
 	private void InitializeNumberSpriteDamage(int iIndex)
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Game/NumberSpriteDamageAndHeal")) as GameObject;
-		gameObject.transform.parent = base.gameObject.transform;
-		NumberSpriteDamageAndHeal component = gameObject.GetComponent<NumberSpriteDamageAndHeal>();
+		GameObject popupObject = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Game/NumberSpriteDamageAndHeal")) as GameObject;
+		popupObject.transform.parent = base.gameObject.transform;
+		NumberSpriteDamageAndHeal popup = popupObject.GetComponent<NumberSpriteDamageAndHeal>();
 		// The true flag always selects the first sprite sets.
-		component.Initialize(true, iIndex);
-		NumberSpriteDamageAndHeals[iIndex] = component;
+		popup.Initialize(true, iIndex);
+		NumberSpriteDamageAndHeals[iIndex] = popup;
 	}
 }

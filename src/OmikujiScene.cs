@@ -372,14 +372,12 @@ public class OmikujiScene : BaseScene
     public static int GetBeforeExp(int iType)
     {
 
-        int Type = OmikujiScene.beforeExp[iType];
-        return Type;
+        return OmikujiScene.beforeExp[iType];
     }
 
     public static int GetAfterExp(int iType)
     {
-        int Type = OmikujiScene.afterExp[iType];
-        return Type;
+        return OmikujiScene.afterExp[iType];
     }
 
     public static long GetBeforeHealingTime(int iType)

@@ -76,19 +76,19 @@ public class WaveDamageData
     public long GetTurnBonusScore(int iIndex)
     {
         int iTurn = GetData(iIndex).Turn;
-        string[] array = EventData.DpTurnPoint.Split(new char[]
+        string[] wavePoints = EventData.DpTurnPoint.Split(new char[]
         {
             ':'
         });
-        if (array.Length > iIndex)
+        if (wavePoints.Length > iIndex)
         {
-            string[] array2 = array[iIndex].Split(new char[]
+            string[] turnPoints = wavePoints[iIndex].Split(new char[]
             {
                 ','
             });
-            if (iTurn >= 0 && array2.Length > iTurn)
+            if (iTurn >= 0 && turnPoints.Length > iTurn)
             {
-                return int.Parse(array2[iTurn]);
+                return int.Parse(turnPoints[iTurn]);
             }
         }
         return 0L;
@@ -118,31 +118,31 @@ public class WaveDamageData
     /// </summary>
     public long GetScore(int iIndex)
     {
-        long num = 0L;
-        num += GetDamageScore(iIndex);
-        num += GetMyDamageScore(iIndex);
-        num += GetTurnBonusScore(iIndex);
-        num += GetRebirthScore(iIndex);
-        if (num < 0L)
+        long score = 0L;
+        score += GetDamageScore(iIndex);
+        score += GetMyDamageScore(iIndex);
+        score += GetTurnBonusScore(iIndex);
+        score += GetRebirthScore(iIndex);
+        if (score < 0L)
         {
-            num = 0L;
+            score = 0L;
         }
-        return num;
+        return score;
     }
 
     public long GetTotalScore()
     {
-        long num = 0L;
+        long score = 0L;
         for (int i = 0; i < Data.Count; i++)
         {
-            num += GetScore(i);
+            score += GetScore(i);
         }
-        num += GetClearBonusScore();
-        if (num < 0L)
+        score += GetClearBonusScore();
+        if (score < 0L)
         {
-            num = 0L;
+            score = 0L;
         }
-        return num;
+        return score;
     }
 
     public void AddDamage(int iDamage, bool iIsBoss)

@@ -163,13 +163,13 @@ public class WaveManager : MonoBehaviour
         {
             GameManager.Instance.StartNewWave();
             int waveNum = this.CurrentWaveIndex + 1;
-            int num2 = DungeonData.GetViewWaveCountByDungeonData(this.MyWave.WaveDungeonData, false);
+            int viewWaveCount = DungeonData.GetViewWaveCountByDungeonData(this.MyWave.WaveDungeonData, false);
             NetLog.Log.d(new object[]
             {
                     "WaveManager.StartNewWave",
                     waveNum,
                     "/",
-                    num2
+                    viewWaveCount
             });
             if (this.GetIsBoss())
             {
@@ -200,7 +200,7 @@ public class WaveManager : MonoBehaviour
                     SoundManager.Instance.PlayVoice("voice-gamestart", 1.2f);
                 }
             }
-            GameFooter.Instance.SetWaveNumber(waveNum, num2, this.GetIsBoss());
+            GameFooter.Instance.SetWaveNumber(waveNum, viewWaveCount, this.GetIsBoss());
             // Moves the turn to initialize, so the pending StartMyTurn passes its Turn != TURN_ME
             // check.
             StartTurnInitialize();
@@ -458,13 +458,13 @@ public class WaveManager : MonoBehaviour
                 // id is used.
                 if (enmyDataByEnemyId.enemyWaveData[0].description != null && enmyDataByEnemyId.enemyWaveData[0].description != string.Empty)
                 {
-                    int num = (!(enmyDataByEnemyId.enemyWaveData[0].description.Substring(0, 1) != "#")) ? int.Parse(enmyDataByEnemyId.enemyWaveData[0].description.Substring(1)) : myEnemyData.enemyId;
-                    if (!MyStatus.status.GetIsShownByEnemyId(num) && !DungeonPlayDataManager.GetIsShownByEnemyId(num))
+                    int shownEnemyId = (!(enmyDataByEnemyId.enemyWaveData[0].description.Substring(0, 1) != "#")) ? int.Parse(enmyDataByEnemyId.enemyWaveData[0].description.Substring(1)) : myEnemyData.enemyId;
+                    if (!MyStatus.status.GetIsShownByEnemyId(shownEnemyId) && !DungeonPlayDataManager.GetIsShownByEnemyId(shownEnemyId))
                     {
                         // Only one balloon is shown per call. The early return means the wave
                         // features or the header wait for a later call, and are not started here.
                         EnemyInfoBalloon.Instance.ShowBalloon(myEnemyData, 0, true, iIsWaveTop);
-                        DungeonPlayDataManager.AddShownEnemyId(num);
+                        DungeonPlayDataManager.AddShownEnemyId(shownEnemyId);
                         return;
                     }
                 }
@@ -531,7 +531,7 @@ public class WaveManager : MonoBehaviour
             // Checked after the turn is set. Moving to a wave here sets the turn to initialize,
             // and it stays there.
             SetTurn(WaveManager.TURN_ME, "StartMyTurn");
-            bool flag = CheckKilledAll();
+            bool isKilledAll = CheckKilledAll();
             MyTurnController.Instance.DecDisturb();
             ShimobeManager.Instance.StartMyTurn();
             ColorBlockManager.Instance.StartMyTurn();
@@ -545,7 +545,7 @@ public class WaveManager : MonoBehaviour
             {
                 StartEnemyTurn(false);
             }
-            if (!flag && IsChangedToAngry)
+            if (!isKilledAll && IsChangedToAngry)
             {
                 IsChangedToAngry = false;
                 Scenario.Instance.PlayScenario("Angry", null);
@@ -777,17 +777,17 @@ public class WaveManager : MonoBehaviour
             StartMyTurn();
             return;
         }
-        FeatureMaster.FEATURE_EFFECT[] array = null;
+        FeatureMaster.FEATURE_EFFECT[] effects = null;
         // Runs stage by stage: 0 places skill blocks, 1 removes fever blocks, and any higher index
         // ends the sequence. A stage that starts an effect moves to the next stage from that
         // effect's callback.
         switch (StartWaveFeatureIndex)
         {
             case 0:
-                array = ShimobeManager.Instance.GetIsEffectedByFeatureEffectType(-1, "waveskillplus", string.Empty, true);
+                effects = ShimobeManager.Instance.GetIsEffectedByFeatureEffectType(-1, "waveskillplus", string.Empty, true);
                 break;
             case 1:
-                array = ShimobeManager.Instance.GetIsEffectedByFeatureEffectType(-1, "wavecollectfever", string.Empty, false);
+                effects = ShimobeManager.Instance.GetIsEffectedByFeatureEffectType(-1, "wavecollectfever", string.Empty, false);
                 break;
             default:
                 this.EndStartWaveFeatures();
@@ -795,35 +795,35 @@ public class WaveManager : MonoBehaviour
         }
         // Only the first spawned effect or removed block gets the callback that moves to the next
         // stage. Without any, the stage is moved past at once.
-        bool flag = false;
-        if (array != null && array.Length > 0)
+        bool isCallbackSet = false;
+        if (effects != null && effects.Length > 0)
         {
             List<LayerObject> iSelected = new List<LayerObject>();
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < effects.Length; i++)
             {
-                if (array[i] != null)
+                if (effects[i] != null)
                 {
                     switch (StartWaveFeatureIndex)
                     {
                         case 0:
                             {
                                 float iIntelli = GameSettings.SkillIntelliByRare[3];
-                                List<LayerObject> intelliRandomBlankLayerObjectBySkill = LayerObjectManager.Instance.GetIntelliRandomBlankLayerObjectBySkill(int.Parse(array[i].subtype), array[i].count, iIntelli, iSelected);
+                                List<LayerObject> intelliRandomBlankLayerObjectBySkill = LayerObjectManager.Instance.GetIntelliRandomBlankLayerObjectBySkill(int.Parse(effects[i].subtype), effects[i].count, iIntelli, iSelected);
                                 iSelected.AddRange(intelliRandomBlankLayerObjectBySkill);
                                 if (intelliRandomBlankLayerObjectBySkill.Count > 0)
                                 {
                                     for (int j = 0; j < intelliRandomBlankLayerObjectBySkill.Count; j++)
                                     {
-                                        if (!flag)
+                                        if (!isCallbackSet)
                                         {
-                                            flag = true;
+                                            isCallbackSet = true;
                                             ParticleManager.Instance.Play("SpawnSkillBlockEffect", intelliRandomBlankLayerObjectBySkill[j].GetPos(), new Particle.OnStop(OnActionSpawnSkillBlockEffect), 0, string.Empty);
                                         }
                                         else
                                         {
                                             ParticleManager.Instance.Play("SpawnSkillBlockEffect", intelliRandomBlankLayerObjectBySkill[j].GetPos(), null, 0, string.Empty);
                                         }
-                                        WAVESKILLPLUS_DATA iTimerValue = new WAVESKILLPLUS_DATA(array[i], null, intelliRandomBlankLayerObjectBySkill[j]);
+                                        WAVESKILLPLUS_DATA iTimerValue = new WAVESKILLPLUS_DATA(effects[i], null, intelliRandomBlankLayerObjectBySkill[j]);
                                         // The skill block appears 0.25 s into the spawn effect.
                                         TimerController.Instance.AddTimer(0.25f, new TimerController.TIMER.OnTimer(this.OnFinishSkillSpawnEffect), null, iTimerValue);
                                     }
@@ -833,14 +833,14 @@ public class WaveManager : MonoBehaviour
                             }
                         case 1:
                             {
-                                for (int j = 0; j < array[i].value; j++)
+                                for (int j = 0; j < effects[i].value; j++)
                                 {
                                     ColorBlock randomFeverBlock = ColorBlockManager.Instance.GetRandomFeverBlock();
                                     if (randomFeverBlock != null)
                                     {
-                                        if (!flag)
+                                        if (!isCallbackSet)
                                         {
-                                            flag = true;
+                                            isCallbackSet = true;
                                             randomFeverBlock.RemoveBlockByDraw(false, 1, 0, false, new ColorBlock.OnDelete(this.OnDeleteColorBlock));
                                         }
                                         else
@@ -860,7 +860,7 @@ public class WaveManager : MonoBehaviour
                 }
             }
         }
-        if (!flag)
+        if (!isCallbackSet)
         {
             DoNextStartWaveFeatures();
         }

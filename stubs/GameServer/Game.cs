@@ -136,7 +136,7 @@ public partial class Server
 		Add("payment/android/purchase", true, c => throw new ServerError(ErrorReceipt, BehaviorDialog, "購入を確認できませんでした。"));
 		Add("payment/android/abort", true, c => { transactions.Remove(Int(c.Body, "transactionId")); return new JsonObject(); });
 		// messages, accessories, missions
-		Add("message/list", true, c => Part("MessageResponse", new JsonObject { ["limit"] = Cfg("messageLimit", 100), ["messageList"] = new JsonArray(c.User.Messages.Select(m => (JsonNode)m.DeepClone()).ToArray()) }));
+		Add("message/list", true, c => Part("MessageResponse", new JsonObject { ["limit"] = Cfg("messageLimit", 100), ["messageList"] = new JsonArray(c.User.Messages.Select(m => m.DeepClone()).ToArray()) }));
 		Add("message/read", true, MessageRead);
 		Add("message/receive", true, MessageReceive);
 		Add("accessory/status", true, c => Part("AccessoryStatusResponse", new JsonObject { ["accessoryData"] = c.User.AccessoryData }));
@@ -1765,7 +1765,7 @@ public partial class Server
 		{
 			["rankers"] = new JsonObject
 			{
-				["content"] = new JsonArray(slice.Select(r => (JsonNode)r.DeepClone()).ToArray()), ["totalElements"] = rows.Count,
+				["content"] = new JsonArray(slice.Select(r => r.DeepClone()).ToArray()), ["totalElements"] = rows.Count,
 				["last"] = (long)(page + 1) * size >= rows.Count, ["first"] = page == 0, ["numberOfElements"] = slice.Count,
 			},
 			["selfInfo"] = rows.Count > 0 ? rows[self].DeepClone() : ScoreRow(c.User, 0, 0, part, friends),
