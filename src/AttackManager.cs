@@ -859,30 +859,30 @@ public class AttackManager : MonoBehaviour
 
 			case 1:	// poison
 				// Each ailment is blocked by the matching shield index.
-				if (!toShimobe.HasInvalidShield(0))
+				if (!toShimobe.HasInvalidShield(Health.SICKTYPE_POISON))
 				{
-					toShimobe.MyHealth.AddSick(0, 1, iMagic.MagicValue);					
+					toShimobe.MyHealth.AddSick(Health.SICKTYPE_POISON, 1, iMagic.MagicValue);					
 				}
 				break;
 
 			case 2:// descare
-				if (!toShimobe.HasInvalidShield(1))
+				if (!toShimobe.HasInvalidShield(Health.SICKTYPE_PARALYZE))
 				{
-					toShimobe.MyHealth.AddSick(1, 1, iMagic.MagicValue);
+					toShimobe.MyHealth.AddSick(Health.SICKTYPE_PARALYZE, 1, iMagic.MagicValue);
 				}
 				break;
 
 			case 3:// barrier
-				if (!toShimobe.HasInvalidShield(2))
+				if (!toShimobe.HasInvalidShield(Health.SICKTYPE_SLEEP))
 				{
-					toShimobe.MyHealth.AddSick(2, 1, iMagic.MagicValue);
+					toShimobe.MyHealth.AddSick(Health.SICKTYPE_SLEEP, 1, iMagic.MagicValue);
 				}
 				break;
 
 			case 4:// babble
-				if (!toShimobe.HasInvalidShield(3))
+				if (!toShimobe.HasInvalidShield(Health.SICKTYPE_FORGET))
 				{
-					toShimobe.MyHealth.AddSick(3, 1, iMagic.MagicValue);
+					toShimobe.MyHealth.AddSick(Health.SICKTYPE_FORGET, 1, iMagic.MagicValue);
 				}
 				break;
 		}

@@ -49,10 +49,10 @@ public class BGandWall : MonoBehaviour
 		// callback belongs to.
 		switch(InitializeIndex)
 		{
-			case 0: SGTextureLoader.LoadSprite(BGTarget  , URLs.GetDungeonMapTextureURL("map" + mapId),  5, OnGotMapImage); break;
-			case 1: SGTextureLoader.LoadSprite(WallLTarget, URLs.GetDungeonMapTextureURL("map" + mapId + "w"), 4, OnGotMapImage); break;
+			case 0: SGTextureLoader.LoadSprite(BGTarget  , URLs.GetDungeonMapTextureURL("map" + mapId),  SGTextureLoader.PIVOTTYPE_CC, OnGotMapImage); break;
+			case 1: SGTextureLoader.LoadSprite(WallLTarget, URLs.GetDungeonMapTextureURL("map" + mapId + "w"), SGTextureLoader.PIVOTTYPE_LC, OnGotMapImage); break;
 			// Both walls use the same "w" texture.
-			case 2: SGTextureLoader.LoadSprite(WallRTarget, URLs.GetDungeonMapTextureURL("map" + mapId + "w"), 4, OnGotMapImage); break;
+			case 2: SGTextureLoader.LoadSprite(WallRTarget, URLs.GetDungeonMapTextureURL("map" + mapId + "w"), SGTextureLoader.PIVOTTYPE_LC, OnGotMapImage); break;
 		}
 	}
 

@@ -65,7 +65,7 @@ public class BuffIcon : MonoBehaviour
         }
 
         NumberSpriteBuff = transform.FindChild("NumberSprite").GetComponent<NumberSprite>();
-        NumberSpriteBuff.Initialize(SpriteResourceManager.Instance.NumbersSpriteGP3BWMini, false, 1, false);
+        NumberSpriteBuff.Initialize(SpriteResourceManager.Instance.NumbersSpriteGP3BWMini, false, NumberSprite.ADJUST_CENTER, false);
 
         HideBuffIcon();
     }

@@ -1081,7 +1081,7 @@ public class ColorBlockManager : MonoBehaviour {
 	/// </summary>
 	private int GetRandomColor() {
 		if (GameManager.Instance.TutorialDungeonData == null) {
-			if (BuffIcons.Instance.IsExistBuff(5)) {
+			if (BuffIcons.Instance.IsExistBuff(BuffIcons.TYPE_FIXCOLOR)) {
 				return RandomManager.Range(BuffIcons.Instance.GetColorRatioByFixColor());
 			}
 			else {
@@ -1712,7 +1712,7 @@ public class ColorBlockManager : MonoBehaviour {
 
 		if( iIsDeleted ) {
 			ShiftBlocksForCloseSpaceAndFallBlocks(true);
-			BuffIcons.Instance.DecBuff(0, true);
+			BuffIcons.Instance.DecBuff(BuffIcons.TYPE_SWORD, true);
 		}
 		
 		if( iIsDeleted ) {

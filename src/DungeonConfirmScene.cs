@@ -79,9 +79,8 @@ public class DungeonConfirmScene : BaseScene, APIBase.IAPIBaseEventHandler
 		// ゲームスタートボタンの更新
 		this.DrawGameButtons();
 
-		// Price type 3 and the key and coin types show the obtain button. The literal 3 is kept as
-		// written.
-		if (MyStatus.status.DungeonManager.GetSelectedDungeonData().priceType == 3 ||
+		// The item, key and shell-coin price types show the obtain button.
+		if (MyStatus.status.DungeonManager.GetSelectedDungeonData().priceType == Types.ITEMTYPE_ITEM ||
 			MyStatus.status.DungeonManager.GetSelectedDungeonData().priceType == Types.ITEMTYPE_DAILYDUNGEONENERGYKEY || // エナジーキー
 			MyStatus.status.DungeonManager.GetSelectedDungeonData().priceType == Types.ITEMTYPE_TOWERDUNGEONENERGYKEY || // エナジーキー（塔）
 			MyStatus.status.DungeonManager.GetSelectedDungeonData().priceType == Types.ITEMTYPE_EMPTYSHELL)
@@ -315,7 +314,7 @@ public class DungeonConfirmScene : BaseScene, APIBase.IAPIBaseEventHandler
 		// bonus is applied only when the rate has already risen above 1. For example, a booster of
 		// 1.5 and a shimobe value of 1.2 give 1.8.
 		float rate = 1f;
-		if (DungeonData.GetEventType(MyStatus.status.DungeonManager.GetSelectedDungeonData().areaId, true) == 1)
+		if (DungeonData.GetEventType(MyStatus.status.DungeonManager.GetSelectedDungeonData().areaId, true) == DungeonData.EVENTTYPE_EPRANKING)
 		{
 			DungeonManager.CURRENT_RPBOOSTER currentBoost = MyStatus.status.DungeonManager.GetCurrentRPBoost();
 			if (currentBoost.LeftTime > 0)

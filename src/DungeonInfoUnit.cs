@@ -265,7 +265,7 @@ public class DungeonInfoUnit : MonoBehaviour
 		IsRPBoost = false;
 		// EP text appears only for event type 1, with the booster rate in red while a boost has
 		// time left; IsRPBoost keeps Update redrawing it.
-		if(DungeonData.GetEventType(MyDungeonData.areaId) == 1)
+		if(DungeonData.GetEventType(MyDungeonData.areaId) == DungeonData.EVENTTYPE_EPRANKING)
 		{
 			string	Str = "EP:" + MyDungeonData.reward.clearPoint.ToString();
 			DungeonManager.CURRENT_RPBOOSTER	CurrentRPBoost = MyStatus.status.DungeonManager.GetCurrentRPBoost() ;

@@ -348,7 +348,7 @@ public class DungeonManager
     public bool GetIsDamageRankingAreaBySelectedDungeon()
     {
         // Event type 2 is the damage ranking type, matching the case used in SelectAndShowArea.
-        return DungeonData.GetEventType(this.SelectedDungeonData.areaId, false) == 2;
+        return DungeonData.GetEventType(this.SelectedDungeonData.areaId, false) == DungeonData.EVENTTYPE_DAMAGERANKING;
     }
 
     /// <summary>
@@ -605,15 +605,15 @@ public class DungeonManager
         switch (eventType)
         {
             // ノーマル＋キャンペーンで今までの処理それぞれで
-            case 0:
+            case DungeonData.EVENTTYPE_EXPBONUS:
                 DungeonMenuDungeonSelectorEvent1Scene.Show(false, iAreaData.areaId);
                 break;
             // スコアアタック型イベント
-            case 1:
+            case DungeonData.EVENTTYPE_EPRANKING:
                 DungeonMenuDungeonSelectorEvent2Scene.Show(false, iAreaData.areaId);
                 break;
             // ダメージランキング型イベント
-            case 2:
+            case DungeonData.EVENTTYPE_DAMAGERANKING:
                 DungeonMenuDungeonSelectorEvent3Scene.Show(false, iAreaData.areaId);
                 break;
             // Types other than 0, 1 and 2 are matched against the temple list first, then the

@@ -85,7 +85,7 @@ public class DungeonUnit : InfiniteScrollBaseItem
         this.LeftTime.gameObject.SetActive(this.IsExistLeftTime);
         this.RedrawLeftTime();
 
-        this.ClearPoint.gameObject.SetActive(DungeonData.GetEventType(MyDungeonData.areaId) == 1);
+        this.ClearPoint.gameObject.SetActive(DungeonData.GetEventType(MyDungeonData.areaId) == DungeonData.EVENTTYPE_EPRANKING);
         DungeonData.FIRSTREWARD lFirstReward = MyDungeonData.firstReward;
         // Above the base difficulty, the first-clear reward comes from the difficulty settings and
         // not from the dungeon's own reward.
@@ -250,7 +250,7 @@ public class DungeonUnit : InfiniteScrollBaseItem
 
     public void RedrawDunbeonRPUnit()
     {
-        if( DungeonData.GetEventType(MyDungeonData.areaId) == 1)
+        if( DungeonData.GetEventType(MyDungeonData.areaId) == DungeonData.EVENTTYPE_EPRANKING)
         {
             string iRP = "EP:" + this.MyDungeonData.reward.clearPoint.ToString();
 

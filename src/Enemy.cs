@@ -172,7 +172,7 @@ public class Enemy {
 		BarrierMarkImageLasor	= BarrierImage.transform.FindChild("barrierMark/barrierMarkImageLasor").gameObject;
 		Babarrier				= BarrierImage.transform.FindChild("babarrier").gameObject;
 		BarrierLevelNumberSprite	= BarrierImage.transform.FindChild("barrierLevel").GetComponent<NumberSprite>();
-		BarrierLevelNumberSprite.Initialize( SpriteResourceManager.Instance.NumbersSpriteGP0Heal, false, 1, false );
+		BarrierLevelNumberSprite.Initialize( SpriteResourceManager.Instance.NumbersSpriteGP0Heal, false, NumberSprite.ADJUST_CENTER, false );
 
 		SickEffect				= Parent.transform.FindChild("SickEffect").gameObject;
 		SickEffects				= new ParticleSystem[ 4 ];

@@ -68,7 +68,7 @@ public class EnergyShopUnit : InfiniteScrollBaseItem
             {
                 /// アイコンを差し替え
                 IncWaitInitializeCount();
-                priceText.text = SGUtils.GetPriceString(2, EnergyShopItem.energyShopItem[count].price, 0);
+                priceText.text = SGUtils.GetPriceString(Types.ITEMTYPE_GEM, EnergyShopItem.energyShopItem[count].price, 0);
                 priceIcon.LoadImage(
                     URLs.GetItemSmallURL(ItemMaster.GetGemItem().itemId),
                     OnLoaded
@@ -78,7 +78,7 @@ public class EnergyShopUnit : InfiniteScrollBaseItem
             {
                 /// アイコンを差し替え
                 IncWaitInitializeCount();
-                priceText.text = SGUtils.GetPriceString(3, EnergyShopItem.energyShopItem[count].price, EnergyShopItem.energyShopItem[count].itemId, true, 999);
+                priceText.text = SGUtils.GetPriceString(Types.ITEMTYPE_ITEM, EnergyShopItem.energyShopItem[count].price, EnergyShopItem.energyShopItem[count].itemId, true, 999);
                 priceIcon.LoadImage(
                     URLs.GetItemSmallURL(ItemMaster.GetEnergyPortionId()),
                     OnLoaded
@@ -241,11 +241,11 @@ public class EnergyShopUnit : InfiniteScrollBaseItem
     {
         if (EnergyShopItem.energyShopItem[index].priceType == Types.ITEMTYPE_GEM)
         {
-            priceText.text = SGUtils.GetPriceString(2, EnergyShopItem.energyShopItem[index].price, 0);
+            priceText.text = SGUtils.GetPriceString(Types.ITEMTYPE_GEM, EnergyShopItem.energyShopItem[index].price, 0);
         }
         else if (EnergyShopItem.energyShopItem[index].priceType == Types.ITEMTYPE_ITEM)
         {
-            priceText.text = SGUtils.GetPriceString(3, EnergyShopItem.energyShopItem[index].price, EnergyShopItem.energyShopItem[index].itemId, true, 99);
+            priceText.text = SGUtils.GetPriceString(Types.ITEMTYPE_ITEM, EnergyShopItem.energyShopItem[index].price, EnergyShopItem.energyShopItem[index].itemId, true, 99);
         }
     }
 }

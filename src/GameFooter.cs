@@ -35,8 +35,8 @@ public class GameFooter : MonoBehaviour
         NumberSpriteWaveMax = transform.FindChild("Wave/NumberSpriteWaveMax").GetComponent<NumberSprite>();
         NumberSpriteWave = transform.FindChild("Wave/NumberSpriteWave").GetComponent<NumberSprite>();
 
-        NumberSpriteWaveMax.Initialize(SpriteResourceManager.Instance.NumbersSpriteGP3UI, false, 0, false);
-        NumberSpriteWave.Initialize(SpriteResourceManager.Instance.NumbersSpriteGP3UI, false, 2, false);
+        NumberSpriteWaveMax.Initialize(SpriteResourceManager.Instance.NumbersSpriteGP3UI, false, NumberSprite.ADJUST_LEFT, false);
+        NumberSpriteWave.Initialize(SpriteResourceManager.Instance.NumbersSpriteGP3UI, false, NumberSprite.ADJUST_RIGHT, false);
 
         NumberSpriteMyDamageAndHeal = transform.FindChild("NumberSpriteMyDamage").GetComponent<NumberSpriteDamageAndHeal>();
         NumberSpriteMyDamageAndHeal.Initialize(false, 0);

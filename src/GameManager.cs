@@ -97,7 +97,7 @@ public class GameManager : MonoBehaviour, APIBase.IAPIBaseEventHandler {
 	public float HealRatio { get; private set; }
 	public float CollectFeverRatio { get; private set; }
 
-	private int UserSaveType = 0;
+	private int UserSaveType = USERSAVETYPE_EXIT;
 	
 	private GameObject BGandWallNormal;
 	private GameObject BGandWallFever;
@@ -392,7 +392,7 @@ public class GameManager : MonoBehaviour, APIBase.IAPIBaseEventHandler {
 		
 		for (int i = 0; i < GameSettings.GOTCHEST_TARGETPOS.Length; i++) {
 			NumberSpriteChests[i] = FooterGo.transform.FindChild ("IconChest" + i + "/NumberSpriteChest" + i).GetComponent<NumberSprite> ();
-			NumberSpriteChests[i].Initialize (SpriteResourceManager.Instance.NumbersSpriteGP3UI,false,2);
+			NumberSpriteChests[i].Initialize (SpriteResourceManager.Instance.NumbersSpriteGP3UI,false,NumberSprite.ADJUST_RIGHT);
 		}
 		
 		yield return 0;
@@ -408,7 +408,7 @@ public class GameManager : MonoBehaviour, APIBase.IAPIBaseEventHandler {
 		SpawnSkillBlockImage = SpawnSkillBlock.transform.FindChild("SkillImage").gameObject;
 		SpawnSkillBlockImageLight = (SpawnSkillBlock.transform.FindChild("SkillImageLight").gameObject);
 		SpawnSkillBlockLevelNumberSprite = SpawnSkillBlock.transform.FindChild("NumberSprite").GetComponent<NumberSprite>();
-		SpawnSkillBlockLevelNumberSprite.Initialize(SpriteResourceManager.Instance.NumbersSpriteGP0BWMini, false, 2);
+		SpawnSkillBlockLevelNumberSprite.Initialize(SpriteResourceManager.Instance.NumbersSpriteGP0BWMini, false, NumberSprite.ADJUST_RIGHT);
 		
 		yield return 0;
 
@@ -832,8 +832,8 @@ public class GameManager : MonoBehaviour, APIBase.IAPIBaseEventHandler {
 			// GAMESPEED_FEVER. It is truncated to an int after scaling.
 			FeverTime = (int)((float)(ShimobeManager.Instance.GetEffectedValueByFeatureEffectType (-1, "fevertimeplus", "", ((float)FeverTime))) * GameSettings.GAMESPEED_FEVER);
 			
-			NumberSpriteMaxSkillBlock.Initialize (SpriteResourceManager.Instance.NumbersSpriteGP3UI, false, 0);
-			NumberSpriteSkillBlock.Initialize (SpriteResourceManager.Instance.NumbersSpriteGP3UI, false, 2);
+			NumberSpriteMaxSkillBlock.Initialize (SpriteResourceManager.Instance.NumbersSpriteGP3UI, false, NumberSprite.ADJUST_LEFT);
+			NumberSpriteSkillBlock.Initialize (SpriteResourceManager.Instance.NumbersSpriteGP3UI, false, NumberSprite.ADJUST_RIGHT);
 			
 			NumberSpriteMaxSkillBlock.SetNumber (GetMaxSkillBlockCount());
 			RedrawSkillBlockCount ();
@@ -1664,7 +1664,7 @@ public class GameManager : MonoBehaviour, APIBase.IAPIBaseEventHandler {
 			//ユーザーデータの保存
 			if (IsGameClear == false) {
 				Disabler.Instance.Show();
-				UserSaveType = 0;
+				UserSaveType = USERSAVETYPE_EXIT;
 				MyStatus.status.UpdateFreeData ();
 				APIUserSave.Exec ("GameManager.ExitGame", this);
 			}
@@ -1674,7 +1674,7 @@ public class GameManager : MonoBehaviour, APIBase.IAPIBaseEventHandler {
 	private void OnSaveMission() {
 		//ユーザーデータの保存
 		Disabler.Instance.Show();
-		UserSaveType = 0;
+		UserSaveType = USERSAVETYPE_EXIT;
 		MyStatus.status.UpdateFreeData ();
 		APIUserSave.Exec ("GameManager.ExitGame", this);
 	}
@@ -1710,7 +1710,7 @@ public class GameManager : MonoBehaviour, APIBase.IAPIBaseEventHandler {
 
 		int eventType =DungeonData.GetEventType (MyStatus.status.DungeonManager.GetSelectedDungeonData().areaId, false);
 		// 獲得イベントポイント計算
-		if (eventType == 1) {
+		if (eventType == DungeonData.EVENTTYPE_EPRANKING) {
 			if(IsGameClear == true) {
 				GotEventPoint = GotData.GetSumEventPoint (GetIsGameClear (), GetIsGameClear (), GotData.ClearCount);
 				isSendedAPI = true;
@@ -1719,7 +1719,7 @@ public class GameManager : MonoBehaviour, APIBase.IAPIBaseEventHandler {
 				DungeonData.AREA_DATA areaData = DungeonData.GetAreaDataByAreaId (MyStatus.status.DungeonManager.GetSelectedDungeonData().areaId);
 				APIEventSimulate.Exec (this, areaData.GetAreaOrParentAreaId ().ToString (), GotEventPoint, WaveManager.Instance.Day);
 			}
-		} else if (eventType == 2){
+		} else if (eventType == DungeonData.EVENTTYPE_DAMAGERANKING){
 			GotDamagePoint = MyWaveDamageData.GetTotalScore();
 			isSendedAPI = true;
 			Disabler.Instance.Show ();
@@ -1742,7 +1742,7 @@ public class GameManager : MonoBehaviour, APIBase.IAPIBaseEventHandler {
 		
 		bool isSendedAPI = false;
 		
-		if (IsGameClear == true && DungeonData.GetEventType(MyStatus.status.DungeonManager.GetSelectedDungeonData().areaId, false) == 2) {
+		if (IsGameClear == true && DungeonData.GetEventType(MyStatus.status.DungeonManager.GetSelectedDungeonData().areaId, false) == DungeonData.EVENTTYPE_DAMAGERANKING) {
 			GotDamagePoint = MyWaveDamageData.GetTotalScore();
 			isSendedAPI = true;
 			Disabler.Instance.Show ();
@@ -1758,7 +1758,7 @@ public class GameManager : MonoBehaviour, APIBase.IAPIBaseEventHandler {
 
 	// ユーザーデータにダメージ酔を入れ込む
 	public void AddDamagePoint() {
-		if (DungeonData.GetEventType (MyStatus.status.DungeonManager.GetSelectedDungeonData().areaId, false) == 2) {
+		if (DungeonData.GetEventType (MyStatus.status.DungeonManager.GetSelectedDungeonData().areaId, false) == DungeonData.EVENTTYPE_DAMAGERANKING) {
 			DungeonData.AREA_DATA event_areaData = DungeonData.GetAreaDataByAreaId (MyStatus.status.DungeonManager.GetSelectedDungeonData().areaId);
 			if (event_areaData != null) {
 				MyStatus.status.AddDamagePoint (event_areaData.GetAreaOrParentAreaId ().ToString (), WaveManager.Instance.Day, GotDamagePoint);
@@ -1787,7 +1787,7 @@ public class GameManager : MonoBehaviour, APIBase.IAPIBaseEventHandler {
 			// run this session, the amounts added are whatever those fields already held.
 			MyStatus.status.AddClearPoint (GotClearPoint);
 
-			if (DungeonData.GetEventType (MyStatus.status.DungeonManager.GetSelectedDungeonData().areaId, false) == 1) {
+			if (DungeonData.GetEventType (MyStatus.status.DungeonManager.GetSelectedDungeonData().areaId, false) == DungeonData.EVENTTYPE_EPRANKING) {
 
 
 				DungeonData.AREA_DATA event_areaData = DungeonData.GetAreaDataByAreaId (MyStatus.status.DungeonManager.GetSelectedDungeonData().areaId);
@@ -1925,9 +1925,9 @@ public class GameManager : MonoBehaviour, APIBase.IAPIBaseEventHandler {
 				
 				SceneManager.Instance.DeleteLastScene(true);
 			}
-			Loader.Instance.SwitchMainMode (0, true, OnExitGame);
+			Loader.Instance.SwitchMainMode (Loader.MainMode_SYSTEM, true, OnExitGame);
 		} else {
-			Loader.Instance.SwitchMainMode (2, true, OnExitGame);
+			Loader.Instance.SwitchMainMode (Loader.MainMode_TITLE, true, OnExitGame);
 		}
 	}
 	private void OnExitGame() {
@@ -2279,18 +2279,18 @@ public class GameManager : MonoBehaviour, APIBase.IAPIBaseEventHandler {
 		// retry, and 2 for starting a new stage after the ping.
 		if (iSender is APIUserSave) {
 			switch (UserSaveType) {
-			case 0:
+			case USERSAVETYPE_EXIT:
 				// Index初期化してNextを呼ぶ。
 				ExitGameCallAPIIndex = -1;
 				NextExitGameCallAPI();
 				break;
 
-			case 1:
+			case USERSAVETYPE_RETRY:
 				MyHP.Instance.FullRecover ();
 				DecWaitFreeCount();
 				break;
 
-			case 2:
+			case USERSAVETYPE_START:
 				Disabler.Instance.Hide();
 				StartGame();
 				break;
@@ -2301,7 +2301,7 @@ public class GameManager : MonoBehaviour, APIBase.IAPIBaseEventHandler {
 			// fails, StartGame is never called and the Disabler has already been hidden above.
 			if (iSuccess == true) {
 				DungeonPlayDataManager.SaveDungeonPlayData();
-				UserSaveType = 2;
+				UserSaveType = USERSAVETYPE_START;
 				APIUserSave.Exec ("GameManager.StartGame", this);
 			}
 		} else if (iSender is APIFriendList) {

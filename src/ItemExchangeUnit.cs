@@ -82,10 +82,10 @@ public class ItemExchangeUnit : InfiniteScrollBaseItem {
 
 		// An item type of 8 marks a shimobe reward; it gets no count text and, in the normal list,
 		// an info button instead of the exchange button.
-		if ((int)Data.itemType == 8) {
+		if (Data.itemType == Types.ITEMTYPE_SHIMOBE) {
 			isShimobe = true;
 			this.MyShimobeData = new ShimobeData ();
-			MyShimobeData.Init ((int)Data.itemId);
+			MyShimobeData.Init (Data.itemId);
 		}
 
 		SGUtils.SetRaritySprite (Data.itemType, Data.itemId, Rare, -1);
@@ -140,7 +140,7 @@ public class ItemExchangeUnit : InfiniteScrollBaseItem {
 	}
 
 	private void OnLoadedIcon(bool success, UnityEngine.Object obj) {
-		bool isShimobe = (int)Data.itemType == 8;
+		bool isShimobe = Data.itemType == Types.ITEMTYPE_SHIMOBE;
 		(obj as GameObject).transform.localPosition = isShimobe ? SHIMOBE_ICON_POS : OTHER_ICON_POS;
 	}
 

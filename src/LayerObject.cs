@@ -666,9 +666,9 @@ public class LayerObject : Block
                             }
                             // Buff slot 0 is used up by this hit, so only the first buffable hit
                             // while it exists gets the bonus.
-                            if (BuffIcons.Instance.IsExistBuff(0)) {
-                                iDamage = BuffIcons.Instance.GetBuffedValue(0, iDamage, true);
-                                BuffIcons.Instance.PlayUseEffect(0); //ここでバフ消滅
+                            if (BuffIcons.Instance.IsExistBuff(BuffIcons.TYPE_SWORD)) {
+                                iDamage = BuffIcons.Instance.GetBuffedValue(BuffIcons.TYPE_SWORD, iDamage, true);
+                                BuffIcons.Instance.PlayUseEffect(BuffIcons.TYPE_SWORD); //ここでバフ消滅
                             }
 
                             // ゲームマネージャーからかかってる何かの倍率

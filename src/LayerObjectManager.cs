@@ -120,7 +120,7 @@ public class LayerObjectManager : MonoBehaviour {
 	public void SkillLevelUp(int iIncLevel, int iShimobeIndex) {
 		for( int yy = 0; yy < GameSettings.BLOCKCOUNT_Y; yy++ ) {
 			for( int xx = 0; xx < GameSettings.BLOCKCOUNT_X; xx++ ) {
-				if( LayerObjects[yy,xx].Type == 0 ) {
+				if( LayerObjects[yy,xx].Type == LayerObject.TYPE_SKILL ) {
 					LayerObjects[yy,xx].SkillLevelUp(iIncLevel, iShimobeIndex);
 				}
 			}
@@ -328,7 +328,7 @@ public class LayerObjectManager : MonoBehaviour {
 		// A Type of -1 marks an empty cell, but it may be covered by a 2x2 boss anchored up and
 		// left of it. The checks look left, then up, then up-left for a boss anchor and return
 		// that cell, so clicks and placements resolve to the boss.
-		if (LayerObjects [iIdY, iIdX].Type != -1) {
+		if (LayerObjects [iIdY, iIdX].Type != LayerObject.TYPE_BLANK) {
 			return LayerObjects[iIdY, iIdX];
 		} else {
 			if( iIdX > 0 &&
@@ -795,7 +795,7 @@ public class LayerObjectManager : MonoBehaviour {
 		int skillBlockCount = 0;
 		for (int yy = 0; yy < GameSettings.BLOCKCOUNT_Y; yy++) {
 			for( int xx = 0; xx < GameSettings.BLOCKCOUNT_X; xx++ ) {
-				if( LayerObjects[yy,xx].Type == 0 ) {
+				if( LayerObjects[yy,xx].Type == LayerObject.TYPE_SKILL ) {
 					skillBlockCount ++;
 				}
 			}
@@ -812,7 +812,7 @@ public class LayerObjectManager : MonoBehaviour {
 		skillBlockCount = 0;
 		for (int yy = 0; yy < GameSettings.BLOCKCOUNT_Y; yy++) {
 			for( int xx = 0; xx < GameSettings.BLOCKCOUNT_X; xx++ ) {
-				if( LayerObjects [yy, xx].Type == 0 ) {
+				if( LayerObjects [yy, xx].Type == LayerObject.TYPE_SKILL ) {
 					if( skillBlockCount == targetIndex ) {
 						return LayerObjects[yy,xx];
 					}
@@ -1013,7 +1013,7 @@ public class LayerObjectManager : MonoBehaviour {
 
 	public void BrokenSkill(int iIdX, int iIdY) {
 		LayerObject lo = GetLayerObject (iIdX, iIdY);
-		if( lo != null && lo.Type == 0 ) {
+		if( lo != null && lo.Type == LayerObject.TYPE_SKILL ) {
 			Instance.RemoveLayerObject(lo.IdX, lo.IdY);
 			ParticleManager.Instance.Play("BrokenSkill", lo.GetPos(), null, 0, string.Empty);
 		}

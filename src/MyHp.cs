@@ -55,8 +55,8 @@ public class MyHP : MonoBehaviour {
 		// スプライト初期化
 		NumberSpriteMyHP = transform.FindChild ("NumberSpriteMyHP").GetComponent<NumberSprite> ();
 		NumberSpriteMyMaxHP = transform.FindChild ("NumberSpriteMyMaxHP").GetComponent<NumberSprite> ();
-		NumberSpriteMyHP.Initialize (SpriteResourceManager.Instance.NumbersSpriteGP3UI, false, 2);
-		NumberSpriteMyMaxHP.Initialize (SpriteResourceManager.Instance.NumbersSpriteGP3UI, false, 0);
+		NumberSpriteMyHP.Initialize (SpriteResourceManager.Instance.NumbersSpriteGP3UI, false, NumberSprite.ADJUST_RIGHT);
+		NumberSpriteMyMaxHP.Initialize (SpriteResourceManager.Instance.NumbersSpriteGP3UI, false, NumberSprite.ADJUST_LEFT);
 		
 		// キラキラさせとく
 		MyHPBarKirakira = transform.FindChild ("MyHPBarKirakira").GetComponent<ParticleSystem> ();
@@ -240,10 +240,10 @@ public class MyHP : MonoBehaviour {
 		damage = (int)ShimobeManager.Instance.GetEffectedValueByFeatureEffectType(iHitPosIndex, "damagecut", "", damage);
 
 		//メェールの効果
-		if(BuffIcons.Instance.IsExistBuff(1))
+		if(BuffIcons.Instance.IsExistBuff(BuffIcons.TYPE_SHIELD))
 		{
-			damage = BuffIcons.Instance.GetBuffedValue(1, damage, false);
-			BuffIcons.Instance.PlayUseEffect(1);
+			damage = BuffIcons.Instance.GetBuffedValue(BuffIcons.TYPE_SHIELD, damage, false);
+			BuffIcons.Instance.PlayUseEffect(BuffIcons.TYPE_SHIELD);
 		}
 
 		// The footer and record use the full damage after modifiers. The return value is clamped
@@ -264,8 +264,8 @@ public class MyHP : MonoBehaviour {
 			this.HP -= damage;
             // An index of -1 recovers every Shimobe; otherwise only the one at the hit position
             // recovers.
-            if(iHitPosIndex == -1) ShimobeManager.Instance.RecoverAllShimobeSick(2);
-            else ShimobeManager.Instance.RecoverSick(iHitPosIndex, 2);
+            if(iHitPosIndex == -1) ShimobeManager.Instance.RecoverAllShimobeSick(Health.SICKTYPE_SLEEP);
+            else ShimobeManager.Instance.RecoverSick(iHitPosIndex, Health.SICKTYPE_SLEEP);
 
 			SoundManager.Instance.PlaySe("SE08");
 		}

@@ -41,11 +41,11 @@ public class MyTurnDamageAndHeal : MonoBehaviour
 
             if(iIsDamage)
             {
-                NumberSpriteTurnDamage.Initialize(SpriteResourceManager.Instance.NumbersSpriteTotalDamage, false, 1);
+                NumberSpriteTurnDamage.Initialize(SpriteResourceManager.Instance.NumbersSpriteTotalDamage, false, NumberSprite.ADJUST_CENTER);
             }
             else
             {
-                NumberSpriteTurnDamage.Initialize(SpriteResourceManager.Instance.NumbersSpriteGP3Heal, false, 1);
+                NumberSpriteTurnDamage.Initialize(SpriteResourceManager.Instance.NumbersSpriteGP3Heal, false, NumberSprite.ADJUST_CENTER);
             }
         }
 

@@ -64,7 +64,7 @@ public class NumberSprite : MonoBehaviour
 	/// Call Initialize before any other member, because it builds the child arrays. InitializeBase
 	/// resets the display options, so the options passed here are applied after it.
 	/// </summary>
-	public void Initialize(Sprite[] iSprites, bool iIsShowZero = false, int iAdjustType = 2, bool iIsHideAt0 = false)
+	public void Initialize(Sprite[] iSprites, bool iIsShowZero = false, int iAdjustType = ADJUST_RIGHT, bool iIsHideAt0 = false)
 	{
 		InitializeBase();
 		Sprites = iSprites;
@@ -229,7 +229,7 @@ public class NumberSprite : MonoBehaviour
 			OffsetXh2 = (BaseXs[0] - BaseXs[1]) / 2f;
 		}
 		IsShowZero = false;
-		AdjustType = 2;
+		AdjustType = ADJUST_RIGHT;
 		IsHideAt0 = false;
 		SetNumber(0, true);
 	}
@@ -257,35 +257,35 @@ public class NumberSprite : MonoBehaviour
 			// This hides only the highest digit, and only when the value is 0.
 			NumberSprites[NumberSpritesCount - 1].SetActive(iNumber != 0);
 		}
-		if (AdjustType == 1)
+		if (AdjustType == ADJUST_CENTER)
 		{
 			// Center alignment shifts the ones digit by half a digit for each unused slot. With 3
 			// slots and 1 digit, it moves by 2 * OffsetXh2, one full spacing.
-			float num = BaseXs[BaseXs.Length - 1] + (float)(NumberSpritesCount - LastLength) * OffsetXh2;
+			float onesX = BaseXs[BaseXs.Length - 1] + (float)(NumberSpritesCount - LastLength) * OffsetXh2;
 			for (int i = 0; i < LastLength; i++)
 			{
 				Vector3 localPosition = NumberSprites[i].transform.localPosition;
-				localPosition.x = num + (float)(LastLength - i - 1) * (OffsetXh2 * 2f);
+				localPosition.x = onesX + (float)(LastLength - i - 1) * (OffsetXh2 * 2f);
 				NumberSprites[i].transform.localPosition = localPosition;
 			}
 		}
-		else if (AdjustType == 0)
+		else if (AdjustType == ADJUST_LEFT)
 		{
 			for (int j = 0; j < LastLength; j++)
 			{
-				Vector3 localPosition2 = NumberSprites[j].transform.localPosition;
+				Vector3 localPosition = NumberSprites[j].transform.localPosition;
 				// Left alignment anchors the highest shown digit at the leftmost base slot and
 				// lays the lower digits out after it.
-				localPosition2.x = BaseXs[BaseXs.Length - 1] + (float)(LastLength - j - 1) * (OffsetXh2 * 2f);
-				NumberSprites[j].transform.localPosition = localPosition2;
+				localPosition.x = BaseXs[BaseXs.Length - 1] + (float)(LastLength - j - 1) * (OffsetXh2 * 2f);
+				NumberSprites[j].transform.localPosition = localPosition;
 			}
 		}
 		for (int k = 0; k < NumberSpritesCount; k++)
 		{
 			// Extracts digit k. For 345 with k = 1, 345 / 10 = 34.5, which truncates to 34, and 34
 			// % 10 = 4.
-			int iNumber2 = (int)((float)iNumber / Mathf.Floor(Mathf.Pow(10f, k))) % 10;
-			SetNumberAtOneDigit(k, iNumber2);
+			int digitValue = (int)((float)iNumber / Mathf.Floor(Mathf.Pow(10f, k))) % 10;
+			SetNumberAtOneDigit(k, digitValue);
 		}
 	}
 

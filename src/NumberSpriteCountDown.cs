@@ -15,9 +15,9 @@ public class NumberSpriteCountDown : MonoBehaviour
 
 	public void Awake()
 	{
-		GameObject gameObject = base.transform.FindChild("NumberSprite").gameObject;
-		NumberSprite = gameObject.GetComponent<NumberSprite>();
-		int iAdjustType = ((!IsAdjustCenter) ? 2 : 1);
+		GameObject numberSpriteObject = base.transform.FindChild("NumberSprite").gameObject;
+		NumberSprite = numberSpriteObject.GetComponent<NumberSprite>();
+		int iAdjustType = ((!IsAdjustCenter) ? NumberSprite.ADJUST_RIGHT : NumberSprite.ADJUST_CENTER);
 		NumberSprite.Initialize(SpriteResourceManager.Instance.NumbersSpriteGP0BWMini, false, iAdjustType);
 		RedLevel = -1;
 		Animator = GetComponent<Animator>();

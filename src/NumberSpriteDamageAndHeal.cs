@@ -61,9 +61,9 @@ public class NumberSpriteDamageAndHeal : MonoBehaviour
 		IsActiveDamage = false;
 		IsActiveHeal = false;
 		// Both number sets use center alignment.
-		NumberSpriteDamage.Initialize((!iIsGameParts0) ? SpriteResourceManager.Instance.NumbersSpriteGP3BR : SpriteResourceManager.Instance.NumbersSpriteGP0BR, false, 1);
+		NumberSpriteDamage.Initialize((!iIsGameParts0) ? SpriteResourceManager.Instance.NumbersSpriteGP3BR : SpriteResourceManager.Instance.NumbersSpriteGP0BR, false, NumberSprite.ADJUST_CENTER);
 		NumberSpriteDamage.index = iIndex;
-		NumberSpriteHeal.Initialize((!iIsGameParts0) ? SpriteResourceManager.Instance.NumbersSpriteGP3Heal : SpriteResourceManager.Instance.NumbersSpriteGP0Heal, false, 1);
+		NumberSpriteHeal.Initialize((!iIsGameParts0) ? SpriteResourceManager.Instance.NumbersSpriteGP3Heal : SpriteResourceManager.Instance.NumbersSpriteGP0Heal, false, NumberSprite.ADJUST_CENTER);
 		NumberSpriteHeal.index = iIndex;
 		NumberSpriteDamageUnit.GetComponent<StopAnimationObserver>().OnStop = OnShownDamage;
 		NumberSpriteHealUnit.GetComponent<StopAnimationObserver>().OnStop = OnShownHeal;

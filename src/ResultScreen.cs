@@ -1112,10 +1112,10 @@ public class ResultScreen : MonoBehaviour, APIBase.IAPIBaseEventHandler
             if (iIsCheckCurrent) {
                 DungeonData.AREA_DATA currentRankingArea = DungeonData.GetCurrentRankingArea();
                 if (currentRankingArea != null && areaData.GetAreaOrParentAreaId () == currentRankingArea.areaId) {
-                    isRankingArea = DungeonData.GetEventType (areaData.GetAreaOrParentAreaId ()) == 1;
+                    isRankingArea = DungeonData.GetEventType (areaData.GetAreaOrParentAreaId ()) == DungeonData.EVENTTYPE_EPRANKING;
                 }
             } else {
-                isRankingArea = DungeonData.GetEventType (areaData.GetAreaOrParentAreaId ()) == 1;
+                isRankingArea = DungeonData.GetEventType (areaData.GetAreaOrParentAreaId ()) == DungeonData.EVENTTYPE_EPRANKING;
             }
             
             if (iIsCheckNamed) {
@@ -1146,10 +1146,10 @@ public class ResultScreen : MonoBehaviour, APIBase.IAPIBaseEventHandler
             if (iIsCheckCurrent) {
                 DungeonData.AREA_DATA currentRankingArea = DungeonData.GetCurrentRankingArea();
                 if (currentRankingArea != null && areaData.areaId == currentRankingArea.areaId) {
-                    isRankingArea = DungeonData.GetEventType (areaData.areaId) == 2;
+                    isRankingArea = DungeonData.GetEventType (areaData.areaId) == DungeonData.EVENTTYPE_DAMAGERANKING;
                 }
             } else {
-                isRankingArea = DungeonData.GetEventType (areaData.GetAreaOrParentAreaId()) == 2;
+                isRankingArea = DungeonData.GetEventType (areaData.GetAreaOrParentAreaId()) == DungeonData.EVENTTYPE_DAMAGERANKING;
             }
             
             if (iIsCheckNamed) {

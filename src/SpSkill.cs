@@ -207,7 +207,7 @@ public class SpSkill
                     Vector2 aPos = ShimobeManager.Instance.GetShimobeIconPosByPosIndex(iShimobe.PosIndex);
 
                     //　攻撃するひとのアニメーション
-                    iShimobe.ShimobeIcon.ChangeAnimation(8);
+                    iShimobe.ShimobeIcon.ChangeAnimation(ShimobeIcon.ANIMATION_SCREAM);
                     ParticleManager.Instance.Play("MyScreamWave", aPos);
                     TimerController.Instance.AddTimer(1.8f, OnShownMyScreamWave);
                     SoundManager.Instance.PlaySe("SE30");
@@ -292,7 +292,7 @@ public class SpSkill
         AttackManager.Instance.DoMyScream(SpData.effects[EffectIndex]);
 
         //　ジッとするアニメーション
-        TargetShimobe.ShimobeIcon.ChangeAnimation(0);
+        TargetShimobe.ShimobeIcon.ChangeAnimation(ShimobeIcon.ANIMATION_IDLE);
 
         EndSpSkill();
     }

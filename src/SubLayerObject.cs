@@ -59,7 +59,7 @@ public class SubLayerObject : MonoBehaviour
 				Enemy.Initialize(iType, InvalidSickShields);
 				break;
 			case LayerObject.TYPE_SKILL:
-				SkillLevelNumberSprite.Initialize(SpriteResourceManager.Instance.NumbersSpriteGP0BWMini, false, 2, false);
+				SkillLevelNumberSprite.Initialize(SpriteResourceManager.Instance.NumbersSpriteGP0BWMini, false, NumberSprite.ADJUST_RIGHT, false);
 				SkillLevelNumberSprite.gameObject.SetActive(false);
 				break;
 			case LayerObject.TYPE_BOMB:

@@ -98,7 +98,7 @@ public class Title : MonoBehaviour, APIBase.IAPIBaseEventHandler
 	void Start()
 	{
         NetLog.Log.d("Title.Start");
-		Application.targetFrameRate = 60;
+		Application.targetFrameRate = Loader.TITLE_FRAMERATE;
         StartButton.gameObject.SetActive(false);
         LoadingGauge.gameObject.SetActive(false);
 

@@ -75,9 +75,9 @@ public class UFOAndIxsavel : MonoBehaviour
 		CurrentPlayData = null;
 		BossWarningWarningAnimation.OnEndDelegate = OnEndBossWarningAnimation;
 
-		NumberSpriteWave.Initialize(SpriteResourceManager.Instance.NumbersSpriteGP0BW, false, 2, false);
-		NumberSpriteWaveAll.Initialize(SpriteResourceManager.Instance.NumbersSpriteGP0BW, false, 0, false);
-		SpawnSkillBlockLevelNumberSprite.Initialize(SpriteResourceManager.Instance.NumbersSpriteGP0BWMini, false, 2, false);
+		NumberSpriteWave.Initialize(SpriteResourceManager.Instance.NumbersSpriteGP0BW, false, NumberSprite.ADJUST_RIGHT, false);
+		NumberSpriteWaveAll.Initialize(SpriteResourceManager.Instance.NumbersSpriteGP0BW, false, NumberSprite.ADJUST_LEFT, false);
+		SpawnSkillBlockLevelNumberSprite.Initialize(SpriteResourceManager.Instance.NumbersSpriteGP0BWMini, false, NumberSprite.ADJUST_RIGHT, false);
 	}
 	
 	public void InitializeGame()

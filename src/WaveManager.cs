@@ -126,7 +126,7 @@ public class WaveManager : MonoBehaviour
         CurrentWaveIndex = iCurrentWaveIndex;
         // Holds the turn at wait-start, so StartMyTurn and StartEnemyTurn do nothing until the
         // first wave sets up a turn.
-        SetTurn(-2, "InitializeGame");
+        SetTurn(WaveManager.TURN_WAITSTART, "InitializeGame");
         TurnCount = iTurnCount;
         WaveTurnCount = iWaveTurnCount;
         IsFirstWave = true;
@@ -449,7 +449,7 @@ public class WaveManager : MonoBehaviour
         Wave.WaveData currentWave = GetCurrentWave();
         for (int i = 0; i < currentWave.OneWaveDatas.Count; i++)
         {
-            if (currentWave.OneWaveDatas[i].Type == 0)
+            if (currentWave.OneWaveDatas[i].Type == Wave.TYPE_ENEMY)
             {
                 Wave.WAVE_ENEMY_DATA myEnemyData = currentWave.OneWaveDatas[i].MyEnemyData;
                 EnemyData.ENEMY_DATA enmyDataByEnemyId = EnemyData.GetEnmyDataByEnemyId(myEnemyData.enemyId);
@@ -487,7 +487,7 @@ public class WaveManager : MonoBehaviour
 
     public void StartTurnInitialize()
     {
-        SetTurn(-1, "StartTurnInitialize");
+        SetTurn(WaveManager.TURN_INITIALIZE, "StartTurnInitialize");
     }
 
     public int IncDamageErrorIndex()
@@ -501,7 +501,7 @@ public class WaveManager : MonoBehaviour
     public void StartMyTurn()
     {
         // Nothing happens before the first wave has set up a turn.
-        if (Turn == -2)
+        if (Turn == WaveManager.TURN_WAITSTART)
         {
             return;
         }
@@ -554,7 +554,7 @@ public class WaveManager : MonoBehaviour
             {
                 Scenario.Instance.PlayScenario("WeakPoint", null);
             }
-            BuffIcons.Instance.DecBuff(5, true);
+            BuffIcons.Instance.DecBuff(BuffIcons.TYPE_FIXCOLOR, true);
             StartTurnSpIndex = 0;
             DoStartTurnSp();
             // The counters go up after the turn-start effects are queued, so a TurnCount of 0
@@ -873,56 +873,56 @@ public class WaveManager : MonoBehaviour
                 "WaveManager.DoStartTurnSp...",
                 StartTurnSpIndex
         });
-        BuffIcon.BUFF_DATA[] array = null;
+        BuffIcon.BUFF_DATA[] buffs = null;
         switch (StartTurnSpIndex)
         {
             case 0:
-                if (BuffIcons.Instance.IsExistBuff(4))
+                if (BuffIcons.Instance.IsExistBuff(BuffIcons.TYPE_SKILLRANDOMDROP))
                 {
-                    array = BuffIcons.Instance.GetBuffDataBySkillRandomDrop();
+                    buffs = BuffIcons.Instance.GetBuffDataBySkillRandomDrop();
                 }
                 break;
             default:
                 this.EndStartTurnSp();
                 return;
         }
-        bool flag = false;
-        if (array != null && array.Length > 0)
+        bool isCallbackSet = false;
+        if (buffs != null && buffs.Length > 0)
         {
             List<LayerObject> selected = new List<LayerObject>();
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < buffs.Length; i++)
             {
                 if (StartTurnSpIndex != 0)
                 {
                     continue;
                 }
                 float iIntelli = GameSettings.SkillIntelliByRare[3];
-                List<LayerObject> intelliRandomBlankLayerObjectBySkill = LayerObjectManager.Instance.GetIntelliRandomBlankLayerObjectBySkill(array[i].BuffSkillId, array[i].BuffValue, iIntelli, selected);
+                List<LayerObject> intelliRandomBlankLayerObjectBySkill = LayerObjectManager.Instance.GetIntelliRandomBlankLayerObjectBySkill(buffs[i].BuffSkillId, buffs[i].BuffValue, iIntelli, selected);
                 selected.AddRange(intelliRandomBlankLayerObjectBySkill);
                 if (intelliRandomBlankLayerObjectBySkill.Count > 0)
                 {
                     for (int j = 0; j < intelliRandomBlankLayerObjectBySkill.Count; j++)
                     {
-                        if (!flag)
+                        if (!isCallbackSet)
                         {
-                            flag = true;
+                            isCallbackSet = true;
                             ParticleManager.Instance.Play("SpawnSkillBlockEffect", intelliRandomBlankLayerObjectBySkill[j].GetPos(), new Particle.OnStop(this.OnActionSpawnSkillBlockEffect), 0, string.Empty);
                             // The random-drop buff is used up once per turn start, and only when
                             // at least one block was placed.
-                            BuffIcons.Instance.DecBuff(4, true);
+                            BuffIcons.Instance.DecBuff(BuffIcons.TYPE_SKILLRANDOMDROP, true);
                         }
                         else
                         {
                             ParticleManager.Instance.Play("SpawnSkillBlockEffect", intelliRandomBlankLayerObjectBySkill[j].GetPos(), null, 0, string.Empty);
                         }
-                        WAVESKILLPLUS_DATA iTimerValue = new WAVESKILLPLUS_DATA(null, array[i], intelliRandomBlankLayerObjectBySkill[j]);
+                        WAVESKILLPLUS_DATA iTimerValue = new WAVESKILLPLUS_DATA(null, buffs[i], intelliRandomBlankLayerObjectBySkill[j]);
                         TimerController.Instance.AddTimer(0.25f, new TimerController.TIMER.OnTimer(this.OnFinishSkillSpawnEffectByBuff), null, iTimerValue);
                     }
                     SoundManager.Instance.PlaySe("SE_SKILL_SPAWN");
                 }
             }
         }
-        if (!flag)
+        if (!isCallbackSet)
         {
             this.DoNextStartTurnSp();
         }
