@@ -38,8 +38,8 @@ public class UserStatusData
 
     public static void Initialize( string json )
     {
-        // The deserialized object is discarded. The fields below depend on UserStatusResponse
-        // already being set.
+        // The response's "UserStatusResponse" key fills the static property of that name, which
+        // the fields below read.
         JsonMapper.ToObject<UserStatusData>(json);
         MyStatus.status.uid = UserStatusResponse.uid;
         MyStatus.status.exp = UserStatusResponse.exp;
