@@ -78,6 +78,7 @@ public class JsonLoader : MonoBehaviour,
 	private int 	currentJsonVersion	   = 0;
 	private int 	resourceVersion   	   = 0;
 	private bool	isPause		 		   = false;
+	private bool	isLoadSkipped		   = false;
 	private float	t;
 
 	// ---------------------------------------------------
@@ -103,6 +104,7 @@ public class JsonLoader : MonoBehaviour,
 		// other entry is loaded.
 		currentIndex = 0;
 		isPause = false;
+		isLoadSkipped = false;
 		t = Time.realtimeSinceStartup;
 		
 		Load();		
@@ -131,8 +133,9 @@ public class JsonLoader : MonoBehaviour,
 	private void Load()
 	{
 		// While paused nothing is requested. Resume calls Load again with the same currentIndex,
-		// so the paused entry is retried, not skipped.
+		// so the paused entry is loaded then, not skipped.
 		if ( isPause == true ) {
+			isLoadSkipped = true;
 			return;
 		}
 		
@@ -164,9 +167,9 @@ public class JsonLoader : MonoBehaviour,
 		string fileName  = jsonList[currentIndex] + "_" + currentJsonVersion;
 		string cacheDir  = WWWUtils.GetCacheDir();
 		
-		// Polls once per frame until the file is present.
-		while( System.IO.File.Exists( cacheDir + fileName ) == false) {
-			yield return 0;
+		// A failed save leaves no file: SaveFile has shown the failure, and nothing is read.
+		if( System.IO.File.Exists( cacheDir + fileName ) == false) {
+			yield break;
 		}
 
 		WWW www = new WWW("file://" + cacheDir + fileName);
@@ -317,9 +320,9 @@ public class JsonLoader : MonoBehaviour,
 		
 		try {	
 			LitJson.JsonData jsonData = JsonMapper.ToObject(APIConfig.res);
-			// A response carrying response.common.errorCode is an API error, not table data.
-			// Throwing routes it to the failure handling below, so it is never cached.
-			if (jsonData.Keys.Contains("response") && jsonData ["response"] ["common"] ["errorCode"] != null) {
+			// A response carrying response.common.errorCode is an API error, and an empty result
+			// holds no table. Throwing routes both to the failure handling below, so neither is cached.
+			if (jsonData.Count == 0 || jsonData.Keys.Contains("response") && jsonData ["response"] ["common"] ["errorCode"] != null) {
 				throw new FormatException ();
 			}
 			// An empty result is not written to the cache.
@@ -365,8 +368,12 @@ public class JsonLoader : MonoBehaviour,
 	public void Resume()
 	{
 		isPause = false;
-		// Re-requests the entry that was current when Pause was called.
-		Load();
+		// Requests the entry whose Load was skipped while paused. An entry already in flight when
+		// Pause was called goes on by itself and is not requested twice.
+		if (isLoadSkipped) {
+			isLoadSkipped = false;
+			Load();
+		}
 	}
 	
 	public int GetVersion()

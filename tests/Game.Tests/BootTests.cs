@@ -35,6 +35,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AFailedTableLoadStopsAtTheTitleAndTheRetryReadsEachTableOnce()
+		{
+			var run = new GameRun { ServerConfig = "{\"errorOnce\":{\"path\":\"system/config\",\"errorCode\":10100,\"behaviorCode\":1}}" }.AsDefaultPlayer();
+			string output = run.Play("tap Title.OnMain", "frames 100", "tap Title.OnMain", "wait MainScene");
+			Assert.Contains("touch: MainScene is live", output);
+			// The failed load left nothing waiting for the resource table's cache file: only the retry reads it, and it stays.
+			Assert.Single(output.Split('\n').Where(l => l.Contains("/cache/res_json_resource_1 ")));
+			Assert.Equal(39, Directory.GetFiles(Path.Combine(run.DataPath, "cache"), "res_json_*").Length);
+		}
+
+		[Fact]
 		public void ANewPlayersTutorialScriptsTheFirstBoardPlaysAPageOnEachHookAndOpensTheTabs()
 		{
 			var run = new GameRun();
