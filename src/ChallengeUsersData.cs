@@ -41,29 +41,31 @@ public class ChallengeUsersData
     public static List<UserData> GetUsersByAreaAndFloor(int iAreaId, int iFloor, string iWeekId = "n")
     {
         List<UserData> users = new List<UserData>();
+        UserData[] challengeUsers = response.parts.ChallengeUsers.challengeUsers;
 
         //毎週変わる場合
-        if (iWeekId != "n" && response.parts.ChallengeUsers.challengeUsers != null)
+        if (iWeekId != "n" && challengeUsers != null)
         {
-            for (int i = 0; i < response.parts.ChallengeUsers.challengeUsers.Length; i++)
+            // Users from other weeks count as floor 0 in this lookup. They are set so on a copy:
+            // the shared response stays as the server sent it for later lookups.
+            challengeUsers = (UserData[])challengeUsers.Clone();
+            for (int i = 0; i < challengeUsers.Length; i++)
             {
-                // Users from other weeks have floor set to 0 in the shared static response. They
-                // then match only floor 0, and this stays the case for later calls too.
-                if (response.parts.ChallengeUsers.challengeUsers[i].weekId != iWeekId)
+                if (challengeUsers[i].weekId != iWeekId)
                 {
-                    response.parts.ChallengeUsers.challengeUsers[i].floor = 0;
+                    challengeUsers[i].floor = 0;
                 }
             }
         }
 
-        if (response.parts.ChallengeUsers.challengeUsers != null)
+        if (challengeUsers != null)
         {
-            for (int i = 0; i < response.parts.ChallengeUsers.challengeUsers.Length; i++)
+            for (int i = 0; i < challengeUsers.Length; i++)
             {
-                if (response.parts.ChallengeUsers.challengeUsers[i].areaId == iAreaId
-                    && response.parts.ChallengeUsers.challengeUsers[i].floor == iFloor)
+                if (challengeUsers[i].areaId == iAreaId
+                    && challengeUsers[i].floor == iFloor)
                 {
-                    users.Add(response.parts.ChallengeUsers.challengeUsers[i]);
+                    users.Add(challengeUsers[i]);
                 }
             }
         }
