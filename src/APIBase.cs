@@ -479,10 +479,8 @@ public class APIBase
 		{
             foreach (var kvp in parameters)
             {
-                foreach (var v in kvp.Value)
-                {
-					postData[kvp.Key] = v;
-                }
+				// A key with several values (CreateParams) is sent as the list of them, one value as itself.
+				postData[kvp.Key] = kvp.Value.Count == 1 ? (object)kvp.Value[0] : kvp.Value;
             }
 		}
 		string postJson = MiniJSON.Json.Serialize(postData);
