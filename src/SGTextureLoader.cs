@@ -370,8 +370,9 @@ public class SGTextureLoader : MonoBehaviour
 		texture_.Apply(true, true);
 		
 		Vector2 pivot = Vector2.zero;
-		// Pivot types are read as a 3x3 grid: L/C/R set x to 0, 0.5 or 1, and T/C/B set y to 0,
-		// 0.5 or 1. An explicitly passed pivot_ applies only when pivotType_ is NONE.
+		// Pivot types are read as a 3x3 grid: L/C/R set x to 0, 0.5 or 1, and T/C/B set y to 1,
+		// 0.5 or 0 (the engine's y 0 is the bottom). An explicitly passed pivot_ applies only when
+		// pivotType_ is NONE.
 		if(pivotType_ != PIVOTTYPE_NONE) {
 			switch(pivotType_) {
 			case PIVOTTYPE_LT:
@@ -394,7 +395,7 @@ public class SGTextureLoader : MonoBehaviour
 			case PIVOTTYPE_LT:
 			case PIVOTTYPE_CT:
 			case PIVOTTYPE_RT:
-				pivot.y = 0.0f;
+				pivot.y = 1.0f;
 				break;
 			case PIVOTTYPE_LC:
 			case PIVOTTYPE_CC:
@@ -404,7 +405,7 @@ public class SGTextureLoader : MonoBehaviour
 			case PIVOTTYPE_LB:
 			case PIVOTTYPE_CB:
 			case PIVOTTYPE_RB:
-				pivot.y = 1.0f;
+				pivot.y = 0.0f;
 				break;
 			}
 		} else {

@@ -114,8 +114,10 @@ public class TextureLoader : MonoBehaviour
 
 	IEnumerator StartLoad()
 	{
-		// Reset first so a cache hit does not delete a timer id left from an earlier attempt.
+		// Reset first so a cache hit does not delete a timer id left from an earlier attempt, and
+		// a loader reused for a new URL does not take an earlier load's success for this one.
 		timerId = -1;
+		isSuccess = false;
 		
 		if(SystemSettings.Parameters != null)
 		{
@@ -190,6 +192,7 @@ public class TextureLoader : MonoBehaviour
 				else
 				{
 					onLoadedEx_( true, gameObject, this );
+					onLoadedEx_ = null;
 				}
 			}
 			else
@@ -311,8 +314,8 @@ public class TextureLoader : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Callbacks still pending at destroy are told the load failed; onLoaded_ is cleared after
-	/// success, so it runs at most once more.
+	/// Callbacks still pending at destroy are told the load failed; both are cleared after
+	/// success, so each runs at most once more.
 	/// </summary>
 	void OnDestroy()
 	{
@@ -359,7 +362,7 @@ public class TextureLoader : MonoBehaviour
 		texture_.LoadImage(readBinary);
 		texture_.Apply(true, true);
 		// PIVOTTYPE_NONE uses the Vector2 pivot as given; other types map the grid to 0, 0.5 or 1
-		// on each axis, with the T row at y 0 and the B row at y 1.
+		// on each axis, with the T row at y 1 and the B row at y 0 (the engine's y 0 is the bottom).
 		if(pivotType_ == PIVOTTYPE_NONE)
 		{
 			tPivot = pivot_;
@@ -389,7 +392,7 @@ public class TextureLoader : MonoBehaviour
 			case PIVOTTYPE_LT:
 			case PIVOTTYPE_CT:
 			case PIVOTTYPE_RT:
-				tPivot.y = 0.0f;
+				tPivot.y = 1.0f;
 				break;
 			case PIVOTTYPE_LC:
 			case PIVOTTYPE_CC:
@@ -399,7 +402,7 @@ public class TextureLoader : MonoBehaviour
 			case PIVOTTYPE_LB:
 			case PIVOTTYPE_CB:
 			case PIVOTTYPE_RB:
-				tPivot.y = 1.0f;
+				tPivot.y = 0.0f;
 				break;
 			}
 		}
@@ -428,6 +431,7 @@ public class TextureLoader : MonoBehaviour
 			if( onLoadedEx_ != null )
 			{
 				onLoadedEx_( true, this.gameObject, this);
+				onLoadedEx_ = null;
 			}
 		}
 		else if(type_ == TYPE_SPRITE)
@@ -444,6 +448,7 @@ public class TextureLoader : MonoBehaviour
 			if( onLoadedEx_ != null )
 			{
 				onLoadedEx_( true, gameObject, this );
+				onLoadedEx_ = null;
 			}
 		}
 		yield return null;
