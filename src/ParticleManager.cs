@@ -296,7 +296,10 @@ public class ParticleManager : MonoBehaviour
 				{
 					if(Particles[typeIndex][i] != null)
 					{
-						if(!Particles[typeIndex][i].GetIsPlaying())
+						// An instance is idle once Particle.Update has reported its stop and put it
+						// away (Play always asks for that), not when its effect has merely ended: a
+						// stop callback still to come must not be replaced.
+						if(!Particles[typeIndex][i].gameObject.activeSelf)
 						{
 							return Particles[typeIndex][i];
 						}
