@@ -184,10 +184,10 @@ public class DungeonMenuChallengeScene : BaseScene, APIBase.IAPIBaseEventHandler
 
 	public void OnPressTemple(int iTempleIndex){
 		NetLog.Log.d(new object[]{"Temple", iTempleIndex});
-		Disabler.Instance.Show(false, true);
 		int areaid = SystemSettings.Parameters.CHALLENGE_AREA_IDS.TEMPLE[iTempleIndex];
 		DungeonData.AREA_DATA ad = DungeonData.GetAreaDataByAreaId(areaid);
 		if(ad != null){
+			Disabler.Instance.Show(false, true);
 			NetLog.Log.d(new object[]{"Temple AreaOK:", ad});
 			DungeonManager.Instance.SelectAndShowArea(ad);
 		}

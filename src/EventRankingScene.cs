@@ -166,8 +166,7 @@ public class EventRankingScene : BaseScene, APIBase.IAPIBaseEventHandler
         // eventId is parsed as the area id; a non-numeric value throws here.
         int areaId = int.Parse(EventRankingData.EventRankingResponse.eventId);
         DungeonData.AREA_DATA areaData =  DungeonData.GetAreaDataByAreaId(areaId);
-        // If areaData is null, the banner is never requested, so OnLoadedAreaImage never releases
-        // its wait.
+        // If areaData is null, no banner is requested, and its wait is released here instead.
         if(areaData != null)
         {
           string bannerURL = URLs.GetDungeonEventBannerTextureURL(areaData.areaId);
@@ -191,6 +190,7 @@ public class EventRankingScene : BaseScene, APIBase.IAPIBaseEventHandler
         else
         {
           Message.text = "このイベントは終了しています。";
+          DecWaitInitializeCount();
         }
       }
       

@@ -131,6 +131,11 @@ public class MessageDialog : BaseDialog, APIBase.IAPIBaseEventHandler
         if (iSender is APIMessageReceive)
         {
             Disabler.Instance.Hide();
+            // A failed claim leaves the list as it is: the server granted nothing.
+            if (!iSuccess)
+            {
+                return;
+            }
 
             // Each sent id removes at most one entry, the first matching one.
             for(int i = 0; i < messageIdList.Count; i++)

@@ -60,6 +60,7 @@ public class PlanetUnit : MonoBehaviour
     {
         this.PosIndex = iPosIndex;
         this.AreaData = iAreaData;
+        this.OnInitializedDelegate = iOnInitialized;
         // Setting up with the same area data as last time skips all the redraws and the image
         // reload, but the callback still fires below.
         if (this.LastInitializedAreaData != iAreaData)
@@ -67,7 +68,6 @@ public class PlanetUnit : MonoBehaviour
             if (iAreaData != null)
             {
                 this.IsLock = iIsShowLock;
-                this.OnInitializedDelegate = iOnInitialized;
 
                 this.gameObject.SetActive(true);
 
@@ -165,11 +165,11 @@ public class PlanetUnit : MonoBehaviour
             }
         }
 
-        // Fires with false on every call, including unchanged or null area data, so the caller
-        // always gets exactly one callback.
+        // Fires on every call, including unchanged or null area data, so the caller always gets
+        // exactly one callback: false only when there is no area to show.
         if (this.OnInitializedDelegate != null)
         {
-            this.OnInitializedDelegate(false);
+            this.OnInitializedDelegate(iAreaData != null);
         }
     }
 

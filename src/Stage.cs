@@ -133,11 +133,10 @@ public class Stage : MonoBehaviour
 			{
 				LoadedBg.color = Color.clear;
 			}
-			
-			// A failed background load never reaches this count-down, so WaitCount stays above
-			// zero and the init callback is not fired.
-			OnLoadedTexture(success, obj);
 		}
+		
+		// A failed background load counts down as well, as a failed character load does.
+		OnLoadedTexture(success, obj);
 	}
 	
 	private void OnLoadedTexture(bool 				success,
