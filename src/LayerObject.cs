@@ -1077,10 +1077,10 @@ public class LayerObject : Block
     public void ChangeObjectAlpha(bool iIs0)
     {
         if (iIs0) {
-            SubLayerObject.ChangeAlpha(GameSettings.ENEMY_COLOR_NORMAL);
+            SubLayerObject.ChangeAlpha(GameSettings.ENEMY_COLOR_ALPHA);
         }
         else {
-            SubLayerObject.ChangeAlpha(GameSettings.ENEMY_COLOR_ALPHA);
+            SubLayerObject.ChangeAlpha(GameSettings.ENEMY_COLOR_NORMAL);
         }
     }
 

@@ -75,8 +75,9 @@ public class RecoverEnergyKeyDialog : BaseDialog
     }
 
     /// <summary>
-    /// The energy is added locally only when the price can be paid, but the item is consumed either
-    /// way; the blocking overlay is shown only on the paid path and is hidden after the save.
+    /// The energy is added locally only when the price can be paid, and ConsumeItem spends the item
+    /// only then too (else it opens the purchase dialog); the blocking overlay is shown only on the
+    /// paid path and is hidden after the save.
     /// </summary>
     public void OnPressRecoverButton(int iButtonIndex)
     {

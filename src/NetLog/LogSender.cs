@@ -289,10 +289,10 @@ namespace NetLog
 				// the stream.
 				writer = new StreamWriter(client.GetStream(), new UTF8Encoding(false));
 				LogSender.data = new List<string> ();
+				Log.Enabled = true;
 				if (onConnect != null)
 				{
 					onConnect(true);
-					Log.Enabled = true;
 				}
 			}
 			catch
