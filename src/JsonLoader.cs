@@ -320,12 +320,12 @@ public class JsonLoader : MonoBehaviour,
 		
 		try {	
 			LitJson.JsonData jsonData = JsonMapper.ToObject(APIConfig.res);
-			// A response carrying response.common.errorCode is an API error, and an empty result
-			// holds no table. Throwing routes both to the failure handling below, so neither is cached.
-			if (jsonData.Count == 0 || jsonData.Keys.Contains("response") && jsonData ["response"] ["common"] ["errorCode"] != null) {
+			// A response carrying response.common.errorCode is an API error, not table data.
+			// Throwing routes it to the failure handling below, so it is never cached.
+			if (jsonData.Keys.Contains("response") && jsonData ["response"] ["common"] ["errorCode"] != null) {
 				throw new FormatException ();
 			}
-			// An empty result is not written to the cache.
+			// An empty result holds no table: it is not written to the cache, and fails as an error does.
 			if (jsonData.Count > 0) {
 				string enc = AesEncryptor.Encrypt (APIConfig.res);
 				File.WriteAllText (cacheDir + fileName, enc);
@@ -337,6 +337,8 @@ public class JsonLoader : MonoBehaviour,
 						System.IO.File.Delete (cacheDir + jsonList [currentIndex] + "_" + i);
 					}
 				}
+			} else {
+				throw new FormatException ();
 			}
 		}
 		catch(Exception e){
